@@ -1,0 +1,2626 @@
+namespace TelveRio.Core.Adapter
+{
+    using System;
+    using System.CodeDom;
+    using System.Collections.Generic;
+    using System.ComponentModel;
+    using System.Data;
+    using System.Globalization;
+    using System.IO;
+    using System.Text;
+    using System.Windows.Forms;
+    using System.Xml;
+
+    public abstract class DatabaseAdapter : BaseAdapter
+    {
+        protected IDbConnection m_CN;
+        protected IDbConnection m_ExecuteCN;
+        protected IDbCommand m_CMD;
+        protected IDataReader m_DR;
+        protected IDbDataAdapter m_DA;
+        protected IDbTransaction m_TR;
+        protected StreamWriter m_File;
+        protected DatabaseAdapter m_UseSharedConnectionFrom;
+        private static List<Guid> s_EmptiedTables;
+        protected bool m_UseTruncate;
+        protected DataTable m_dt;
+        protected bool m_SavePassword;
+        protected int m_AutoCommitAfter;
+        protected bool m_OnlyWriteSqlScript;
+        protected bool m_Update;
+        protected bool m_Delete;
+        protected bool m_EmptyTable;
+        protected bool m_IgnoreAvailable;
+        protected bool m_ResumeOnError;
+        protected int m_FieldCountInSqlStatement;
+        private bool m_UseColumnOrdinals;
+        protected int m_RowsUpdated;
+        protected int m_RowsInserted;
+        protected int m_RowsDeleted;
+        private bool m_Encryption;
+        private bool m_UseUnicodeStrings;
+        protected bool m_bRawFields;
+        protected bool m_bAutoIDFields;
+        protected bool m_bAutoIDIsPrimaryKey;
+        protected bool m_bUseValueFromOtherAdapter;
+        protected object m_LastInsertID;
+
+        public abstract DataTable GetSchema(string schema, IDbConnection cn = null);
+
+        protected abstract IDbCommand CreateCommand(string sql);
+
+        protected abstract IDbDataAdapter CreateDataAdapter(string sql, IDbConnection connection);
+
+        protected abstract string ConnectionString { get; }
+
+        protected string m_LastWhereStatement = string.Empty;
+        protected string m_LastInsertStatement = string.Empty;
+        private string m_SqlCommandEnding = string.Empty;
+        private string m_SqlCommandScriptEnding = string.Empty;
+        protected bool m_bSetPKandAutoID = true;
+        private bool m_RaiseUpdateWarning = true;
+        private bool m_RaiseDeleteWarning = true;
+        protected string m_SQL = string.Empty;
+        protected string m_PrepareConnectionSQL = string.Empty;
+        protected string m_Server = string.Empty;
+        protected string m_User = string.Empty;
+        private string m_PasswordBackup = string.Empty;
+        protected string m_Password = string.Empty;
+        protected string m_Database = string.Empty;
+        protected int m_ConnectionTimeout = 5;
+        protected int m_CommandTimeout = 180;
+        protected bool m_Insert = true;
+        protected string m_SaveSQLScriptToFile = string.Empty;
+        protected string m_FieldSeparators = string.Empty;
+        protected string m_UnicodeStringPrefix = "N";
+
+        public DatabaseAdapter()
+        {
+            this.InitDefaultParameters();
+        }
+
+        protected override string GetLogOutputForField(Field field, int row, string prefix)
+        {
+            if (((field is DatabaseAdapterField) && ((DatabaseAdapterField) field).AutoIncrement) && ((prefix == "INSERT") && (this.LastInsertID == null)))
+            {
+                return "? DB AutoID";
+            }
+            return base.GetLogOutputForField(field, row, prefix);
+        }
+
+        public override void InitDefaultParameters()
+        {
+            base.m_AllowSubStructures = false;
+            base.m_AllowMultiFieldNames = true;
+            base.m_AllowMoveFieldsOnRead = true;
+        }
+
+        public override void InitWork()
+        {
+            this.m_dt = null;
+            this.m_RowsInserted = 0;
+            this.m_RowsUpdated = 0;
+            if ((this.SQL.Length == 0) && (this.Fields.Count > 0))
+            {
+                string str = string.Empty;
+                if (this.Definition.DefinitionType == DefinitionType.Read)
+                {
+                    str = "READ";
+                }
+                else
+                {
+                    str = "WRITE";
+                }
+                throw new Exception(string.Format(RM.GetString("DatabaseAdapter_1012"), str));
+            }
+            base.InitWork();
+        }
+
+        public override void SaveXML(XmlNode node)
+        {
+            base.SaveXML(node);
+            if (base.CurrentNode != null)
+            {
+                XmlNode newChild = base.CreateNode("Server", Server);
+                base.CurrentNode.AppendChild(newChild);
+                newChild = base.CreateNode("Database", Database);
+                base.CurrentNode.AppendChild(newChild);
+                newChild = base.CreateNode("User", User);
+                base.CurrentNode.AppendChild(newChild);
+                if (this.SavePassword)
+                {
+                    newChild = base.CreateNode("SavePassword", this.SavePassword);
+                    base.CurrentNode.AppendChild(newChild);
+                    try
+                    {
+                        Crypt crypt = new Crypt("4.3.8");
+                        newChild = base.CreateNode("Password", crypt.Encrypt(this.m_Password, true));
+                        base.CurrentNode.AppendChild(newChild);
+                    }
+                    catch (System.Exception exception)
+                    {
+                        FHTrace.Write(exception);
+                    }
+                }
+                newChild = base.CreateNode("ConnectionTimeout", ConnectionTimeout);
+                base.CurrentNode.AppendChild(newChild);
+                newChild = base.CreateNode("CommandTimeout", CommandTimeout);
+                base.CurrentNode.AppendChild(newChild);
+                if (this.AutoCommitAfter != 0)
+                {
+                    newChild = base.CreateNode("AutoCommitAfter", this.AutoCommitAfter);
+                    base.CurrentNode.AppendChild(newChild);
+                }
+                newChild = base.CreateNode("SQL", SQL);
+                base.CurrentNode.AppendChild(newChild);
+                newChild = base.CreateNode("Insert", Insert);
+                base.CurrentNode.AppendChild(newChild);
+                newChild = base.CreateNode("Update", Update);
+                base.CurrentNode.AppendChild(newChild);
+                newChild = base.CreateNode("Delete", Delete);
+                base.CurrentNode.AppendChild(newChild);
+                newChild = base.CreateNode("EmptyTable", EmptyTable);
+                base.CurrentNode.AppendChild(newChild);
+                base.SetNodeAttribute(newChild, "UseTruncate", UseTruncate);
+                newChild = base.CreateNode("IgnoreAvailable", IgnoreAvailable);
+                base.CurrentNode.AppendChild(newChild);
+                newChild = base.CreateNode("SaveSqlScriptToFile", SaveSqlScriptToFile);
+                base.CurrentNode.AppendChild(newChild);
+                newChild = base.CreateNode("OnlyWriteSqlScript", OnlyWriteSqlScript);
+                base.CurrentNode.AppendChild(newChild);
+                if (Encryption)
+                {
+                    newChild = base.CreateNode("Encryption", Encryption);
+                    base.CurrentNode.AppendChild(newChild);
+                }
+                newChild = base.CreateNode("UseUnicodeStrings", UseUnicodeStrings);
+                base.CurrentNode.AppendChild(newChild);
+                newChild = base.CreateNode("FieldSeparators", FieldSeparators);
+                base.CurrentNode.AppendChild(newChild);
+                if (this.SqlCommandEnding.Length > 0)
+                {
+                    newChild = base.CreateNode("SqlCommandEnding", this.SqlCommandEnding);
+                    base.CurrentNode.AppendChild(newChild);
+                }
+                if (this.SqlCommandScriptEnding.Length > 0)
+                {
+                    newChild = base.CreateNode("SqlCommandScriptEnding", this.SqlCommandScriptEnding);
+                    base.CurrentNode.AppendChild(newChild);
+                }
+                newChild = base.CreateNode("ResumeOnError", ResumeOnError);
+                base.CurrentNode.AppendChild(newChild);
+                newChild = base.CreateNode("UseColumnOrdinals", UseColumnOrdinals);
+                base.CurrentNode.AppendChild(newChild);
+                newChild = base.CreateNode("PrepareConnectionSQL", PrepareConnectionSQL);
+                base.CurrentNode.AppendChild(newChild);
+                newChild = base.CreateNode("RaiseUpdateWarning", RaiseUpdateWarning);
+                base.CurrentNode.AppendChild(newChild);
+                newChild = base.CreateNode("RaiseDeleteWarning", RaiseDeleteWarning);
+                base.CurrentNode.AppendChild(newChild);
+            }
+        }
+
+        public override void LoadXML(XmlNode node)
+        {
+            base.LoadXML(node);
+            if (base.CurrentNode != null)
+            {
+                XmlNode node2 = null;
+                node2 = base.CurrentNode.SelectSingleNode("Server");
+                this.Server = base.GetNodeValue(node2, "");
+                node2 = base.CurrentNode.SelectSingleNode("User");
+                this.User = base.GetNodeValue(node2, "");
+                node2 = base.CurrentNode.SelectSingleNode("Database");
+                this.Database = base.GetNodeValue(node2, "");
+                node2 = base.CurrentNode.SelectSingleNode("SavePassword");
+                this.SavePassword = base.GetNodeValueBoolean(node2, false);
+                if (this.SavePassword)
+                {
+                    node2 = base.CurrentNode.SelectSingleNode("Password");
+                    if (node2 != null)
+                    {
+                        string text = base.GetNodeValue(node2, "");
+                        if (text.Length != 0)
+                        {
+                            try
+                            {
+                                Crypt crypt = new Crypt(this.Definition.Flow.Version);
+                                this.Password = crypt.Decrypt(text, true);
+                            }
+                            catch (System.Exception exception)
+                            {
+                                FHTrace.Write(exception);
+                            }
+                        }
+                    }
+                }
+                node2 = base.CurrentNode.SelectSingleNode("ConnectionTimeout");
+                this.ConnectionTimeout = base.GetNodeValueInteger(node2, this.ConnectionTimeout);
+                node2 = base.CurrentNode.SelectSingleNode("CommandTimeout");
+                this.CommandTimeout = base.GetNodeValueInteger(node2, this.CommandTimeout);
+                node2 = base.CurrentNode.SelectSingleNode("AutoCommitAfter");
+                this.AutoCommitAfter = base.GetNodeValueInteger(node2, this.AutoCommitAfter);
+                node2 = base.CurrentNode.SelectSingleNode("SQL");
+                this.SQL = base.GetNodeValue(node2, string.Empty);
+                node2 = base.CurrentNode.SelectSingleNode("Insert");
+                this.Insert = base.GetNodeValueBoolean(node2, Insert);
+                node2 = base.CurrentNode.SelectSingleNode("Update");
+                this.Update = base.GetNodeValueBoolean(node2, Update);
+                node2 = base.CurrentNode.SelectSingleNode("Delete");
+                this.Delete = base.GetNodeValueBoolean(node2, Delete);
+                node2 = base.CurrentNode.SelectSingleNode("Truncate");
+                this.EmptyTable = base.GetNodeValueBoolean(node2, EmptyTable);
+                node2 = base.CurrentNode.SelectSingleNode("EmptyTable");
+                this.EmptyTable = base.GetNodeValueBoolean(node2, EmptyTable);
+                this.UseTruncate = base.GetNodeAttributeBoolean(node2, "UseTruncate", UseTruncate);
+                node2 = base.CurrentNode.SelectSingleNode("IgnoreAvailable");
+                this.IgnoreAvailable = base.GetNodeValueBoolean(node2, false);
+                node2 = base.CurrentNode.SelectSingleNode("SaveSqlScriptToFile");
+                this.SaveSqlScriptToFile = base.GetNodeValue(node2, string.Empty);
+                node2 = base.CurrentNode.SelectSingleNode("OnlyWriteSqlScript");
+                this.OnlyWriteSqlScript = base.GetNodeValueBoolean(node2, false);
+                node2 = base.CurrentNode.SelectSingleNode("Encryption");
+                this.Encryption = base.GetNodeValueBoolean(node2, false);
+                node2 = base.CurrentNode.SelectSingleNode("UseUnicodeStrings");
+                this.UseUnicodeStrings = base.GetNodeValueBoolean(node2, UseUnicodeStrings);
+                node2 = base.CurrentNode.SelectSingleNode("FieldSeparators");
+                this.FieldSeparators = base.GetNodeValue(node2, FieldSeparators);
+                node2 = base.CurrentNode.SelectSingleNode("SqlCommandEnding");
+                this.SqlCommandEnding = base.GetNodeValue(node2, this.SqlCommandEnding);
+                node2 = base.CurrentNode.SelectSingleNode("SqlCommandScriptEnding");
+                this.SqlCommandScriptEnding = base.GetNodeValue(node2, this.SqlCommandScriptEnding);
+                node2 = base.CurrentNode.SelectSingleNode("ResumeOnError");
+                this.ResumeOnError = base.GetNodeValueBoolean(node2, this.ResumeOnError);
+                node2 = base.CurrentNode.SelectSingleNode("UseColumnOrdinals");
+                this.UseColumnOrdinals = base.GetNodeValueBoolean(node2, this.UseColumnOrdinals);
+                node2 = base.CurrentNode.SelectSingleNode("PrepareConnectionSQL");
+                this.PrepareConnectionSQL = base.GetNodeValueString(node2, PrepareConnectionSQL);
+                node2 = base.CurrentNode.SelectSingleNode("RaiseUpdateWarning");
+                this.RaiseUpdateWarning = base.GetNodeValueBoolean(node2, this.RaiseUpdateWarning);
+                node2 = base.CurrentNode.SelectSingleNode("RaiseDeleteWarning");
+                this.RaiseDeleteWarning = base.GetNodeValueBoolean(node2, this.RaiseDeleteWarning);
+            }
+        }
+
+        public override void ShowResults(bool bNoRun, string step = "")
+        {
+            string message = string.Empty;
+            if (this.Fields.Count != 0)
+            {
+                ShowDataTableResults form;
+                if (this.Definition.DefinitionType == DefinitionType.Write)
+                {
+                    if (!this.HasStartWork || !this.HasEndWork)
+                    {
+                        if (MessageBox.Show(RM.GetString("DatabaseAdapter_1003"), Config.AppName, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) != DialogResult.Yes)
+                        {
+                            return;
+                        }
+                        string saveSqlScriptToFile = this.SaveSqlScriptToFile;
+                        this.SaveSqlScriptToFile = "";
+                        BaseAdapter.OnlyTest = true;
+                        try
+                        {
+                            Fitter fitter = new Fitter(this.Definition.Flow);
+                            fitter.InitDefinition();
+                            fitter.DoWork(0x3e8);
+                        }
+                        catch (System.Exception exception2)
+                        {
+                            FHTrace.Write(exception2);
+                            throw exception2;
+                        }
+                        finally
+                        {
+                            this.SaveSqlScriptToFile = saveSqlScriptToFile;
+                        }
+                    }
+                    else if ((this.m_dt != null) && (this.m_dt.Rows.Count != 0))
+                    {
+                        if (!bNoRun)
+                        {
+                            message = RM.GetString("DatabaseAdapter_1004");
+                        }
+                    }
+                    else
+                    {
+                        string text = RM.GetString("DatabaseAdapter_1016");
+                        MessageBox.Show(text, Config.AppName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                        return;
+                    }
+                }
+                else if (this.Definition.DefinitionType == DefinitionType.Read)
+                {
+                    BaseAdapter.ShowResult = true;
+                    this.CleanUp(true);
+                    this.DoWork(0x186a0);
+                    this.CleanUp(false);
+                    message = RM.GetString("DatabaseAdapter_1005");
+                }
+                if (this.m_dt != null)
+                {
+                    form = new ShowDataTableResults
+                    {
+                        Step = step,
+                        Adapter = this,
+                        SaveSqlScriptToFile = base.ReplaceParameter(this.SaveSqlScriptToFile),
+                        DatabaseMode = true,
+                        Database = base.ReplaceParameter(this.Database),
+                        DataTable = this.DataTable,
+                        AggregateRows = this.AggregateRows,
+                        RowsInserted = this.RowsInserted,
+                        RowsUpdated = this.RowsUpdated,
+                        RowsDeleted = this.RowsDeleted,
+                        SQL = this.GetSqlAndReplaceParameter(),
+                        Message = message
+                    };
+                    form.Show(Config.Designer);
+                    Config.ResultWindows.Add(form);
+                }
+                else if (this.Rows > 0)
+                {
+                    MessageBox.Show(string.Format(RM.GetString("DatabaseAdapter_1007"), this.Rows), Config.AppName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                }
+                else
+                {
+                    MessageBox.Show(RM.GetString("DatabaseAdapter_1006"), Config.AppName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                }
+            }
+        }
+
+        protected virtual IDbConnection GetConnection(bool open)
+        {
+            this.m_UseSharedConnectionFrom = null;
+            if (open)
+            {
+                if (this.Definition.Adapters.Count > 1)
+                {
+                    int num = 0;
+                    while (num < this.Definition.Adapters.Count)
+                    {
+                        DatabaseAdapter adapter = this.Definition.Adapters[num] as DatabaseAdapter;
+                        if (adapter != null)
+                        {
+                            if (adapter.ID == base.ID)
+                            {
+                                break;
+                            }
+                            if ((base.GetType() == adapter.GetType()) && (adapter.Server == this.Server) && (adapter.Database == this.Database) && (adapter.User == this.User) && (adapter.Password == this.Password))
+                            {
+                                this.m_UseSharedConnectionFrom = adapter;
+                                return adapter.m_CN;
+                            }
+                        }
+                        num++;
+                    }
+                    return this.m_CN;
+                }
+                return null;
+            }
+            return null;
+        }
+
+        protected virtual void PrepareConnection()
+        {
+            if (this.PrepareConnectionSQL.Length != 0)
+            {
+                IDbCommand command = this.CreateCommand(this.PrepareConnectionSQL + this.SqlCommandEnding);
+                command.ExecuteNonQuery();
+                command.Dispose();
+            }
+        }
+
+        protected virtual IDbCommand CreateCommand(string sql, IDbConnection connection)
+        {
+            IDbConnection connection2 = this.m_CN;
+            this.m_CN = connection;
+            IDbCommand command = this.CreateCommand(sql);
+            this.m_CN = connection2;
+            return command;
+        }
+
+        protected virtual object GetValueFromDataReaderField(object DataReaderField, DatabaseAdapterField field)
+        {
+            return DataReaderField;
+        }
+
+        public override object Lookup(string table, string fieldname, string where, string orderby)
+        {
+            object obj2;
+            StringBuilder builder = new StringBuilder();
+            builder.Append("select ");
+            builder.Append(this.FieldPrefix);
+            builder.Append(fieldname);
+            builder.Append(this.FieldSuffix);
+            builder.Append(" from ");
+            builder.Append(this.FieldPrefix);
+            builder.Append(table);
+            builder.Append(this.FieldSuffix);
+            builder.Append(" where ");
+            builder.Append(where);
+            if (orderby.Length != 0)
+            {
+                builder.Append(" order by ");
+                builder.Append(orderby);
+            }
+            builder.Append(this.SqlCommandEnding);
+            obj2 = null;
+            try
+            {
+                obj2 = this.Execute(builder.ToString(), true);
+            }
+            catch (System.Exception exception)
+            {
+                FHTrace.Write(exception);
+                throw new Exception("Lookup Error!\n\n" + builder.ToString(), exception);
+            }
+            return obj2;
+        }
+
+        public override object Execute(string sql, bool withreturn)
+        {
+            object result = null;
+            IDbConnection connection;
+            if (this.Definition.DefinitionType == DefinitionType.Read)
+            {
+                if (this.m_ExecuteCN == null)
+                {
+                    this.m_ExecuteCN = this.GetConnection(true);
+                }
+                connection = this.m_ExecuteCN;
+            }
+            else
+            {
+                if (this.m_CN == null)
+                {
+                    this.m_CN = this.GetConnection(true);
+                }
+                connection = this.m_CN;
+            }
+            if (((this.m_TR == null) && (this.AutoCommitAfter != -1)))
+            {
+                this.m_TR = connection.BeginTransaction();
+            }
+            IDbCommand command = this.CreateCommand(sql, connection);
+            try
+            {
+                command.CommandTimeout = this.CommandTimeout;
+                if (!withreturn)
+                {
+                    command.ExecuteNonQuery();
+                    return result;
+                }
+                result = command.ExecuteScalar();
+            }
+            catch (System.Exception exception)
+            {
+                FHTrace.Write(exception);
+                if (!this.ResumeOnError)
+                {
+                    throw exception;
+                }
+                this.method_2(exception.Message, null, false);
+            }
+            finally
+            {
+                if (command != null)
+                {
+                    command.Dispose();
+                }
+            }
+            return result;
+        }
+
+        protected virtual string SqlCommandEnding
+        {
+            get
+            {
+                return this.m_SqlCommandEnding;
+            }
+            set
+            {
+                this.m_SqlCommandEnding = value;
+            }
+        }
+
+        protected virtual string SqlCommandScriptEnding
+        {
+            get
+            {
+                return this.m_SqlCommandScriptEnding;
+            }
+            set
+            {
+                this.m_SqlCommandScriptEnding = value;
+            }
+        }
+
+        [Description("Use TRUNCATE TABLE instead of DELETE FROM"), Browsable(true)]
+        public virtual bool UseTruncate
+        {
+            get
+            {
+                return this.m_UseTruncate;
+            }
+            set
+            {
+                this.m_UseTruncate = value;
+            }
+        }
+
+        protected virtual string GetTruncateSQL()
+        {
+            if (this.UseTruncate)
+            {
+                return ("truncate table " + this.SQL);
+            }
+            return ("delete from " + this.SQL);
+        }
+
+        private bool HasNoRawData(int row)
+        {
+            bool flag = true;
+            foreach (Field current in this.Fields)
+            {
+                if (current.Visible && ((current.DataType == DataType.RAW) && !current.RowValues[row].IsEmpty))
+                {
+                    flag = false;
+                    break;
+                }
+            }
+            return flag;
+        }
+
+        protected virtual int DoRawFields(int row)
+        {
+            if (!this.RawFields || base.Test)
+            {
+                return 0;
+            }
+            if (this.HasNoRawData(row))
+            {
+                return 0;
+            }
+            string whereStmt = this.CreateWhere(row);
+            IDbDataAdapter selectCommand = this.CreateDataAdapter(this.GetSqlAndReplaceParameter() + " " + whereStmt, this.m_CN);
+            DataSet dataSet = new DataSet();
+            int num = selectCommand.Fill(dataSet);
+            if (num == 1)
+            {
+                foreach (Field field in this.Fields)
+                {
+                    this.CurrentField = (DatabaseAdapterField) field;
+                    if (field.Visible && ((field.DataType == DataType.RAW) && !this.CurrentField.IsByteArray))
+                    {
+                        dataSet.Tables[0].Rows[0][field.Name] = field.RowValues[row].GetValue();
+                    }
+                }
+                num = selectCommand.Update(dataSet);
+            }
+            else
+            {
+                num = 0;
+            }
+            if (num == 0)
+            {
+                base.RaiseFHMessageWarning("Es wurden keine RAW Daten aktuallisiert! [" + whereStmt + "]");
+            }
+            return num;
+        }
+
+        public virtual DataTable GetSchema()
+        {
+            return GetSchema(null, null);
+        }
+
+        public virtual object GetResultText(object o, RowValue rv, bool bCheckDataColumn = true)
+        {
+            DatabaseAdapterField field = (DatabaseAdapterField) rv.Field;
+            if (bCheckDataColumn && (field.DataColumn == null))
+            {
+                o = "FH: [not available]";
+            }
+            else if (!this.IsEmpty(rv) && (o == null))
+            {
+                o = "FH: [DBNULL]";
+            }
+            else if (this.IsEmpty(rv) && (o == null))
+            {
+                o = "FH: [not set]";
+            }
+            else if (rv.DataType == DataType.RAW)
+            {
+                o = "FH: [RAW DATA]";
+            }
+            return o;
+        }
+
+        public override Field NewField()
+        {
+            return new DatabaseAdapterField();
+        }
+
+        public virtual string GetSQL()
+        {
+            if ((this.Definition != null) && (this.SQL.Length != 0))
+            {
+                if (this.Definition.DefinitionType == DefinitionType.Read)
+                {
+                    return this.SQL;
+                }
+                return ("select * from " + this.SQL);
+            }
+            return this.SQL;
+        }
+
+        protected virtual string GetLimitedSQLAndReplaceParameter()
+        {
+            return this.GetSqlAndReplaceParameter();
+        }
+
+        public DataTable GetFields(bool bShowWarnings = true, IDbConnection cn = null)
+        {
+            bool flag = false;
+            string sqlAndReplaceParameter = this.GetSqlAndReplaceParameter();
+            string limitedSQLAndReplaceParameter = this.GetLimitedSQLAndReplaceParameter();
+            if (cn == null)
+            {
+                flag = true;
+                cn = this.GetConnection(true);
+            }
+            IDbCommand command = this.CreateCommand(limitedSQLAndReplaceParameter, cn);
+            IDataReader reader = null;
+            try
+            {
+                reader = command.ExecuteReader(CommandBehavior.KeyInfo);
+            }
+            catch (System.Exception exception)
+            {
+                FHTrace.Write(exception);
+            }
+            if (reader == null)
+            {
+                command = this.CreateCommand(sqlAndReplaceParameter, cn);
+                reader = command.ExecuteReader(CommandBehavior.KeyInfo);
+            }
+            DataTable schemaTable = reader.GetSchemaTable();
+            reader.Close();
+            reader.Dispose();
+            reader = null;
+            DataTable table2 = new DataTable("Columns");
+            List<string> list = new List<string>();
+            this.UseColumnOrdinals = false;
+            foreach (DataRow row in schemaTable.Rows)
+            {
+                string item = row["ColumnName"].ToString();
+                if (!list.Contains(item.ToUpper()))
+                {
+                    list.Add(item.ToUpper());
+                }
+                else
+                {
+                    this.UseColumnOrdinals = true;
+                }
+                int num = Convert.ToInt32(row["ColumnOrdinal"]);
+                FHDataColumn column = new FHDataColumn {
+                    ColumnName = item + " (" + num.ToString("0") + ")",
+                    DataType = (Type) row["DataType"],
+                    FHOrdinal = num,
+                    FHColumnName = item,
+                    PrimaryKey = Convert.ToBoolean(row["IsKey"]),
+                    AutoIncrement = Convert.ToBoolean(row["IsAutoincrement"])
+                };
+                if (!column.AutoIncrement)
+                {
+                    column.AutoIncrement = this.IsAutoIncrement(item, column.AutoIncrement, cn);
+                }
+                column.AllowDBNull = Convert.ToBoolean(row["AllowDBNull"]);
+                if (column.DataType == typeof(string))
+                {
+                    column.MaxLength = Convert.ToInt32(row["ColumnSize"]);
+                }
+                column.ColumnSize = Convert.ToInt32(row["ColumnSize"]);
+                column.ProviderType = Convert.ToInt32(row["ProviderType"]);
+                if (schemaTable.Columns.Contains("ProviderSpecificDataType") && (row["ProviderSpecificDataType"] != DBNull.Value))
+                {
+                    column.ProviderSpecificDataType = (Type) row["ProviderSpecificDataType"];
+                }
+                if (schemaTable.Columns.Contains("NumericScale") && (row["NumericScale"] != DBNull.Value))
+                {
+                    column.NumericScale = Convert.ToInt32(row["NumericScale"]);
+                }
+                if ((schemaTable.Columns.Contains("DataType") && (row["DataType"] != DBNull.Value)) && (row["DataType"].ToString() == "System.Byte[]"))
+                {
+                    column.IsByteArray = true;
+                }
+                if ((column.NumericScale <= 0) && (schemaTable.Columns.Contains("NumericPrecision") && (row["NumericPrecision"] != DBNull.Value)))
+                {
+                    column.NumericScale = Convert.ToInt32(row["NumericPrecision"]);
+                }
+                table2.Columns.Add(column);
+            }
+            command.Dispose();
+            if (flag)
+            {
+                cn.Close();
+                cn.Dispose();
+            }
+            if (bShowWarnings && (table2 != null))
+            {
+                bool flag2 = false;
+                try
+                {
+                    List<string> list2 = new List<string>();
+                    foreach (DatabaseAdapterField field in this.Fields)
+                    {
+                        if (field.PrimaryKey)
+                        {
+                            list2.Add(field.Name.ToLower());
+                        }
+                        if (field.AutoIncrement)
+                        {
+                            list2.Add(field.Name.ToLower());
+                        }
+                    }
+                    List<string> list3 = new List<string>();
+                    foreach (DataColumn column2 in table2.Columns)
+                    {
+                        FHDataColumn column3 = (FHDataColumn) column2;
+                        if (column3.PrimaryKey)
+                        {
+                            list3.Add(column3.FHColumnName.ToLower());
+                        }
+                        if (column3.AutoIncrement)
+                        {
+                            list3.Add(column3.FHColumnName.ToLower());
+                        }
+                    }
+                    if ((list2.Count != 0) && (list2.Count != list3.Count))
+                    {
+                        flag2 = true;
+                    }
+                    else
+                    {
+                        for (int i = 0; i < list2.Count; i++)
+                        {
+                            if (list2[i] != list3[i])
+                            {
+                                flag2 = true;
+                                break;
+                            }
+                        }
+                    }
+                }
+                catch (System.Exception exception2)
+                {
+                    FHTrace.Write(exception2);
+                }
+                if (flag2)
+                {
+                    MessageBox.Show(RM.GetString("DatabaseAdapter_1017"), Config.AppName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                }
+            }
+            return table2;
+        }
+
+        protected virtual object GetLastInsertID()
+        {
+            return null;
+        }
+
+        public virtual bool TryConnect()
+        {
+            IDbConnection connection = this.GetConnection(false);
+            try
+            {
+                connection.Open();
+                connection.Close();
+                connection.Dispose();
+                return true;
+            }
+            catch (System.Exception exception)
+            {
+                FHTrace.Write(exception);
+                MessageBox.Show(exception.Message, Config.AppName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                return false;
+            }
+        }
+
+        public override void CleanUp(bool bInit)
+        {
+            base.CleanUp(bInit);
+            if ((bInit && (this.m_dt != null)))
+            {
+                this.m_dt.Dispose();
+                this.m_dt = null;
+            }
+            if ((!bInit && ((this.m_UseSharedConnectionFrom == null) && (this.m_TR != null))))
+            {
+                if (!base.Cancel && !base.Test)
+                {
+                    this.m_TR.Commit();
+                }
+                else
+                {
+                    this.m_TR.Rollback();
+                }
+            }
+            if (this.m_DR != null)
+            {
+                if ((this.Definition.DefinitionType == DefinitionType.Read) && (this.m_CMD != null))
+                {
+                    try
+                    {
+                        this.m_CMD.Cancel();
+                    }
+                    catch (System.Exception exception)
+                    {
+                        FHTrace.Write(exception);
+                    }
+                }
+                this.m_DR.Close();
+                this.m_DR.Dispose();
+            }
+            if ((this.m_TR != null) && (this.m_UseSharedConnectionFrom == null))
+            {
+                this.m_TR.Dispose();
+            }
+            if (this.m_CMD != null)
+            {
+                this.m_CMD.Dispose();
+            }
+            if (this.m_DA != null)
+            {
+                this.m_DA = null;
+            }
+            if (this.m_CN != null)
+            {
+                this.m_CN.Close();
+                this.m_CN.Dispose();
+            }
+            if (this.m_ExecuteCN != null)
+            {
+                this.m_ExecuteCN.Close();
+                this.m_ExecuteCN.Dispose();
+            }
+            if (this.m_File != null)
+            {
+                this.m_File.Close();
+            }
+            this.m_DR = null;
+            this.m_TR = null;
+            this.m_CN = null;
+            this.m_ExecuteCN = null;
+            this.m_DA = null;
+            this.m_CMD = null;
+            this.m_File = null;
+        }
+
+        protected override int Read(int rows, bool bInit)
+        {
+            if (bInit)
+            {
+                this.InitWork();
+                if (this.m_CN == null)
+                {
+                    this.m_CN = this.GetConnection(true);
+                }
+                this.PrepareConnection();
+                this.m_CMD = this.CreateCommand(this.GetSqlAndReplaceParameter());
+                this.m_CMD.CommandTimeout = this.CommandTimeout;
+                this.m_DR = this.m_CMD.ExecuteReader();
+                this.m_dt = new DataTable("Result");
+                foreach (Field field in this.Fields)
+                {
+                    if (field.Visible)
+                    {
+                        string columnName = field.Name;
+                        if (this.UseColumnOrdinals)
+                        {
+                            DatabaseAdapterField field2 = (DatabaseAdapterField) field;
+                            columnName = columnName + " (" + field2.ColumnOrdinal.ToString("0") + ")";
+                        }
+                        this.m_dt.Columns.Add(columnName);
+                    }
+                }
+                this.m_Rows = 0;
+                base.AggregateRows = 0;
+            }
+            this.m_CurrentRow = 0;
+            while (this.m_DR.Read())
+            {
+                if ((rows > 0) && (this.m_CurrentRow >= rows))
+                {
+                    break;
+                }
+                DataRow row = null;
+                if (this.CollectResults && (base.AggregateRows < 0x186a0))
+                {
+                    row = this.m_dt.NewRow();
+                }
+                int index = 0;
+                foreach (Field field4 in this.Fields)
+                {
+                    if (field4.Visible)
+                    {
+                        string str2;
+                        object text;
+                        int num3;
+                        byte[] buffer;
+                        string str3;
+                        RowValue newRowValue = null;
+                        this.CurrentField = (DatabaseAdapterField) field4;
+                        if (this.UseColumnOrdinals)
+                        {
+                            if ((this.CurrentField.ColumnOrdinal >= 0) && (this.CurrentField.ColumnOrdinal < this.m_DR.FieldCount))
+                            {
+                                newRowValue = new RowValue(this.GetValueFromDataReaderField(this.m_DR[this.CurrentField.ColumnOrdinal], this.CurrentField), this.CurrentField);
+                            }
+                            else
+                            {
+                                newRowValue = new RowValue(DBNull.Value, this.CurrentField);
+                                if (base.AggregateRows == 0)
+                                {
+                                    str2 = string.Format(RM.GetString("DatabaseAdapter_1020"), this.CurrentField.Name);
+                                    base.RaiseFHMessageWarning(str2, this.CurrentField);
+                                }
+                            }
+                        }
+                        else
+                        {
+                            newRowValue = new RowValue(this.GetValueFromDataReaderField(this.m_DR[this.CurrentField.Name], this.CurrentField), this.CurrentField);
+                        }
+                        if ((this.AutoTrimFields && (newRowValue.DataType == DataType.String)) && ((text = newRowValue.GetTypedValue()) != null))
+                        {
+                            newRowValue.Value = text.ToString().Trim();
+                        }
+                        if (this.CollectResults && (base.AggregateRows < 0x186a0))
+                        {
+                            object obj4 = newRowValue.GetValue();
+                            if ((((this.CurrentField.IsByteArray && (this.CurrentField.DataType == DataType.RAW)) && ((obj4 != null) && (obj4 != DBNull.Value))) && (obj4.GetType() == typeof(byte[]))))
+                            {
+                                StringBuilder builder = new StringBuilder();
+                                builder.Append("0x");
+                                buffer = (byte[]) newRowValue.GetValue();
+                                num3 = 0;
+                                foreach (byte num5 in buffer)
+                                {
+                                    if (num3 > 50)
+                                    {
+                                        builder.Append("...");
+                                        break;
+                                    }
+                                    str3 = num5.ToString("x");
+                                    if (str3.Length == 1)
+                                    {
+                                        builder.Append("0");
+                                    }
+                                    builder.Append(str3);
+                                    num3++;
+                                }
+                                row[index] = builder.ToString();
+                            }
+                            else if ((this.CurrentField.IsByteArray && (this.CurrentField.DataType == DataType.RAW)) && ((newRowValue.GetValue() != null) && (obj4.GetType() == typeof(string))))
+                            {
+                                row[index] = newRowValue.GetString();
+                            }
+                            else
+                            {
+                                row[index] = this.GetResultText(obj4, newRowValue, false);
+                            }
+                        }
+                        field4.RowValues.Add(newRowValue);
+                        index++;
+                    }
+                }
+                if (this.CollectResults && (base.AggregateRows < 0x186a0))
+                {
+                    this.m_dt.Rows.Add(row);
+                }
+                this.WriteToLogfile(this.m_CurrentRow);
+                this.m_Rows++;
+                this.m_CurrentRow++;
+                base.AggregateRows++;
+                base.RaiseEventAfterRowProcceeded();
+                if (base.Cancel || ((rows > 0) && (this.m_CurrentRow >= rows)))
+                {
+                    break;
+                }
+            }
+            if (!this.CollectResults && (this.m_dt != null))
+            {
+                this.m_dt.Dispose();
+                this.m_dt = null;
+            }
+            return this.m_CurrentRow;
+        }
+
+        protected override int Write(int rows, bool bInit)
+        {
+            if (bInit)
+            {
+                this.InitWork();
+                if (!BaseAdapter.OnlyTest && !this.OnlyWriteSqlScript)
+                {
+                    base.Test = false;
+                }
+                else
+                {
+                    base.Test = true;
+                }
+                this.RawFields = false;
+                this.AutoIDFields = false;
+                this.AutoIDIsPrimaryKey = false;
+                this.UseValueFromOtherAdapter = false;
+                this.m_RowsInserted = 0;
+                this.m_RowsUpdated = 0;
+                this.m_RowsDeleted = 0;
+                foreach (Field field in this.Fields)
+                {
+                    if (field.RowValues.Count > base.AggregateRows)
+                    {
+                        base.AggregateRows = field.RowValues.Count;
+                    }
+                    if (field.TakeValueFromField != Guid.Empty)
+                    {
+                        this.UseValueFromOtherAdapter = true;
+                    }
+                }
+                if ((rows > 0) && (base.AggregateRows > rows))
+                {
+                    base.AggregateRows = rows;
+                }
+                if (this.m_CN == null)
+                {
+                    this.m_CN = this.GetConnection(true);
+                }
+                this.m_File = null;
+                if (this.SaveSqlScriptToFile.Length != 0)
+                {
+                    this.m_File = new StreamWriter(base.ReplaceParameter(this.SaveSqlScriptToFile), false, Encoding.GetEncoding(base.CodePage));
+                }
+                if (this.AutoCommitAfter != -1)
+                {
+                    if ((this.m_TR == null) && (this.m_UseSharedConnectionFrom == null))
+                    {
+                        this.m_TR = this.m_CN.BeginTransaction();
+                    }
+                    else if ((this.m_TR == null) && (this.m_UseSharedConnectionFrom != null))
+                    {
+                        this.m_TR = this.m_UseSharedConnectionFrom.m_TR;
+                    }
+                }
+                this.PrepareConnection();
+                if (this.Fields.Count > 0)
+                {
+                    this.m_DA = this.CreateDataAdapter(this.GetSqlAndReplaceParameter(), this.m_CN);
+                    DataSet dataSet = new DataSet();
+                    this.m_DA.FillSchema(dataSet, SchemaType.Mapped);
+                    DataTable table = dataSet.Tables[0];
+                    int num2 = 0;
+                    foreach (DataColumn column in table.Columns)
+                    {
+                        this.CurrentField = (DatabaseAdapterField) this.Fields[column.ColumnName];
+                        if (this.CurrentField != null)
+                        {
+                            if (this.CurrentField.PrimaryKey)
+                            {
+                                num2++;
+                            }
+                            if (this.CurrentField.Visible)
+                            {
+                                if ((this.CurrentField.DataType == DataType.RAW) && !this.CurrentField.IsByteArray)
+                                {
+                                    this.RawFields = true;
+                                }
+                                if (this.IsAutoIDField(this.CurrentField))
+                                {
+                                    this.AutoIDFields = true;
+                                }
+                                if (this.IsAutoIDField(this.CurrentField) && this.CurrentField.PrimaryKey)
+                                {
+                                    this.AutoIDIsPrimaryKey = true;
+                                }
+                                this.CurrentField.DataColumn = column;
+                            }
+                        }
+                    }
+                    this.m_dt = new DataTable(table.TableName);
+                    this.m_dt.Columns.Add(" FH Row ", typeof(long));
+                    this.m_dt.Columns.Add(" FH Action ");
+                    foreach (Field field3 in this.Fields)
+                    {
+                        if (field3.Visible)
+                        {
+                            DataColumn column2 = new DataColumn(field3.Name);
+                            this.m_dt.Columns.Add(column2);
+                        }
+                    }
+                    if ((this.Update || this.Delete) || this.IgnoreAvailable)
+                    {
+                        if (num2 == 0)
+                        {
+                            this.m_CN.Close();
+                            this.m_DA = null;
+                            this.RaiseExceptionNoPrimaryKey();
+                            return -1;
+                        }
+                    }
+                }
+                this.m_CMD = this.CreateCommand("");
+                this.m_CMD.CommandTimeout = this.CommandTimeout;
+                this.m_CMD.Transaction = this.m_TR;
+            }
+            else
+            {
+                base.AggregateRows++;
+            }
+            if (this.Fields.Count != 0)
+            {
+                this.m_CurrentRow = 0;
+                for (int i = 0; i < base.AggregateRows; i++)
+                {
+                    int num5 = 0;
+                    IDataReader reader;
+                    string updateCommand = "";
+                    if (this.m_Rows == 0)
+                    {
+                        if (((this.EmptyTable && Config.DesignerCall) || ((this.EmptyTable && Config.BatchCall) && !s_EmptiedTables.Contains(this.ID))))
+                        {
+                            s_EmptiedTables.Add(this.ID);
+                            if (!base.Test)
+                            {
+                                this.m_CMD.CommandText = this.GetTruncateSQL() + this.SqlCommandEnding;
+                                this.m_CMD.ExecuteNonQuery();
+                            }
+                            if (this.m_File != null)
+                            {
+                                this.m_File.WriteLine(this.GetTruncateSQL() + this.SqlCommandScriptEnding);
+                                this.m_File.WriteLine();
+                            }
+                        }
+                    }
+                    if (this.UseValueFromOtherAdapter)
+                    {
+                        foreach (Field field2 in this.Fields)
+                        {
+                            if (field2.TakeValueFromField != Guid.Empty)
+                            {
+                                field2.RowValues[i].Value = this.Definition.Adapters.GetLastFieldValue(field2.TakeValueFromField);
+                            }
+                        }
+                    }
+                    StringBuilder builder = new StringBuilder();
+                    string str2 = string.Empty;
+                    string whereStmt = string.Empty;
+                    string str4 = string.Empty;
+                    string updateStmt = string.Empty;
+                    string stmt = string.Empty;
+                    string str6 = string.Empty;
+                    if (!this.Delete)
+                    {
+                        if (!this.Update)
+                        {
+                            if (this.IgnoreAvailable)
+                            {
+                                num5 = 0;
+                                str2 = this.CreateSelect(i);
+                                whereStmt = this.CreateWhere(i);
+                                this.m_CMD.CommandText = (str2 + whereStmt) + this.SqlCommandEnding;
+                                reader = this.m_CMD.ExecuteReader();
+                                try
+                                {
+                                    if (reader.Read())
+                                    {
+                                        updateCommand = "ignored";
+                                        num5 = 1;
+                                    }
+                                    reader.Close();
+                                    reader.Dispose();
+                                }
+                                finally
+                                {
+                                    if (reader != null)
+                                    {
+                                        reader.Dispose();
+                                    }
+                                }
+                                if (((num5 == 0) && (this.Definition.Adapters.Count > 1)))
+                                {
+                                    if (this.AutoIDIsPrimaryKey)
+                                    {
+                                        if (string.Compare(this.m_LastInsertStatement, this.CreateInsert(i, false), true) == 0)
+                                        {
+                                            updateCommand = "ignored";
+                                            num5 = 1;
+                                        }
+                                    }
+                                    else
+                                    {
+                                        if (string.Compare(this.m_LastWhereStatement, whereStmt, true) == 0)
+                                        {
+                                            updateCommand = "ignored";
+                                            num5 = 1;
+                                        }
+                                        this.m_LastWhereStatement = whereStmt;
+                                    }
+                                }
+                            }
+                        }
+                        else
+                        {
+                            updateStmt = this.CreateUpdate(i);
+                            whereStmt = this.CreateWhere(i);
+                            if (this.m_FieldCountInSqlStatement == 0)
+                            {
+                                builder.Append("-- !!! No fields in SQL Statement !!! ");
+                            }
+                            builder.Append(updateStmt);
+                            builder.Append(whereStmt);
+                            str2 = this.CreateSelect(i);
+                            this.m_CMD.CommandText = (str2 + whereStmt) + this.SqlCommandEnding;
+                            reader = this.m_CMD.ExecuteReader();
+                            try
+                            {
+                                if (reader.Read())
+                                {
+                                    if (this.RaiseUpdateWarning && reader.Read())
+                                    {
+                                        if (!base.Test)
+                                        {
+                                            this.RaiseWarningMoreThanOneRecord(false);
+                                        }
+                                        else
+                                        {
+                                            this.RaiseWarningMoreThanOneRecordTest(false);
+                                        }
+                                    }
+                                    num5 = 1;
+                                }
+                                else
+                                {
+                                    num5 = 0;
+                                }
+                                reader.Close();
+                                reader.Dispose();
+                            }
+                            finally
+                            {
+                                if (reader != null)
+                                {
+                                    reader.Dispose();
+                                }
+                            }
+                            if (!base.Test && (num5 > 0))
+                            {
+                                if (this.m_FieldCountInSqlStatement != 0)
+                                {
+                                    this.m_CMD.CommandText = builder.ToString() + this.SqlCommandEnding;
+                                    try
+                                    {
+                                        this.m_CMD.ExecuteNonQuery();
+                                    }
+                                    catch (System.Exception exception)
+                                    {
+                                        FHTrace.Write(exception);
+                                        if (!this.ResumeOnError)
+                                        {
+                                            throw exception;
+                                        }
+                                        this.m_RowsUpdated--;
+                                        this.method_2(exception.Message, null, false);
+                                    }
+                                }
+                                int num6 = this.DoRawFields(i);
+                                if (this.m_FieldCountInSqlStatement == 0)
+                                {
+                                    num5 = num6;
+                                }
+                            }
+                            builder.Append(this.SqlCommandScriptEnding);
+                        }
+                    }
+                    else
+                    {
+                        str6 = "delete from " + this.SQL;
+                        whereStmt = this.CreateWhere(i);
+                        builder.Append(str6);
+                        builder.Append(whereStmt);
+                        str2 = this.CreateSelect(i);
+                        this.m_CMD.CommandText = (str2 + whereStmt) + this.SqlCommandEnding;
+                        reader = this.m_CMD.ExecuteReader();
+                        try
+                        {
+                            if (reader.Read())
+                            {
+                                if (this.RaiseDeleteWarning && reader.Read())
+                                {
+                                    if (!base.Test)
+                                    {
+                                        this.RaiseWarningMoreThanOneRecord(true);
+                                    }
+                                    else
+                                    {
+                                        this.RaiseWarningMoreThanOneRecordTest(true);
+                                    }
+                                }
+                                num5 = 1;
+                                this.m_RowsDeleted++;
+                            }
+                            else
+                            {
+                                num5 = 0;
+                            }
+                            reader.Close();
+                            reader.Dispose();
+                        }
+                        finally
+                        {
+                            if (reader != null)
+                            {
+                                reader.Dispose();
+                            }
+                        }
+                        if (num5 <= 0)
+                        {
+                            updateCommand = "not found";
+                        }
+                        else
+                        {
+                            updateCommand = "deleted";
+                        }
+                        if (!base.Test && (num5 > 0))
+                        {
+                            this.m_CMD.CommandText = str6 + whereStmt;
+                            try
+                            {
+                                this.m_CMD.ExecuteNonQuery();
+                            }
+                            catch (System.Exception exception2)
+                            {
+                                FHTrace.Write(exception2);
+                                if (!this.ResumeOnError)
+                                {
+                                    throw exception2;
+                                }
+                                this.m_RowsDeleted--;
+                                this.method_2(exception2.Message, null, false);
+                            }
+                        }
+                    }
+                    if (this.Insert && (num5 <= 0))
+                    {
+                        builder = new StringBuilder();
+                        stmt = this.CreateInsert(i);
+                        if (this.m_FieldCountInSqlStatement == 0)
+                        {
+                            builder.Append("-- !!! No fields in SQL Statement !!! ");
+                        }
+                        builder.Append(stmt + this.SqlCommandScriptEnding);
+                        if (!base.Test)
+                        {
+                            if (this.m_FieldCountInSqlStatement != 0)
+                            {
+                                this.m_CMD.CommandText = stmt + this.SqlCommandEnding;
+                                try
+                                {
+                                    this.m_CMD.ExecuteNonQuery();
+                                }
+                                catch (System.Exception exception3)
+                                {
+                                    FHTrace.Write(exception3);
+                                    if (!this.ResumeOnError)
+                                    {
+                                        throw exception3;
+                                    }
+                                    this.m_RowsInserted--;
+                                    this.method_2(exception3.Message, null, false);
+                                }
+                                if (this.AutoIDFields)
+                                {
+                                    this.LastInsertID = this.GetLastInsertID();
+                                    foreach (Field field5 in this.Fields)
+                                    {
+                                        DatabaseAdapterField autoIdField = (DatabaseAdapterField) field5;
+                                        if (autoIdField.PrimaryKey && autoIdField.AutoIncrement)
+                                        {
+                                            autoIdField.RowValues[i].Value = this.LastInsertID;
+                                            break;
+                                        }
+                                    }
+                                }
+                            }
+                            this.DoRawFields(i);
+                        }
+                    }
+                    if (updateCommand.Length == 0)
+                    {
+                        if ((this.Update && (num5 > 0)))
+                        {
+                            updateCommand = "update";
+                            this.m_RowsUpdated++;
+                        }
+                        else if (this.Insert)
+                        {
+                            if (this.m_FieldCountInSqlStatement != 0)
+                            {
+                                updateCommand = "insert";
+                                this.m_RowsInserted++;
+                            }
+                            else
+                            {
+                                updateCommand = "!NO DATA!";
+                            }
+                        }
+                        else
+                        {
+                            updateCommand = "not found";
+                        }
+                    }
+                    if (((this.Definition.Adapters.Count > 1) && (updateCommand != "ignored")) && (updateCommand != "deleted"))
+                    {
+                        if (this.LastRowValues.Count > 0)
+                        {
+                            this.LastRowValues.Clear();
+                        }
+                        foreach (Field field6 in this.Fields)
+                        {
+                            this.LastRowValues.Add(field6.RowValues[i].GetValue());
+                        }
+                    }
+                    if ((this.m_File != null) && (builder.Length != 0))
+                    {
+                        this.m_File.WriteLine(builder.ToString());
+                        this.m_File.WriteLine();
+                    }
+                    DataRow row = null;
+                    if (this.CollectResults && (this.m_Rows < 0x186a0))
+                    {
+                        row = this.m_dt.NewRow();
+                        foreach (Field field7 in this.Fields)
+                        {
+                            if (field7.Visible)
+                            {
+                                this.CurrentField = (DatabaseAdapterField) field7;
+                                RowValue rv = field7.RowValues[i];
+                                object typedValue = rv.GetTypedValue();
+                                if ((this.CurrentField.IsByteArray && (this.CurrentField.DataType == DataType.RAW)) && ((rv.GetValue() != null) && (rv.GetValue().GetType() == typeof(byte[]))))
+                                {
+                                    byte[] buffer = (byte[]) rv.GetValue();
+                                    builder = new StringBuilder();
+                                    builder.Append("0x");
+                                    int num8 = 0;
+                                    foreach (byte num9 in buffer)
+                                    {
+                                        if (num8 > 50)
+                                        {
+                                            builder.Append("...");
+                                            break;
+                                        }
+                                        str4 = num9.ToString("x");
+                                        if (str4.Length == 1)
+                                        {
+                                            builder.Append("0");
+                                        }
+                                        builder.Append(str4);
+                                        num8++;
+                                    }
+                                    row[field7.Name] = builder.ToString();
+                                }
+                                else if ((this.CurrentField.IsByteArray && (this.CurrentField.DataType == DataType.RAW)) && ((rv.GetValue() != null) && (rv.GetValue().GetType() == typeof(string))))
+                                {
+                                    row[field7.Name] = rv.GetString();
+                                }
+                                else
+                                {
+                                    row[field7.Name] = this.GetResultText(typedValue, rv, true);
+                                }
+                            }
+                        }
+                        this.m_dt.Rows.Add(row);
+                    }
+                    if ((this.CollectResults && (this.m_Rows < 0x186a0)) && (updateCommand == "insert"))
+                    {
+                        foreach (Field field8 in this.Fields)
+                        {
+                            DatabaseAdapterField field9 = (DatabaseAdapterField) field8;
+                            if (field9.AutoIncrement)
+                            {
+                                object lastInsertID = null;
+                                if (!base.Test && this.IsAutoIncrement(field9.Name, field9.DataColumn.AutoIncrement, this.m_CN))
+                                {
+                                    lastInsertID = this.LastInsertID;
+                                }
+                                if (!base.Test && ((lastInsertID != DBNull.Value) && (lastInsertID != null)))
+                                {
+                                    row[field9.Name] = Convert.ToInt64(lastInsertID);
+                                }
+                                else
+                                {
+                                    row[field9.Name] = "? DB AutoID";
+                                }
+                                break;
+                            }
+                        }
+                    }
+                    this.WriteToLogfile(this.m_CurrentRow, updateCommand.ToUpper());
+                    this.m_Rows++;
+                    this.m_CurrentRow++;
+                    if (this.CollectResults && (this.m_Rows <= 0x186a0))
+                    {
+                        row[" FH Row "] = this.m_Rows;
+                        row[" FH Action "] = updateCommand;
+                    }
+                    if ((!base.Test && (this.m_AutoCommitAfter > 0)) && ((this.m_Rows % this.m_AutoCommitAfter) == 0) && (this.m_TR != null))
+                    {
+                        this.m_TR.Commit();
+                        this.m_TR = this.m_CN.BeginTransaction();
+                        this.m_CMD.Transaction = this.m_TR;
+                    }
+                    base.RaiseEventAfterRowProcceeded();
+                    if (base.Cancel || BaseAdapter.MassDataMode)
+                    {
+                        break;
+                    }
+                }
+                return this.m_CurrentRow;
+            }
+            return 1;
+        }
+
+        [Browsable(false)]
+        public DataTable DataTable
+        {
+            get
+            {
+                if (this.m_dt == null)
+                {
+                    this.m_dt = new DataTable("TelveRio");
+                }
+                return this.m_dt;
+            }
+        }
+
+        [Browsable(false)]
+        public bool SetPKandAutoID
+        {
+            get
+            {
+                return this.m_bSetPKandAutoID;
+            }
+            set
+            {
+                this.m_bSetPKandAutoID = value;
+            }
+        }
+
+        protected string GetSqlAndReplaceParameter()
+        {
+            return base.ReplaceParameter(this.GetSQL());
+        }
+
+        protected string GetConnectionStringAndReplaceParameter()
+        {
+            return base.ReplaceParameter(this.ConnectionString);
+        }
+
+        protected NumberFormatInfo GetNumberFormatInfo(object o)
+        {
+            NumberFormatInfo info = null;
+            if (this.CurrentField == null)
+            {
+                info = (NumberFormatInfo) this.DataTypeFormat.CultureInfo.NumberFormat.Clone();
+            }
+            else
+            {
+                info = (NumberFormatInfo) this.CurrentField.DataTypeFormat.CultureInfo.NumberFormat.Clone();
+            }
+            info.CurrencyGroupSeparator = "";
+            info.NumberGroupSeparator = "";
+            info.CurrencyDecimalSeparator = ".";
+            info.NumberDecimalSeparator = ".";
+            info.NumberNegativePattern = 1;
+            info.CurrencyNegativePattern = 1;
+            info.CurrencyPositivePattern = 0;
+            info.CurrencySymbol = "";
+            int num = 0;
+            if ((o != null) && (o is decimal))
+            {
+                info.NumberDecimalDigits = 0x13;
+                info.CurrencyDecimalDigits = 0x13;
+                decimal d = (decimal) o;
+                if (d != decimal.Zero)
+                {
+                    string str = d.ToString("N", info);
+                    bool flag = true;
+                    for (int i = str.Length - 1; i >= 0; i--)
+                    {
+                        if (flag && (str[i] == '0'))
+                        {
+                            continue;
+                        }
+                        flag = false;
+                        if ((str[i] < '0') || (str[i] > '9'))
+                        {
+                            break;
+                        }
+                        num++;
+                    }
+                }
+            }
+            else if ((o != null) && (o is double))
+            {
+                info.NumberDecimalDigits = 0x13;
+                info.CurrencyDecimalDigits = 0x13;
+                double num3 = (double) o;
+                if (num3 != 0.0)
+                {
+                    string str2 = num3.ToString("N", info);
+                    bool flag2 = true;
+                    for (int j = str2.Length - 1; j >= 0; j--)
+                    {
+                        if (flag2 && (str2[j] == '0'))
+                        {
+                            continue;
+                        }
+                        flag2 = false;
+                        if ((str2[j] < '0') || (str2[j] > '9'))
+                        {
+                            break;
+                        }
+                        num++;
+                    }
+                }
+            }
+            info.NumberDecimalDigits = num;
+            info.CurrencyDecimalDigits = num;
+            return info;
+        }
+
+        protected DateTimeFormatInfo GetDateTimeFormatInfo()
+        {
+            DateTimeFormatInfo info = null;
+            if (this.CurrentField != null)
+            {
+                info = (DateTimeFormatInfo) this.CurrentField.DataTypeFormat.CultureInfo.DateTimeFormat.Clone();
+            }
+            else
+            {
+                info = (DateTimeFormatInfo) this.DataTypeFormat.CultureInfo.DateTimeFormat.Clone();
+            }
+            info.DateSeparator = "/";
+            info.TimeSeparator = ":";
+            return info;
+        }
+
+        [Browsable(false)]
+        public bool RaiseUpdateWarning
+        {
+            get
+            {
+                return this.m_RaiseUpdateWarning;
+            }
+            set
+            {
+                this.m_RaiseUpdateWarning = value;
+            }
+        }
+
+        [Browsable(false)]
+        public bool RaiseDeleteWarning
+        {
+            get
+            {
+                return this.m_RaiseDeleteWarning;
+            }
+            set
+            {
+                this.m_RaiseDeleteWarning = value;
+            }
+        }
+
+        [Browsable(false)]
+        private bool CollectResults
+        {
+            get
+            {
+                return BaseAdapter.ShowResult;
+            }
+        }
+
+        [DefaultValue("")]
+        public string SQL
+        {
+            get
+            {
+                return this.m_SQL;
+            }
+            set
+            {
+                this.m_SQL = value;
+                if (((this.Definition != null) && (this.Definition.DefinitionType == DefinitionType.Write)) && ((this.m_SQL.IndexOf("*") > 0) && (this.m_SQL.IndexOf("from", StringComparison.OrdinalIgnoreCase) > 0)))
+                {
+                    int index = this.m_SQL.IndexOf("from", StringComparison.OrdinalIgnoreCase);
+                    this.m_SQL = this.m_SQL.Substring(index + 4).Trim();
+                }
+            }
+        }
+
+        [Description("User defined SQL statements to initialize the connection"), DefaultValue("")]
+        public string PrepareConnectionSQL
+        {
+            get
+            {
+                return this.m_PrepareConnectionSQL;
+            }
+            set
+            {
+                this.m_PrepareConnectionSQL = value;
+            }
+        }
+
+        [DefaultValue("")]
+        public string Server
+        {
+            get
+            {
+                return this.m_Server;
+            }
+            set
+            {
+                this.m_Server = value;
+            }
+        }
+
+        [Description("The user to log on to the database"), DefaultValue("")]
+        public string User
+        {
+            get
+            {
+                return this.m_User;
+            }
+            set
+            {
+                this.m_User = value;
+            }
+        }
+
+        [DefaultValue(false), Description("If the password in the definition to be saved? Note: The password is stored encrypted!")]
+        public bool SavePassword
+        {
+            get
+            {
+                return this.m_SavePassword;
+            }
+            set
+            {
+                this.m_SavePassword = value;
+            }
+        }
+
+        [PasswordPropertyText(true), DefaultValue(""), Description("The password to log on to the database")]
+        public string Password
+        {
+            get
+            {
+                if (this.m_Password.Length == 0)
+                {
+                    this.m_Password = this.m_PasswordBackup;
+                }
+                return this.m_Password;
+            }
+            set
+            {
+                this.m_Password = value;
+                this.m_PasswordBackup = value;
+            }
+        }
+
+        [DefaultValue("")]
+        public string Database
+        {
+            get
+            {
+                return this.m_Database;
+            }
+            set
+            {
+                this.m_Database = value;
+            }
+        }
+
+        [DefaultValue(5), Description("Timout for the database connection")]
+        public int ConnectionTimeout
+        {
+            get
+            {
+                return this.m_ConnectionTimeout;
+            }
+            set
+            {
+                this.m_ConnectionTimeout = value;
+                if (this.m_ConnectionTimeout <= 0)
+                {
+                    this.m_ConnectionTimeout = 5;
+                }
+            }
+        }
+
+        [DefaultValue(180), Description("Timeout for the SQL command. 0 = no timeout")]
+        public int CommandTimeout
+        {
+            get
+            {
+                return this.m_CommandTimeout;
+            }
+            set
+            {
+                this.m_CommandTimeout = value;
+                if ((this.m_CommandTimeout < 0) || (this.m_CommandTimeout > 0x4e20))
+                {
+                    this.m_CommandTimeout = 180;
+                }
+            }
+        }
+
+        [DefaultValue(0), Description("Database AutoCommit after X rows\n 0 = Do not use AutoCommit (default)\n-1 = Do not use database transactions")]
+        public int AutoCommitAfter
+        {
+            get
+            {
+                return this.m_AutoCommitAfter;
+            }
+            set
+            {
+                this.m_AutoCommitAfter = value;
+            }
+        }
+
+        [DefaultValue(false), Description("If this parameter TRUE no changes are written into the database. Only the insert/update script is to be created.")]
+        public bool OnlyWriteSqlScript
+        {
+            get
+            {
+                return this.m_OnlyWriteSqlScript;
+            }
+            set
+            {
+                this.m_OnlyWriteSqlScript = value;
+            }
+        }
+
+        [Description("If the adapter handled inserts?"), DefaultValue(true)]
+        public bool Insert
+        {
+            get
+            {
+                return this.m_Insert;
+            }
+            set
+            {
+                this.m_Insert = value;
+            }
+        }
+
+        [DefaultValue(false), Description("If the adapter handled updates? Note: If you use this, the table needs an PrimaryKey!")]
+        public bool Update
+        {
+            get
+            {
+                return this.m_Update;
+            }
+            set
+            {
+                this.m_Update = value;
+            }
+        }
+
+        [Description("Should the adapter handle to delete records? Note: If you use this, the table needs an PrimaryKey!"), DefaultValue(false)]
+        public bool Delete
+        {
+            get
+            {
+                return this.m_Delete;
+            }
+            set
+            {
+                this.m_Delete = value;
+            }
+        }
+
+        [Description("Empty the table before importing"), DefaultValue(false)]
+        public bool EmptyTable
+        {
+            get
+            {
+                return this.m_EmptyTable;
+            }
+            set
+            {
+                this.m_EmptyTable = value;
+            }
+        }
+
+        [DefaultValue(false), Description("Skip already available records. Note: If you use this, the table needs an PrimaryKey!")]
+        public bool IgnoreAvailable
+        {
+            get
+            {
+                return this.m_IgnoreAvailable;
+            }
+            set
+            {
+                this.m_IgnoreAvailable = value;
+            }
+        }
+
+        [DefaultValue(false), Description("Resume processing if an error occurs. Not recommended!")]
+        public bool ResumeOnError
+        {
+            get
+            {
+                return this.m_ResumeOnError;
+            }
+            set
+            {
+                this.m_ResumeOnError = value;
+            }
+        }
+
+        [DefaultValue(""), Description("Write sql script to file")]
+        public string SaveSqlScriptToFile
+        {
+            get
+            {
+                return this.m_SaveSQLScriptToFile;
+            }
+            set
+            {
+                this.m_SaveSQLScriptToFile = value;
+            }
+        }
+
+        protected int FieldCountInSqlStatement
+        {
+            get
+            {
+                return this.m_FieldCountInSqlStatement;
+            }
+            set
+            {
+                this.m_FieldCountInSqlStatement = value;
+            }
+        }
+
+        [Browsable(false)]
+        public bool UseColumnOrdinals
+        {
+            get
+            {
+                return this.m_UseColumnOrdinals;
+            }
+            set
+            {
+                this.m_UseColumnOrdinals = value;
+            }
+        }
+
+        [Browsable(false)]
+        public int RowsUpdated
+        {
+            get
+            {
+                return this.m_RowsUpdated;
+            }
+            set
+            {
+                this.m_RowsUpdated = value;
+            }
+        }
+
+        [Browsable(false)]
+        public int RowsInserted
+        {
+            get
+            {
+                return this.m_RowsInserted;
+            }
+            set
+            {
+                this.m_RowsInserted = value;
+            }
+        }
+
+        [Browsable(false)]
+        public int RowsDeleted
+        {
+            get
+            {
+                return this.m_RowsDeleted;
+            }
+            set
+            {
+                this.m_RowsDeleted = value;
+            }
+        }
+
+        [Browsable(false)]
+        public bool Encryption
+        {
+            get
+            {
+                return this.m_Encryption;
+            }
+            set
+            {
+                this.m_Encryption = value;
+            }
+        }
+
+        [Description("Used to enclose field names")]
+        public string FieldSeparators
+        {
+            get
+            {
+                return this.m_FieldSeparators;
+            }
+            set
+            {
+                this.m_FieldSeparators = value;
+                if (this.m_FieldSeparators.Length == 1)
+                {
+                    this.m_FieldSeparators = this.m_FieldSeparators + this.m_FieldSeparators;
+                }
+                else if (this.m_FieldSeparators.Length > 2)
+                {
+                    this.m_FieldSeparators = this.m_FieldSeparators.Substring(0, 2);
+                }
+            }
+        }
+
+        [Browsable(false)]
+        public string FieldPrefix
+        {
+            get
+            {
+                if (this.FieldSeparators.Length != 2)
+                {
+                    return "";
+                }
+                return this.FieldSeparators[0].ToString();
+            }
+        }
+
+        [Browsable(false)]
+        public string FieldSuffix
+        {
+            get
+            {
+                if (this.FieldSeparators.Length != 2)
+                {
+                    return "";
+                }
+                return this.FieldSeparators[1].ToString();
+            }
+        }
+
+        [Description("Use unicode strings. With this option some database adapter use the literal N'this is the text' before a string value!")]
+        public bool UseUnicodeStrings
+        {
+            get
+            {
+                return this.m_UseUnicodeStrings;
+            }
+            set
+            {
+                this.m_UseUnicodeStrings = value;
+            }
+        }
+
+        private string GetUnicodeStringPrefix()
+        {
+            if (this.UseUnicodeStrings)
+            {
+                return this.m_UnicodeStringPrefix;
+            }
+            return string.Empty;
+        }
+
+        protected DatabaseAdapterField CurrentField
+        {
+            get
+            {
+                return (DatabaseAdapterField) base.CurrentField;
+            }
+            set
+            {
+                base.CurrentField = value;
+            }
+        }
+
+        protected virtual bool IsAutoIncrement(string fieldname, bool bDefault, IDbConnection cn)
+        {
+            return bDefault;
+        }
+
+        private bool IsAutoIDField(DatabaseAdapterField field)
+        {
+            return field.AutoIncrement;
+        }
+
+        public override string FormatField(RowValue rv, bool bRaiseNullWarnings)
+        {
+            string messages = string.Empty;
+            string str2 = string.Empty;
+            object obj2 = rv.GetTypedValue();
+            if ((obj2 == null) && (rv.GetValue() != null))
+            {
+                this.CurrentField = (DatabaseAdapterField) rv.Field;
+                string str3 = RM.GetString("DatabaseAdapter_1008");
+                string arg = rv.GetValue().ToString();
+                DataType dataType = rv.DataType;
+                messages = string.Format(str3, arg, dataType.ToString());
+                base.RaiseFHMessageWarning(messages, this.CurrentField);
+                if (((rv.Field != null) && (rv.Field.DefaultValue != null)) && (rv.Field.DefaultValue.Length > 0))
+                {
+                    obj2 = rv.GetTypedValue(rv.DataType, rv.Field.DefaultValue);
+                    if (obj2 != null)
+                    {
+                        rv.Value = obj2;
+                    }
+                    else
+                    {
+                        string format = RM.GetString("DatabaseAdapter_1013");
+                        object valueToUse = rv.GetTypedValue(DataType.String, rv.Field.DefaultValue);
+                        dataType = rv.DataType;
+                        messages = string.Format(format, valueToUse, dataType.ToString());
+                        base.RaiseFHMessageWarning(messages, this.CurrentField);
+                    }
+                }
+            }
+            if (obj2 != null)
+            {
+                if (obj2 is string)
+                {
+                    string str4 = obj2.ToString();
+                    if (rv.DataType != DataType.RAW)
+                    {
+                        if (this.AutoTrimFields && (str4 != null))
+                        {
+                            str4 = str4.Trim();
+                        }
+                        DatabaseAdapterField field = (DatabaseAdapterField) rv.Field;
+                        if (((field != null) && (str4.Length > field.Length)) && (field.Length > 0))
+                        {
+                            GEventArgs0 args = new GEventArgs0();
+                            messages = string.Format(RM.GetString("DatabaseAdapter_1009"), field.Length, str4.Length);
+                            args.Message = messages;
+                            args.Value = obj2;
+                            args.Field = field;
+                            base.RaiseFHMessageWarning(args);
+                            if (this.UseUnicodeStrings)
+                            {
+                                str2 = this.m_UnicodeStringPrefix + "'" + str4.Substring(0, field.Length).Replace("'", "''") + "'";
+                            }
+                            else
+                            {
+                                str2 = "'" + str4.Substring(0, field.Length).Replace("'", "''") + "'";
+                            }
+                        }
+                        else if (this.UseUnicodeStrings)
+                        {
+                            str2 = this.m_UnicodeStringPrefix + "'" + str4.Replace("'", "''") + "'";
+                        }
+                        else
+                        {
+                            str2 = "'" + str4.Replace("'", "''") + "'";
+                        }
+                    }
+                    else
+                    {
+                        str2 = rv.GetString().ToString();
+                    }
+                }
+                else if (obj2 is DateTime)
+                {
+                    str2 = "'";
+                    DateTime time = (DateTime) obj2;
+                    DataType type2 = rv.DataType;
+                    if (this.CurrentField != null)
+                    {
+                        type2 = rv.DataType;
+                    }
+                    switch (type2)
+                    {
+                        case DataType.Time:
+                            if ((time.Millisecond != 0) && (this.CurrentField.NumericScale > 0))
+                            {
+                                string str5 = string.Empty;
+                                str2 = str2 + time.ToString("HH:mm:ss." + str5.PadLeft(this.CurrentField.NumericScale, 'f'));
+                            }
+                            else
+                            {
+                                str2 = str2 + time.ToString("HH:mm:ss");
+                            }
+                            break;
+
+                        case DataType.Date:
+                            str2 = str2 + time.ToString("yyyy-MM-dd");
+                            break;
+
+                        case DataType.DateTime:
+                            if ((time.Millisecond != 0) && (this.CurrentField.NumericScale > 0))
+                            {
+                                string str6 = string.Empty;
+                                str2 = str2 + time.ToString("yyyy-MM-dd HH:mm:ss." + str6.PadLeft(this.CurrentField.NumericScale, 'f'));
+                            }
+                            else
+                            {
+                                str2 = str2 + time.ToString("yyyy-MM-dd HH:mm:ss");
+                            }
+                            break;
+                    }
+                    str2 = str2 + "'";
+                }
+                else if (obj2 is decimal)
+                {
+                    decimal num = (decimal) obj2;
+                    str2 = num.ToString("N", this.GetNumberFormatInfo(num));
+                }
+                else if (obj2 is double)
+                {
+                    double num2 = (double) obj2;
+                    str2 = num2.ToString("N", this.GetNumberFormatInfo(num2));
+                }
+                else if (obj2 is long)
+                {
+                    long num3 = (long) obj2;
+                    str2 = num3.ToString("0", this.GetNumberFormatInfo(num3));
+                }
+                else if (obj2 is bool)
+                {
+                    if ((bool) obj2)
+                    {
+                        str2 = "1";
+                    }
+                    else
+                    {
+                        str2 = "0";
+                    }
+                }
+                else if (obj2 is byte[])
+                {
+                    byte[] buffer = (byte[]) obj2;
+                    StringBuilder builder = new StringBuilder();
+                    for (int i = 0; i < buffer.Length; i++)
+                    {
+                        string str7 = buffer[i].ToString("x");
+                        if (str7.Length == 1)
+                        {
+                            builder.Append("0");
+                        }
+                        builder.Append(str7);
+                    }
+                    if (builder.Length == 0)
+                    {
+                        str2 = "null";
+                    }
+                    else
+                    {
+                        str2 = "0x" + builder.ToString();
+                    }
+                }
+            }
+            else
+            {
+                this.CurrentField = (DatabaseAdapterField) rv.Field;
+                if (bRaiseNullWarnings && !this.CurrentField.AllowDBNull)
+                {
+                    messages = string.Format(RM.GetString("DatabaseAdapter_1014"), this.CurrentField.Name);
+                    this.method_2(messages, this.CurrentField, false);
+                }
+                str2 = "null";
+            }
+            return str2;
+        }
+
+        protected virtual string CreateSelect(int row)
+        {
+            StringBuilder builder = new StringBuilder();
+            builder.Append("select ");
+            bool flag = true;
+            foreach (Field field in this.Fields)
+            {
+                this.CurrentField = (DatabaseAdapterField) field;
+                if (this.CurrentField.PrimaryKey)
+                {
+                    if (flag)
+                    {
+                        flag = false;
+                    }
+                    else
+                    {
+                        builder.Append(", ");
+                    }
+                    builder.Append(this.FieldPrefix);
+                    builder.Append(this.GetQuotedFieldName(this.CurrentField.Name));
+                    builder.Append(this.FieldSuffix);
+                }
+            }
+            builder.Append(" from ");
+            builder.Append(this.SQL);
+            return builder.ToString();
+        }
+
+        protected virtual string CreateWhere(int row)
+        {
+            StringBuilder builder = new StringBuilder();
+            builder.Append(" where ");
+            bool flag = true;
+            foreach (Field field in this.Fields)
+            {
+                this.CurrentField = (DatabaseAdapterField) field;
+                if (this.CurrentField.PrimaryKey)
+                {
+                    if (flag)
+                    {
+                        flag = false;
+                    }
+                    else
+                    {
+                        builder.Append(" and ");
+                    }
+                    builder.Append(this.FieldPrefix);
+                    builder.Append(this.CurrentField.Name);
+                    builder.Append(this.FieldSuffix);
+                    builder.Append(" = ");
+                    RowValue rv = this.CurrentField.RowValues[row];
+                    builder.Append(this.FormatField(rv, false));
+                }
+            }
+            return builder.ToString();
+        }
+
+        protected virtual string CreateUpdate(int row)
+        {
+            StringBuilder builder = new StringBuilder();
+            builder.Append("update ");
+            builder.Append(base.ReplaceParameter(this.SQL));
+            builder.Append(" ");
+            this.m_FieldCountInSqlStatement = 0;
+            bool flag = true;
+            foreach (Field field in this.Fields)
+            {
+                this.CurrentField = (DatabaseAdapterField) field;
+                if ((!this.CurrentField.PrimaryKey && !this.CurrentField.AutoIncrement) && ((this.CurrentField.DataType != DataType.RAW) || this.CurrentField.IsByteArray))
+                {
+                    RowValue rv = this.CurrentField.RowValues[row];
+                    if (!this.IsEmpty(rv))
+                    {
+                        if (flag)
+                        {
+                            builder.Append("set ");
+                            flag = false;
+                        }
+                        else
+                        {
+                            builder.Append(", ");
+                        }
+                        builder.Append(this.FieldPrefix);
+                        builder.Append(this.GetQuotedFieldName(this.CurrentField.Name));
+                        builder.Append(this.FieldSuffix);
+                        builder.Append(" = ");
+                        builder.Append(this.FormatField(rv, true));
+                        this.m_FieldCountInSqlStatement++;
+                    }
+                }
+            }
+            if (this.m_FieldCountInSqlStatement == 0)
+            {
+                string messages = RM.GetString("DatabaseAdapter_1010");
+                messages = messages + "\n\n" + builder.ToString();
+                base.RaiseFHMessageWarning(messages);
+            }
+            return builder.ToString();
+        }
+
+        protected virtual string GetQuotedFieldName(string fieldname)
+        {
+            return fieldname;
+        }
+
+        protected virtual string CreateInsert(int row)
+        {
+            return this.CreateInsert(row, true);
+        }
+
+        protected virtual string CreateInsert(int row, bool bStoreStatement)
+        {
+            string messages;
+            StringBuilder builder = new StringBuilder();
+            builder.Append("insert into ");
+            builder.Append(base.ReplaceParameter(this.SQL));
+            builder.Append(" (");
+            this.m_FieldCountInSqlStatement = 0;
+            bool flag = true;
+            foreach (Field field in this.Fields)
+            {
+                this.CurrentField = (DatabaseAdapterField) field;
+                if ((field.Visible && ((field.DataType != DataType.RAW) || this.CurrentField.IsByteArray)) && !this.CurrentField.AutoIncrement)
+                {
+                    if (this.IsEmpty(this.CurrentField.RowValues[row]))
+                    {
+                        if (!this.CurrentField.AllowDBNull)
+                        {
+                            messages = string.Format(RM.GetString("DatabaseAdapter_1015"), this.CurrentField.Name);
+                            base.RaiseFHMessageWarning(messages, this.CurrentField);
+                        }
+                    }
+                    else
+                    {
+                        if (!flag)
+                        {
+                            builder.Append(", ");
+                        }
+                        else
+                        {
+                            flag = false;
+                        }
+                        builder.Append(this.FieldPrefix);
+                        builder.Append(this.GetQuotedFieldName(field.Name));
+                        builder.Append(this.FieldSuffix);
+                        this.m_FieldCountInSqlStatement++;
+                    }
+                }
+            }
+            builder.Append(") Values(");
+            flag = true;
+            foreach (Field field2 in this.Fields)
+            {
+                this.CurrentField = (DatabaseAdapterField) field2;
+                if ((field2.Visible && ((field2.DataType != DataType.RAW) || this.CurrentField.IsByteArray)) && !this.CurrentField.AutoIncrement)
+                {
+                    RowValue rv = this.CurrentField.RowValues[row];
+                    if (!this.IsEmpty(rv))
+                    {
+                        if (!flag)
+                        {
+                            builder.Append(", ");
+                        }
+                        else
+                        {
+                            flag = false;
+                        }
+                        builder.Append(this.FormatField(rv, true));
+                    }
+                }
+            }
+            builder.Append(")");
+            if (this.m_FieldCountInSqlStatement == 0)
+            {
+                messages = RM.GetString("DatabaseAdapter_1011");
+                messages = messages + "\n\n" + builder.ToString();
+                base.RaiseFHMessageWarning(messages);
+            }
+            if (bStoreStatement)
+            {
+                if (this.IgnoreAvailable && this.AutoIDFields)
+                {
+                    this.m_LastInsertStatement = builder.ToString();
+                }
+                else if (this.m_LastInsertStatement.Length != 0)
+                {
+                    this.m_LastInsertStatement = string.Empty;
+                }
+            }
+            return builder.ToString();
+        }
+
+        private bool IsEmpty(RowValue rv)
+        {
+            if (rv.DataType != DataType.RAW)
+            {
+                object valueToUse = rv.GetValue();
+                object obj3 = rv.GetTypedValue();
+                if (((valueToUse != null) && (obj3 == null)) && (valueToUse.ToString().Trim().Length == 0))
+                {
+                    return true;
+                }
+            }
+            return rv.IsEmpty;
+        }
+
+        protected void RaiseExceptionNoPrimaryKey()
+        {
+            throw new Exception(RM.GetString("DatabaseAdapter_1000"));
+        }
+
+        protected void RaiseWarningMoreThanOneRecordTest(bool bDelete = false)
+        {
+            if (!bDelete)
+            {
+                base.RaiseFHMessageWarning(RM.GetString("DatabaseAdapter_1001"), null);
+            }
+            else
+            {
+                base.RaiseFHMessageWarning(RM.GetString("DatabaseAdapter_1018"), null);
+            }
+        }
+
+        protected void RaiseWarningMoreThanOneRecord(bool bDelete = false)
+        {
+            if (!bDelete)
+            {
+                base.RaiseFHMessageWarning(RM.GetString("DatabaseAdapter_1002"), null);
+            }
+            else
+            {
+                base.RaiseFHMessageWarning(RM.GetString("DatabaseAdapter_1019"), null);
+            }
+        }
+
+        protected bool RawFields
+        {
+            get
+            {
+                return this.m_bRawFields;
+            }
+            set
+            {
+                this.m_bRawFields = value;
+            }
+        }
+
+        protected bool AutoIDFields
+        {
+            get
+            {
+                return this.m_bAutoIDFields;
+            }
+            set
+            {
+                this.m_bAutoIDFields = value;
+            }
+        }
+
+        protected bool AutoIDIsPrimaryKey
+        {
+            get
+            {
+                return this.m_bAutoIDIsPrimaryKey;
+            }
+            set
+            {
+                this.m_bAutoIDIsPrimaryKey = value;
+            }
+        }
+
+        protected bool UseValueFromOtherAdapter
+        {
+            get
+            {
+                return this.m_bUseValueFromOtherAdapter;
+            }
+            set
+            {
+                this.m_bUseValueFromOtherAdapter = value;
+            }
+        }
+
+        protected object LastInsertID
+        {
+            get
+            {
+                return this.m_LastInsertID;
+            }
+            set
+            {
+                this.m_LastInsertID = value;
+            }
+        }
+        static DatabaseAdapter()
+        {
+            s_EmptiedTables = new List<Guid>();
+        }
+    }
+}

@@ -1,0 +1,196 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Text;
+
+using TelveRio.Core.Data;
+
+namespace TelveRio.Core.Adapter {
+	public	partial	class	ExcelAdapter	:	BaseAdapter	{
+		static ExcelAdapter() {
+			int_14 = 0;
+			AwunvCqelj = null;
+			list_2 = new List<string>();
+		}
+
+		#region Methods
+		/// <summary>
+		/// Write
+		/// </summary>
+		protected override Int32 Write(Int32 MaxRows, Boolean bInit) {
+			// Setup (reopen workbook, rebuild result table, header, clearing) runs only on the
+			// first call or when creating new or appending; later calls just write the next batch
+			// of rows.
+			Boolean bCreateNew = CreateNew();
+			Boolean bAppend = IsAppend();
+			if (bInit || bCreateNew || bAppend) {
+				if (bInit) {
+					InitWork();
+				}
+				if (FullFilename.Trim().Length > 0) {
+					// A workbook created in this pass is saved before the references are dropped,
+					// otherwise its contents would be lost when the COM objects are destroyed.
+					if (bCreateNew && object_2 != null) {
+						if (!OnlyTest || string_5 != null) {
+							ActiveWorkbook.Save();
+						}
+					}
+					ActiveSheet = null;
+					ActiveWorkbook = null;
+					//Destroy WorkbooksObject
+					Destroy();
+					SetWorkbookObject(null);
+
+					m_CurrentRow = 0;
+
+					Open(false);
+					if (!(OnlyTest) && !(CreatedFiles.Contains(this.FullFilename))) {
+						CreatedFiles.Add(this.FullFilename);
+					}
+
+					// The result table is kept across calls when appending so earlier row results
+					// are not discarded.
+					if ((!bAppend && !bAppend) || m_dt == null) {
+						m_dt = new DataTable();
+						m_dt.Columns.Add(" FH Row ",typeof(Int64));
+						m_dt.Columns.Add(" FH Action ");
+						foreach (Field field in Fields) {
+							if (field.Visible) {
+								DataColumn datacolumn = new DataColumn(field.Name, typeof(Object));
+								m_dt.Columns.Add(datacolumn);
+							}
+						}
+					}
+
+					ResetCounters();
+					int_7 = Convert.ToInt32(ReplaceParameter(RowFrom));
+					// Write first line as field names?
+					if (FirstLineFieldNames) {
+						for (int i=0;i<Fields.Count;i++) {
+							 if (Fields[i].Visible) {
+									ActiveSheet.Cells(int_7, int_5 + i).NumberFormat = "@";
+									ActiveSheet.Cells(int_7, int_5 + i).Value2 = Fields[i].Name;
+									ActiveSheet.Cells(int_7, int_5 + i).Font.Bold = FirstLineFormatBold;
+							 }
+						}
+						// Data starts below the header row, so clearing and appending never
+						// overwrite the field names.
+						int_7++;
+					}
+
+					int_8 = FindRow();
+					// Clear Contents ?
+					if (ClearRowsBeforeImport) {
+						for (Int32 i = 0; i < Fields.Count; i++) {
+							if (Fields[i].Visible) {
+								dynamic range = ActiveSheet.Range(ActiveSheet.Cells(int_7, int_5 + i), ActiveSheet.Cells(int_8, int_5 + i));
+								range.ClearContents();
+							}
+						}
+						// After clearing, appending restarts at the first data row instead of
+						// after the old last row.
+						int_8 = int_7;
+					}
+					string_8 = FullFilename;
+					string_9 = ReplaceParameter(Worksheet);
+				} else {
+					throw new Exception(string.Format(RM.GetString("ExcelAdapter_1002"), "WRITE"));
+				}
+			}
+
+			Int32 rowcount = 0;
+			Int32 MaxCount1 = 0;
+			if (this.Fields.Count > 0) {
+				MaxCount1 = RowValuesCount;
+			}
+
+			for (int index1 = 0; index1 < MaxCount1; index1++) {
+				// The check is index1 > MaxRows, so up to MaxRows + 1 rows are written; with
+				// MaxRows of 10, indexes 0 to 10 are processed.
+				if ((MaxRows > 0) && (index1 > MaxRows))
+					break;
+
+				m_AggregateRows++;
+				DataRow dataRow = null;
+				var flag2 = "";
+				var isUpdate = false;
+				List<Int32> found = null;
+				if (Update) {
+					found = FindKeyRowUpdate(index1);
+					isUpdate = found != null && found.Count > 0;
+				}
+				if (isUpdate) {
+					int_12++;
+					if (found.Count > 1 ) {
+						if (OnlyTest) {
+							RaiseFHMessageWarning(AggregateRows, RM.GetString("ExcelAdapter_1015"));
+						}
+						else {
+							RaiseFHMessageWarning(AggregateRows, RM.GetString("ExcelAdapter_1016"));
+						}
+					}
+					flag2 = "update";
+					// Every matching sheet row is updated; only the last created row is recorded
+					// in the result table.
+					foreach (Int32 foundrow in found) {
+						dataRow = CreateDataRow(index1, foundrow, true);
+					}
+
+				} else if (!Append) {
+					dataRow = m_dt.NewRow();
+					foreach (Field field in Fields) {
+						if (field.Visible) {
+							dataRow[field.Name] = field.RowValues[index1].GetTypedValue();
+						}
+					}
+					flag2 = "ignore";
+				} else {
+					int_11++;
+					flag2 = "append";
+					dataRow = this.CreateDataRow(index1, int_8 + m_CurrentRow,false);
+				}
+
+				// Store information about the import in " FH Row " and " FH Action ".
+				dataRow[" FH Row "] = AggregateRows;
+				dataRow[" FH Action "] = flag2;
+				// The result table stops growing at 100000 rows, but counting and logging still
+				// run for every row.
+				if (m_dt.Rows.Count < 100000) {
+					m_dt.Rows.Add(dataRow);
+				}
+				WriteToLogfile(index1, flag2);
+
+				rowcount++;
+				m_Rows++;
+				// Only appended rows advance the write position; updated and ignored rows occupy
+				// no new sheet row.
+				if (!isUpdate && flag2 != "ignore") {
+					m_CurrentRow++;
+				}
+				RaiseEventAfterRowProcceeded();
+				// In mass data mode one row is written per call.
+				if (Cancel || MassDataMode) {
+					break;
+				}
+			}
+			return rowcount;
+		}
+
+		private	String	FullFilename {
+			get { 
+				if (Workbook != null && Workbook.Length > 0) {
+					return Path.GetFullPath(ReplaceParameter(Workbook));
+				} else {
+					return "";
+				}
+			}
+		}
+
+		public override string Filename {
+			get { return Workbook; }
+			set { Workbook = value; }
+		}
+		#endregion
+	}
+}

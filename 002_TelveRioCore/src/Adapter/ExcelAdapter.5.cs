@@ -1,0 +1,212 @@
+namespace TelveRio.Core.Adapter
+{
+    using System;
+
+    public partial class ExcelAdapter : BaseAdapter
+    {
+        /// <summary>
+        /// Is valid line
+        /// </summary>
+        private bool method_14(dynamic range)
+        {
+            return range.Value2 != null;
+        }
+
+        /// <summary>
+        /// Determines the row after the data of the given column
+        /// </summary>
+        private int method_15(int firstRow, int columnIndex)
+        {
+            const int xlDown = -4121;
+            int start_sheet_row = -1;
+            int sheet_row = firstRow;
+            int column = columnIndex;
+            bool count_empty_rows = true;
+            while (count_empty_rows)
+            {
+                count_empty_rows = false;
+                // Ctrl+Down from this cell: the first cell of a filled block, or the sheet's last
+                // row if nothing is below.
+                dynamic lastCell = ActiveSheet.Cells(sheet_row, column).End(xlDown);
+                int lastRow = lastCell.Row;
+                // Reaching the sheet limit (0x100000 or 0x10000 rows) means no data below; a null
+                // start cell then returns firstRow, or the row where scanning stopped.
+                if (lastRow >= method_16())
+                {
+                    dynamic range = ActiveSheet.Cells(sheet_row, column);
+                    if (range.Value2 == null)
+                    {
+                        if (start_sheet_row >= 0)
+                        {
+                            return sheet_row;
+                        }
+                        return firstRow;
+                    }
+                    start_sheet_row = sheet_row;
+                }
+                else
+                {
+                    // Jump to the end of the filled block and check the rows after it for gaps.
+                    sheet_row = lastRow;
+                    start_sheet_row = lastRow;
+                }
+                // A negative or out-of-sheet start falls back to firstRow so the gap check never
+                // reads past the limit.
+                if ((start_sheet_row < 0 || start_sheet_row >= method_16()))
+                {
+                    start_sheet_row = firstRow;
+                }
+                // Up to StopProcessingAfterEmptyRows blank rows are tolerated; any value inside
+                // that window restarts the search one row further down.
+                for (int empty_index = 1; empty_index <= StopProcessingAfterEmptyRows; empty_index++)
+                {
+                    int emptyRow = (start_sheet_row + empty_index);
+                    if (ActiveSheet.Cells(emptyRow, column).Value2 != null)
+                    {
+                        sheet_row++;
+                        count_empty_rows = true;
+                        break;
+                    }
+                }
+            }
+            // The row after the last filled row, e.g. data ending in row 12 gives 13.
+            return start_sheet_row + 1;
+        }
+
+        private int method_16()
+        {
+            if (bool_8)
+            {
+                return 0x100000;
+            }
+            return 0x10000;
+        }
+
+        private int method_17()
+        {
+            // Starts at int_7 and keeps the largest end row over all field columns, so the longest
+            // column decides.
+            int max = this.int_7;
+            for (int ind = this.int_5; ind < (this.int_5 + this.Fields.Count); ind++)
+            {
+                int num3 = this.method_15(max, ind);
+                if (max < num3)
+                {
+                    max = num3;
+                }
+            }
+            return max;
+        }
+
+        private string method_18(int columnNumber)
+        {
+            string result = string.Empty;
+            int firstLetter = Convert.ToInt32('A');
+            int code;
+            char textvalue;
+            if (columnNumber <= 0x1a)
+            {
+                result = ((char)(firstLetter + (columnNumber - 1))).ToString();
+                return result;
+            }
+            // Columns above 26 take two letters: 28 gives (27/26)=1 -> 'A', 28%26=2 -> 'B', so
+            // "AB". Only two letters are produced.
+            code = Convert.ToInt32(Math.Truncate((double)((columnNumber - 1) / 0x1a)));
+            code += firstLetter - 1;
+            textvalue = (char)code;
+            result = textvalue.ToString();
+            code = Convert.ToInt32(columnNumber % 0x1a);
+            // A remainder of 0 means the last letter 'Z', e.g. 52 -> "AZ".
+            if (code == 0)
+            {
+                code = 0x1a;
+            }
+            code += firstLetter - 1;
+            textvalue = (char)code;
+            return (result + textvalue.ToString());
+        }
+
+        private int method_19(string columnName)
+        {
+            if ((columnName != null) && (columnName.Length > 0))
+            {
+                string secondLetter;
+                int secondValue;
+                int result = -1;
+                columnName = columnName.ToUpper();
+                string firstLetter = columnName.Substring(0, 1);
+                secondLetter = string.Empty;
+                if (columnName.Length >= 2)
+                {
+                    secondLetter = columnName.Substring(1, 1);
+                }
+                // "AB" gives 1*26+2 = 28; only the first two characters are read, and null or
+                // empty gives -1.
+                result = firstLetter[0] - Convert.ToInt32('A');
+                result++;
+                if (secondLetter.Length > 0)
+                {
+                    secondValue = secondLetter[0] - Convert.ToInt32('A');
+                    secondValue++;
+                    result = (result * 0x1a) + secondValue;
+                }
+                return result;
+            }
+            return -1;
+        }
+
+        private void method_20()
+        {
+            try
+            {
+                if (ActiveWorkbook != null)
+                {
+                    ActiveWorkbook.Save();
+                }
+            }
+            catch (Exception exception)
+            {
+                FHTrace.Write(exception);
+            }
+        }
+
+        private void method_21()
+        {
+            try
+            {
+                if (object_0 != null)
+                {
+                    // The workbook is closed only once no other entry in list_2 still holds its
+                    // upper-cased name; one matching entry is removed first.
+                    string str = method_35().ToUpper();
+                    for (int i = 0; i < list_2.Count; i++)
+                    {
+                        if (list_2[i] != str)
+                        {
+                            continue;
+                        }
+                        list_2.RemoveAt(i);
+                        break;
+                    }
+                    if (!list_2.Contains(str) && (ActiveWorkbook != null))
+                    {
+                        // false closes without saving; saving is done separately.
+                        ActiveWorkbook.Close(false);
+                    }
+                }
+            }
+            catch (Exception exception)
+            {
+                FHTrace.Write(exception);
+            }
+            finally
+            {
+                object_0 = null;
+                ActiveSheet = null;
+                ActiveWorkbook = null;
+                this.method_23();
+            }
+        }
+
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using System.Linq;
+using System.Text;
+
+namespace TelveRio.Core.Heater
+{
+	public abstract class BaseStringHeater : BaseHeater
+	{
+		public BaseStringHeater()
+			: base()
+		{
+			this.m_BackColor = System.Drawing.Color.Red;
+			this.m_HeaterCategory = HeaterCategory.String;
+			this.m_DataTypeIN = DataType.String;
+			this.m_DataTypeOUT = DataType.String;
+		}
+
+		/// <summary>
+		/// Reverses the order of characters in the current System.String instance.
+		/// </summary>
+		/// <returns></returns>
+		protected string ReverseString(string input)
+		{
+			if (input == null || input.Length == 0)
+				return input;
+
+			StringBuilder reverse = new StringBuilder();
+			for (int i = input.Length - 1; i >= 0; i--)
+				reverse.Append(input[i]);
+
+			return reverse.ToString();
+		}
+	}
+}

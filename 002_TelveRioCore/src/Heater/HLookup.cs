@@ -1,0 +1,329 @@
+using TelveRio.Core.Adapter;
+using System;
+
+namespace TelveRio.Core.Heater
+{
+    /// <summary>
+    /// Looks up a single value through an adapter. Each input i replaces the placeholder "$i" in
+    /// the Where text.
+    /// </summary>
+    public class HLookup : BaseCommonHeaters
+    {
+        public HLookup()
+        {
+            m_DisplayName = "Lookup";
+            m_MultiIN = true;
+            m_Image = BaseHeater.LoadBitmapResource("Lookup.bmp");
+        }
+
+        private Guid adapterId = Guid.Empty;
+        private string table = string.Empty;
+        private string field = string.Empty;
+        private string where = string.Empty;
+        private string orderBy = string.Empty;
+
+        private InMemoryAdapter inMemoryAdapter;
+
+        private DefinitionType side;
+        private bool inMemoryTableExecute;
+        private string defaultValue;
+
+        public override void DoWork(Pipe pipe)
+        {
+            if (InValues.Count > 0)
+            {
+                BaseAdapter baseAdapter = null;
+                string text = Where;
+                int i;
+                baseAdapter = null;
+                // Without the in-memory option, an empty Adapter GUID selects the main adapter of
+                // the chosen side, and any other GUID selects a named adapter on that side.
+                if (!this.InMemoryTableExecute)
+                {
+                    if (this.Adapter == Guid.Empty)
+                    {
+                        if (this.Side == TelveRio.Core.DefinitionType.Read)
+                        {
+                            baseAdapter = method_6().DefinitionRead.Adapter;
+                        }
+                        else
+                        {
+                            baseAdapter = method_6().DefinitionWrite.Adapter;
+                        }
+                    }
+                    else if (this.Side == TelveRio.Core.DefinitionType.Read)
+                    {
+                        baseAdapter = method_6().DefinitionRead.Adapters[this.Adapter];
+                    }
+                    else
+                    {
+                        baseAdapter = method_6().DefinitionWrite.Adapters[this.Adapter];
+                    }
+                }
+                else
+                {
+                    if (this.inMemoryAdapter == null)
+                    {
+                        // The in-memory adapter is kept across rows and dropped in Reset when a
+                        // new run starts.
+                        this.inMemoryAdapter = new InMemoryAdapter(true);
+                    }
+                    baseAdapter = this.inMemoryAdapter;
+                }
+
+                // Placeholders are replaced from 1 upwards, so "$1" also matches the start of
+                // "$10". Once there are ten or more inputs, "$10" receives the first value
+                // followed by a literal "0".
+                for (i = 1; i <= InValues.Count; i++)
+                {
+                    HeaterValue heaterValue = InValues[i - 1];
+                    // The data type is resolved before formatting, so the adapter quotes and
+                    // formats the value for its own dialect.
+                    heaterValue.DataType = heaterValue.GetDataTypeRecursive();
+                    text = text.Replace("$" + i.ToString(), baseAdapter.FormatField(heaterValue, false));
+                }
+                HeaterValue heaterValue2 = OutValues[pipe];
+                object obj = null;
+                string table = ReplaceParameter(this.Table);
+                string field = ReplaceParameter(this.Field);
+                // Parameter replacement runs after the input values are inserted, so text coming
+                // from inputs is also checked for parameters.
+                string where = ReplaceParameter(text);
+                string orderBy = ReplaceParameter(this.OrderBy);
+                try
+                {
+                    // A failed lookup is logged and reported, and obj stays null, so the default
+                    // value below still applies.
+                    obj = baseAdapter.Lookup(table, field, where, orderBy);
+                }
+                catch (System.Exception ex)
+                {
+                    TelveRio.Core.Trace.FHTrace.Write(ex);
+                    method_0(ex.Message);
+                }
+                // A null DefaultValue turns defaults off. An empty string is a real default that
+                // yields an empty text.
+                if (this.DefaultValue != null)
+                {
+                    if (obj == null || obj == System.DBNull.Value)
+                    {
+                        // This exact marker text, including its spaces, means the result is DBNull
+                        // rather than text.
+                        if (this.DefaultValue != " -<DBNULL>- ")
+                        {
+                            obj = ReplaceParameter(this.DefaultValue);
+                        }
+                        else
+                        {
+                            obj = System.DBNull.Value;
+                        }
+                    }
+                }
+                // A null result is typed as String. Any other result is typed from its .NET type.
+                if (obj == null)
+                {
+                    this.m_DataTypeOUT = DataType.String;
+                }
+                else
+                {
+                    DataTypeMapper.DotNetToTelveRio(obj.GetType(), out this.m_DataTypeOUT);
+                }
+                heaterValue2.Value = obj;
+                base.DoWork(pipe);
+            }
+            else
+            {
+                this.RaiseFHMessageWarningNoInputParameter();
+                base.DoWork(pipe);
+            }
+        }
+
+        public override void Reset(bool InitNewRun, bool RowFiltered)
+        {
+            base.Reset(InitNewRun, RowFiltered);
+            if (InitNewRun)
+            {
+                this.inMemoryAdapter = null;
+            }
+        }
+
+        public override void SaveXML(System.Xml.XmlNode node)
+        {
+            base.SaveXML(node);
+            if (this.CurrentNode == null)
+            {
+                return;
+            }
+            System.Xml.XmlNode node2 = null;
+            // Side and Adapter are saved only when the in-memory option is off, because that mode
+            // ignores them.
+            if (this.InMemoryTableExecute)
+            {
+                node2 = base.CreateNode("InMemoryTableExecute", this.InMemoryTableExecute);
+                this.CurrentNode.AppendChild(node2);
+            }
+            else
+            {
+                node2 = base.CreateNode("Side", System.Convert.ToInt32(this.Side));
+                this.CurrentNode.AppendChild(node2);
+                node2 = base.CreateNode("Adapter", this.Adapter);
+                this.CurrentNode.AppendChild(node2);
+            }
+            node2 = base.CreateNode("Table", this.Table);
+            this.CurrentNode.AppendChild(node2);
+            node2 = base.CreateNode("Field", this.Field);
+            this.CurrentNode.AppendChild(node2);
+            node2 = base.CreateNode("Where", this.Where);
+            this.CurrentNode.AppendChild(node2);
+            node2 = base.CreateNode("OrderBy", this.OrderBy);
+            this.CurrentNode.AppendChild(node2);
+            if (this.DefaultValue != null)
+            {
+                node2 = base.CreateNode("DefaultValue", this.DefaultValue);
+                this.CurrentNode.AppendChild(node2);
+            }
+        }
+
+        public override void LoadXML(System.Xml.XmlNode node)
+        {
+            base.LoadXML(node);
+            if (this.CurrentNode != null)
+            {
+                System.Xml.XmlNode node2 = null;
+                node2 = this.CurrentNode.SelectSingleNode("InMemoryTableExecute");
+                this.InMemoryTableExecute = base.GetNodeValueBoolean(node2, this.InMemoryTableExecute);
+                if (!this.InMemoryTableExecute)
+                {
+                    node2 = this.CurrentNode.SelectSingleNode("Side");
+                    // Files that use the node name "Site" are read as Side. When both are missing,
+                    // the side defaults to Write.
+                    if (node2 == null)
+                    {
+                        node2 = this.CurrentNode.SelectSingleNode("Site");
+                    }
+                    this.Side = (TelveRio.Core.DefinitionType)base.GetNodeValueInteger(node2, System.Convert.ToInt32(TelveRio.Core.DefinitionType.Write));
+                    node2 = this.CurrentNode.SelectSingleNode("Adapter");
+                    // A stored Adapter text that is not a valid GUID makes this constructor throw.
+                    this.Adapter = new Guid(base.GetNodeValueString(node2, this.Adapter.ToString()));
+                }
+                else
+                {
+                    // The in-memory mode always clears the adapter id, so later saves and runs do
+                    // not use a stale one.
+                    this.Adapter = Guid.Empty;
+                }
+                node2 = this.CurrentNode.SelectSingleNode("Table");
+                this.Table = base.GetNodeValue(node2, this.Table);
+                node2 = this.CurrentNode.SelectSingleNode("Field");
+                this.Field = base.GetNodeValue(node2, this.Field);
+                node2 = this.CurrentNode.SelectSingleNode("Where");
+                this.Where = base.GetNodeValue(node2, this.Where);
+                node2 = this.CurrentNode.SelectSingleNode("OrderBy");
+                this.OrderBy = base.GetNodeValue(node2, this.OrderBy);
+                node2 = this.CurrentNode.SelectSingleNode("DefaultValue");
+                this.DefaultValue = base.GetNodeValue(node2, this.DefaultValue);
+            }
+        }
+        public override int HelpFile {
+            get {
+                return 1071;
+            }
+        }
+        public override System.Windows.Forms.DialogResult ShowProperties()
+        {
+            TelveRio.Core.Heater.frmLookup frmLookup = new TelveRio.Core.Heater.frmLookup();
+            frmLookup.Heater = this;
+            frmLookup.Location = frmLookup.PointToScreen(System.Windows.Forms.Control.MousePosition);
+            return frmLookup.ShowDialog();
+        }
+        public TelveRio.Core.DefinitionType Side
+        {
+            get
+            {
+                return this.side;
+            }
+            set
+            {
+                this.side = value;
+            }
+        }
+        public Guid Adapter
+        {
+            get
+            {
+                return this.adapterId;
+            }
+            set
+            {
+                this.adapterId = value;
+            }
+        }
+        public bool InMemoryTableExecute
+        {
+            get
+            {
+                return this.inMemoryTableExecute;
+            }
+            set
+            {
+                this.inMemoryTableExecute = value;
+            }
+        }
+        public string Table
+        {
+            get
+            {
+                return this.table;
+            }
+            set
+            {
+                this.table = value;
+            }
+        }
+        public string Field
+        {
+            get
+            {
+                return this.field;
+            }
+            set
+            {
+                this.field = value;
+            }
+        }
+        public string Where
+        {
+            get
+            {
+                return this.where;
+            }
+            set
+            {
+                this.where = value;
+            }
+        }
+        public string OrderBy
+        {
+            get
+            {
+                return this.orderBy;
+            }
+            set
+            {
+                this.orderBy = value;
+            }
+        }
+        public string DefaultValue
+        {
+            get
+            {
+                return this.defaultValue;
+            }
+            set
+            {
+                this.defaultValue = value;
+            }
+        }
+    }
+
+}
