@@ -3,7 +3,6 @@ namespace TelveRio.Core
 	using System;
 	using System.Security.Cryptography;
 	using System.Text;
-	using TelveRio.Online;
 
 	/// <summary>
 	/// Summary description for Crypt.

@@ -1,4 +1,3 @@
-using TelveRio.Core.Source.Database;
 using System;
 
 namespace TelveRio.Core

@@ -7,7 +7,6 @@ using TelveRio.Core.Adapter;
 using System.IO;
 using TelveRio.Core.Heater;
 using System.Windows.Forms;
-using TelveRio.Core.Forms;
 
 namespace TelveRio.Core
 {

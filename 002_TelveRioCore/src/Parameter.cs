@@ -130,7 +130,7 @@ namespace TelveRio.Core
                 // a warning and the caller gets null instead of an exception.
                 if (value != null && return_value == null)
                  {
-                     GEventArgs0 ge = new GEventArgs0();
+                     FHMessageEventArgs ge = new FHMessageEventArgs();
                      ge.MessageType = FHMessageType.Warning;
                      ge.Message = "Fehler Parameterumwandlung";
                      ge.OrginalSender = this;

@@ -1,6 +1,5 @@
 using System;
 using System.Xml;
-using TelveRio.Online;
 using System.Drawing;
 using TelveRio.Core.Heater;
 namespace TelveRio.Core

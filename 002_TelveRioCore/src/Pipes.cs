@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using TelveRio.Online;
 using TelveRio.Core.Heater;
 
 namespace TelveRio.Core

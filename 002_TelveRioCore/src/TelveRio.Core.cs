@@ -65,7 +65,7 @@ namespace TelveRio.Core
 			this.m_XML = null;
 		}
 		public event FHMessageEvent FHMessage;
-		public void RaiseFHMessage(GEventArgs0 ea)
+		public void RaiseFHMessage(FHMessageEventArgs ea)
 		{
 			if (this.FHMessage != null)
 			{

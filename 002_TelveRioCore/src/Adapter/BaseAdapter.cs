@@ -86,9 +86,9 @@ namespace TelveRio.Core.Adapter
 
         public event FHMessageEvent FHMessage;
 
-        GEventArgs0 m_LastMessage;
+        FHMessageEventArgs m_LastMessage;
 
-        public void RaiseFHMessageWarning(GEventArgs0 ea)
+        public void RaiseFHMessageWarning(FHMessageEventArgs ea)
         {
             ea.MessageType = FHMessageType.Warning;
             RaiseFHMessage(ea);
@@ -101,7 +101,7 @@ namespace TelveRio.Core.Adapter
 
         public void RaiseFHMessageWarning(int row, string message)
         {
-            GEventArgs0 ea = new GEventArgs0();
+            FHMessageEventArgs ea = new FHMessageEventArgs();
             ea.MessageType = FHMessageType.Warning;
             ea.Message = message;
             ea.Row = row;
@@ -115,7 +115,7 @@ namespace TelveRio.Core.Adapter
 
         public void RaiseFHMessageWarning(int row, string message, Field currentfield)
         {
-            GEventArgs0 ea = new GEventArgs0();
+            FHMessageEventArgs ea = new FHMessageEventArgs();
             ea.MessageType = FHMessageType.Warning;
             ea.Field = currentfield;
             ea.Message = message;
@@ -130,7 +130,7 @@ namespace TelveRio.Core.Adapter
 
         public void RaiseFHMessageError(int row, string message, bool throwexception = false)
         {
-            GEventArgs0 ea = new GEventArgs0();
+            FHMessageEventArgs ea = new FHMessageEventArgs();
             ea.MessageType = FHMessageType.Error;
             ea.Message = message;
             ea.Row = row;
@@ -150,7 +150,7 @@ namespace TelveRio.Core.Adapter
 
         public void RaiseFHMessageError(int row, string message, Field currentfield, bool throwexception = false)
         {
-            GEventArgs0 ea = new GEventArgs0();
+            FHMessageEventArgs ea = new FHMessageEventArgs();
             ea.MessageType = FHMessageType.Error;
             ea.Field = currentfield;
             ea.Message = message;
@@ -162,7 +162,7 @@ namespace TelveRio.Core.Adapter
             }
         }
 
-        public void RaiseFHMessage(GEventArgs0 ea)
+        public void RaiseFHMessage(FHMessageEventArgs ea)
         {
             // Without any listener, a message is neither counted nor remembered. The Warnings and
             // Errors counters then stay at zero.
@@ -1522,7 +1522,7 @@ namespace TelveRio.Core.Adapter
             if (this.LogFile.Length == 0)
             {
                 // no logfile, raise message instead
-                GEventArgs0 ea = new GEventArgs0();
+                FHMessageEventArgs ea = new FHMessageEventArgs();
                 ea.MessageType = FHMessageType.Info;
                 ea.Row = m_AggregateRows + 1;
                 ea.Message = sb.ToString();

@@ -30,7 +30,7 @@ namespace TelveRio.Core.Adapter
         {
             // This adapter works as both source and target.
             this.m_HandleDirection = Core.AdapterDirection.Both;
-            this.m_HandleWork = Core.AdapterWork.Both;
+            this.m_HandleWork = AdapterWork.Both;
             this.m_Description = RM.GetString("DataTableAdapter_1000");
             InitDefaultParameters();
         }

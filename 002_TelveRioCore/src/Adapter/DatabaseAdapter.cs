@@ -2192,7 +2192,7 @@ namespace TelveRio.Core.Adapter
                         DatabaseAdapterField field = (DatabaseAdapterField) rv.Field;
                         if (((field != null) && (str4.Length > field.Length)) && (field.Length > 0))
                         {
-                            GEventArgs0 args = new GEventArgs0();
+                            FHMessageEventArgs args = new FHMessageEventArgs();
                             messages = string.Format(RM.GetString("DatabaseAdapter_1009"), field.Length, str4.Length);
                             args.Message = messages;
                             args.Value = obj2;

@@ -2,8 +2,6 @@
 
 using System;
 using System.Windows.Forms;
-using TelveRio.Cluster;
-using ClassLibraryXmlSerializer;
 using System.IO;
 using System.ComponentModel;
 

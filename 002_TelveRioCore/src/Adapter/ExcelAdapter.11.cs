@@ -1,4 +1,3 @@
-using TelveRio.Online;
 using System;
 using System.Data;
 using System.Data.OleDb;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Data;
 using TelveRio.Core;
-using TelveRio.Adapter;
 
 namespace TelveRio.Core.Adapter
 {

@@ -4,7 +4,6 @@ using System.Data;
 using System.IO;
 using System.Text;
 
-using TelveRio.Core.Data;
 
 namespace TelveRio.Core.Adapter {
 	public	partial	class	ExcelAdapter	:	BaseAdapter	{

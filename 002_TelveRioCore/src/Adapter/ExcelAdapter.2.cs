@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using TelveRio.Core;
-using TelveRio.Online;
 
 namespace TelveRio.Core.Adapter
 {

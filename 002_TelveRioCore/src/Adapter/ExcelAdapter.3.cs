@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Data;
 
-using TelveRio.Online;
 
 namespace TelveRio.Core.Adapter
 {

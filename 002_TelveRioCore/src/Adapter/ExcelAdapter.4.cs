@@ -1,5 +1,4 @@
 using System;
-using TelveRio.Online.Protocol;
 
 namespace TelveRio.Core.Adapter
 {

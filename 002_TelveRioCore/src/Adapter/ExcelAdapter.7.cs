@@ -1,8 +1,6 @@
 namespace TelveRio.Core.Adapter
 {
     using TelveRio.Core;
-    using TelveRio.Online;
-    using TelveRio.Presentation;
     using Microsoft.Win32;
     using System;
     using System.Globalization;

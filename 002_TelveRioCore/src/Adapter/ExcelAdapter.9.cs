@@ -1,4 +1,3 @@
-using TelveRio.Online.Property;
 
 namespace TelveRio.Core.Adapter
 {

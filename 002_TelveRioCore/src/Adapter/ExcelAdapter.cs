@@ -1,5 +1,4 @@
 #define TRACE
-using MZTools;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -83,10 +83,10 @@ namespace TelveRio.Core.Adapter
     /// <summary>
     /// List of in-memory tables. Lookups by name ignore case and lookups by ID match exactly.
     /// </summary>
-    internal class InMemoryTables : System.Collections.Generic.List<InMemoryTable>, System.IDisposable
+    internal class InMemoryTableManager : System.Collections.Generic.List<InMemoryTable>, System.IDisposable
     {
         #region constructors
-        internal InMemoryTables()
+        internal InMemoryTableManager()
         {
         }
         #endregion

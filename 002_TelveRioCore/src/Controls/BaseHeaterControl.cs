@@ -490,7 +490,7 @@ private void BaseHeaterControl_DragDrop(object sender, DragEventArgs e)
 			}
 			Focus();
 			Config.InvalidateDesignPanel();
-			Config.smethod_0();
+			Config.InvalidateDesigner();
 			FireEventDefinitionChanged();
 		}
 	}
@@ -570,7 +570,7 @@ private void HighlightNearPipes()
 			}
 		}
 		Config.InvalidateDesignPanel();
-		Config.smethod_0();
+		Config.InvalidateDesigner();
 	}
 }
 

@@ -2081,7 +2081,7 @@ namespace TelveRio.Core.Controls
 				}
 			}
 			this.Flow.Heaters.Remove(heater);
-			Config.smethod_0();
+			Config.InvalidateDesigner();
 		}
 
 		public void AddHeater(BaseHeater heater)

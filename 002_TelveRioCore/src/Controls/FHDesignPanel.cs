@@ -7,7 +7,6 @@ using System.Data;
 using TelveRio.Core;
 using TelveRio.Core.Controls;
 using TelveRio.Core.Heater;
-using TelveRio.Core.Forms;
 
 namespace TelveRio.Core.Controls
 {
@@ -114,7 +113,7 @@ namespace TelveRio.Core.Controls
 		
 					RecalcLayerHeaterObejctCross();
 					
-					Config.smethod_0();
+					Config.InvalidateDesigner();
 
 					OnSelectedIndexChanged();
 	

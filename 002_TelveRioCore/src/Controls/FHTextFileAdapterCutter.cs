@@ -767,7 +767,7 @@ namespace TelveRio.Core.Controls
                 yMax = stringarray.Length;
                 xMax = 0;
                 float num4 = 0f;
-                if (this.Adapter.Delimitation != Core.Adapter.Delimitation.Delimitted && this.Adapter.Delimitation != Core.Adapter.Delimitation.LineBased)
+                if (this.Adapter.Delimitation != Core.Adapter.Delimitation.CutChar && this.Adapter.Delimitation != Core.Adapter.Delimitation.LineBased)
                 {
                     if (numArray.Length != 0)
                     {

@@ -7,8 +7,6 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Drawing.Drawing2D;
 
-using TelveRio.Core.Public;
-using TelveRio.Core.Forms;
 using TelveRio.Core.Adapter;
 using TelveRio.Core.Heater;
 

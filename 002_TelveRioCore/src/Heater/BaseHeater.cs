@@ -76,7 +76,7 @@ namespace TelveRio.Core.Heater
                 }
             }
 
-            GEventArgs0 args = new GEventArgs0();
+            FHMessageEventArgs args = new FHMessageEventArgs();
             args.MessageType = FHMessageType.Error;
             args.Message = message;
             RaiseFHMessageEvent(args);
@@ -95,7 +95,7 @@ namespace TelveRio.Core.Heater
             IsWarning = true;
             InfoMessage = message;
 
-            GEventArgs0 args = new GEventArgs0();
+            FHMessageEventArgs args = new FHMessageEventArgs();
             args.MessageType = FHMessageType.Warning;
             args.Message = message;
             RaiseFHMessageEvent(args);
@@ -134,7 +134,7 @@ namespace TelveRio.Core.Heater
         /// </summary>
         protected void RaiseFHMessageInfo(string identifier, object value, DataType datatype)
         {
-            GEventArgs0 args = new GEventArgs0();
+            FHMessageEventArgs args = new FHMessageEventArgs();
             args.MessageType = FHMessageType.Info;
             args.DataTypeIN = datatype;
             args.DataTypeOUT = datatype;
@@ -149,7 +149,7 @@ namespace TelveRio.Core.Heater
 
         protected void RaiseFHMessageDebug(string identifier, object value, DataType datatype)
         {
-            GEventArgs0 args = new GEventArgs0();
+            FHMessageEventArgs args = new FHMessageEventArgs();
             args.MessageType = FHMessageType.Debug;
             args.DataTypeIN = datatype;
             args.DataTypeOUT = datatype;
@@ -165,7 +165,7 @@ namespace TelveRio.Core.Heater
         /// Does nothing without subscribers. The source text is "H: " plus the display name, e.g.
         /// "H: HTrim".
         /// </summary>
-        private void RaiseFHMessageEvent(GEventArgs0 e)
+        private void RaiseFHMessageEvent(FHMessageEventArgs e)
         {
             if (FHMessage != null)
             {

@@ -2,9 +2,6 @@ using System;
 using System.Text;
 using System.Xml;
 using System.Windows.Forms;
-using TelveRio.Core.PropertyWindow;
-using TelveRio.Online.Classes;
-using TelveRio.Core.Log;
 
 namespace TelveRio.Core.Heater
 {

@@ -4,9 +4,7 @@ using System.Xml;
 using System.Windows.Forms;
 using System.IO;
 using System.Diagnostics;
-using TelveRio.Core.PropertyWindow;
 using System.Resources;
-using TelveRio.Core.Log;
 
 namespace TelveRio.Core.Heater
 {

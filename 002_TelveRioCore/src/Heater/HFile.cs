@@ -4,7 +4,6 @@ using System.Net;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
-using TelveRio.Core.Trace;
 
 namespace TelveRio.Core.Heater
 {

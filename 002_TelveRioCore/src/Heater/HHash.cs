@@ -5,9 +5,6 @@ using System.Windows.Forms;
 using System.IO;
 using System.Xml;
 using System.Security.Cryptography;
-using TelveRio.Core.Common;
-using TelveRio.Core.PropertyWindow;
-using TelveRio.Core.Log;
 
 namespace TelveRio.Core.Heater
 {

@@ -1,5 +1,4 @@
 using System;
-using TelveRio.Core.Log;
 
 namespace TelveRio.Core.Heater
 {

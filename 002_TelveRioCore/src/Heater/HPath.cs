@@ -4,9 +4,6 @@ using System.Xml;
 using System.IO;
 using System.Windows.Forms;
 using System.Data;
-using TelveRio.Online.Classes;
-using TelveRio.Core.PropertyWindow;
-using TelveRio.Core.Log;
 
 namespace TelveRio.Core.Heater
 {

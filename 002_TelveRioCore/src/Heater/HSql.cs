@@ -3,12 +3,8 @@ using System.Text;
 using System.Xml;
 using System.Windows.Forms;
 using TelveRio.Core.Adapter;
-using TelveRio.Core.Common;
-using TelveRio.Online.Classes;
-using TelveRio.Core.PropertyWindow;
 using System.Resources;
 using System.Data;
-using TelveRio.Core.Log;
 
 namespace TelveRio.Core.Heater
 {

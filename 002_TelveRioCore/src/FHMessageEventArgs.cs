@@ -6,7 +6,7 @@ namespace TelveRio.Core
 	/// <summary>
 	/// Carries one message about a value, field or row during a conversion.
 	/// </summary>
-	public class GEventArgs0 : EventArgs
+	public class FHMessageEventArgs : EventArgs
 	{
 		/// <summary>
 		/// Defaults to step 1.
@@ -168,7 +168,7 @@ namespace TelveRio.Core
 			}
 		}
 
-		public GEventArgs0()
+		public FHMessageEventArgs()
 		{
 		}
 	}

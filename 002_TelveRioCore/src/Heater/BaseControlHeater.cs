@@ -1,0 +1,6 @@
+namespace TelveRio.Core.Heater
+{
+	public abstract class BaseControlHeater : BaseHeater
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+using System.Collections.Generic;
+
+namespace TelveRio.Core.Heater
+{
+	public class Heaters : List<BaseHeater>
+	{
+	}
+}
