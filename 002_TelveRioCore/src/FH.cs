@@ -433,7 +433,7 @@ namespace TelveRio.Core
 			SetNodeValue(node, value);
 		}
 		
-		protected Bitmap LoadBitmapResource(string name)
+		protected static Bitmap LoadBitmapResource(string name)
 		{
 			return Config.LoadBitmapResource(name);
 		}

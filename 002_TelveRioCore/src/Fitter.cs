@@ -47,6 +47,7 @@ namespace TelveRio.Core
         public Fitter(Flow flow)
         {
             _flow = flow;
+            Config.Flow = flow;
         }
 
         public Fitter(string DefinitionFile)
@@ -236,9 +237,9 @@ namespace TelveRio.Core
                 throw new Exception(RM.GetString("Fitter_1006"));
 
             this.SetFitterStatus(FitterStatus.ReadRow);
-            this.Flow.Message += new FHMessageEvent(Flow_Message);
+            this.Flow.FHMessage += new FHMessageEvent(Flow_Message);
             this.AdapterReadCurrentStep.AfterRowProcceeded += new AfterRowProceededEvent(baseAdapter_AfterRowProcceeded);
-            this.AdapterReadCurrentStep.Message += new FHMessageEvent(baseAdapter_Message);
+            this.AdapterReadCurrentStep.FHMessage += new FHMessageEvent(baseAdapter_Message);
 
             TelveRio.Core.License.FHLicense4 txtLicense4 = new TelveRio.Core.License.FHLicense4();
             int iRowLimit = txtLicense4.LimitRowsTo(this._flow);
@@ -253,7 +254,7 @@ namespace TelveRio.Core
             int intDebugFile = 0;
             foreach (BaseHeater heater in Flow.Heaters)
             {
-                heater.Message += new FHMessageEvent(heater_Message);
+                heater.FHMessage += new FHMessageEvent(heater_Message);
                 if (heater is HFile && ((HFile)heater).Direction == "Write") intDebugFile++;
             }
 
@@ -263,7 +264,7 @@ namespace TelveRio.Core
             this.AdapterReadCurrentStep.DoWork(MaxRows);
             this.AdapterReadCurrentStep.CleanUp(false);
             this.AdapterReadCurrentStep.AfterRowProcceeded -= new AfterRowProceededEvent(baseAdapter_AfterRowProcceeded);
-            this.AdapterReadCurrentStep.Message -= new FHMessageEvent(baseAdapter_Message);
+            this.AdapterReadCurrentStep.FHMessage -= new FHMessageEvent(baseAdapter_Message);
 
             this.WorkSortHeater();
 
@@ -439,12 +440,12 @@ namespace TelveRio.Core
             // Disconnect Heaters from events
             foreach (BaseHeater baseHeater in Flow.Heaters)
             {
-                baseHeater.Message -= new FHMessageEvent(heater_Message);
+                baseHeater.FHMessage -= new FHMessageEvent(heater_Message);
             }
 
             this.SetFitterStatus(FitterStatus.WriteRow);
             this.AdapterWriteCurrentStep.AfterRowProcceeded += new AfterRowProceededEvent(baseAdapter_AfterRowProcceeded);
-            this.AdapterWriteCurrentStep.Message += new FHMessageEvent(baseAdapter_Message);
+            this.AdapterWriteCurrentStep.FHMessage += new FHMessageEvent(baseAdapter_Message);
 
             this.AdapterWriteCurrentStep.DoWork(MaxRows);
             // End heaters must run before CleanUp, because they may still write records through
@@ -453,9 +454,9 @@ namespace TelveRio.Core
 
             this.AdapterWriteCurrentStep.CleanUp(false);
             this.AdapterWriteCurrentStep.AfterRowProcceeded -= new AfterRowProceededEvent(baseAdapter_AfterRowProcceeded);
-            this.AdapterWriteCurrentStep.Message -= new FHMessageEvent(baseAdapter_Message);
+            this.AdapterWriteCurrentStep.FHMessage -= new FHMessageEvent(baseAdapter_Message);
 
-            this.Flow.Message -= new FHMessageEvent(Flow_Message);
+            this.Flow.FHMessage -= new FHMessageEvent(Flow_Message);
             if (iRowLimit > 0)
                 if (this.Rows >= iRowLimit)
                     FHMessageBox(txtLicense4.LimitDescription);
@@ -627,7 +628,7 @@ namespace TelveRio.Core
             if (iSort > 1)
                 throw new Exception(RM.GetString("Fitter_1004"));
 
-            System.Collections.Generic.List<HSort.SortItem> lst = new List<HSort.SortItem>();
+            System.Collections.Generic.List<HSort.SortHelper> lst = new List<HSort.SortHelper>();
 
             this._iRead = 0;
             while (this._iRead < this.AdapterReadCurrentStep.Rows)
@@ -639,9 +640,9 @@ namespace TelveRio.Core
                 heater.DoWork(null);
                 // The row index is recorded on the sort item before it is added, so that after
                 // lst.Sort() the original position of every row can still be found.
-                heater.GetSortItem().Row = this._iRead;
+                heater.GetSortHelper().Row = this._iRead;
 
-                lst.Add(heater.GetSortItem());
+                lst.Add(heater.GetSortHelper());
                 this._iRead++;
             }
             this.ResetStep(true, false);
@@ -651,7 +652,7 @@ namespace TelveRio.Core
             {
                 for (int i = 0; i < lst.Count; i++)
                 {
-                    lst[i].AddValue(f.RowValues[i].Value);
+                    lst[i].Key = f.RowValues[i].Value;
                 }
                 for (int i = 0; i < lst.Count; i++)
                 {
@@ -659,8 +660,8 @@ namespace TelveRio.Core
                     // Each sorted slot i takes the value buffered for the row stored at
                     // lst[i].Row, so after this pass the row values of every read field appear in
                     // sort order. The values are first collected in their original order
-                    // (AddValue), which keeps them readable while RowValues is being overwritten.
-                    f.RowValues[i].Value = lst[iSortRow].GetValue();
+                    // (Key), which keeps them readable while RowValues is being overwritten.
+                    f.RowValues[i].Value = lst[iSortRow].Key;
                 }
             }
             lst.Clear(); lst = null;
@@ -955,13 +956,13 @@ namespace TelveRio.Core
                 foreach (BaseAdapter baseAdapter in Flow.DefinitionRead.Adapters)
                 {
                     // In mass-data mode an adapter that does not handle its own work
-                    // (HandleWork.No) cannot be run; this happens when steps are chained.
-                    if (baseAdapter.HandleWork == HandleWork.No && this.AdapterWork == Adapter.AdapterWork.Massdata)
+                    // (HandleWork None) cannot be run; this happens when steps are chained.
+                    if (baseAdapter.HandleWork == AdapterWork.None && this.AdapterWork == Adapter.AdapterWork.Massdata)
                         throw new Exception(RM.GetString("Fitter_1001"));
                 }
                 foreach (BaseAdapter baseAdapter in Flow.DefinitionWrite.Adapters)
                 {
-                    if (baseAdapter.HandleWork == HandleWork.No && this.AdapterWork == Adapter.AdapterWork.Massdata)
+                    if (baseAdapter.HandleWork == AdapterWork.None && this.AdapterWork == Adapter.AdapterWork.Massdata)
                         throw new Exception(RM.GetString("Fitter_1002"));
                 }
 
@@ -970,10 +971,10 @@ namespace TelveRio.Core
                 int intDebugFile = 0;
                 foreach (BaseHeater baseHeater in Flow.Heaters)
                 {
-                    baseHeater.Message += new FHMessageEvent(heater_Message);
+                    baseHeater.FHMessage += new FHMessageEvent(heater_Message);
                     if (baseHeater is HFile && ((HFile)baseHeater).Direction == "Write") intDebugFile++;
                 }
-                this.Flow.Message += new FHMessageEvent(Flow_Message);
+                this.Flow.FHMessage += new FHMessageEvent(Flow_Message);
 
                 this.ResetStep(true, false);
                 this.ResetAllFields();
@@ -984,12 +985,12 @@ namespace TelveRio.Core
                 foreach (BaseAdapter baseAdapter in Flow.DefinitionRead.Adapters)
                 {
                     baseAdapter.AfterRowProcceeded += new AfterRowProceededEvent(baseAdapter_AfterRowProcceeded);
-                    baseAdapter.Message += new FHMessageEvent(baseAdapter_Message);
+                    baseAdapter.FHMessage += new FHMessageEvent(baseAdapter_Message);
                 }
                 foreach (BaseAdapter baseAdapter in Flow.DefinitionWrite.Adapters)
                 {
                     baseAdapter.AfterRowProcceeded += new AfterRowProceededEvent(baseAdapter_AfterRowProcceeded);
-                    baseAdapter.Message += new FHMessageEvent(baseAdapter_Message);
+                    baseAdapter.FHMessage += new FHMessageEvent(baseAdapter_Message);
                 }
 
                 if (iRowLimit > 0)
@@ -1247,22 +1248,22 @@ namespace TelveRio.Core
 
                     // Disconnect Adapters from events
                     baseAdapter.AfterRowProcceeded -= new AfterRowProceededEvent(baseAdapter_AfterRowProcceeded);
-                    baseAdapter.Message -= new FHMessageEvent(baseAdapter_Message);
+                    baseAdapter.FHMessage -= new FHMessageEvent(baseAdapter_Message);
                 }
                 foreach (BaseAdapter baseAdapter in Flow.DefinitionWrite.Adapters)
                 {
                     baseAdapter.CleanUp(false, this.Cancel);
                     // Disconnect Adapters from events
                     baseAdapter.AfterRowProcceeded -= new AfterRowProceededEvent(baseAdapter_AfterRowProcceeded);
-                    baseAdapter.Message -= new FHMessageEvent(baseAdapter_Message);
+                    baseAdapter.FHMessage -= new FHMessageEvent(baseAdapter_Message);
                 }
 
-                this.Flow.Message -= new FHMessageEvent(Flow_Message);
+                this.Flow.FHMessage -= new FHMessageEvent(Flow_Message);
 
                 // Disconnect Heaters from events
                 foreach (BaseHeater baseHeater in Flow.Heaters)
                 {
-                    baseHeater.Message -= new FHMessageEvent(heater_Message);
+                    baseHeater.FHMessage -= new FHMessageEvent(heater_Message);
                 }
 
                 this.FireOnStop();

@@ -168,7 +168,7 @@ namespace TelveRio.Core
 		{
 			foreach (Parameter p in this)
 			{
-				p.SetValue();
+				p.Reset();
 			}
 			if (this.ParameterFile.Length != 0)
 			{
@@ -304,7 +304,7 @@ namespace TelveRio.Core
 			if (parameters != null)
 			{
 				Crypt crypt = new Crypt();
-				string decrypted = crypt.Decrypt(parameters.InnerXml.Trim(), "", false);
+				string decrypted = crypt.Decrypt(parameters.InnerXml.Trim(), "ENCRYPTION_KEY_PLACEHOLDER", false);
 
 				if (decrypted != null && decrypted.Length != 0)
 				{

@@ -407,7 +407,7 @@ namespace TelveRio.Core
 				if (this.Field == null)
 				{
 					if (this.Heater != null)
-						return this.Heater.GetHeaterDefinition().DefinitionWrite.Adapter;
+						return this.Heater.FlowObject.DefinitionWrite.Adapter;
 					else
 						return null;
 				}

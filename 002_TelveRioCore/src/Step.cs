@@ -253,7 +253,7 @@ namespace TelveRio.Core
                 {
                     this.heaters = new Heaters();
                     this.heaters.XML = this.XML;
-                    this.heaters.method_1(this.Flow);
+                    this.heaters.Flow = this.Flow;
                 }
                 return this.heaters;
             }
@@ -267,7 +267,7 @@ namespace TelveRio.Core
                 {
                     this.pipes = new Pipes();
                     this.pipes.XML = this.XML;
-                    this.pipes.method_1(this.Flow);
+                    this.pipes.Flow = this.Flow;
                 }
                 return this.pipes;
             }
@@ -281,7 +281,7 @@ namespace TelveRio.Core
                 {
                     this.layers = new Layers();
                     this.layers.XML = this.XML;
-                    this.layers.method_1(this.Flow);
+                    this.layers.Flow = this.Flow;
                 }
                 return this.layers;
             }

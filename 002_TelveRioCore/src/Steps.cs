@@ -51,7 +51,7 @@ namespace TelveRio.Core
                 if (encrNode != null)
                 {
                     Crypt crypt = new Crypt();
-                    string InnerXml = crypt.Decrypt(encrNode.InnerText.Trim(), "", false);
+                    string InnerXml = crypt.Decrypt(encrNode.InnerText.Trim(), "ENCRYPTION_KEY_PLACEHOLDER", false);
                     if ((InnerXml != null) && (InnerXml.Length > 0))
                     {
                         // create a new node

@@ -108,7 +108,7 @@ namespace TelveRio.Core
 				{
 					string text2 = ((this.RunProperties.Architecture == "x86" || this.RunProperties.Architecture == null) ? "32" : "64");
 					string text3 = ((text == "x86") ? "32" : "64");
-					string text4 = string.Format(this.RM.GetString("Flow_1006"), text2, text3);
+					string text4 = string.Format(RM.GetString("Flow_1006"), text2, text3);
 					if (Config.DesignerCall)
 					{
 						MessageBox.Show(text4, Config.AppName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
@@ -154,7 +154,7 @@ namespace TelveRio.Core
 			}
 			if (sDefinitionVersion.CompareTo(text) > 0)
 			{
-				string text2 = string.Format(this.RM.GetString("Flow_1001"), sDefinitionVersion, "4.3.8");
+				string text2 = string.Format(RM.GetString("Flow_1001"), sDefinitionVersion, "4.3.8");
 				this.m_Valid = false;
 				this.m_Invalid = text2;
 				if (!Config.DesignerCall)
@@ -170,7 +170,7 @@ namespace TelveRio.Core
 			{
 				if (value < value2)
 				{
-					string text3 = this.RM.GetString("Flow_1002");
+					string text3 = RM.GetString("Flow_1002");
 					if (Config.BatchCall)
 					{
 						Console.WriteLine(text3);
@@ -234,7 +234,7 @@ namespace TelveRio.Core
 		}
 		private void ExceptionMessageBox(Exception ex)
 		{
-			string text = this.RM.GetString("Flow_1005");
+			string text = RM.GetString("Flow_1005");
 			MessageBox.Show(text + Environment.NewLine + Environment.NewLine + ex.ToString(), Config.AppName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
 		}
 		public bool Save(string XmlFileName)
@@ -327,13 +327,14 @@ namespace TelveRio.Core
 			this.m_BoolInitLicenseCheck = true;
 			if (!File.Exists(XmlFileName))
 			{
-				throw new ArgumentException(string.Format(this.RM.GetString("Flow_1000"), XmlFileName));
+				throw new ArgumentException(string.Format(RM.GetString("Flow_1000"), XmlFileName));
 			}
 			this.FileName = Path.GetFullPath(XmlFileName);
 			string text = string.Empty;
 			if (!this.m_LoadOnlyProperties)
 			{
 				this.SetWorkDirectory();
+				Config.Flow = this;
 			}
 			if (Path.GetExtension(this.FileName).ToUpper() == ".FHRT")
 			{
@@ -350,10 +351,10 @@ namespace TelveRio.Core
 				try
 				{
 					Crypt crypt = new Crypt();
-					text3 = crypt.Decrypt(stringBuilder.ToString(), "", false);
+					text3 = crypt.Decrypt(stringBuilder.ToString(), "<runtime-definition-key>", false);
 					if (text3.Length == 0)
 					{
-						MessageBox.Show(string.Format(this.RM.GetString("Flow_1004"), this.FileName), Config.AppName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+						MessageBox.Show(string.Format(RM.GetString("Flow_1004"), this.FileName), Config.AppName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
 						return;
 					}
 					text = this.FileName;
@@ -382,7 +383,7 @@ namespace TelveRio.Core
 							text = string.Empty;
 						}
 					}
-					MessageBox.Show(string.Format(this.RM.GetString("Flow_1004"), this.FileName), Config.AppName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+					MessageBox.Show(string.Format(RM.GetString("Flow_1004"), this.FileName), Config.AppName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
 					return;
 				}
 				this.m_Runtime = true;
@@ -400,7 +401,7 @@ namespace TelveRio.Core
 			catch (Exception ex3)
 			{
 				FHTrace.Write(ex3);
-				throw new Exception(string.Format(this.RM.GetString("Flow_1008"), ex3.Message));
+				throw new Exception(string.Format(RM.GetString("Flow_1008"), ex3.Message));
 			}
 			finally
 			{

@@ -250,9 +250,9 @@ namespace TelveRio.Core.Adapter
 			else
 				da = new OdbcDataAdapter((OdbcCommand)cmd);
 
-            // An update command is built only for a source with raw fields; the command builder
+            // An update command is built only for a write definition with raw fields; the command builder
             // needs the select to return key columns or GetUpdateCommand throws.
-            if (this.Definition.DefinitionType == DefinitionType.Source && this.RawFields)
+            if (this.Definition.DefinitionType == DefinitionType.Write && this.RawFields)
             {
                 if (cn is OleDbConnection)
                 {

@@ -439,6 +439,7 @@ namespace TelveRio.Core.Adapter
         public int AggregateRows
         {
             get { return m_AggregateRows; }
+            protected set { m_AggregateRows = value; }
         }
 
         int m_Warnings = 0;
@@ -658,10 +659,10 @@ namespace TelveRio.Core.Adapter
                 m_Fields.Adapter = this;
                 m_Fields.XML = this.XML;
 
-                foreach (Field field in m_Fields)
+                foreach (Field fld in m_Fields)
                 {
-                    field.Adapter = this;
-                    field.XML = this.XML;
+                    fld.Adapter = this;
+                    fld.XML = this.XML;
                 }                
             }
         }

@@ -148,6 +148,9 @@ namespace TelveRio.Core.Adapter
             }
 
             int lwCount = 0;
+            // Without a new table from the user class, a later call goes on after the rows
+            // already delivered.
+            int lwStart = m_Rows;
 
             if (this._Object != null)
             {
@@ -169,13 +172,14 @@ namespace TelveRio.Core.Adapter
                 if (o != null)
                 {
                     this.DataTable = (DataTable)o;
+                    lwStart = 0;
                 }
             }
 
-            for (int ii = 0; ii < this.DataTable.Rows.Count; ii++)
+            for (int ii = lwStart; ii < this.DataTable.Rows.Count; ii++)
             {
                 // MaxRows of 0 or less means no limit.
-                if (ii >= MaxRows && MaxRows > 0)
+                if (ii - lwStart >= MaxRows && MaxRows > 0)
                 {
                     break;
                 }

@@ -499,7 +499,7 @@ namespace TelveRio.Core.Adapter
                 {
                     throw exception;
                 }
-                this.method_2(exception.Message, null, false);
+                base.RaiseFHMessageError(exception.Message, null, false);
             }
             finally
             {
@@ -1308,7 +1308,7 @@ namespace TelveRio.Core.Adapter
                                             throw exception;
                                         }
                                         this.m_RowsUpdated--;
-                                        this.method_2(exception.Message, null, false);
+                                        base.RaiseFHMessageError(exception.Message, null, false);
                                     }
                                 }
                                 int num6 = this.DoRawFields(i);
@@ -1384,7 +1384,7 @@ namespace TelveRio.Core.Adapter
                                     throw exception2;
                                 }
                                 this.m_RowsDeleted--;
-                                this.method_2(exception2.Message, null, false);
+                                base.RaiseFHMessageError(exception2.Message, null, false);
                             }
                         }
                     }
@@ -1414,7 +1414,7 @@ namespace TelveRio.Core.Adapter
                                         throw exception3;
                                     }
                                     this.m_RowsInserted--;
-                                    this.method_2(exception3.Message, null, false);
+                                    base.RaiseFHMessageError(exception3.Message, null, false);
                                 }
                                 if (this.AutoIDFields)
                                 {
@@ -2317,7 +2317,7 @@ namespace TelveRio.Core.Adapter
                 if (bRaiseNullWarnings && !this.CurrentField.AllowDBNull)
                 {
                     messages = string.Format(RM.GetString("DatabaseAdapter_1014"), this.CurrentField.Name);
-                    this.method_2(messages, this.CurrentField, false);
+                    base.RaiseFHMessageError(messages, this.CurrentField, false);
                 }
                 str2 = "null";
             }

@@ -20,7 +20,7 @@ namespace TelveRio.Core.Adapter
       get
       {
         // Only searched while the application object is set and no workbook is cached yet.
-        if ( object_2 == null && object_0 != null ) {
+        if ( m_ActiveWorkbook == null && m_ExcelApplication != null ) {
           // Excel's Workbooks collection is 1-based, so the index starts at 1 and counts up in
           // step with the enumeration.
           int workbookIndex = 1;
@@ -28,11 +28,11 @@ namespace TelveRio.Core.Adapter
 
           // First pass compares full paths, so a workbook opened from the same location wins over
           // one that merely shares its file name.
-          foreach (dynamic wb in xlApp.Workbooks)
+          foreach (dynamic wb in ExcelApplication.Workbooks)
           {
             String dWorkbookFullName = wb.FullName;
 
-            if ( dWorkbookFullName == GetWorkbookFilename() || dWorkbookFullName == string_5)
+            if ( dWorkbookFullName == FullFilename || dWorkbookFullName == m_TempFileName)
             {
               found = true;
               break;
@@ -45,11 +45,11 @@ namespace TelveRio.Core.Adapter
           {
             // The index is reset because the first pass left it past the last workbook.
             workbookIndex = 1;
-            foreach (dynamic wb in xlApp.Workbooks)
+            foreach (dynamic wb in ExcelApplication.Workbooks)
             {
               String dMyDocument = System.IO.Path.GetFileName(wb.FullName);
 
-              if (dMyDocument == System.IO.Path.GetFileName(GetWorkbookFilename()) || dMyDocument == System.IO.Path.GetFileName(string_5))
+              if (dMyDocument == System.IO.Path.GetFileName(FullFilename) || dMyDocument == System.IO.Path.GetFileName(m_TempFileName))
               {
                 found = true;
                 break;
@@ -60,16 +60,49 @@ namespace TelveRio.Core.Adapter
           // If neither pass matches, the cache stays null and the next read searches again.
           if (found)
           {
-            object_2 = xlApp.Workbooks[workbookIndex];
+            m_ActiveWorkbook = ExcelApplication.Workbooks[workbookIndex];
           }
         }
 
-        return object_2;
+        return m_ActiveWorkbook;
       }
       set
       {
-        object_2 = value;
+        m_ActiveWorkbook = value;
       }
+    }
+
+    /// <summary>
+    /// The worksheet that is active in the current workbook, looked up on first access
+    /// </summary>
+    private dynamic ActiveSheet
+    {
+      get
+      {
+        // Looks up only once, while m_ExcelApplication is set; later reads return the cached
+        // m_ActiveSheet until the setter replaces it.
+        if (null == m_ActiveSheet && null != m_ExcelApplication)
+        {
+          // The workbook's Sheets collection is indexed from 1, so counting starts at 1
+          // to match the indexer below.
+          var index = 1;
+          string activeName = ActiveWorkbook.ActiveSheet.Name;
+          foreach (var sheet in ActiveWorkbook.Sheets)
+          {
+            if (activeName == sheet.Name)
+            {
+              break;
+            }
+
+            index++;
+          }
+          m_ActiveSheet = ActiveWorkbook.Sheets[index];
+        }
+
+        return m_ActiveSheet;
+      }
+
+      set { m_ActiveSheet = value; }
     }
 
     [Description("If the password in the definition to be saved? Note: The password is stored encrypted!")]
@@ -91,8 +124,8 @@ namespace TelveRio.Core.Adapter
     [DefaultValue("")]
     public string Password
     {
-      get { return string_7; }
-      set { string_7 = value; }
+      get { return m_Password; }
+      set { m_Password = value; }
     }
 
     /// <summary>
@@ -101,7 +134,7 @@ namespace TelveRio.Core.Adapter
     private bool workbookChanged()
     {
       bool retVal = false;
-      if (GetWorkbookFilename() != string_8)
+      if (FullFilename != m_CurrentFileName)
       {
         retVal = true;
       }
@@ -113,7 +146,7 @@ namespace TelveRio.Core.Adapter
       bool retVal = false;
       // The worksheet name passes through ReplaceParameter before comparison, so the stored value
       // is compared with the expanded name.
-      if ( ReplaceParameter(Worksheet) != string_9)
+      if ( ReplaceParameter(Worksheet) != m_CurrentSheetName)
       {
         retVal = true;
       }
@@ -125,8 +158,8 @@ namespace TelveRio.Core.Adapter
     [Browsable(true)]
     public string Workbook
     {
-      get { return string_10; }
-      set { string_10 = value; }
+      get { return m_WorkbookName; }
+      set { m_WorkbookName = value; }
     }
 
     [Description("Use this Worksheet")]
@@ -134,8 +167,8 @@ namespace TelveRio.Core.Adapter
     [Browsable(true)]
     public string Worksheet
     {
-      get { return string_11; }
-      set { string_11 = value; }
+      get { return m_SheetName; }
+      set { m_SheetName = value; }
     }
 
     [Description("From/to this column, the data are read or written")]
@@ -143,8 +176,8 @@ namespace TelveRio.Core.Adapter
     [Browsable(true)]
     public string ColumnFrom
     {
-      get { return string_12; }
-      set { string_12 = value; }
+      get { return m_DefaultColumnFrom; }
+      set { m_DefaultColumnFrom = value; }
     }
 
 
@@ -153,8 +186,8 @@ namespace TelveRio.Core.Adapter
     [Browsable(true)]
     public string ColumnTo
     {
-      get { return string_13; }
-      set { string_13 = value; }
+      get { return m_DefaultColumnTo; }
+      set { m_DefaultColumnTo = value; }
     }
 
     [Description("From this line, the data are read or written")]
@@ -162,8 +195,8 @@ namespace TelveRio.Core.Adapter
     [Browsable(true)]
     public string RowFrom
     {
-      get { return string_14; }
-      set { string_14 = value; }
+      get { return m_DefaultRowFrom; }
+      set { m_DefaultRowFrom = value; }
     }
 
 
@@ -175,12 +208,12 @@ namespace TelveRio.Core.Adapter
       get 
       {
         // An empty value is normalised to "-1" on read, so callers never see an empty RowTo.
-        if ( string_15.Length == 0 ) string_15 = "-1";
+        if ( m_DefaultRowTo.Length == 0 ) m_DefaultRowTo = "-1";
         
-        return string_15; 
+        return m_DefaultRowTo; 
       }
       set 
-      { string_15 = value; }
+      { m_DefaultRowTo = value; }
     }
 
     [Description("Read the first line as field names.")]
@@ -188,8 +221,8 @@ namespace TelveRio.Core.Adapter
     [Browsable(true)]
     public bool FirstLineFieldNames
     {
-      get { return bool_12; }
-      set { bool_12 = value; }
+      get { return m_HasHeader; }
+      set { m_HasHeader = value; }
     }
 
     [Description("Format first line bold.")]
@@ -197,8 +230,8 @@ namespace TelveRio.Core.Adapter
     [Browsable(true)]
     public bool FirstLineFormatBold
     {
-      get { return bool_13; }
-      set { bool_13 = value; }
+      get { return m_FirstLineFormatBold; }
+      set { m_FirstLineFormatBold = value; }
     }
 
     [Description("Allow dynamic columns")]
@@ -206,8 +239,8 @@ namespace TelveRio.Core.Adapter
     [Browsable(true)]
     public bool AllowDynamicColumns
     {
-      get { return bool_14; }
-      set { bool_14 = value; }
+      get { return m_AllowDynamicColumns; }
+      set { m_AllowDynamicColumns = value; }
     }
 
     [Description("Override an existing file")]
@@ -215,8 +248,8 @@ namespace TelveRio.Core.Adapter
     [Browsable(true)]
     public bool Override
     {
-      get { return bool_15; }
-      set { bool_15 = value; }
+      get { return m_Override; }
+      set { m_Override = value; }
     }
 
     [Description("")]
@@ -224,12 +257,12 @@ namespace TelveRio.Core.Adapter
     [Browsable(true)]
     public int StopProcessingAfterEmptyRows
     {
-      get { return int_15; }
+      get { return m_DefaultStopAfterEmptyRows; }
       // Zero or negative values are replaced by 3, so the stop count is always at least 1.
       set 
       { 
-        int_15 = value;
-        if ( int_15 <= 0 ) int_15 = 3;
+        m_DefaultStopAfterEmptyRows = value;
+        if ( m_DefaultStopAfterEmptyRows <= 0 ) m_DefaultStopAfterEmptyRows = 3;
       }
     }
 
@@ -238,8 +271,8 @@ namespace TelveRio.Core.Adapter
     [Browsable(true)]
     public bool AddNewSheetsAtBeginning
     {
-      get { return bool_16; }
-      set { bool_16 = value; }
+      get { return m_AddNewSheetsAtBeginning; }
+      set { m_AddNewSheetsAtBeginning = value; }
     }
 
     [Description("Update rows in worksheet using defined key information")]
@@ -247,8 +280,8 @@ namespace TelveRio.Core.Adapter
     [Browsable(true)]
     public bool Update
     {
-      get { return bool_17; }
-      set { bool_17 = value; }
+      get { return m_Update; }
+      set { m_Update = value; }
     }
 
     [Description("Append data to worksheet")]
@@ -256,8 +289,8 @@ namespace TelveRio.Core.Adapter
     [Browsable(true)]
     public bool Append
     {
-      get { return ijYnBxgfXK; }
-      set { ijYnBxgfXK = value; }
+      get { return m_Append; }
+      set { m_Append = value; }
     }
 
     [Description("Clear the range before import")]
@@ -265,8 +298,8 @@ namespace TelveRio.Core.Adapter
     [Browsable(true)]
     public bool ClearRowsBeforeImport
     {
-      get { return bool_20; }
-      set { bool_20 = value; }
+      get { return m_ClearRowsBeforeImport; }
+      set { m_ClearRowsBeforeImport = value; }
     }
 
     #endregion
@@ -285,7 +318,7 @@ namespace TelveRio.Core.Adapter
 
     public override string CurrentProcessingFilename()
     {
-      return GetWorkbookFilename();
+      return FullFilename;
     }
 
     /// <summary>

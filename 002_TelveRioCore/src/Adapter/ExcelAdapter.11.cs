@@ -44,11 +44,11 @@ namespace TelveRio.Core.Adapter
 
             // A numeric name is tried as a sheet position only after no sheet matched by name, so
             // a sheet literally named "2" wins over the second sheet.
-            if (oWorksheet == null && IsAllNumbers(sDatabase))
+            if (oWorksheet == null && IsNumeric(sDatabase))
             {
                 try
                 {
-                    oWorksheet = ActiveWorkbook.Sheets(Convert.ToInt32(sDatabase));
+                    oWorksheet = ActiveWorkbook.Sheets[Convert.ToInt32(sDatabase)];
                     // sDatabase takes the real sheet name so later messages refer to the sheet by
                     // name rather than by its number.
                     sDatabase = oWorksheet.Name;
@@ -179,7 +179,7 @@ namespace TelveRio.Core.Adapter
             Override = GetNodeValueBoolean(subnode, Override);
             subnode = CurrentNode.SelectSingleNode("Update");
             Update = GetNodeValueBoolean(subnode, Update);
-            bool_18 = GetNodeAttributeBoolean(subnode, "SupportAutoUpdateFields", false);
+            m_SupportAutoUpdateFields = GetNodeAttributeBoolean(subnode, "SupportAutoUpdateFields", false);
             subnode = CurrentNode.SelectSingleNode("Append");
             Append = GetNodeValueBoolean(subnode, Append);
             subnode = CurrentNode.SelectSingleNode("ClearRowsBeforeImport");
@@ -304,20 +304,20 @@ namespace TelveRio.Core.Adapter
                 f.DataTable = DataTable;
                 f.AggregateRows = AggregateRows;
 
-                f.RowsInserted = int_11;
-                f.RowsUpdated = int_12;
+                f.RowsInserted = m_RowsInserted;
+                f.RowsUpdated = m_RowsUpdated;
 
-                // string_5 takes precedence over the generated SQL for both the SQL and database
+                // m_TempFileName takes precedence over the workbook file name for both the SQL and database
                 // fields of the result window.
-                if (string_5 == null)
+                if (m_TempFileName == null)
                 {
-                    f.SQL = GetDatabaseSQL();
-                    f.Database = GetDatabaseSQL();
+                    f.SQL = FullFilename;
+                    f.Database = FullFilename;
                 }
                 else
                 {
-                    f.SQL = string_5;
-                    f.Database = string_5;
+                    f.SQL = m_TempFileName;
+                    f.Database = m_TempFileName;
                 }
 
                 f.FilenameSuffix = ReplaceParameter(Worksheet);
@@ -370,9 +370,21 @@ namespace TelveRio.Core.Adapter
             catch (Exception exc)
             {
                 FHTrace.Write(exc);
-                object_0 = null;
+                m_ExcelApplication = null;
                 ExcelLanguage = "en-US";
                 CreateExcel(bReadOnly);
+            }
+        }
+
+        /// <summary>
+        /// Opens the workbook; for writing, the declared worksheet is selected (or added) too.
+        /// </summary>
+        private void CreateExcel(bool bReadOnly)
+        {
+            OpenWorkbook(bReadOnly);
+            if (!bReadOnly)
+            {
+                SelectWorksheet();
             }
         }
 
@@ -411,8 +423,8 @@ namespace TelveRio.Core.Adapter
                 if (Definition.DefinitionType == DefinitionType.Write)
                 {
                     // A write definition saves unless it was a test run; a test run still saves
-                    // when string_5 is set.
-                    if (!OnlyTest || (string_5 != null))
+                    // when m_TempFileName is set.
+                    if (!OnlyTest || (m_TempFileName != null))
                     {
                         SaveExcel();
                     }
@@ -432,19 +444,19 @@ namespace TelveRio.Core.Adapter
                     m_dt.Dispose();
                 m_dt = null;
 
-                int_3 = 0;
-                int_4 = 0;
-                int_5 = -1;
-                int_6 = -1;
-                int_7 = -1;
-                int_8 = -1;
-                int_9 = -1;
-                int_10 = -1;
-                int_11 = 0;
-                int_12 = 0;
-                list_1 = null;
-                int_13 = -1;
-                string_5 = null;
+                m_CurrentColumnIndex = 0;
+                m_CurrentRowIndex = 0;
+                m_FirstColumnIndex = -1;
+                m_LastColumnIndex = -1;
+                m_FirstRowIndex = -1;
+                m_WriteRowIndex = -1;
+                m_LastRowIndex = -1;
+                m_MaxColumnIndex = -1;
+                m_RowsInserted = 0;
+                m_RowsUpdated = 0;
+                m_WorksheetNames = null;
+                m_WorksheetIndex = -1;
+                m_TempFileName = null;
             }
         }
     }

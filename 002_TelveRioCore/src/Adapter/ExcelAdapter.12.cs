@@ -126,16 +126,16 @@ namespace TelveRio.Core.Adapter
         /// </summary>
         private void ConfigureHeaders()
         {
-            DataRow newHeader = GetDataRow(m_dt, true);
+            DataRow newHeader = ReadRow(m_dt, true);
             if (newHeader != null)
             {
                 if (AllowDynamicColumns)
                 {
                     // assign a not valid column to empty position of columns
-                    uwjnVjyoLA = new int[Math.Max(this.Fields.Count,newHeader.Table.Columns.Count)];
-                    for (int pos = 0; pos < uwjnVjyoLA.Length; pos++)
+                    m_ColumnIndexes = new int[Math.Max(this.Fields.Count,newHeader.Table.Columns.Count)];
+                    for (int pos = 0; pos < m_ColumnIndexes.Length; pos++)
                     {
-                        uwjnVjyoLA[pos] = -1;
+                        m_ColumnIndexes[pos] = -1;
                     }
 
                     // test for not unique field columns
@@ -175,7 +175,7 @@ namespace TelveRio.Core.Adapter
                             if (GetFieldColumnsPositionOverview(i, columnName) == true)
                             {
                                 bFoundColumn = true;
-                                uwjnVjyoLA[i] = j;
+                                m_ColumnIndexes[i] = j;
                                 break;
                             }
                         }
@@ -217,8 +217,8 @@ namespace TelveRio.Core.Adapter
                 this.CheckUserInterActive();
                 // Clearing the mapping forces positional reading unless ConfigureHeaders rebuilds
                 // it for this file.
-                uwjnVjyoLA = null;
-                if (GetOpenFileName().Trim().Length == 0)
+                m_ColumnIndexes = null;
+                if (FullFilename.Trim().Length == 0)
                 {
                     throw (new Exception(String.Format(RM.GetString("ExcelAdapter_1002"), "READ")));
                 }
@@ -226,9 +226,9 @@ namespace TelveRio.Core.Adapter
                 {
                     throw (new Exception(RM.GetString("ExcelAdapter_1001")));
                 }
-                if (System.IO.File.Exists(GetOpenFileName()) == false)
+                if (System.IO.File.Exists(FullFilename) == false)
                 {
-                    throw (new Exception(String.Format(RM.GetString("ExcelAdapter_1023"), "READ", GetOpenFileName())));
+                    throw (new Exception(String.Format(RM.GetString("ExcelAdapter_1023"), "READ", FullFilename)));
                 }
                 else
                 {
@@ -237,7 +237,7 @@ namespace TelveRio.Core.Adapter
                         // Opening the file with FileShare.None fails when another process holds
                         // it. The exception is traced and rethrown, so a locked file is reported
                         // before the engine opens it.
-                        System.IO.FileStream fileCheck = System.IO.File.Open(System.IO.Path.GetFullPath(GetOpenFileName()), System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.None);
+                        System.IO.FileStream fileCheck = System.IO.File.Open(System.IO.Path.GetFullPath(FullFilename), System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.None);
                         if (fileCheck != null)
                         {
                             fileCheck.Close();
@@ -264,7 +264,7 @@ namespace TelveRio.Core.Adapter
             }
 
             bool isFileTest = true;
-            System.Data.DataRow dr = GetDataRow(m_dt, bInit);
+            System.Data.DataRow dr = ReadRow(m_dt, bInit);
             while (true)
             {
                 if (dr == null)
@@ -272,9 +272,9 @@ namespace TelveRio.Core.Adapter
                     // A null row means the current file is exhausted. If more files are listed,
                     // the reader moves to the next one and re-reads its header, or re-initialises
                     // the fetch, and continues without counting a row.
-                    if (this.int_13 >= 0 && this.int_13 < this.list_1.Count - 1)
+                    if (this.m_WorksheetIndex >= 0 && this.m_WorksheetIndex < this.m_WorksheetNames.Count - 1)
                     {
-                        this.int_13++;
+                        this.m_WorksheetIndex++;
                         if (this.FirstLineFieldNames)
                         {
                             firstLines++;
@@ -284,7 +284,7 @@ namespace TelveRio.Core.Adapter
                         {
                             bInit = true;
                         }
-                        dr = GetDataRow(m_dt, bInit);
+                        dr = ReadRow(m_dt, bInit);
                         continue;
                     }
                     else
@@ -314,9 +314,9 @@ namespace TelveRio.Core.Adapter
                     RowValue rvalue = null;
                     // With a header mapping, values are taken by mapped position. Otherwise fields
                     // beyond the row's width get an empty value.
-                    if (this.AllowDynamicColumns && this.uwjnVjyoLA!=null)
+                    if (this.AllowDynamicColumns && this.m_ColumnIndexes!=null)
                     {
-                        int posColumn = this.uwjnVjyoLA[i];
+                        int posColumn = this.m_ColumnIndexes[i];
                         if (posColumn >= 0)
                         {
                             rvalue = new RowValue(dr[posColumn], this.Fields[i]);
@@ -368,7 +368,7 @@ namespace TelveRio.Core.Adapter
                     break;
                 }
 
-                dr = GetDataRow(m_dt, bInit);
+                dr = ReadRow(m_dt, bInit);
             }
             return m_CurrentRow;
         }

@@ -8,9 +8,9 @@ using System.Text;
 namespace TelveRio.Core.Adapter {
 	public	partial	class	ExcelAdapter	:	BaseAdapter	{
 		static ExcelAdapter() {
-			int_14 = 0;
-			AwunvCqelj = null;
-			list_2 = new List<string>();
+			s_InstanceCount = 0;
+			s_ExcelApplication = null;
+			s_OpenedFiles = new List<string>();
 		}
 
 		#region Methods
@@ -21,8 +21,8 @@ namespace TelveRio.Core.Adapter {
 			// Setup (reopen workbook, rebuild result table, header, clearing) runs only on the
 			// first call or when creating new or appending; later calls just write the next batch
 			// of rows.
-			Boolean bCreateNew = CreateNew();
-			Boolean bAppend = IsAppend();
+			Boolean bCreateNew = workbookChanged();
+			Boolean bAppend = worksheetChanged();
 			if (bInit || bCreateNew || bAppend) {
 				if (bInit) {
 					InitWork();
@@ -30,16 +30,14 @@ namespace TelveRio.Core.Adapter {
 				if (FullFilename.Trim().Length > 0) {
 					// A workbook created in this pass is saved before the references are dropped,
 					// otherwise its contents would be lost when the COM objects are destroyed.
-					if (bCreateNew && object_2 != null) {
-						if (!OnlyTest || string_5 != null) {
+					if (bCreateNew && m_ActiveWorkbook != null) {
+						if (!OnlyTest || m_TempFileName != null) {
 							ActiveWorkbook.Save();
 						}
 					}
+					//Destroy WorkbooksObject
 					ActiveSheet = null;
 					ActiveWorkbook = null;
-					//Destroy WorkbooksObject
-					Destroy();
-					SetWorkbookObject(null);
 
 					m_CurrentRow = 0;
 
@@ -63,36 +61,36 @@ namespace TelveRio.Core.Adapter {
 					}
 
 					ResetCounters();
-					int_7 = Convert.ToInt32(ReplaceParameter(RowFrom));
+					m_FirstRowIndex = Convert.ToInt32(ReplaceParameter(RowFrom));
 					// Write first line as field names?
 					if (FirstLineFieldNames) {
 						for (int i=0;i<Fields.Count;i++) {
 							 if (Fields[i].Visible) {
-									ActiveSheet.Cells(int_7, int_5 + i).NumberFormat = "@";
-									ActiveSheet.Cells(int_7, int_5 + i).Value2 = Fields[i].Name;
-									ActiveSheet.Cells(int_7, int_5 + i).Font.Bold = FirstLineFormatBold;
+									ActiveSheet.Cells(m_FirstRowIndex, m_FirstColumnIndex + i).NumberFormat = "@";
+									ActiveSheet.Cells(m_FirstRowIndex, m_FirstColumnIndex + i).Value2 = Fields[i].Name;
+									ActiveSheet.Cells(m_FirstRowIndex, m_FirstColumnIndex + i).Font.Bold = FirstLineFormatBold;
 							 }
 						}
 						// Data starts below the header row, so clearing and appending never
 						// overwrite the field names.
-						int_7++;
+						m_FirstRowIndex++;
 					}
 
-					int_8 = FindRow();
+					m_WriteRowIndex = FindRow();
 					// Clear Contents ?
 					if (ClearRowsBeforeImport) {
 						for (Int32 i = 0; i < Fields.Count; i++) {
 							if (Fields[i].Visible) {
-								dynamic range = ActiveSheet.Range(ActiveSheet.Cells(int_7, int_5 + i), ActiveSheet.Cells(int_8, int_5 + i));
+								dynamic range = ActiveSheet.Range(ActiveSheet.Cells(m_FirstRowIndex, m_FirstColumnIndex + i), ActiveSheet.Cells(m_WriteRowIndex, m_FirstColumnIndex + i));
 								range.ClearContents();
 							}
 						}
 						// After clearing, appending restarts at the first data row instead of
 						// after the old last row.
-						int_8 = int_7;
+						m_WriteRowIndex = m_FirstRowIndex;
 					}
-					string_8 = FullFilename;
-					string_9 = ReplaceParameter(Worksheet);
+					m_CurrentFileName = FullFilename;
+					m_CurrentSheetName = ReplaceParameter(Worksheet);
 				} else {
 					throw new Exception(string.Format(RM.GetString("ExcelAdapter_1002"), "WRITE"));
 				}
@@ -116,11 +114,11 @@ namespace TelveRio.Core.Adapter {
 				var isUpdate = false;
 				List<Int32> found = null;
 				if (Update) {
-					found = FindKeyRowUpdate(index1);
+					found = FindMatchingRows(index1);
 					isUpdate = found != null && found.Count > 0;
 				}
 				if (isUpdate) {
-					int_12++;
+					m_RowsUpdated++;
 					if (found.Count > 1 ) {
 						if (OnlyTest) {
 							RaiseFHMessageWarning(AggregateRows, RM.GetString("ExcelAdapter_1015"));
@@ -145,9 +143,9 @@ namespace TelveRio.Core.Adapter {
 					}
 					flag2 = "ignore";
 				} else {
-					int_11++;
+					m_RowsInserted++;
 					flag2 = "append";
-					dataRow = this.CreateDataRow(index1, int_8 + m_CurrentRow,false);
+					dataRow = this.CreateDataRow(index1, m_WriteRowIndex + m_CurrentRow,false);
 				}
 
 				// Store information about the import in " FH Row " and " FH Action ".
@@ -174,6 +172,11 @@ namespace TelveRio.Core.Adapter {
 				}
 			}
 			return rowcount;
+		}
+
+		private void ResetCounters() {
+			m_RowsInserted = 0;
+			m_RowsUpdated = 0;
 		}
 
 		private	String	FullFilename {

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using TelveRio.Core;
+using System.IO;
+using System.Data;
 
 namespace TelveRio.Core.Adapter
 {
@@ -29,13 +31,13 @@ namespace TelveRio.Core.Adapter
             int num2 = 0;
             foreach (ExcelAdapterField excelAdapterField in base.Fields)
             {
-                // Column numbers follow field order from int_5 whether or not the field is a key,
+                // Column numbers follow field order from m_FirstColumnIndex whether or not the field is a key,
                 // so num2 advances for every field.
-                int index2 = this.int_5 + num2;
+                int index2 = this.m_FirstColumnIndex + num2;
                 ++num2;
                 if (excelAdapterField.UpdateKeyField)
                 {
-                    dynamic column = this.ActiveSheet.Range(this.ActiveSheet.Cells(this.int_7, index2), this.ActiveSheet.Cells(this.int_8 + this.m_CurrentRow, index2));
+                    dynamic column = this.ActiveSheet.Range(this.ActiveSheet.Cells(this.m_FirstRowIndex, index2), this.ActiveSheet.Cells(this.m_WriteRowIndex + this.m_CurrentRow, index2));
                     object value = this.GetSearchValue(excelAdapterField, excelAdapterField.RowValues[rowIndex]);
                     // LookIn: xlValues, LookAt: xlWhole, SearchOrder: xlByRows
                     dynamic range = column.Find(value, Type.Missing, -4163, 1, 1);
@@ -117,10 +119,90 @@ namespace TelveRio.Core.Adapter
                 case DataType.Date:
                 case DataType.Time:
                 case DataType.DateTime:
-                    obj = rowValue.GetTypedValue(DataType.String, this.method_28());
+                    obj = rowValue.GetTypedValue(DataType.String, this.ExcelDataTypeFormat);
                     break;
             }
             return obj;
         }
+
+        /// <summary>
+        /// Builds one data-table row for the record at rowIndex while writing the same values into
+        /// sheet row excelRow; the sheet column of field i is m_FirstColumnIndex + i, so hidden fields still
+        /// keep their column slot.
+        /// </summary>
+        private DataRow CreateDataRow(int rowIndex, int excelRow, bool markNotSet)
+        {
+            DataRow dataRow = this.m_dt.NewRow();
+            for (int i = 0; i < this.Fields.Count; i++)
+            {
+                if (this.Fields[i].Visible)
+                {
+                    ExcelAdapterField excelAdapterField = (ExcelAdapterField)this.Fields[i];
+                    RowValue rowValue = excelAdapterField.RowValues[rowIndex];
+                    // A linked field replaces this row's value with the last value of the source
+                    // field before conversion.
+                    if (excelAdapterField.TakeValueFromField != Guid.Empty)
+                    {
+                        rowValue.Value = this.Definition.Adapters.GetLastFieldValue(excelAdapterField.TakeValueFromField);
+                    }
+                    object obj = rowValue.GetTypedValue();
+                    // A non-empty value that fails conversion becomes an empty string for text,
+                    // and is otherwise skipped with a warning, leaving both cells unset.
+                    if (obj == null && !rowValue.IsEmpty)
+                    {
+                        if (rowValue.DataType == TelveRio.Core.DataType.String)
+                        {
+                            obj = string.Empty;
+                        }
+                        else
+                        {
+                            string @string = RM.GetString("ExcelAdapter_1011");
+                            string text = string.Format(@string, rowValue.GetValue(), rowValue.DataType.ToString());
+                            RaiseFHMessageWarning(this.AggregateRows, text, excelAdapterField);
+                            continue;
+                        }
+                    }
+                    else if (obj == null && rowValue.IsEmpty && markNotSet && this.m_SupportAutoUpdateFields)
+                    {
+                        // Only the data row gets the marker; the sheet cell is left untouched.
+                        dataRow[excelAdapterField.Name] = "FH: [not set]";
+                        continue;
+                    }
+                    obj = GetSearchValue(excelAdapterField, rowValue);
+
+                    if (excelAdapterField.DataType == TelveRio.Core.DataType.String && excelAdapterField.ImportAsText)
+                    {
+                        ActiveSheet.Cells(excelRow, m_FirstColumnIndex + i).NumberFormat = "@";
+                    }
+                    else if (excelAdapterField.DataType == TelveRio.Core.DataType.Currency)
+                    {
+                        ActiveSheet.Cells(excelRow, m_FirstColumnIndex + i).Style = "Currency";
+                    }
+
+                    dataRow[excelAdapterField.Name] = obj;
+                    if (excelAdapterField.ImportPicture)
+                    {
+                        string fullPath = Path.GetFullPath(obj.ToString());
+                        if (File.Exists(fullPath))
+                        {
+                            dynamic Cell = ActiveSheet.Cells(excelRow, m_FirstColumnIndex + i);
+                            ActiveSheet.Shapes.AddPicture(fullPath, false, true, Cell.Left, Cell.Top, Cell.Width, Cell.Height);
+                            // A found picture is placed over the cell instead of writing the path
+                            // as its value.
+                            continue;
+                        }
+                        string string2 = RM.GetString("ExcelAdapter_1024");
+                        string text2 = string.Format(string2, fullPath);
+                        RaiseFHMessageWarning(this.AggregateRows, text2, excelAdapterField);
+                    }
+                    else
+                    {
+                        ActiveSheet.Cells(excelRow, m_FirstColumnIndex + i).Value2 = obj;
+                    }
+                }
+            }
+            return dataRow;
+        }
     }
 }
+

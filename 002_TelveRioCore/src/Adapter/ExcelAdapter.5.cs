@@ -1,13 +1,18 @@
 namespace TelveRio.Core.Adapter
 {
     using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Reflection;
+    using System.Runtime.InteropServices;
+    using System.Threading;
 
     public partial class ExcelAdapter : BaseAdapter
     {
         /// <summary>
         /// Is valid line
         /// </summary>
-        private bool method_14(dynamic range)
+        private bool IsValidLine(dynamic range)
         {
             return range.Value2 != null;
         }
@@ -15,7 +20,7 @@ namespace TelveRio.Core.Adapter
         /// <summary>
         /// Determines the row after the data of the given column
         /// </summary>
-        private int method_15(int firstRow, int columnIndex)
+        private int FindRow(int firstRow, int columnIndex)
         {
             const int xlDown = -4121;
             int start_sheet_row = -1;
@@ -31,7 +36,7 @@ namespace TelveRio.Core.Adapter
                 int lastRow = lastCell.Row;
                 // Reaching the sheet limit (0x100000 or 0x10000 rows) means no data below; a null
                 // start cell then returns firstRow, or the row where scanning stopped.
-                if (lastRow >= method_16())
+                if (lastRow >= GetMaxRowCount())
                 {
                     dynamic range = ActiveSheet.Cells(sheet_row, column);
                     if (range.Value2 == null)
@@ -52,7 +57,7 @@ namespace TelveRio.Core.Adapter
                 }
                 // A negative or out-of-sheet start falls back to firstRow so the gap check never
                 // reads past the limit.
-                if ((start_sheet_row < 0 || start_sheet_row >= method_16()))
+                if ((start_sheet_row < 0 || start_sheet_row >= GetMaxRowCount()))
                 {
                     start_sheet_row = firstRow;
                 }
@@ -73,23 +78,23 @@ namespace TelveRio.Core.Adapter
             return start_sheet_row + 1;
         }
 
-        private int method_16()
+        private int GetMaxRowCount()
         {
-            if (bool_8)
+            if (m_IsOpenXmlFormat)
             {
                 return 0x100000;
             }
             return 0x10000;
         }
 
-        private int method_17()
+        private int FindRow()
         {
-            // Starts at int_7 and keeps the largest end row over all field columns, so the longest
+            // Starts at m_FirstRowIndex and keeps the largest end row over all field columns, so the longest
             // column decides.
-            int max = this.int_7;
-            for (int ind = this.int_5; ind < (this.int_5 + this.Fields.Count); ind++)
+            int max = this.m_FirstRowIndex;
+            for (int ind = this.m_FirstColumnIndex; ind < (this.m_FirstColumnIndex + this.Fields.Count); ind++)
             {
-                int num3 = this.method_15(max, ind);
+                int num3 = this.FindRow(max, ind);
                 if (max < num3)
                 {
                     max = num3;
@@ -98,7 +103,7 @@ namespace TelveRio.Core.Adapter
             return max;
         }
 
-        private string method_18(int columnNumber)
+        private string GetColumnName(int columnNumber)
         {
             string result = string.Empty;
             int firstLetter = Convert.ToInt32('A');
@@ -126,7 +131,7 @@ namespace TelveRio.Core.Adapter
             return (result + textvalue.ToString());
         }
 
-        private int method_19(string columnName)
+        private int GetColumnIndex(string columnName)
         {
             if ((columnName != null) && (columnName.Length > 0))
             {
@@ -155,7 +160,7 @@ namespace TelveRio.Core.Adapter
             return -1;
         }
 
-        private void method_20()
+        private void SaveExcel()
         {
             try
             {
@@ -170,25 +175,25 @@ namespace TelveRio.Core.Adapter
             }
         }
 
-        private void method_21()
+        private void CloseExcel()
         {
             try
             {
-                if (object_0 != null)
+                if (m_ExcelApplication != null)
                 {
-                    // The workbook is closed only once no other entry in list_2 still holds its
+                    // The workbook is closed only once no other entry in s_OpenedFiles still holds its
                     // upper-cased name; one matching entry is removed first.
-                    string str = method_35().ToUpper();
-                    for (int i = 0; i < list_2.Count; i++)
+                    string str = FullFilename.ToUpper();
+                    for (int i = 0; i < s_OpenedFiles.Count; i++)
                     {
-                        if (list_2[i] != str)
+                        if (s_OpenedFiles[i] != str)
                         {
                             continue;
                         }
-                        list_2.RemoveAt(i);
+                        s_OpenedFiles.RemoveAt(i);
                         break;
                     }
-                    if (!list_2.Contains(str) && (ActiveWorkbook != null))
+                    if (!s_OpenedFiles.Contains(str) && (ActiveWorkbook != null))
                     {
                         // false closes without saving; saving is done separately.
                         ActiveWorkbook.Close(false);
@@ -201,10 +206,148 @@ namespace TelveRio.Core.Adapter
             }
             finally
             {
-                object_0 = null;
+                m_ExcelApplication = null;
                 ActiveSheet = null;
                 ActiveWorkbook = null;
-                this.method_23();
+                this.CloseExcelApplication();
+            }
+        }
+
+        private void OpenExcelApplication()
+        {
+            try
+            {
+                if (m_ExcelApplication != null)
+                {
+                    return;
+                }
+            }
+            catch (Exception ex)
+            {
+                FHTrace.Write(ex);
+            }
+
+            // Counted only after the m_ExcelApplication check, so a call that returns early adds no use and
+            // needs no matching close.
+            s_InstanceCount++;
+
+            try
+            {
+                if (s_ExcelApplication != null)
+                {
+                    m_ExcelApplication = s_ExcelApplication;
+                    return;
+                }
+            }
+            catch (Exception ex)
+            {
+                FHTrace.Write(ex);
+            }
+
+            try
+            {
+                s_ExcelApplication = Activator.CreateInstance(GetTypeFromProgID("Excel.Application"));
+            }
+            catch (Exception ex)
+            {
+                FHTrace.Write(ex);
+                s_ExcelApplication = null;
+                // s_InstanceCount stays incremented when creation fails.
+                throw new Exception(RM.GetString("ExcelAdapter_1006", new object[0]));
+            }
+
+            // Version is compared as a string against "11.0"; anything ordering below it is
+            // rejected before any setting is changed.
+            if (((string)s_ExcelApplication.Version).CompareTo("11.0") >= 0)
+            {
+                s_ExcelApplication.DisplayAlerts = false;
+                // Saves the AutoRecover state before disabling it, so CloseExcelApplication can
+                // put it back.
+                this.m_AutoRecoverEnabled = (bool)s_ExcelApplication.AutoRecover.Enabled;
+                s_ExcelApplication.AutoRecover.Enabled = false;
+                m_ExcelApplication = s_ExcelApplication;
+            }
+            else
+            {
+                throw new Exception(RM.GetString("ExcelAdapter_1012", new object[0]));
+            }
+        }
+
+        /// <summary>
+        /// The COM class of the ProgID; where COM activation is not available (Mono), the class marked
+        /// [ProgId] with it from an assembly beside the program. Null if there is none.
+        /// </summary>
+        private static Type GetTypeFromProgID(string progId)
+        {
+            try
+            {
+                return Type.GetTypeFromProgID(progId);
+            }
+            catch (NotImplementedException ex)
+            {
+                FHTrace.Write(ex);
+            }
+            foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
+            {
+                try
+                {
+                    foreach (Type type in Assembly.LoadFrom(file).GetTypes())
+                    {
+                        foreach (ProgIdAttribute attribute in type.GetCustomAttributes(typeof(ProgIdAttribute), false))
+                        {
+                            if (attribute.Value == progId)
+                            {
+                                return type;
+                            }
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    FHTrace.Write(ex);
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// 关闭连接
+        /// </summary>
+        private void CloseExcelApplication()
+        {
+            s_InstanceCount--;
+            // Only the last release quits the application; the count is clamped at zero if closes
+            // outnumber opens.
+            if (s_InstanceCount <= 0)
+            {
+                s_InstanceCount = 0;
+                try
+                {
+                    if (s_ExcelApplication != null)
+                    {
+                        s_ExcelApplication.AutoRecover.Enabled = m_AutoRecoverEnabled;
+                        s_ExcelApplication.Quit();
+                    }
+                }
+                catch (Exception ex)
+                {
+                    FHTrace.Write(ex);
+                }
+                finally
+                {
+                    // Runs even when Quit throws, so the application reference and s_OpenedFiles are
+                    // always reset.
+                    s_ExcelApplication = null;
+                    s_OpenedFiles = new List<string>();
+                    // Thread cultures are restored only when m_CultureChanged is set, then the flag is
+                    // cleared.
+                    if (m_CultureChanged)
+                    {
+                        m_CultureChanged = false;
+                        Thread.CurrentThread.CurrentCulture = m_OriginalCulture;
+                        Thread.CurrentThread.CurrentUICulture = m_OriginalUICulture;
+                    }
+                }
             }
         }
 

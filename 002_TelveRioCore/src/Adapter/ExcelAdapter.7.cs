@@ -22,20 +22,20 @@ namespace TelveRio.Core.Adapter
         /// <param name="readOnly">Opens the workbook read only.</param>
         private void OpenWorkbook(bool readOnly)
         {
-            if (!suppressOpen)
+            if (!m_SuppressOpen)
             {
-                string path = this.GetFileName();
+                string path = FullFilename;
                 string password = ReplaceParameter(this.Password);
                 if (!OnlyTest)
                 {
                     // With overwrite on, an existing file not yet opened in this run is removed so
-                    // a fresh workbook is built below; files already in openedFiles are kept so a
+                    // a fresh workbook is built below; files already in s_OpenedFiles are kept so a
                     // second open in the same run does not wipe earlier output.
-                    if (!readOnly && base.Override && System.IO.File.Exists(path) && !openedFiles.Contains(path.ToUpper()))
+                    if (!readOnly && Override && System.IO.File.Exists(path) && !s_OpenedFiles.Contains(path.ToUpper()))
                     {
                         try
                         {
-                            System.IO.File.Delete(Path.GetFullPath(this.GetFileName()));
+                            System.IO.File.Delete(Path.GetFullPath(FullFilename));
                         }
                         catch (Exception exception)
                         {
@@ -43,13 +43,13 @@ namespace TelveRio.Core.Adapter
                             throw exception;
                         }
                     }
-                    else if (!base.Override && System.IO.File.Exists(path) && !openedFiles.Contains(path.ToUpper()) && (int)this.Definition.DefinitionType == 0)
+                    else if (!Override && System.IO.File.Exists(path) && !s_OpenedFiles.Contains(path.ToUpper()) && (int)this.Definition.DefinitionType == 0)
                     {
                         try
                         {
                             // Opening with FileShare.None fails if another process holds the file,
                             // so a locked target is reported here instead of later inside Excel.
-                            FileStream stream = File.Open(Path.GetFullPath(this.GetFileName()), FileMode.Open, FileAccess.ReadWrite, FileShare.None);
+                            FileStream stream = File.Open(Path.GetFullPath(FullFilename), FileMode.Open, FileAccess.ReadWrite, FileShare.None);
                             if (stream != null)
                             {
                                 stream.Close();
@@ -62,53 +62,53 @@ namespace TelveRio.Core.Adapter
                         }
                     }
                 }
-                else if ((base.Override || !File.Exists(this.GetFileName())))
+                else if ((Override || !File.Exists(FullFilename)))
                 {
-                    path = Path.Combine(new string[] { Config.GetTempFileName(true) + Path.GetExtension(this.GetFileName()) });
+                    path = Path.Combine(new string[] { Config.GetTempFileName(true) + Path.GetExtension(FullFilename) });
                     // Excel needs a known extension to pick a format, so anything else falls back
                     // to .xlsx.
                     if (!((path.ToLower().EndsWith(".xls") || path.ToLower().EndsWith(".xlsx"))))
                     {
                         path += ".xlsx";
                     }
-                    this.tempFileName = path;
-                    TempFiles.Add(this.tempFileName);
+                    this.m_TempFileName = path;
+                    TempFiles.Add(this.m_TempFileName);
                 }
                 string currentCulture = Thread.CurrentThread.CurrentCulture.Name.ToUpper();
                 // The thread culture is switched before Excel starts so the automation calls run
-                // under the chosen language; cultureChanged records that it was switched.
+                // under the chosen language; m_CultureChanged records that it was switched.
                 if ((ExcelLanguage.Length > 0) && (currentCulture != ExcelLanguage.ToUpper().Trim()))
                 {
-                    this.cultureChanged = true;
+                    this.m_CultureChanged = true;
                     Thread.CurrentThread.CurrentCulture = new CultureInfo(ExcelLanguage);
                     Thread.CurrentThread.CurrentUICulture = new CultureInfo(ExcelLanguage);
                 }
-                this.StartExcel();
-                string excelVersion = (string)excelApplication.Version;
+                this.OpenExcelApplication();
+                string excelVersion = (string)ExcelApplication.Version;
                 if (Path.GetExtension(path).ToLower() == ".xls")
                 {
-                    this.isOpenXmlFormat = false;
+                    this.m_IsOpenXmlFormat = false;
                 }
                 else
                 {
-                    this.isOpenXmlFormat = true;
+                    this.m_IsOpenXmlFormat = true;
                 }
                 if (!readOnly && !File.Exists(path))
                 {
                     object fileFormat = Type.Missing;
                     // Version 12.0 and later default to the newer format, so an .xls target needs
                     // the explicit legacy format code; older versions write .xls by default.
-                    if ((!this.isOpenXmlFormat && (excelVersion.CompareTo("12.0") >= 0)))
+                    if ((!this.m_IsOpenXmlFormat && (excelVersion.CompareTo("12.0") >= 0)))
                     {
                         fileFormat = 0x38;
                     }
-                    excelApplication.Workbooks.Add();
-                    int sheetCount = Convert.ToInt32(excelApplication.ActiveWorkbook.Sheets.Count);
+                    ExcelApplication.Workbooks.Add();
+                    int sheetCount = Convert.ToInt32(ExcelApplication.ActiveWorkbook.Sheets.Count);
                     // A new workbook may start with no sheets, so one is added; sheetCount is not
                     // updated, so the loop below then does nothing.
                     if (sheetCount == 0)
                     {
-                        excelApplication.ActiveWorkbook.Sheets.Add();
+                        ExcelApplication.ActiveWorkbook.Sheets.Add();
                     }
                     // Counting down keeps the remaining indexes valid while sheets are deleted,
                     // leaving only sheet 1, renamed to the declared worksheet.
@@ -116,19 +116,19 @@ namespace TelveRio.Core.Adapter
                     {
                         if (i == 1)
                         {
-                            excelApplication.ActiveWorkbook.Sheets[i].Name = ReplaceParameter(Worksheet);
+                            ExcelApplication.ActiveWorkbook.Sheets[i].Name = ReplaceParameter(Worksheet);
                         }
                         else
                         {
-                            excelApplication.ActiveWorkbook.Sheets[i].Delete();
+                            ExcelApplication.ActiveWorkbook.Sheets[i].Delete();
                         }
                     }
-                    excelApplication.ActiveWorkbook.SaveAs(path, fileFormat, password);
-                    excelApplication.ActiveWorkbook.Close(false);
+                    ExcelApplication.ActiveWorkbook.SaveAs(path, fileFormat, password);
+                    ExcelApplication.ActiveWorkbook.Close(false);
                     this.ActiveSheet = null;
                     this.ActiveWorkbook = null;
                 }
-                if (!this.openedFiles.Contains(path.ToUpper()) && File.Exists(path))
+                if (!s_OpenedFiles.Contains(path.ToUpper()) && File.Exists(path))
                 {
                     // For this definition type the workbook is always opened writable, whatever
                     // readOnly was passed.
@@ -136,10 +136,63 @@ namespace TelveRio.Core.Adapter
                     {
                         readOnly = false;
                     }
-                    excelApplication.Workbooks.Open(path, 3, readOnly, Type.Missing, password);
+                    ExcelApplication.Workbooks.Open(path, 3, readOnly, Type.Missing, password);
                 }
                 // Paths are stored upper-cased so later checks ignore case.
-                this.openedFiles.Add(path.ToUpper());
+                s_OpenedFiles.Add(path.ToUpper());
+            }
+        }
+
+        private void SelectWorksheet()
+        {
+            object value = ExcelApplication;
+            if(value != null)
+            {
+                var rep = ReplaceParameter((string)Worksheet);
+                var found = false;
+                if(ActiveWorkbook != null)
+                {
+                    foreach(dynamic sheet in ActiveWorkbook.Worksheets)
+                    {
+                        // Names match case-insensitively and are tried before numbers, so a sheet
+                        // literally named "2" wins over the second sheet.
+                        if(((string)sheet.Name).Equals(rep, StringComparison.OrdinalIgnoreCase))
+                        {
+                            ActiveSheet = sheet;
+                            found = true;
+                            break;
+                        }
+                    }
+                }
+                if(!found && IsNumeric(rep))
+                    try
+                    {
+                        // Index is 1-based. An out-of-range or failed lookup is only traced, and a
+                        // new sheet named with the number is created instead.
+                        ActiveSheet = ActiveWorkbook.Sheets[Convert.ToInt32(rep)];
+                        found = true;
+                    }
+                    catch(Exception ex)
+                    {
+                        FHTrace.Write(ex);
+                    }
+                if(!found)
+                {
+                    // Passing the first sheet as Before inserts at the front. Passing Type.Missing
+                    // for Before and the last sheet as After appends at the end.
+                    if(AddNewSheetsAtBeginning == true && ActiveWorkbook.Worksheets.Count > 0)
+                        ActiveWorkbook.Worksheets.Add(ActiveWorkbook.Worksheets[1]);
+                    else if(ActiveWorkbook.Worksheets.Count > 0)
+                        ActiveWorkbook.Worksheets.Add(Type.Missing, ActiveWorkbook.Worksheets[ActiveWorkbook.Worksheets.Count]);
+                    else
+                        ActiveWorkbook.Worksheets.Add();
+                    // Excel makes the newly added sheet active.
+                    ActiveSheet.Name = rep;
+                }
+                m_FirstColumnIndex = GetColumnIndex(ReplaceParameter(ColumnFrom));
+                m_LastColumnIndex = GetColumnIndex(ReplaceParameter(ColumnTo));
+                m_MaxColumnIndex = m_LastColumnIndex;
+                return;
             }
         }
     }

@@ -7,7 +7,7 @@ namespace TelveRio.Core.Adapter
 {
 	public partial class ExcelAdapter : BaseAdapter
 	{
-		private DataTable GetSchema_OLD_USED(string collectionName)
+		private DataTable GetWorkbookSchema(string collectionName)
 		{
 			this.Open(true);
 			DataTable result;
@@ -19,7 +19,7 @@ namespace TelveRio.Core.Adapter
 			{
 				result = this.GetRows_OLD_USED();
 			}
-			this.method_21();
+			this.CloseExcel();
 			return result;
 		}
 
@@ -31,7 +31,7 @@ namespace TelveRio.Core.Adapter
 			// skipped.
 			for (int i = 0; i < 10; i++)
 			{
-				DataRow dataRow = this.method_9(dataTable, flag);
+				DataRow dataRow = this.ReadRow(dataTable, flag);
 				if (dataRow != null)
 				{
 					dataTable.Rows.Add(dataRow);
@@ -61,7 +61,7 @@ namespace TelveRio.Core.Adapter
 			// Failures while releasing are traced and never rethrown to the caller.
 			try
 			{
-				this.method_21();
+				this.CloseExcel();
 			}
 			catch (Exception ex)
 			{
@@ -73,7 +73,7 @@ namespace TelveRio.Core.Adapter
 			get
 			{
 				// Falls back to the configured Worksheet name while no application object is held.
-				if (this.object_0 != null)
+				if (this.m_ExcelApplication != null)
 				{
 					return this.ActiveSheet.Name;
 				}
@@ -85,26 +85,26 @@ namespace TelveRio.Core.Adapter
 		{
 			get
 			{
-				// Built once from m_DataTypeFormat and cached; assigning null through the setter
+				// Built once from DataTypeFormat and cached; assigning null through the setter
 				// makes the next read rebuild it from the stored language.
-				if (this.dataTypeFormat_0 == null)
+				if (this.m_ExcelDataTypeFormat == null)
 				{
-					this.dataTypeFormat_0 = this.m_DataTypeFormat.Clone();
+					this.m_ExcelDataTypeFormat = this.DataTypeFormat.Clone();
 					// Only for en-US are separators forced: "." as decimal separator and no
 					// grouping, so 1234.5 is read as 1234.5 regardless of the user's own format.
 					if (this.ExcelLanguage == "en-US")
 					{
-						this.dataTypeFormat_0.NumberFormatInfo.CurrencyGroupSeparator = "";
-						this.dataTypeFormat_0.NumberFormatInfo.NumberGroupSeparator = "";
-						this.dataTypeFormat_0.NumberFormatInfo.CurrencyDecimalSeparator = ".";
-						this.dataTypeFormat_0.NumberFormatInfo.NumberDecimalSeparator = ".";
+						this.m_ExcelDataTypeFormat.NumberFormatInfo.CurrencyGroupSeparator = "";
+						this.m_ExcelDataTypeFormat.NumberFormatInfo.NumberGroupSeparator = "";
+						this.m_ExcelDataTypeFormat.NumberFormatInfo.CurrencyDecimalSeparator = ".";
+						this.m_ExcelDataTypeFormat.NumberFormatInfo.NumberDecimalSeparator = ".";
 					}
 				}
-				return this.dataTypeFormat_0;
+				return this.m_ExcelDataTypeFormat;
 			}
 			set
 			{
-				this.dataTypeFormat_0 = value;
+				this.m_ExcelDataTypeFormat = value;
 			}
 		}
 
@@ -114,22 +114,22 @@ namespace TelveRio.Core.Adapter
 			{
 				// Read once; the per-user setting wins, and the general value is used only when
 				// the user value is empty.
-				if (this.string_6 == null)
+				if (this.m_ExcelLanguage == null)
 				{
 					FHRegistry fHRegistry = new FHRegistry();
-					this.string_6 = fHRegistry.GetUserValueString("ExcelLanguage", "");
-					if (this.string_6.Length == 0)
+					this.m_ExcelLanguage = fHRegistry.GetUserValueString("ExcelLanguage", "");
+					if (this.m_ExcelLanguage.Length == 0)
 					{
-						this.string_6 = fHRegistry.GetValue("ExcelLanguage", "").ToString();
+						this.m_ExcelLanguage = fHRegistry.GetValue("ExcelLanguage", "").ToString();
 					}
 				}
-				return this.string_6;
+				return this.m_ExcelLanguage;
 			}
 			set
 			{
-				this.string_6 = value;
+				this.m_ExcelLanguage = value;
 				FHRegistry fHRegistry = new FHRegistry();
-				fHRegistry.SetUserValue("ExcelLanguage", this.string_6);
+				fHRegistry.SetUserValue("ExcelLanguage", this.m_ExcelLanguage);
 			}
 		}
 
@@ -150,11 +150,11 @@ namespace TelveRio.Core.Adapter
 		{
 			get
 			{
-				return this.object_0;
+				return this.m_ExcelApplication;
 			}
 			set
 			{
-				this.object_0 = value;
+				this.m_ExcelApplication = value;
 			}
 		}
 	}

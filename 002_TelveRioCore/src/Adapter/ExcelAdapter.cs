@@ -12,20 +12,26 @@ namespace TelveRio.Core.Adapter
         private bool m_IsOpen;
         private CultureInfo m_OriginalCulture;
         private CultureInfo m_OriginalUICulture;
-        private string m_FileName;
+        private string m_CurrentFileName;
+        private string m_CurrentSheetName;
+        private string m_TempFileName;
+        private string m_ExcelLanguage;
         private int m_CurrentColumnIndex;
         private int m_CurrentRowIndex;
-        private int m_RowCount;
-        private int m_ColumnCount;
+        private int m_RowsInserted;
+        private int m_RowsUpdated;
         private List<string> m_WorksheetNames;
         private bool m_RowIsEmpty;
         private bool m_IsWriting;
-        private DataTypeFormat m_DataTypeFormat;
+        private DataTypeFormat m_ExcelDataTypeFormat;
         private string m_Password;
         protected DataTable m_dt;
         private static int s_InstanceCount;
-        private static object s_SyncRoot;
-        private static List<string> s_TempFileNames;
+        private static dynamic s_ExcelApplication;
+        private static List<string> s_OpenedFiles;
+        private dynamic m_ExcelApplication;
+        private dynamic m_ActiveWorkbook;
+        private dynamic m_ActiveSheet;
         protected bool m_SavePassword;
         private bool m_HasHeader;
         private bool m_ReadOnly;
@@ -35,6 +41,18 @@ namespace TelveRio.Core.Adapter
         private bool m_ScreenUpdating;
         private bool m_UpdateLinks;
         private bool m_AutoFit;
+        private bool m_IsOpenXmlFormat;
+        private bool m_CultureChanged;
+        private bool m_AutoRecoverEnabled;
+        private bool m_SuppressOpen;
+        private bool m_FirstLineFormatBold;
+        private bool m_AllowDynamicColumns;
+        private bool m_Override;
+        private bool m_AddNewSheetsAtBeginning;
+        private bool m_Update;
+        private bool m_Append = true;
+        private bool m_SupportAutoUpdateFields;
+        private bool m_ClearRowsBeforeImport;
         private bool m_IsFirstRead = true;
         public List<string> TempFiles = new List<string>();
         private int m_FirstColumnIndex = -1;
@@ -79,7 +97,7 @@ namespace TelveRio.Core.Adapter
         /// Each temporary file is deleted on its own; a failed delete is traced and does not stop
         /// the rest or the base cleanup. The finalizer calls this too, so it can run twice.
         /// </summary>
-        public void Dispose()
+        public override void Dispose()
         {
             ReleaseExcel();
             foreach (string fileName in TempFiles)
@@ -110,8 +128,8 @@ namespace TelveRio.Core.Adapter
             DataRow dataRow = null;
             if (initialize)
             {
-                m_FirstColumnIndex = method_19(ReplaceParameter(ColumnFrom));
-                m_LastColumnIndex = method_19(ReplaceParameter(ColumnTo));
+                m_FirstColumnIndex = GetColumnIndex(ReplaceParameter(ColumnFrom));
+                m_LastColumnIndex = GetColumnIndex(ReplaceParameter(ColumnTo));
                 m_CurrentColumnIndex = m_FirstColumnIndex;
                 m_MaxColumnIndex = m_LastColumnIndex;
                 m_LastRowIndex = Convert.ToInt32(ReplaceParameter(RowTo));
@@ -124,7 +142,7 @@ namespace TelveRio.Core.Adapter
                 // empty, so line 182 throws.
                 if (m_WorksheetNames == null && text.Contains("*"))
                 {
-                    DataTable worksheets = method_27();
+                    DataTable worksheets = GetWorksheets();
                     if (worksheets != null)
                     {
                         m_WorksheetIndex = 0;
@@ -216,7 +234,7 @@ namespace TelveRio.Core.Adapter
                 }
                 if (!found)
                 {
-                    throw new Exception(string.Format(RM.GetString("ExcelAdapter_1007", new object[0]), text, method_35()));
+                    throw new Exception(string.Format(RM.GetString("ExcelAdapter_1007", new object[0]), text, FullFilename));
                 }
             }
             // Rows with no value in any read cell are skipped here and never returned; only the
@@ -273,7 +291,7 @@ namespace TelveRio.Core.Adapter
                     // and earlier rows keep DBNull in the new columns.
                     if (table.Columns.Count <= column)
                     {
-                        table.Columns.Add(method_18(m_CurrentColumnIndex), typeof(object));
+                        table.Columns.Add(GetColumnName(m_CurrentColumnIndex), typeof(object));
                     }
                     // The DataRow is made on the first non-empty cell; leading empty cells of that
                     // row are not written and stay DBNull.

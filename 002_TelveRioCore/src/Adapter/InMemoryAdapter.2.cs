@@ -98,7 +98,7 @@ namespace TelveRio.Core.Adapter
         /// </summary>
         public void Dispose()
         {
-            Clear();
+            Reset();
         }
         #endregion // IDispose
 
@@ -121,7 +121,7 @@ namespace TelveRio.Core.Adapter
             return false;
         }
 
-        public bool Exists(Guid id)
+        public bool ContainsTable(Guid id)
         {
             foreach (InMemoryTable table in this)
             {
@@ -132,9 +132,9 @@ namespace TelveRio.Core.Adapter
         }
 
         /// <summary>
-        /// The Clear method empties and disposes the data tables of all entries in the list.
+        /// The Reset method empties and disposes the data tables of all entries in the list.
         /// </summary>
-        public new void Clear()
+        public void Reset()
         {
             foreach (InMemoryTable table in this)
             {
@@ -314,10 +314,10 @@ namespace TelveRio.Core.Adapter
         }
 
         /// <summary>
-        /// The Populating method create the in memory tables from a flow.
+        /// The InitFlow method create the in memory tables from a flow.
         /// </summary>
         /// <param name="flow"></param>
-        public void Populating(TelveRio.Core.Flow flow)
+        public void InitFlow(TelveRio.Core.Flow flow)
         {
             // Write adapters are processed before read adapters in each step. Columns for a table
             // ID are merged from every adapter that uses it.
@@ -327,28 +327,28 @@ namespace TelveRio.Core.Adapter
                 {
                     if (definitionAdapter is InMemoryAdapter)
                     {
-                        Insert((InMemoryAdapter)definitionAdapter);
+                        RegisterAdapter((InMemoryAdapter)definitionAdapter);
                     }
                 }
                 foreach (BaseAdapter definitionAdapter in step.DefinitionRead.Adapters)
                 {
                     if (definitionAdapter is InMemoryAdapter)
                     {
-                        Insert((InMemoryAdapter)definitionAdapter);
+                        RegisterAdapter((InMemoryAdapter)definitionAdapter);
                     }
                 }
             }
         }
 
         /// <summary>
-        /// The Insert method inseret a table from a Adapter
+        /// The RegisterAdapter method inseret a table from a Adapter
         /// </summary>
         /// <param name="inMemoryAdapter"></param>
-        public void Insert(InMemoryAdapter inMemoryAdapter)
+        public void RegisterAdapter(InMemoryAdapter inMemoryAdapter)
         {
             // Adapters whose TableID is not in the list are ignored, so the table must already be
             // registered.
-            InMemoryTable inMemoryTable = this[inMemoryAdapter.TableID];
+            InMemoryTable inMemoryTable = GetTable(inMemoryAdapter.TableID);
             if (inMemoryTable == null)
                 return;
 
@@ -368,17 +368,14 @@ namespace TelveRio.Core.Adapter
 
         #region public get/setter
 
-        public InMemoryTable this[Guid id]
+        public InMemoryTable GetTable(Guid id)
         {
-            get
+            foreach (InMemoryTable table in this)
             {
-                foreach (InMemoryTable table in this)
-                {
-                    if (table.ID == id)
-                        return table;
-                }
-                return null;
+                if (table.ID == id)
+                    return table;
             }
+            return null;
         }
 
         public InMemoryTable this[string name]

@@ -212,7 +212,7 @@ namespace TelveRio.Core.Adapter
                     // Reaching this branch means the table is unknown, and mtbl_CurrentDataTable
                     // is not set. The raised error is expected to stop the run before the loop
                     // below uses the table.
-                    string err_msg = string.Format(RM.GetString("InMemoryAdapter_1003"), GetTables().GetTable(TableID).GetName());
+                    string err_msg = string.Format(RM.GetString("InMemoryAdapter_1003"), TableID);
                     this.RaiseFHMessageError(err_msg, true);
                 }
             }
@@ -286,12 +286,12 @@ namespace TelveRio.Core.Adapter
 
                 if (!GetTables().ContainsTable(TableID))
                 {
-                    InMemoryTable mytbl_NewTable = new InMemoryTable(TableName);
+                    InMemoryTable mytbl_NewTable = new InMemoryTable(TableName, TableID);
                     GetTables().Add(mytbl_NewTable);
                 }
 
                 mtbl_CurrentDataTable = GetTables().GetTable(TableID).Table;
-                mtbl_DisplayTable = new DataTable(GetTables().GetTable(TableID).GetName());
+                mtbl_DisplayTable = new DataTable(GetTables().GetTable(TableID).Name);
                 // These two bookkeeping columns begin with a space. The checks below warn about or
                 // reject field names that do not begin with a letter, so accepted field names do
                 // not clash with them.
@@ -585,7 +585,7 @@ namespace TelveRio.Core.Adapter
                 {
                     XmlNode convobj_node = CreateNode("Table");
                     SetNodeAttribute(convobj_node, "ID", myobj_Table.ID);
-                    SetNodeAttribute(convobj_node, "Name", myobj_Table.GetName());
+                    SetNodeAttribute(convobj_node, "Name", myobj_Table.Name);
 
                     myobj_Node.AppendChild(convobj_node);
                 }
@@ -983,7 +983,7 @@ namespace TelveRio.Core.Adapter
                 InMemoryTable myobj_Result = GetTables().GetTable(TableID);
                 if (myobj_Result != null)
                 {
-                    return myobj_Result.GetName();
+                    return myobj_Result.Name;
                 }
 
                 return string.Empty;
@@ -1183,12 +1183,12 @@ namespace TelveRio.Core.Adapter
                     // "**ab**".
                     while (str_Val.Length < CurrentField.Length)
                     {
-                        if (CurrentField.TextAlignment == Alignment.Left) // left
+                        if (CurrentField.TextAlignment == (int)TextAlignment.Left) // left
                         {
                             str_Val = str_Val + CurrentField.TextFill;
 
                         }
-                        else if (CurrentField.TextAlignment == Alignment.Right)  //right
+                        else if (CurrentField.TextAlignment == (int)TextAlignment.Right)  //right
                         {
                             str_Val = CurrentField.TextFill + str_Val;
                         }
@@ -1203,7 +1203,7 @@ namespace TelveRio.Core.Adapter
                     // "yxyab". Left and centre keep the head, so "**ab**" becomes "**ab*".
                     if (str_Val.Length > CurrentField.Length)
                     {
-                        if (CurrentField.TextAlignment == Alignment.Right)
+                        if (CurrentField.TextAlignment == (int)TextAlignment.Right)
                         {
                             //right
                             int int_Start = str_Val.Length - CurrentField.Length;
@@ -1363,6 +1363,9 @@ namespace TelveRio.Core.Adapter
             DataView dv = new DataView(mtbl_CurrentDataTable, Where, str_OrderBy, DataViewRowState.OriginalRows);
 
             mtbl_CurrentDataTable = dv.ToTable();
+            // The copy's rows get an original version too, so filtering the copy again for the
+            // result window keeps them.
+            mtbl_CurrentDataTable.AcceptChanges();
         }
     }
 }

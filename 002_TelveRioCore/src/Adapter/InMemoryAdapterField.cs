@@ -217,7 +217,7 @@ namespace TelveRio.Core.Adapter
                 }
                 // Alignment and fill are stored only for strings with a positive length. For other
                 // fields they reload as -1 and empty.
-                if ((DataType == FlowDataType.String) && (Length > 0))
+                if ((DataType == DataType.String) && (Length > 0))
                 {
                     newChild = CreateNode("TextAlignment", TextAlignment);
                     CurrentNode.AppendChild(newChild);

@@ -91,7 +91,7 @@ namespace TelveRio.Core.Adapter
             OdbcDataAdapter da = new OdbcDataAdapter(cmd);
             // An update command is generated only for raw table definitions; the command builder
             // needs a single-table select with a key to derive it.
-            if (this.Definition.DefinitionType == DefinitionTypeEnum.TABLE && this.RawFields)
+            if (this.Definition.DefinitionType == DefinitionType.Write && this.RawFields)
             {
                 OdbcCommandBuilder cmdb = new OdbcCommandBuilder(da);
                 da.UpdateCommand = cmdb.GetUpdateCommand() ;

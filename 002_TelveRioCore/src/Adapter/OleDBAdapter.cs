@@ -101,7 +101,7 @@ namespace TelveRio.Core.Adapter
             OleDbDataAdapter da = new OleDbDataAdapter(cmd);
             // An update command is derived only for raw table definitions; the builder needs a
             // single-table select with a key.
-            if (this.Definition.DefinitionType == DefinitionTypeEnum.TABLE && this.RawFields)
+            if (this.Definition.DefinitionType == DefinitionType.Write && this.RawFields)
             {
                 OleDbCommandBuilder cmdb = new OleDbCommandBuilder(da);
                 da.UpdateCommand = cmdb.GetUpdateCommand();

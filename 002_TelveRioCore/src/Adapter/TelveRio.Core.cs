@@ -79,10 +79,10 @@ namespace TelveRio.Core.Adapter
                     txtSQL.Text += " - " + FilenameSuffix;
                 }
 
-                // For definitions that are not SQL, the button is relabelled and loads a preview
-                // instead of opening a script. Only the SQL branch sets flag, so lblMessage stays
-                // hidden for every other definition type.
-                if (Adapter.Definition.DefinitionType != DefinitionType.SQL)
+                // For definitions that are not Write, the button is relabelled and loads a preview
+                // instead of opening a script. Only the Write branch sets flag, so lblMessage stays
+                // hidden for read definitions.
+                if (Adapter.Definition.DefinitionType != DefinitionType.Write)
                 {
                     btnShowScript.Text = RM.GetString("ShowDataTableResults_1002");
                 }
@@ -121,7 +121,7 @@ namespace TelveRio.Core.Adapter
             {
                 lblMessage.Text = Message;
             }
-            // lblMessage only becomes visible here, so its text is ignored unless the SQL branch
+            // lblMessage only becomes visible here, so its text is ignored unless the Write branch
             // ran.
             lblMessage.Visible = flag;
             if (Step.Length > 0)
@@ -233,7 +233,7 @@ namespace TelveRio.Core.Adapter
         {
             if (Adapter == null) return;
 
-            if (Adapter.Definition.DefinitionType != DefinitionType.SQL)
+            if (Adapter.Definition.DefinitionType != DefinitionType.Write)
             {
                 // The preview asks the adapter for work with 1000 as its argument and then rebinds
                 // the same dataTable field. The grid only changes if the adapter filled that table
@@ -563,7 +563,7 @@ namespace TelveRio.Core.Adapter
             // every later command on that session.
             cmd.ExecuteNonQuery();
 
-            if (Definition.DefinitionType == DefinitionType.SQL)
+            if (Definition.DefinitionType == DefinitionType.Write)
             {
                 // optional: set date format
                 string sDateText = "set dateformat '" + (SetDateFormat ?? "").Replace("'", "''") + "'";
@@ -701,9 +701,9 @@ namespace TelveRio.Core.Adapter
             }
 
             SqlDataAdapter adap = new SqlDataAdapter(cmd);
-            // Only SQL definitions with RawFields get a generated update command. The builder
+            // Only write definitions with RawFields get a generated update command. The builder
             // needs the select to return key information, or GetUpdateCommand throws.
-            if (Definition.DefinitionType == DefinitionType.SQL && RawFields)
+            if (Definition.DefinitionType == DefinitionType.Write && RawFields)
             {
                 SqlCommandBuilder builder = new SqlCommandBuilder(adap);
                 adap.UpdateCommand = builder.GetUpdateCommand();

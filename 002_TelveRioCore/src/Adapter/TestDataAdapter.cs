@@ -33,7 +33,7 @@ namespace TelveRio.Core.Adapter
 			base.CleanUp(bInit);
 			foreach (Field field in Fields)
 			{				
-				((TestDataAdapterField)field).Clear();				
+				((TestDataAdapterField)field).ClearControlValues();				
 			}
 		}
 
@@ -90,12 +90,12 @@ namespace TelveRio.Core.Adapter
 					// visible fields.
 					if (field.Visible)
 					{
-						// CurrentField must be set before GetRowValue so per-field processing
+						// CurrentField must be set before GetTestRow so per-field processing
 						// refers to this field.
 						CurrentField = field;       // immer auf dem aktuellen Field arbeiten!
 					
 						TestDataAdapterField fieldOut = (TestDataAdapterField)field;				
-						rv = fieldOut.GetRowValue();
+						rv = fieldOut.GetTestRow();
 
 						fieldOut.RowValues.Add(rv);
 					}

@@ -904,6 +904,9 @@ namespace TelveRio.Core.Adapter
                 if (n >= 0)
                 {
                     m_CustomLineBreakBuffer = BufferString.Substring(n + NewLine.Length);
+                    // Nothing after the separator is no line yet, as with ReadLine at the end of
+                    // the file.
+                    if (m_CustomLineBreakBuffer.Length == 0) m_CustomLineBreakBuffer = null;
                     BufferString = BufferString.Substring(0, n);
                     break;
                 }
@@ -1093,7 +1096,7 @@ namespace TelveRio.Core.Adapter
                         // columns are off. The second covers every other case.
                         if (!AllowDynamicColumns &&
                             col2 < Fields.Count &&
-                            ((Field)Fields[col2]).DataType != Utils.DataType.RAW)
+                            ((Field)Fields[col2]).DataType != DataType.RAW)
                         {
                             if (CheckColumnDelimiterWithinQuotationMarks)
                             {
@@ -1657,7 +1660,7 @@ namespace TelveRio.Core.Adapter
                     RaiseFHMessageWarning(str);
                 }
 
-                o = RowValue.GetTypedValue(Utils.DataType.String, RowValue.DataType);
+                o = RowValue.GetTypedValue(DataType.String, RowValue.DataType);
                 if (o != null)
                 {
                     result = o.ToString();
@@ -2120,7 +2123,7 @@ namespace TelveRio.Core.Adapter
                     }
                     else
                     {
-                        if (TextDelimiterAssigned && (field.DataType == Utils.DataType.String || UseOnlyForString == false))
+                        if (TextDelimiterAssigned && (field.DataType == DataType.String || UseOnlyForString == false))
                         {
                             String ValueStr = Values[offset];
                             int n = 0;
@@ -2465,6 +2468,9 @@ namespace TelveRio.Core.Adapter
                         m_StreamWriter = GetStreamWriter(_XXX_PreviousCurrentFileNameWriting, false, false);
 
                         WriteHeaderLines();
+                        // The moved file begins with the byte order mark that the new file got
+                        // already, so it is not copied a second time.
+                        byte[] bPreamble = m_StreamWriter.Encoding.GetPreamble();
 
                         m_StreamWriter.Flush();
                         m_StreamWriter.Close();
@@ -2472,6 +2478,8 @@ namespace TelveRio.Core.Adapter
                         m_StreamWriter = null;
 
                         FileStream fsSource = File.Open(tmpFilename, FileMode.Open);
+                        byte[] bStart = new byte[bPreamble.Length];
+                        if (fsSource.Read(bStart, 0, bStart.Length) != bStart.Length || !bStart.SequenceEqual(bPreamble)) fsSource.Position = 0;
                         FileStream fsDest = File.Open(_XXX_PreviousCurrentFileNameWriting, FileMode.Append);
 
                         int BytesRead;
@@ -2583,7 +2591,7 @@ namespace TelveRio.Core.Adapter
                 int saveMaxFieldLength = ((TextFileAdapterField)field).Length;
                 if (TextDelimiterAssigned)
                 {
-                    if (field.DataType == Utils.DataType.String || UseOnlyForString == false)
+                    if (field.DataType == DataType.String || UseOnlyForString == false)
                     {
                         if (saveMaxFieldLength > 0)
                         {
@@ -2596,7 +2604,7 @@ namespace TelveRio.Core.Adapter
 
                 if (TextDelimiterAssigned)
                 {
-                    if (field.DataType == Utils.DataType.String || UseOnlyForString == false)
+                    if (field.DataType == DataType.String || UseOnlyForString == false)
                     {
                         if (saveMaxFieldLength > 0)
                         {
@@ -2609,7 +2617,7 @@ namespace TelveRio.Core.Adapter
                 newField = SpecialPrefix + FieldValueStr + SpecialPostfix;
                 if (TextDelimiterAssigned)
                 {
-                    if (field.DataType == Utils.DataType.String || UseOnlyForString == false)
+                    if (field.DataType == DataType.String || UseOnlyForString == false)
                     {
                         // With IgnoreEmptyFields, an empty value is written without quote
                         // characters. Only the column delimiter separates it from its neighbours.
@@ -2673,7 +2681,7 @@ namespace TelveRio.Core.Adapter
                 int saveMaxFieldLength = ((TextFileAdapterField)field).Length;                    
                 if (TextDelimiterAssigned)
                 {
-                    if (field.DataType == Utils.DataType.String || UseOnlyForString == false)
+                    if (field.DataType == DataType.String || UseOnlyForString == false)
                     {
                         if (saveMaxFieldLength > 0)
                         {
@@ -2686,7 +2694,7 @@ namespace TelveRio.Core.Adapter
 
                 if (TextDelimiterAssigned)
                 {
-                    if (field.DataType == Utils.DataType.String || UseOnlyForString == false)
+                    if (field.DataType == DataType.String || UseOnlyForString == false)
                     {
                         if (saveMaxFieldLength > 0)
                         {

@@ -154,7 +154,7 @@ namespace TelveRio.Core.Adapter
 			Cursor cursor = this.Cursor;
 			this.Cursor = Cursors.WaitCursor;
 			List<string> list = new List<string>();
-			StreamReader streamReader = this.Adapter.method_11(this.Filename, true);
+			StreamReader streamReader = this.Adapter.GetStreamReader(this.Filename, true);
 			this.totalRows = 0;
 			string text;
 			while ((text = streamReader.ReadLine()) != null)

@@ -213,13 +213,13 @@ private void ShowHeaterProperties()
 		FireEventDefinitionChanged();
 		return;
 	}
-	if (baseHeater != null && baseHeater.method_6() != null)
+	if (baseHeater != null && baseHeater.FlowObject != null)
 	{
-		for (int i = 0; i < baseHeater.method_6().Heaters.Count; i++)
+		for (int i = 0; i < baseHeater.FlowObject.Heaters.Count; i++)
 		{
-			if (baseHeater.method_6().Heaters[i].ID == baseHeater.ID)
+			if (baseHeater.FlowObject.Heaters[i].ID == baseHeater.ID)
 			{
-				baseHeater.method_6().Heaters[i] = baseHeater;
+				baseHeater.FlowObject.Heaters[i] = baseHeater;
 				break;
 			}
 		}
@@ -237,13 +237,13 @@ private void ShowHeaterNotes()
 		FireEventDefinitionChanged();
 		return;
 	}
-	if (baseHeater != null && baseHeater.method_6() != null)
+	if (baseHeater != null && baseHeater.FlowObject != null)
 	{
-		for (int i = 0; i < baseHeater.method_6().Heaters.Count; i++)
+		for (int i = 0; i < baseHeater.FlowObject.Heaters.Count; i++)
 		{
-			if (baseHeater.method_6().Heaters[i].ID == baseHeater.ID)
+			if (baseHeater.FlowObject.Heaters[i].ID == baseHeater.ID)
 			{
-				baseHeater.method_6().Heaters[i] = baseHeater;
+				baseHeater.FlowObject.Heaters[i] = baseHeater;
 				break;
 			}
 		}
@@ -381,7 +381,7 @@ private void BaseHeaterControl_DragOver(object sender, DragEventArgs e)
 			{
 				if (Heater.InValuesCount != 0)
 				{
-					if (Heater.method_6().Pipes.GetPipeCountIN(Heater.ID) > 0)
+					if (Heater.FlowObject.Pipes.GetPipeCountIN(Heater.ID) > 0)
 					{
 						return;
 					}
@@ -416,7 +416,7 @@ private void BaseHeaterControl_DragOver(object sender, DragEventArgs e)
 						if (dragDropData.Data != null && dragDropData.Data is Field)
 						{
 							field = (Field)dragDropData.Data;
-							if (Heater.method_6().Pipes.GetPipeCountIN(field.ID) > 0)
+							if (Heater.FlowObject.Pipes.GetPipeCountIN(field.ID) > 0)
 							{
 								e.Effect = DragDropEffects.None;
 								return;
@@ -486,7 +486,7 @@ private void BaseHeaterControl_DragDrop(object sender, DragEventArgs e)
 				// New pipes take this heater's layer, so they show on the same layer as the
 				// heater.
 				pipe.Layer = Heater.Layer;
-				Heater.method_6().Pipes.Add(pipe);
+				Heater.FlowObject.Pipes.Add(pipe);
 			}
 			Focus();
 			Config.InvalidateDesignPanel();
@@ -533,7 +533,7 @@ protected bool IsDragDropOut(int MousePositionX)
 
 private void HighlightNearPipes()
 {
-	if (Heater != null && Heater.method_6() != null && Parent != null)
+	if (Heater != null && Heater.FlowObject != null && Parent != null)
 	{
 		if (Parent.GetType() == typeof(FHDesignPage))
 		{
@@ -550,8 +550,8 @@ private void HighlightNearPipes()
 				return;
 			}
 		}
-		Heater.method_6().Pipes.ClearBold();
-		var nearINPipes = Heater.method_6().Pipes.GetNearINPipes(Heater.ID);
+		Heater.FlowObject.Pipes.ClearBold();
+		var nearINPipes = Heater.FlowObject.Pipes.GetNearINPipes(Heater.ID);
 		if (nearINPipes != null)
 		{
 			var array = nearINPipes;
@@ -560,7 +560,7 @@ private void HighlightNearPipes()
 				pipe.Bold = true;
 			}
 		}
-		nearINPipes = Heater.method_6().Pipes.GetNearOUTPipes(Heater.ID);
+		nearINPipes = Heater.FlowObject.Pipes.GetNearOUTPipes(Heater.ID);
 		if (nearINPipes != null)
 		{
 			var array = nearINPipes;
@@ -602,7 +602,7 @@ private void BaseHeaterControl_MouseMove(object sender, MouseEventArgs e)
 	{
 		((FHDesignPage)Parent).ResetSelectionArea();
 	}
-	foreach (var item in Heater.method_6().Heaters)
+	foreach (var item in Heater.FlowObject.Heaters)
 	{
 		if (item.HeaterControl != null)
 		{
@@ -635,7 +635,7 @@ private void BaseHeaterControl_MouseUp(object sender, MouseEventArgs e)
 	if (Cursor != Cursors.Default)
 	{
 		Cursor = Cursors.Default;
-		foreach (var item in Heater.method_6().Heaters)
+		foreach (var item in Heater.FlowObject.Heaters)
 		{
 			if (item.HeaterControl != null && item.HeaterControl.Marked)
 			{
@@ -655,7 +655,7 @@ private void BaseHeaterControl_MouseDown(object sender, MouseEventArgs e)
 	// click's own handling runs.
 	if (e.Button != MouseButtons.Right && !IsControlKeyDown() && Heater != null && Parent.GetType() == typeof(FHDesignPage))
 	{
-		foreach (var item in Heater.method_6().Heaters)
+		foreach (var item in Heater.FlowObject.Heaters)
 		{
 			if (item.HeaterControl != null)
 			{
@@ -699,11 +699,11 @@ private void BaseHeaterControl_MouseDown(object sender, MouseEventArgs e)
 			((FHDesignPage)Parent).ResetSelection();
 		}
 		contextMenu.MenuItems.Add(RM.GetString("BaseHeaterControl_1008"), tsmiContextCopyHeaterAsNew_Click);
-		if (Heater.method_6() != null)
+		if (Heater.FlowObject != null)
 		{
 			// Count the marked heaters. Single-heater actions such as properties, notes,
 			// breakpoint and help appear only when at most one is marked.
-			foreach (var item in Heater.method_6().Heaters)
+			foreach (var item in Heater.FlowObject.Heaters)
 			{
 				if (item.HeaterControl != null && item.HeaterControl.Marked)
 				{
@@ -716,8 +716,8 @@ private void BaseHeaterControl_MouseDown(object sender, MouseEventArgs e)
 			contextMenu.MenuItems.Add(RM.GetString("BaseHeaterControl_1011"), tsmiContextCopyHeater_Click);
 			if (Heater != null)
 			{
-				var nearINPipes = Heater.method_6().Pipes.GetNearINPipes(Heater.ID);
-				var nearOUTPipes = Heater.method_6().Pipes.GetNearOUTPipes(Heater.ID);
+				var nearINPipes = Heater.FlowObject.Pipes.GetNearINPipes(Heater.ID);
+				var nearOUTPipes = Heater.FlowObject.Pipes.GetNearOUTPipes(Heater.ID);
 				bool flag2 = false;
 				// The cut-and-reconnect entries appear only for a heater with exactly one pipe in
 				// and one pipe out, which is what RemoveHeater can bridge.
@@ -744,7 +744,7 @@ private void BaseHeaterControl_MouseDown(object sender, MouseEventArgs e)
 					bool flag4 = false;
 					// Group-by and group-out options appear only if the flow contains such a
 					// grouping heater and this heater supports the role.
-					foreach (var item2 in Heater.method_6().Heaters)
+					foreach (var item2 in Heater.FlowObject.Heaters)
 					{
 						if (item2 is HGroupBy)
 						{
@@ -771,10 +771,10 @@ private void BaseHeaterControl_MouseDown(object sender, MouseEventArgs e)
 			}
 			// The layer submenu appears only when there is more than one layer. It lists every
 			// layer except the heater's own, with the layer ID in Tag.
-			if (Heater.method_6().Layers.Count > 1)
+			if (Heater.FlowObject.Layers.Count > 1)
 			{
 				var menuItem2 = new MenuItem(RM.GetString("BaseHeaterControl_1007"));
-				foreach (var layer in Heater.method_6().Layers)
+				foreach (var layer in Heater.FlowObject.Layers)
 				{
 					if (!(layer.ID == Heater.Layer))
 					{
@@ -1118,7 +1118,7 @@ public void FHDebugHeaterEnd()
 /// <summary>
 /// Marks this heater, activates its breakpoint, highlights its pipes and repaints immediately.
 /// </summary>
-public void method_19()
+public void FHSetCheckPointView()
 {
 	Marked = true;
 	Heater.BreakpointActive = true;
@@ -1228,8 +1228,8 @@ private void RemoveHeater(bool reconnectPipes)
 		{
 			// Pipes are rewired only when the heater has exactly one pipe in and one pipe out. In
 			// every other case the heater is removed and its pipes are left untouched.
-			var nearINPipes = Heater.method_6().Pipes.GetNearINPipes(Heater.ID);
-			var nearOUTPipes = Heater.method_6().Pipes.GetNearOUTPipes(Heater.ID);
+			var nearINPipes = Heater.FlowObject.Pipes.GetNearINPipes(Heater.ID);
+			var nearOUTPipes = Heater.FlowObject.Pipes.GetNearOUTPipes(Heater.ID);
 			if (nearINPipes.Length == 1 && nearOUTPipes.Length == 1)
 			{
 				// Pick the bridge type from the types of the two pipes being replaced.
@@ -1258,25 +1258,25 @@ private void RemoveHeater(bool reconnectPipes)
 				int num = 0;
 				// Find where the outgoing pipe sits in the pipe list, so the bridging pipe can be
 				// inserted at that same index and the order of the other pipes stays the same.
-				for (flag = false, num = 0; num < Heater.method_6().Pipes.Count; num++)
+				for (flag = false, num = 0; num < Heater.FlowObject.Pipes.Count; num++)
 				{
-					iD = Heater.method_6().Pipes[num].ID;
+					iD = Heater.FlowObject.Pipes[num].ID;
 					if (iD.CompareTo(nearOUTPipes[0].ID) == 0)
 					{
 						flag = true;
 						break;
 					}
 				}
-				Heater.method_6().Pipes.Remove(nearINPipes[0]);
-				Heater.method_6().Pipes.Remove(nearOUTPipes[0]);
+				Heater.FlowObject.Pipes.Remove(nearINPipes[0]);
+				Heater.FlowObject.Pipes.Remove(nearOUTPipes[0]);
 				if (flag)
 				{
-					Heater.method_6().Pipes.Insert(num, pipe);
+					Heater.FlowObject.Pipes.Insert(num, pipe);
 				}
 			}
 			// Remove returns true while the heater is still in the list, so this loop takes out
 			// every occurrence, not just the first.
-			while (Heater.method_6().Heaters.Remove(Heater))
+			while (Heater.FlowObject.Heaters.Remove(Heater))
 			{
 			}
 			// Listeners are told about the change before the control is taken off the page, so

@@ -1028,7 +1028,7 @@ namespace TelveRio.Core.Controls
 					break;
 				}
 			}
-			string text = this.Flow.Pipes.method_2();
+			string text = this.Flow.Pipes.XMLString();
 			if (text != null && text.Length != 0)
 			{
 				if (str.Length != 0)
@@ -1207,7 +1207,7 @@ namespace TelveRio.Core.Controls
 			else
 			{
 				HCustomScript hCustomScript = (HCustomScript)source;
-				hCustomScript.method_7(this.Flow);
+				hCustomScript.FlowObject = this.Flow;
 				hCustomScript.XML = this.Flow.XML;
 				baseHeater = hCustomScript.Copy();
 				baseHeater.ID = Guid.NewGuid();
@@ -1825,7 +1825,7 @@ namespace TelveRio.Core.Controls
 				if (type == typeof(HCustomScript))
 				{
 					HCustomScript hCustomScript = (HCustomScript)data.Data;
-					hCustomScript.method_7(this.Flow);
+					hCustomScript.FlowObject = this.Flow;
 					hCustomScript.XML = this.Flow.XML;
 					baseHeater2 = hCustomScript.Copy();
 					baseHeater2.ID = Guid.NewGuid();

@@ -174,7 +174,7 @@ namespace TelveRio.Core.Controls
 
 
 				int index = 0;
-				foreach (Layer l in heater.Flow.Layers)
+				foreach (Layer l in heater.FlowObject.Layers)
 				{
 					if (l.ID == heater.Layer)
 					{
@@ -356,6 +356,8 @@ namespace TelveRio.Core.Controls
 
 			if(flow == null) { return; }
 
+			// A step that was never loaded (new definition, new step) has no layer yet.
+			if(flow.Layers.Count == 0) { flow.Layers.CreateDefaultLayer(); }
 
 			foreach(Layer l in flow.Layers)
 			{

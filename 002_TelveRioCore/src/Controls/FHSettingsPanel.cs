@@ -85,6 +85,73 @@ namespace TelveRio.Core.Controls
 			return Add(label, number);
 		}
 
+		/// <summary>
+		/// An editor over the whole width that takes the free height (text blocks, lists, grids);
+		/// a label, when given, stands in the row above it.
+		/// </summary>
+		public T AddFill<T>(string label, T editor) where T : Control
+		{
+			if (label != null)
+			{
+				Label text = new Label();
+				text.Text = label;
+				text.AutoSize = true;
+				this.RowCount = this.RowCount + 1;
+				this.RowStyles.Add(new RowStyle(SizeType.AutoSize));
+				this.Controls.Add(text, 0, this.RowCount - 1);
+				this.SetColumnSpan(text, 2);
+			}
+			editor.Dock = DockStyle.Fill;
+			this.RowCount = this.RowCount + 1;
+			this.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
+			this.Controls.Add(editor, 0, this.RowCount - 1);
+			this.SetColumnSpan(editor, 2);
+			return editor;
+		}
+
+		/// <summary>A text of several lines over the whole width.</summary>
+		public TextBox AddTextBlock(string label)
+		{
+			TextBox block = new TextBox();
+			block.Multiline = true;
+			block.AcceptsReturn = true;
+			block.ScrollBars = ScrollBars.Both;
+			block.WordWrap = false;
+			return AddFill(label, block);
+		}
+
+		/// <summary>
+		/// A table whose rows the user adds and deletes. A column is given as its header text (a
+		/// text column) or as a ready DataGridViewColumn.
+		/// </summary>
+		public DataGridView AddGrid(string label, params object[] columns)
+		{
+			DataGridView grid = new DataGridView();
+			grid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
+			foreach (object column in columns)
+			{
+				DataGridViewColumn gridColumn = column as DataGridViewColumn;
+				if (gridColumn == null)
+				{
+					gridColumn = new DataGridViewTextBoxColumn();
+					gridColumn.HeaderText = (string)column;
+				}
+				grid.Columns.Add(gridColumn);
+			}
+			return AddFill(label, grid);
+		}
+
+		/// <summary>The name of a definition parameter: typed, or picked from the parameters.</summary>
+		public ComboBox AddParameter(string label)
+		{
+			ComboBox combo = new ComboBox();
+			foreach (Parameter parameter in Config.Parameters)
+			{
+				combo.Items.Add(parameter.Name);
+			}
+			return Add(label, combo);
+		}
+
 		/// <summary>A drop-down list of fixed items, such as the names of an enum.</summary>
 		public ComboBox AddChoice(string label, params object[] items)
 		{

@@ -782,7 +782,7 @@ namespace TelveRio.Core.Controls
                         TextFileAdapterField field = (TextFileAdapterField)this.Adapter.Fields[f];
                         // In Read definitions, hidden fields get no part, so part indexes follow
                         // the visible fields only.
-                        if ((this.Adapter.Definition.DefinitionType != Core.Adapter.DefinitionType.Read) || field.Visible)
+                        if ((this.Adapter.Definition.DefinitionType != Core.DefinitionType.Read) || field.Visible)
                         {
                             if (f >= this.Parts.Count)
                             {
@@ -873,7 +873,7 @@ namespace TelveRio.Core.Controls
                     bool flag = true;
 					foreach (TextFileAdapterField field in this.Adapter.Fields)
 					{
-						if (((this.Adapter.Definition.DefinitionType != Core.Adapter.DefinitionType.Read) || field.Visible) && (field.Length != 0))
+						if (((this.Adapter.Definition.DefinitionType != Core.DefinitionType.Read) || field.Visible) && (field.Length != 0))
 						{
 							flag = false;
 							break;
@@ -894,7 +894,7 @@ namespace TelveRio.Core.Controls
 				{
 					this.CalcPartDefinitions(false);
 				}
-				read = this.Adapter.Definition.DefinitionType == Core.Adapter.DefinitionType.Read;
+				read = this.Adapter.Definition.DefinitionType == Core.DefinitionType.Read;
 				int num = 0;
 				if ((this.Adapter.Delimitation != Core.Adapter.Delimitation.LineBased) && this.Adapter.FirstLineFieldNames || ((this.Adapter.Delimitation == Core.Adapter.Delimitation.LineBased) && this.Adapter.LineBasedEachRowContainsFieldNames))
 				{
@@ -1013,7 +1013,7 @@ namespace TelveRio.Core.Controls
                 {
                     // Read definitions start with the preview hidden, behind the button panel.
                     // Other definition types show it right away.
-                    if (this.Adapter.Definition.DefinitionType == Core.Adapter.DefinitionType.Read)
+                    if (this.Adapter.Definition.DefinitionType == Core.DefinitionType.Read)
                     {
                         this.showPreview = false;
                     }

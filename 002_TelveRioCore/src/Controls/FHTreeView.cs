@@ -825,7 +825,7 @@ namespace TelveRio.Core.Controls
         {
             int activeAdapterIndex = GetActiveAdapterIndex();
             BaseAdapter adapter = Definition.Adapters[activeAdapterIndex];
-            Clipboard.SetData(DataFormats.UnicodeText, adapter.GetXmlForDuplicateAdapter());
+            Clipboard.SetData(DataFormats.UnicodeText, adapter.GetAdapterNodeText());
         }
         #endregion
         #region Add field

@@ -5,6 +5,19 @@ namespace TelveRio.Core.Heater
 {
     public abstract class BaseDateTimeHeaters : BaseHeater
     {
+        /// <summary>
+        /// Unit of the date and time heaters that add or compare.
+        /// </summary>
+        public enum DateTimeInterval
+        {
+            Year,
+            Month,
+            Day,
+            Hour,
+            Minute,
+            Second
+        }
+
         public BaseDateTimeHeaters()
         {
             m_BackColor = Color.Green;
@@ -12,6 +25,40 @@ namespace TelveRio.Core.Heater
             m_MultiIN = false;
             m_DataTypeIN = DataType.DateTime;
             m_DataTypeOUT = DataType.DateTime;
+        }
+
+        /// <summary>
+        /// The input at the index as DateTime. Null when it is empty; a value that is no date also
+        /// raises a warning.
+        /// </summary>
+        protected object GetInDateTime(int index)
+        {
+            HeaterValue hv = InValues[index];
+            object value = hv.GetValue();
+            if (value == null || value.ToString().Length == 0)
+                return null;
+            object dt = hv.GetDateTime();
+            if (dt == null)
+                RaiseWarning_NoValidDateTime(value);
+            return dt;
+        }
+
+        /// <summary>
+        /// Shared work of the heaters that output one part of their input date.
+        /// </summary>
+        protected void DoWorkDatePart(Pipe pipe, Func<DateTime, int> part)
+        {
+            if (InValues.Count == 0)
+            {
+                RaiseFHMessageWarningNoInputParameter();
+            }
+            else
+            {
+                object dt = GetInDateTime(0);
+                if (dt != null)
+                    OutValues[pipe].Value = part((DateTime)dt);
+            }
+            base.DoWork(pipe);
         }
     }
 }

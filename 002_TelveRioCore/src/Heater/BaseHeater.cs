@@ -965,6 +965,16 @@ namespace TelveRio.Core.Heater
             }
         }
 
+        protected HeaterValues m_InValues
+        {
+            get { return InValues; }
+        }
+
+        protected HeaterValues m_OutValues
+        {
+            get { return OutValues; }
+        }
+
         public int ConnectorsIN
         {
             get
@@ -1338,7 +1348,7 @@ namespace TelveRio.Core.Heater
 
         private void HighlightHeaterOnPanel()
         {
-            Config.FHDesignPanel.HighlightHeater(this);
+            Config.FHDesignPanel.FHDebugHeaterStart(this);
         }
 
         private void EndDebugHeaterOnPanel()

@@ -237,7 +237,7 @@ namespace TelveRio.Core.Heater
 			this.m_MultiIN = false;
 			this.m_InValuesCount = 0;
 			// The input pipes are removed to match the zero-input configuration.
-			this.Procedure.Pipes.DeleteNearINPipes(this.ID);
+			this.FlowObject.Pipes.DeleteNearINPipes(this.ID);
 			}
 		#endregion
 
@@ -277,7 +277,7 @@ namespace TelveRio.Core.Heater
 				this.CountEvery = this.GetNodeValueString(child, this.CountEvery);
 
 				// GET IGNORE FILTERED RECORDS
-				if (this.Procedure.Version.CompareTo("4.0.4") > 0)
+				if (this.FlowObject.Version.CompareTo("4.0.4") > 0)
 					{
 					child = this.CurrentNode.SelectSingleNode("IgnoreFilteredRecords");
 					this.IgnoreFilteredRecords = this.GetNodeValueBoolean(child, this.IgnoreFilteredRecords);

@@ -84,7 +84,7 @@ namespace TelveRio.Core.Heater
                 // Debug output runs after the type is set, so it shows the resolved type.
                 if (this.debug)
                 {
-                    this.method_4(this.Identifier, heaterValue2.GetTypedValue(), heaterValue2.DataType);
+                    this.RaiseFHMessageDebug(this.Identifier, heaterValue2.GetTypedValue(), heaterValue2.DataType);
                 }
                 base.DoWork(pipe);
             }
@@ -95,7 +95,7 @@ namespace TelveRio.Core.Heater
                 this.RaiseFHMessageWarningNoInputParameter();
                 if (this.debug)
                 {
-                    this.method_4(this.Identifier, null, this.DataTypeOUT);
+                    this.RaiseFHMessageDebug(this.Identifier, null, this.DataTypeOUT);
                 }
                 base.DoWork(pipe);
             }

@@ -46,7 +46,7 @@ namespace TelveRio.Core.Heater
             if (!FileExist(execute))
             {
                 string message = string.Format(RM.GetString("HCmd_1000"), execute);
-                RaiseErrorMessage(message);
+                RaiseFHMessageError(message);
                 base.DoWork(pipe);
                 return;
             }

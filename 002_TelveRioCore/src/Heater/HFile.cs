@@ -244,7 +244,7 @@ namespace TelveRio.Core.Heater
                 if (!Binary)
                 {
                     // In test mode nothing is written, but all the checks above still run.
-                    if (!method_6().RunProperties.TestMode)
+                    if (!FlowObject.RunProperties.TestMode)
                     {
                         // Append chooses between appending and truncating. With neither flag set,
                         // this point is reached only for new files.
@@ -266,7 +266,7 @@ namespace TelveRio.Core.Heater
                 }
                 else
                 {
-                    if (!method_6().RunProperties.TestMode)
+                    if (!FlowObject.RunProperties.TestMode)
                     {
                         // FileMode.Create always replaces the whole file, so Append has no effect
                         // in binary mode.
@@ -351,7 +351,7 @@ namespace TelveRio.Core.Heater
                 catch (System.Exception ex)
                 {
                     FHTrace.Write(ex);
-                    method_1(string.Empty, ex);
+                    RaiseFHMessageError(string.Empty, ex);
                 }
             }
         }

@@ -89,7 +89,7 @@ namespace TelveRio.Core.Heater
 		{
 			this.Action = HFlowCtrl.FlowCtrlAction.IgnoreRow;
 			this.m_DisplayName = "Filter";
-			this.m_Image = this.LoadBitmapResource("Filter.bmp");
+			this.m_Image = LoadBitmapResource("Filter.bmp");
 			
 			// A per-instance GUID in the separator and the null marker keeps joined keys from
 			// colliding. Without it, "a|b"+"c" and "a"+"b|c" would produce the same key.
@@ -378,7 +378,7 @@ namespace TelveRio.Core.Heater
 		{
 			this.Action = HFlowCtrl.FlowCtrlAction.GroupByRow;
 			this.m_DisplayName = "GroupBy";
-			this.m_Image = this.LoadBitmapResource("GroupBy.bmp");
+			this.m_Image = LoadBitmapResource("GroupBy.bmp");
 
 			this.m_MultiIN = true;
 		}
@@ -605,7 +605,7 @@ namespace TelveRio.Core.Heater
 		{
 			this.Action = HFlowCtrl.FlowCtrlAction.GroupOutRow;
 			this.m_DisplayName = "GroupOut";
-			this.m_Image = this.LoadBitmapResource("GroupOut.bmp");
+			this.m_Image = LoadBitmapResource("GroupOut.bmp");
 			this.m_DataTypeIN = DataType.Integer;
 			this.m_MultiIN = false;
 		}

@@ -80,9 +80,9 @@ namespace TelveRio.Core.Heater
 		{
 			get
 			{
-				if (this.m_DataTypeFormat == null && this.Project != null && this.Project.DefinitionWrite != null && this.Project.DefinitionWrite.Adapter != null)
+				if (this.m_DataTypeFormat == null && this.FlowObject != null && this.FlowObject.DefinitionWrite != null && this.FlowObject.DefinitionWrite.Adapter != null)
 				{
-					this.m_DataTypeFormat =  this.Project.DefinitionWrite.Adapter.DataTypeFormat.Clone();
+					this.m_DataTypeFormat =  this.FlowObject.DefinitionWrite.Adapter.DataTypeFormat.Clone();
 				}
 				else if (this.m_DataTypeFormat == null)
 				{
@@ -174,7 +174,7 @@ namespace TelveRio.Core.Heater
 			// The input is first parsed with the write adapter's format and only then rendered
 			// with this heater's format, e.g. a value read as 1234.45 can be written with a
 			// different decimal format.
-			v   = row.GetTypedValue(this.DataType, this.Project.DefinitionWrite.Adapter.DataTypeFormat);
+			v   = row.GetTypedValue(this.DataType, this.FlowObject.DefinitionWrite.Adapter.DataTypeFormat);
 			row.Value = v;
 			v   = row.GetTypedValue(DataType.String, this.DataTypeFormat);
 

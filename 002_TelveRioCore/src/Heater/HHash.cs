@@ -93,7 +93,7 @@ namespace TelveRio.Core.Heater
                         hash = CalcSHA512(data);
                         break;
                     default:
-                        RaiseErrorMessage("Hash function not supported!");
+                        RaiseFHMessageError("Hash function not supported!");
                         return;
                 }
                 StringBuilder sb = new StringBuilder();

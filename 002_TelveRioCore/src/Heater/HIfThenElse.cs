@@ -196,7 +196,7 @@ namespace TelveRio.Core.Heater
 				}
 				else if (blnNumber)
 				{
-					decimal? decimalValue = inValue.GetDecimal();
+					decimal? decimalValue = (decimal?)inValue.GetDecimal();
 					switch (Condition)
 					{
 						case "=":
@@ -220,7 +220,7 @@ namespace TelveRio.Core.Heater
 				}
 				else if (blnDateTime)
 				{
-					DateTime? dateTimeValue = inValue.GetDateTime();
+					DateTime? dateTimeValue = (DateTime?)inValue.GetDateTime();
 					switch (Condition)
 					{
 						case "=":
@@ -624,7 +624,7 @@ namespace TelveRio.Core.Heater
 				if (m_objTextFieldAdepter == null)
 				{
 					m_objTextFieldAdepter = new TextFileAdapter();
-					m_objTextFieldAdepter.DataTypeFormat = this.Stage.DefinitionWrite.Adapter.DataTypeFormat;
+					m_objTextFieldAdepter.DataTypeFormat = this.FlowObject.DefinitionWrite.Adapter.DataTypeFormat;
 				}
 				return m_objTextFieldAdepter;
 			}

@@ -44,20 +44,20 @@ namespace TelveRio.Core.Heater
                     {
                         if (this.Side == TelveRio.Core.DefinitionType.Read)
                         {
-                            baseAdapter = method_6().DefinitionRead.Adapter;
+                            baseAdapter = FlowObject.DefinitionRead.Adapter;
                         }
                         else
                         {
-                            baseAdapter = method_6().DefinitionWrite.Adapter;
+                            baseAdapter = FlowObject.DefinitionWrite.Adapter;
                         }
                     }
                     else if (this.Side == TelveRio.Core.DefinitionType.Read)
                     {
-                        baseAdapter = method_6().DefinitionRead.Adapters[this.Adapter];
+                        baseAdapter = FlowObject.DefinitionRead.Adapters[this.Adapter];
                     }
                     else
                     {
-                        baseAdapter = method_6().DefinitionWrite.Adapters[this.Adapter];
+                        baseAdapter = FlowObject.DefinitionWrite.Adapters[this.Adapter];
                     }
                 }
                 else
@@ -98,8 +98,8 @@ namespace TelveRio.Core.Heater
                 }
                 catch (System.Exception ex)
                 {
-                    TelveRio.Core.Trace.FHTrace.Write(ex);
-                    method_0(ex.Message);
+                    FHTrace.Write(ex);
+                    RaiseFHMessageWarning(ex.Message);
                 }
                 // A null DefaultValue turns defaults off. An empty string is a real default that
                 // yields an empty text.

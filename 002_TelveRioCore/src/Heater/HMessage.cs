@@ -63,7 +63,7 @@ namespace TelveRio.Core.Heater
                             RaiseFHMessageDebug("Debug", currentMessage, DataType.String);
                             break;
                         case FHMessageType.Info:
-                            RaiseInfoEvent("Info", currentMessage, DataType.String);
+                            RaiseFHMessageInfo("Info", currentMessage, DataType.String);
                             break;
                         case FHMessageType.Warning:
                             RaiseFHMessageWarning(currentMessage);

@@ -58,7 +58,7 @@ namespace TelveRio.Core.Heater
             if (this.parameter == null)
             {
                 // Lookup by name; null means no such parameter exists yet.
-                this.parameter = MyDefinition.Parameters.GetParameter(this.ParameterName);
+                this.parameter = FlowObject.Parameters.GetParameter(this.ParameterName);
             }
 
             switch (Action)
@@ -80,7 +80,7 @@ namespace TelveRio.Core.Heater
                                 // in the definition, so a later Get can find it.
                                 this.parameter = new Parameter();
                                 this.parameter.Name = this.ParameterName;
-                                MyDefinition.Parameters.Add(this.parameter);
+                                FlowObject.Parameters.Add(this.parameter);
                             }
 
                             // An empty input leaves the parameter's previous value unchanged.
@@ -283,7 +283,7 @@ namespace TelveRio.Core.Heater
                 switch (parameterAction)
                 {
                     case ParameterAction.Set:
-                        MyDefinition.Pipes.RemoveOutgoingPipes(this.ID);
+                        FlowObject.Pipes.DeleteNearOUTPipes(this.ID);
                         if (action != 'S')
                         {
                             m_Image = LoadBitmapResource("ParameterSet.bmp");
@@ -294,7 +294,7 @@ namespace TelveRio.Core.Heater
                         m_InValuesCount = 1;  // Input field for set
                         break;
                     case ParameterAction.Get:
-                        MyDefinition.Pipes.DeleteNearINPipes(this.ID);
+                        FlowObject.Pipes.DeleteNearINPipes(this.ID);
                         if (action != 'G')
                         {
                             m_Image = LoadBitmapResource("ParameterGet.bmp");
@@ -305,7 +305,7 @@ namespace TelveRio.Core.Heater
                         m_InValuesCount = 0;  // no input field for get
                         break;
                     default:
-                        MyDefinition.Pipes.DeleteNearPipes(this.ID);
+                        FlowObject.Pipes.DeleteNearPipes(this.ID);
                         if (action != 'N')
                         {
                             m_Image = LoadBitmapResource("Parameter.bmp");

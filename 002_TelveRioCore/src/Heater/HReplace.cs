@@ -359,14 +359,14 @@ namespace TelveRio.Core.Heater
 						#region Check Attributes
 						// Missing table or columns are reported but processing continues, so the
 						// lookups below can still fail on the same row.
-						if (!Adapter.InMemoryAdapter.Instance().TableExists(this.InMemoryTableID))
+						if (!Adapter.InMemoryAdapter.GetTables().ContainsTable(this.InMemoryTableID))
 						{
 							this.RaiseFHMessageError(
 								string.Format(RM.GetString("HReplace_1003"),
 								this.InMemoryTableName,this.InMemoryTableID.ToString()));
 						}
 
-						DataTable data = Adapter.InMemoryAdapter.Instance().GetTableByID(this.InMemoryTableID).Table;
+						DataTable data = Adapter.InMemoryAdapter.GetTables().GetTable(this.InMemoryTableID).Table;
 						if (!data.Columns.Contains(this.InMemorySearchField))
 						{
 							this.RaiseFHMessageError(
@@ -424,7 +424,7 @@ namespace TelveRio.Core.Heater
 								inString.Replace("'", "''"));
 
 							//Filter
-							object replace = Adapter.InMemoryAdapter.Instance().Execute(inFilter);
+							object replace = Adapter.InMemoryAdapter.GetTables().Execute(inFilter);
 							if (replace != null)
 							{
 								ReplaceDone = true;

@@ -27,7 +27,7 @@ namespace TelveRio.Core.Heater
 		public HScript():base()
 		{
 			this.m_DisplayName = "Script";
-			this.m_Image = this.LoadBitmapResource("Script.bmp");
+			this.m_Image = LoadBitmapResource("Script.bmp");
 		}
 
 		/// <summary>
@@ -59,7 +59,7 @@ namespace TelveRio.Core.Heater
 				// The flag is set only while script code runs. The finally block clears it again
 				// on success, on exception and on the early return.
 				Config.ScriptCall = true;
-				object[] parameter = {params_in, this.m_AssemblyProject, this};
+				object[] parameter = {params_in, this.FlowObject, this};
 				// __FH_Init__ must run before DoWork. It hands the script the current inputs, the
 				// assembly project and this heater, and the script's DoWork works on those.
 				this.ScriptType.InvokeMember("__FH_Init__", this.BF | BindingFlags.InvokeMethod, null, this.ScriptObject, parameter);
@@ -77,7 +77,7 @@ namespace TelveRio.Core.Heater
 					sError += ex.InnerException.Message;
 				else
 					sError += ex.Message;
-				this.OnScriptError(sError, ex);
+				this.RaiseFHMessageError(sError, ex);
 				// After a script error the output value is left untouched and base.DoWork is
 				// skipped for this row.
 				return;
@@ -287,7 +287,7 @@ namespace TelveRio.Core.Heater
 		/// <param name="bStopExecution"></param>
 		public void RaiseError(string msg, bool bStopExecution)
 		{
-			this.OnScriptError(msg, null, bStopExecution);
+			this.RaiseFHMessageError(msg, null, bStopExecution);
 		}
 
 		private int m_nErrorRow =-1;
@@ -321,7 +321,7 @@ namespace TelveRio.Core.Heater
 		{
 			get
 			{
-				// An empty reference list is never kept. It falls back to system.dll on first
+				// An empty reference list is never kept. It falls back to System.dll on first
 				// read.
 				if (this.m_DLLs.Length == 0)
 					this.m_DLLs = HScript.StandardDLLs;
@@ -374,7 +374,7 @@ namespace TelveRio.Core.Heater
 			set{this.m_Compiler = value;}
 		}
 
-		public const string StandardDLLs = "system.dll";
+		public const string StandardDLLs = "System.dll";
 		public const string m_StandardImportsCSharp = "using System;\r\nusing System.Text;\r\nusing System.IO;";
 		public const string m_StandardImportsVB = "Imports System\r\nImports System.Text\r\nImports System.IO\r\nImports Microsoft.VisualBasic";
 
@@ -388,7 +388,7 @@ namespace TelveRio.Core.Heater
 				string additionalImports = HScript.m_StandardImportsCSharp;
 				// The version is compared as text, not as numbers. Projects at or below "2.2.1"
 				// get the two extra imports their scripts may rely on.
-				if (m_AssemblyProject != null && this.m_AssemblyProject.Version.CompareTo("2.2.1") <= 0)
+				if (FlowObject != null && this.FlowObject.Version.CompareTo("2.2.1") <= 0)
 				{
 					// Backward compatibility to version 2.2.1 and below
 					additionalImports += "\r\nusing System.Reflection;\r\nusing System.Text.RegularExpressions;";
@@ -402,7 +402,7 @@ namespace TelveRio.Core.Heater
 			get
 			{
 				string additionalImports = HScript.m_StandardImportsVB;
-				if (m_AssemblyProject != null && this.m_AssemblyProject.Version.CompareTo("2.2.1") <= 0)
+				if (FlowObject != null && this.FlowObject.Version.CompareTo("2.2.1") <= 0)
 				{
 					// Backward compatibility to version 2.2.1 and below
 					additionalImports += "\r\nImports System.Reflection\r\nImports System.Text.RegularExpressions";
@@ -523,7 +523,7 @@ namespace TelveRio.Core.Heater
 						if (trimmedDll != currentDllInfo)
 						{
 							string msg = String.Format(RM.GetString("HScript_1003"), trimmedDll);
-							this.OnScriptWarning(msg);
+							this.RaiseFHMessageWarning(msg);
 						}
 						parameter.ReferencedAssemblies.Add(trimmedDll);
 					}
@@ -555,7 +555,7 @@ namespace TelveRio.Core.Heater
 					else
 						errors += "Row " + nEdRow.ToString() + ": " + results.Errors[i].ErrorText + "\n";
 				}
-				this.OnScriptError(errors, null);
+				this.RaiseFHMessageError(errors, null);
 				return false;
 			}
 			else

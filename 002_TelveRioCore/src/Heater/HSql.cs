@@ -143,7 +143,7 @@ namespace TelveRio.Core.Heater
             {
                 FHTrace.Write(ex);
                 string sError = ex.Message + "\n\nSQL = " + SQL;
-                RaiseErrorMessage(sError, ex);
+                RaiseFHMessageError(sError, ex);
                 return;
             }
 

@@ -158,7 +158,7 @@ namespace TelveRio.Core.Heater
                 // number of rows
                 tempNode = CurrentNode.SelectSingleNode("StopAfterRows");
                 StopAfterRows = GetNodeValueInteger(tempNode, StopAfterRows);
-                if (this.MyDefinition.Version.CompareTo("4.1.6.2") < 0)
+                if (this.FlowObject.Version.CompareTo("4.1.6.2") < 0)
                 {
                     StopCurrentStepOnly = true;
                 }

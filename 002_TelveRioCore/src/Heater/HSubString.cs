@@ -123,7 +123,7 @@ namespace TelveRio.Core.Heater
                     // StartIndex and Length are stored as strings so they can hold parameters;
                     // after ReplaceParameter they are converted to integers with the write
                     // adapter's number format.
-                    oValue = inValue.GetTypedValue(DataType.Integer, GetDefinition().DefinitionWrite.Adapter.DataTypeFormat, inputValue);
+                    oValue = inValue.GetTypedValue(DataType.Integer, FlowObject.DefinitionWrite.Adapter.DataTypeFormat, inputValue);
                     //
                     if (oValue != null)
                     {
@@ -131,7 +131,7 @@ namespace TelveRio.Core.Heater
                         //
                         // Länge konvertieren
                         inputValue = ReplaceParameter(Length);
-                        oValue = inValue.GetTypedValue(DataType.Integer, GetDefinition().DefinitionWrite.Adapter.DataTypeFormat, inputValue);
+                        oValue = inValue.GetTypedValue(DataType.Integer, FlowObject.DefinitionWrite.Adapter.DataTypeFormat, inputValue);
                         //
                         if (oValue != null)
                         {
@@ -332,7 +332,7 @@ namespace TelveRio.Core.Heater
                     xml = CurrentNode.SelectSingleNode("StartIndex");
                     // Definitions older than 3.2.0 stored a 0-based StartIndex, so 1 is added: an
                     // old 0 becomes "1", the first character.
-                    if (GetDefinition().Version.CompareTo("3.2.0") < 0)
+                    if (FlowObject.Version.CompareTo("3.2.0") < 0)
                     {
                         // Converting old StartIndex data
                         int oldValue = GetNodeValueInteger(xml, 0);

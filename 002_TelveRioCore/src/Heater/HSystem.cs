@@ -94,11 +94,11 @@ namespace TelveRio.Core.Heater
                         // Any Side other than "READ" selects the write definition.
                         if (Side == "READ")
                         {
-                            definition = MyDefinition.DefinitionRead;
+                            definition = FlowObject.DefinitionRead;
                         }
                         else
                         {
-                            definition = MyDefinition.DefinitionWrite;
+                            definition = FlowObject.DefinitionWrite;
                         }
 
                         foreach (BaseAdapter adapter in definition.Adapters)
@@ -133,7 +133,7 @@ namespace TelveRio.Core.Heater
                     }
                 case RetrieveTypes.DefinitionFilename:
                     {
-                        retString = MyDefinition.FileName;
+                        retString = FlowObject.FileName;
                         break;
                     }
                 case RetrieveTypes.Fieldname:

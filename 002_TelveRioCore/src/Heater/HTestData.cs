@@ -25,7 +25,7 @@ namespace TelveRio.Core.Heater
         public override void DoWork(Pipe pipe)
         {
             // The value is fetched once and used both for typing and as the output.
-            object value = this.TestDataField.method_2().Value;
+            object value = this.TestDataField.GetTestRow().Value;
             if (value is string)
             {
                 this.m_DataTypeOUT = DataType.String;
@@ -97,7 +97,7 @@ namespace TelveRio.Core.Heater
             // The generator is set up again only at the start of a run, not for every row.
             if (InitNewRun)
             {
-                this.TestDataField.method_1();
+                this.TestDataField.ClearControlValues();
             }
         }
 
@@ -107,11 +107,11 @@ namespace TelveRio.Core.Heater
             get
             {
                 // The field is created on first use, bound to the write-side adapter and set to
-                // String by default. This needs method_6() to return a definition.
+                // String by default. This needs FlowObject to be set.
                 if (this.testDataField == null)
                 {
                     this.testDataField = new TestDataAdapterField(true);
-                    this.testDataField.Adapter = this.method_6().DefinitionWrite.Adapter;
+                    this.testDataField.Adapter = this.FlowObject.DefinitionWrite.Adapter;
                     this.testDataField.RandomValueType = RandomValueType.String;
                 }
                 // The XML reference is filled in late because the field may be set from outside

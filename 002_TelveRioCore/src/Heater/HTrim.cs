@@ -142,6 +142,14 @@ namespace TelveRio.Core.Heater
 		}
 
 		/// <summary>
+		/// Name of the language resource that holds the display name of the trim mode.
+		/// </summary>
+		private string GetLanguageResourceName()
+		{
+			return "HTrim_" + m_DisplayName;
+		}
+
+		/// <summary>
 		/// ShowProperties
 		/// </summary>
 		/// <returns></returns>

@@ -82,7 +82,7 @@ namespace TelveRio.Core.License
 
         public void Init()
         {
-            this.mLicenseType = LicenseType.RuntimeDesigner;
+            this.mLicenseType = LicenseType.Freeware;
             this.mlngCount = 1;
             try
             {

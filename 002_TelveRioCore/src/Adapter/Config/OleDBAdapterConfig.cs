@@ -1,0 +1,31 @@
+using System;
+using System.Windows.Forms;
+
+namespace TelveRio.Core.Adapter
+{
+	/// <summary>
+	/// Settings of an OLE DB adapter: the connection string ($USER and $PASSWORD take the user and
+	/// password), then the rows that all database adapters share.
+	/// </summary>
+	public class OleDBAdapterConfig : DatabaseAdapterConfig
+	{
+		private TextBox m_Database;
+
+		public OleDBAdapterConfig()
+		{
+			this.Text = RM.GetString("OleDBAdapterConfig_1000");
+			m_Database = m_Panel.AddText(RM.GetString("OleDBAdapterConfig_1001"));
+			AddDatabaseRows();
+		}
+
+		protected override void FillConnection()
+		{
+			m_Database.Text = this.DatabaseAdapter.Database;
+		}
+
+		protected override void ApplyConnection()
+		{
+			this.DatabaseAdapter.Database = m_Database.Text;
+		}
+	}
+}
