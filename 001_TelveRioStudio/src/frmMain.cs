@@ -220,6 +220,19 @@ namespace TelveRio.Studio
             lvMessages.Items.Clear();
             BaseAdapter.OnlyTest = test;
             Fitter fitter = new Fitter(m_Flow);
+            // Several steps, or an adapter that only works with mass data, run in mass data mode.
+            fitter.AdapterWork = AdapterWork.Memory;
+            foreach (Step step in m_Flow.Steps)
+            {
+                foreach (BaseAdapter adapter in step.DefinitionRead.Adapters)
+                {
+                    if (m_Flow.Steps.Count > 1 || adapter.HandleWork == AdapterWork.Massdata) fitter.AdapterWork = AdapterWork.Massdata;
+                }
+                foreach (BaseAdapter adapter in step.DefinitionWrite.Adapters)
+                {
+                    if (m_Flow.Steps.Count > 1 || adapter.HandleWork == AdapterWork.Massdata) fitter.AdapterWork = AdapterWork.Massdata;
+                }
+            }
             fitter.Message += new FHMessageEvent(this.OnMessage);
             Exception error = null;
             Thread worker = new Thread(delegate ()

@@ -68,16 +68,7 @@ namespace Excel.StandIn
         /// <summary>The number format of the first cell, "General" when it has none.</summary>
         public string NumberFormat
         {
-            get
-            {
-                IXLNumberFormat format = FirstCell.Style.NumberFormat;
-                if (!string.IsNullOrEmpty(format.Format))
-                {
-                    return format.Format;
-                }
-                string builtIn;
-                return s_BuiltInFormats.TryGetValue(format.NumberFormatId, out builtIn) ? builtIn : "General";
-            }
+            get { return FormatOf(FirstCell); }
             set { Cells.Style.NumberFormat.Format = value; }
         }
 
@@ -217,6 +208,17 @@ namespace Excel.StandIn
             return (int)Math.Round(points * 96 / 72);
         }
 
+        private static string FormatOf(IXLCell cell)
+        {
+            IXLNumberFormat format = cell.Style.NumberFormat;
+            if (!string.IsNullOrEmpty(format.Format))
+            {
+                return format.Format;
+            }
+            string builtIn;
+            return s_BuiltInFormats.TryGetValue(format.NumberFormatId, out builtIn) ? builtIn : "General";
+        }
+
         internal static object GetValue2(IXLCell cell)
         {
             XLCellValue value = cell.Value;
@@ -248,15 +250,16 @@ namespace Excel.StandIn
             else if (value is string)
             {
                 string text = (string)value;
-                if (text.Length > 0 && cell.Style.NumberFormat.Format == "@")
+                string current = FormatOf(cell);
+                if (text.Length > 0 && current == "@")
                 {
                     cell.Value = text;
                     return;
                 }
-                bool general = cell.Style.NumberFormat.Format.Length == 0 && cell.Style.NumberFormat.NumberFormatId == 0;
                 string format;
                 cell.Value = Parse(text, out format);
-                if (format != null && general)
+                // A date keeps a format the cell already has; only a General cell gets the date format.
+                if (format != null && current == "General")
                 {
                     cell.Style.NumberFormat.Format = format;
                 }

@@ -66,13 +66,14 @@ namespace TelveRio.Core.Controls
 			// Erforderlich für die Windows Form-Designerunterstützung
 			//
 			InitializeComponent();
+			// Set once here: assigned in Paint, each new Font repaints the panel again under Mono.
+			PanelDisplay.Font = GetFont();
+			TextDisplay.Font = GetFont();
 		}
 
 		private void PanelDisplay_Paint(object sender, PaintEventArgs e)
 		{
 			Font font = GetFont();
-			PanelDisplay.Font = font;
-			TextDisplay.Font = font;
 			Graphics graphics = e.Graphics;
 			if (this.TextLines != null)
 			{

@@ -1,0 +1,123 @@
+using System;
+using System.IO;
+using System.Linq;
+using TelveRio.Core;
+using TelveRio.Core.Adapter;
+using TelveRio.Core.Heater;
+using Xunit;
+
+namespace TelveRio.Tests
+{
+    public class CoreTests
+    {
+        [Fact]
+        public void Crypt_round_trip_as_definitions_and_passwords_use_it()
+        {
+            Crypt crypt = new Crypt();
+            string text = "<step name=\"Step 1\">Grüße; 123</step>";
+            string sealedText = crypt.Encrypt(text);
+            Assert.NotEqual(text, sealedText);
+            Assert.Equal(text, crypt.Decrypt(sealedText));
+            // Passwords are padded with random characters, so two encryptions differ, and decrypt to the same text.
+            string first = crypt.Encrypt("secret", true);
+            Assert.Equal("secret", crypt.Decrypt(first, true));
+            Assert.Equal("other", crypt.Decrypt(crypt.Encrypt("other", "my key"), "my key"));
+            Assert.Equal(string.Empty, crypt.Decrypt("not base64!"));
+        }
+
+        [Fact]
+        public void RowValue_converts_through_the_data_type_format()
+        {
+            DataTypeFormat format = new DataTypeFormat();
+            RowValue value = new RowValue();
+            value.Value = "12.7";
+            Assert.Equal(12L, value.GetTypedValue(DataType.Integer, format));
+            value.Value = 5;
+            Assert.IsType<long>(value.Value);
+            Assert.Equal(true, format.GetBool("yes", "True/False;Yes/No"));
+            Assert.Equal(false, format.GetBool("maybe", "True/False;Yes/No"));
+            Assert.Equal(new DateTime(2020, 1, 2), format.GetDateTime(new DateTime(2020, 1, 2).ToOADate()));
+            Assert.Equal(format.FormatStringBoolTrue, format.GetString(true, DataType.Boolean, ""));
+            Assert.Null(format.GetInteger("abc"));
+            Assert.Equal("0x0aff", format.GetString(new byte[] { 10, 255 }, DataType.RAW, ""));
+        }
+
+        /// <summary>
+        /// Text file read adapter, a ToUpper heater and a text file write adapter, saved by Flow.Save, loaded and run by Fitter.
+        /// </summary>
+        [Fact]
+        public void Definition_saved_loaded_and_run_writes_the_converted_rows()
+        {
+            string dir = TestSupport.NewDir();
+            Flow flow = new Flow();
+            TextFileAdapter reader = TestSupport.TextReader(flow, Path.Combine(dir, "in.csv"), "anna;bonn\nbob;köln\n");
+            Field name = TestSupport.AddField(reader, "Name");
+            TestSupport.AddField(reader, "City");
+            TextFileAdapter writer = TestSupport.TextWriter(flow, Path.Combine(dir, "out.csv"));
+            Field upper = TestSupport.AddField(writer, "Upper");
+            Field city = TestSupport.AddField(writer, "City");
+            HToUpper heater = new HToUpper();
+            flow.Heaters.Add(heater);
+            TestSupport.Pipe(flow, name.ID, heater.ID, PipeType.OutFieldInHeater);
+            TestSupport.Pipe(flow, heater.ID, upper.ID, PipeType.OutHeaterInField);
+            TestSupport.Pipe(flow, reader.Fields[1].ID, city.ID, PipeType.OutFieldInField);
+
+            Flow loaded = TestSupport.SaveAndLoad(flow, dir);
+            Assert.Single(loaded.Heaters);
+            Assert.Equal(3, loaded.Pipes.Count);
+            TestSupport.Run(loaded);
+
+            Assert.Equal(new[] { "ANNA;bonn", "BOB;köln" }, File.ReadAllLines(Path.Combine(dir, "out.csv")));
+        }
+
+        [Fact]
+        public void Parameters_are_replaced_in_settings_and_set_by_the_parameter_heater()
+        {
+            string dir = TestSupport.NewDir();
+            Flow flow = new Flow();
+            TextFileAdapter reader = TestSupport.TextReader(flow, Path.Combine(dir, "in.csv"), "a\nb\n");
+            Field value = TestSupport.AddField(reader, "Value");
+            TextFileAdapter writer = TestSupport.TextWriter(flow, "$OUTFILE$");
+            Field last = TestSupport.AddField(writer, "Last");
+            Parameter outFile = new Parameter("OUTFILE");
+            outFile.DefaultValue = Path.Combine(dir, "out.csv");
+            flow.Parameters.Add(outFile);
+            HParameter set = new HParameter();
+            HParameter get = new HParameter();
+            flow.Heaters.Add(set);
+            flow.Heaters.Add(get);
+            set.Action = HParameter.ParameterAction.Set;
+            set.ParameterName = "LAST";
+            get.Action = HParameter.ParameterAction.Get;
+            get.ParameterName = "LAST";
+            TestSupport.Pipe(flow, value.ID, set.ID, PipeType.OutFieldInHeater);
+            TestSupport.Pipe(flow, get.ID, last.ID, PipeType.OutHeaterInField);
+
+            TestSupport.Run(TestSupport.SaveAndLoad(flow, dir));
+
+            Assert.Equal(new[] { "a", "b" }, File.ReadAllLines(Path.Combine(dir, "out.csv")));
+        }
+
+        [Fact]
+        public void Unlicensed_run_keeps_the_licence_row_limit()
+        {
+            string dir = TestSupport.NewDir();
+            Flow flow = new Flow();
+            string rows = string.Join("\n", Enumerable.Range(1, 80).Select(i => "row" + i)) + "\n";
+            TextFileAdapter reader = TestSupport.TextReader(flow, Path.Combine(dir, "in.csv"), rows);
+            Field name = TestSupport.AddField(reader, "Name");
+            TextFileAdapter writer = TestSupport.TextWriter(flow, Path.Combine(dir, "out.csv"));
+            Field upper = TestSupport.AddField(writer, "Upper");
+            HToUpper heater = new HToUpper();
+            flow.Heaters.Add(heater);
+            TestSupport.Pipe(flow, name.ID, heater.ID, PipeType.OutFieldInHeater);
+            TestSupport.Pipe(flow, heater.ID, upper.ID, PipeType.OutHeaterInField);
+
+            TestSupport.Run(flow);
+
+            string[] written = File.ReadAllLines(Path.Combine(dir, "out.csv"));
+            Assert.True(written.Length < 80, "an unlicensed run must stop at the licence's row limit");
+            Assert.Equal("ROW1", written[0]);
+        }
+    }
+}
