@@ -20,6 +20,7 @@ namespace TelveRio.Tests
             Directory.CreateDirectory(dir);
             Config.BatchCall = true;
             BaseAdapter.OnlyTest = false;
+            System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
             return dir;
         }
 
@@ -99,6 +100,86 @@ namespace TelveRio.Tests
             fitter.InitDefinition();
             fitter.DoWork(-1);
             return messages;
+        }
+    }
+}
+
+namespace TelveRio.Tests
+{
+    /// <summary>
+    /// A definition with a text file read adapter (one column a read field), heaters joined by pipes and a text file
+    /// write adapter (one column a write field), run by Fitter as the designer runs it.
+    /// </summary>
+    public class HeaterFlow
+    {
+        private readonly string m_Dir = TestSupport.NewDir();
+        public readonly Flow Flow = new Flow();
+        public readonly TextFileAdapter Reader;
+        public readonly TextFileAdapter Writer;
+
+        /// <param name="rows">Input rows, columns separated by ';'.</param>
+        public HeaterFlow(string[] columns, params string[] rows)
+        {
+            Reader = TestSupport.TextReader(Flow, Path.Combine(m_Dir, "in.csv"), string.Join("\n", rows) + "\n");
+            foreach (string column in columns)
+            {
+                TestSupport.AddField(Reader, column);
+            }
+            Writer = TestSupport.TextWriter(Flow, Path.Combine(m_Dir, "out.csv"));
+        }
+
+        public Guid In(string column)
+        {
+            return Reader.Fields[column].ID;
+        }
+
+        /// <summary>Adds the heater, with pipes into it from read fields or heaters (by ID, in order).</summary>
+        public T Heater<T>(T heater, params Guid[] sources) where T : TelveRio.Core.Heater.BaseHeater
+        {
+            Flow.Heaters.Add(heater);
+            foreach (Guid source in sources)
+            {
+                bool fromHeater = Flow.Heaters[source] != null;
+                TestSupport.Pipe(Flow, source, heater.ID, fromHeater ? PipeType.OutHeaterInHeater : PipeType.OutFieldInHeater);
+            }
+            return heater;
+        }
+
+        /// <summary>Adds a write column fed by the heater or the read field.</summary>
+        public void Out(string column, Guid source, DataType type = DataType.String)
+        {
+            Field field = TestSupport.AddField(Writer, column, type);
+            bool fromHeater = Flow.Heaters[source] != null;
+            TestSupport.Pipe(Flow, source, field.ID, fromHeater ? PipeType.OutHeaterInField : PipeType.OutFieldInField);
+        }
+
+        /// <summary>Saves, loads and runs the definition; returns the written rows, split into columns.</summary>
+        public string[][] Run(AdapterWork work = AdapterWork.Memory)
+        {
+            TestSupport.Run(TestSupport.SaveAndLoad(Flow, m_Dir), work);
+            string file = Path.Combine(m_Dir, "out.csv");
+            if (!File.Exists(file))
+            {
+                return new string[0][];
+            }
+            string[] lines = File.ReadAllLines(file);
+            string[][] result = new string[lines.Length][];
+            for (int i = 0; i < lines.Length; i++)
+            {
+                result[i] = lines[i].Split(';');
+            }
+            return result;
+        }
+
+        /// <summary>The column of the written rows.</summary>
+        public static string[] Column(string[][] rows, int index)
+        {
+            string[] result = new string[rows.Length];
+            for (int i = 0; i < rows.Length; i++)
+            {
+                result[i] = rows[i][index];
+            }
+            return result;
         }
     }
 }

@@ -61,10 +61,9 @@ namespace TelveRio.Core.Heater
                 return 1074;
             }
         }
-        [System.Runtime.CompilerServices.SpecialName]
-        internal string[] method_10()
+        internal string[] OutputFormats
         {
-            return this.string_2;
+            get { return this.string_2; }
         }
         public string OutputFormat
         {

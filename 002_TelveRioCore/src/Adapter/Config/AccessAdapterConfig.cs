@@ -9,7 +9,6 @@ namespace TelveRio.Core.Adapter
 	/// </summary>
 	public class AccessAdapterConfig : DatabaseAdapterConfig
 	{
-		private TextBox m_Database;
 		private TextBox m_UseDatabaseProvider;
 
 		public AccessAdapterConfig()
@@ -23,14 +22,12 @@ namespace TelveRio.Core.Adapter
 		protected override void FillConnection()
 		{
 			AccessAdapter a = (AccessAdapter)this.Adapter;
-			m_Database.Text = a.Database;
 			m_UseDatabaseProvider.Text = a.UseDatabaseProvider;
 		}
 
 		protected override void ApplyConnection()
 		{
 			AccessAdapter a = (AccessAdapter)this.Adapter;
-			a.Database = m_Database.Text;
 			a.UseDatabaseProvider = m_UseDatabaseProvider.Text;
 		}
 	}

@@ -14,6 +14,8 @@ namespace TelveRio.Core.Adapter
 	public class DatabaseAdapterConfig : BaseConfigurator
 	{
 		protected FHSettingsPanel m_Panel;
+		/// <summary>The derived dialog's row for the Database setting (its meaning differs per adapter).</summary>
+		protected Control m_Database;
 		private TabControl m_Tabs;
 		private ListBox m_Fields;
 		private TextBox m_User;
@@ -90,6 +92,7 @@ namespace TelveRio.Core.Adapter
 		{
 			DatabaseAdapter a = this.DatabaseAdapter;
 			FillConnection();
+			m_Database.Text = a.Database;
 			m_User.Text = a.User;
 			m_Password.Text = a.Password;
 			m_SavePassword.Checked = a.SavePassword;
@@ -121,6 +124,7 @@ namespace TelveRio.Core.Adapter
 		{
 			DatabaseAdapter a = this.DatabaseAdapter;
 			ApplyConnection();
+			a.Database = m_Database.Text;
 			a.User = m_User.Text;
 			a.Password = m_Password.Text;
 			a.SavePassword = m_SavePassword.Checked;

@@ -11,7 +11,6 @@ namespace TelveRio.Core.Adapter
 	{
 		private TextBox m_Server;
 		private ComboBox m_LoginMode;
-		private ComboBox m_Database;
 		private CheckBox m_SslEncrypt;
 		private CheckBox m_SslTrust;
 		private ComboBox m_TransactionLevel;
@@ -23,9 +22,10 @@ namespace TelveRio.Core.Adapter
 			this.Text = RM.GetString("SqlServerAdapterConfig_1000");
 			m_Server = m_Panel.AddText(RM.GetString("SqlServerAdapterConfig_1001"));
 			m_LoginMode = m_Panel.AddChoice(RM.GetString("SqlServerAdapterConfig_1002"), Enum.GetNames(typeof(SqlServerLoginMode)));
-			m_Database = m_Panel.Add(RM.GetString("SqlServerAdapterConfig_1003"), new ComboBox());
+			ComboBox database = m_Panel.Add(RM.GetString("SqlServerAdapterConfig_1003"), new ComboBox());
 			// The server names its databases when the list opens.
-			m_Database.DropDown += delegate { this.ListDatabases(); };
+			database.DropDown += delegate { this.ListDatabases(database); };
+			m_Database = database;
 			m_SslEncrypt = m_Panel.AddCheck(RM.GetString("SqlServerAdapterConfig_1004"));
 			m_SslTrust = m_Panel.AddCheck(RM.GetString("SqlServerAdapterConfig_1005"));
 			m_TransactionLevel = m_Panel.AddChoice(RM.GetString("SqlServerAdapterConfig_1006"), Enum.GetNames(typeof(TransactionIsolationLevel)));
@@ -44,7 +44,6 @@ namespace TelveRio.Core.Adapter
 			SqlServerAdapter a = this.SqlServerAdapter;
 			m_Server.Text = a.Server;
 			m_LoginMode.SelectedItem = a.LoginMode.ToString();
-			m_Database.Text = a.Database;
 			m_SslEncrypt.Checked = a.SslEncrypt;
 			m_SslTrust.Checked = a.SslTrust;
 			m_TransactionLevel.SelectedItem = a.TransactionLevel.ToString();
@@ -58,7 +57,6 @@ namespace TelveRio.Core.Adapter
 			SqlServerAdapter a = this.SqlServerAdapter;
 			a.Server = m_Server.Text;
 			a.LoginMode = (SqlServerLoginMode)Enum.Parse(typeof(SqlServerLoginMode), (string)m_LoginMode.SelectedItem);
-			a.Database = m_Database.Text;
 			a.SslEncrypt = m_SslEncrypt.Checked;
 			a.SslTrust = m_SslTrust.Checked;
 			a.TransactionLevel = (TransactionIsolationLevel)Enum.Parse(typeof(TransactionIsolationLevel), (string)m_TransactionLevel.SelectedItem);
@@ -66,9 +64,9 @@ namespace TelveRio.Core.Adapter
 			a.AllowIdentityInserts = m_AllowIdentityInserts.Checked;
 		}
 
-		private void ListDatabases()
+		private void ListDatabases(ComboBox database)
 		{
-			if (m_Database.Items.Count > 0)
+			if (database.Items.Count > 0)
 			{
 				return;
 			}
@@ -77,7 +75,7 @@ namespace TelveRio.Core.Adapter
 			string[] databases = this.SqlServerAdapter.Databases;
 			if (databases != null)
 			{
-				m_Database.Items.AddRange(databases);
+				database.Items.AddRange(databases);
 			}
 		}
 	}

@@ -42,6 +42,7 @@ namespace TelveRio.Core.Adapter
 		private TextBox m_FooterLines;
 		private FHTextFileAdapterCutter m_Cutter;
 		private FHFormatControl m_Format;
+		private Button m_ReadFields;
 		private ListBox m_Fields;
 		private int m_SelectedTab;
 
@@ -82,7 +83,8 @@ namespace TelveRio.Core.Adapter
 			m_Cutter = new FHTextFileAdapterCutter();
 			m_Cutter.SizeOfColumnChanged += delegate { this.TakeColumnWidths(); };
 			ConfigPages.AddPage(m_Tabs, RM.GetString("TextFileAdapterConfig_1024"), m_Cutter);
-			m_Fields = ConfigPages.AddFields(m_Tabs, null, null, ConfigPages.Button(RM.GetString("TextFileAdapterConfig_1025"), delegate { this.ReadFields(); }));
+			m_ReadFields = ConfigPages.Button(RM.GetString("TextFileAdapterConfig_1025"), delegate { this.ReadFields(); });
+			m_Fields = ConfigPages.AddFields(m_Tabs, null, null, m_ReadFields);
 			m_Format = new FHFormatControl();
 			ConfigPages.AddPage(m_Tabs, RM.GetString("TextFileAdapterConfig_1026"), m_Format);
 			m_Tabs.SelectedIndexChanged += new EventHandler(this.Tabs_SelectedIndexChanged);
@@ -101,6 +103,7 @@ namespace TelveRio.Core.Adapter
 			ConfigPages.ShowRow(m_Panel, m_AppendToFile, this.WriteMode);
 			ConfigPages.ShowRow(m_Panel, m_SuppressColumnHeadings, this.WriteMode);
 			ConfigPages.ShowRow(m_Panel, m_WriteUTFwithoutBOM, this.WriteMode);
+			m_ReadFields.Visible = this.ReadMode;
 			FillRows();
 			m_Cutter.Adapter = this.TextAdapter;
 			m_Format.DataTypeFormat = this.TextAdapter.DataTypeFormat;

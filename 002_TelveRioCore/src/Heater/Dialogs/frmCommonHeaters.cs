@@ -135,7 +135,7 @@ namespace TelveRio.Core.Heater
 		private void FillValues()
 		{
 			// The format specifiers of Guid.ToString that the heater offers
-			m_OutputFormat.Items.AddRange(MyHeater.method_10());
+			m_OutputFormat.Items.AddRange(MyHeater.OutputFormats);
 			m_OutputFormat.SelectedItem = MyHeater.OutputFormat;
 			m_LowerCase.Checked = MyHeater.LowerCase;
 			m_NewGuidPerEachRow.Checked = MyHeater.NewGuidPerEachRow;

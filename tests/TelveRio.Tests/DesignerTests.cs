@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using TelveRio.Core;
+using TelveRio.Core.Adapter;
+using TelveRio.Core.Controls;
+using TelveRio.Core.Heater;
+using TelveRio.Studio;
+using Xunit;
+
+namespace TelveRio.Tests
+{
+    public class DesignerTests
+    {
+        private static string SourceRoot()
+        {
+            DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!File.Exists(Path.Combine(dir.FullName, "TelveRio.sln")))
+            {
+                dir = dir.Parent;
+            }
+            return dir.FullName;
+        }
+
+        [Fact]
+        public void Every_text_key_the_code_reads_has_a_text()
+        {
+            Config.BatchCall = true;
+            string root = SourceRoot();
+            HashSet<string> keys = new HashSet<string>();
+            foreach (string project in new[] { "001_TelveRioStudio", "002_TelveRioCore" })
+            {
+                foreach (string file in Directory.GetFiles(Path.Combine(root, project), "*.cs", SearchOption.AllDirectories))
+                {
+                    foreach (Match match in Regex.Matches(File.ReadAllText(file), "RM\\.GetString\\(\"([^\"]+)\""))
+                    {
+                        keys.Add(match.Groups[1].Value);
+                    }
+                }
+            }
+            Assert.True(keys.Count > 500);
+            List<string> missing = keys.Where(k => RM.GetString(k).StartsWith("ResourceString:")).OrderBy(k => k).ToList();
+            Assert.Empty(missing);
+        }
+
+        [Fact]
+        public void A_heater_dialog_opens_and_stores_its_setting_on_OK()
+        {
+            Config.BatchCall = false;
+            try
+            {
+                HTrim heater = new HTrim(HTrim.TrimType.TrimAll);
+                frmTrim dialog = new frmTrim();
+                dialog.Heater = heater;
+                dialog.Shown += delegate
+                {
+                    ComboBox choice = FindControls<ComboBox>(dialog).First();
+                    choice.SelectedIndex = choice.Items.Count - 1;
+                    ((Button)dialog.AcceptButton).PerformClick();
+                };
+                Assert.Equal(DialogResult.OK, dialog.ShowDialog());
+                Assert.NotEqual(HTrim.TrimType.TrimAll, heater.Trim);
+            }
+            finally
+            {
+                Config.BatchCall = true;
+            }
+        }
+
+        private static IEnumerable<T> FindControls<T>(Control parent) where T : Control
+        {
+            foreach (Control control in parent.Controls)
+            {
+                if (control is T)
+                {
+                    yield return (T)control;
+                }
+                foreach (T child in FindControls<T>(control))
+                {
+                    yield return child;
+                }
+            }
+        }
+
+        [Fact]
+        public void Main_window_shows_the_fields_and_heaters_of_the_definition()
+        {
+            string dir = TestSupport.NewDir();
+            Flow flow = new Flow();
+            TextFileAdapter reader = TestSupport.TextReader(flow, Path.Combine(dir, "in.csv"), "a;b\n");
+            Field name = TestSupport.AddField(reader, "CustomerName");
+            TextFileAdapter writer = TestSupport.TextWriter(flow, Path.Combine(dir, "out.csv"));
+            Field upper = TestSupport.AddField(writer, "UpperName");
+            HToUpper heater = new HToUpper();
+            flow.Heaters.Add(heater);
+            TestSupport.Pipe(flow, name.ID, heater.ID, PipeType.OutFieldInHeater);
+            TestSupport.Pipe(flow, heater.ID, upper.ID, PipeType.OutHeaterInField);
+            string file = Path.Combine(dir, "main.fhd");
+            Assert.True(flow.Save(file));
+
+            using (frmMain main = new frmMain())
+            {
+                main.OpenDefinition(file);
+                main.Show();
+                Application.DoEvents();
+                Assert.Contains("CustomerName", AllNodes(main.TreeRead.Nodes).Select(n => n.Text));
+                Assert.Contains("UpperName", AllNodes(main.TreeWrite.Nodes).Select(n => n.Text));
+                BaseHeaterControl onPage = FindControls<BaseHeaterControl>(main.DesignPanel).Single();
+                Assert.IsType<HToUpper>(onPage.Heater);
+                Assert.True(FindControls<FHTabControl>(main).Single().TabPages.Count >= 5);
+
+                main.Run(false);
+                Assert.Equal(new[] { "A" }, File.ReadAllLines(Path.Combine(dir, "out.csv")));
+                main.Close();
+            }
+        }
+
+        private static IEnumerable<TreeNode> AllNodes(TreeNodeCollection nodes)
+        {
+            foreach (TreeNode node in nodes)
+            {
+                yield return node;
+                foreach (TreeNode child in AllNodes(node.Nodes))
+                {
+                    yield return child;
+                }
+            }
+        }
+    }
+}
