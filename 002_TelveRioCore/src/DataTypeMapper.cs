@@ -49,7 +49,7 @@ namespace TelveRio.Core
         /// <param name="value">The value.</param>
         /// <param name="datatype">The TelveRio datatype.</param>
         /// <returns>True if datatype could be found, otherwise false.</returns>
-        public static bool GetTelveRioDataType(RowValue value, out DataType datatype)
+        public static bool GetTelveRioDataType(object value, out DataType datatype)
         {
             bool ret = true;
             datatype = DataType.RAW;

@@ -137,7 +137,7 @@ namespace TelveRio.Core.Heater
 					// the inner value. If the mapper finds no match, the type is RAW.
 					result = ((Parameter) result).GetValue();
 					DataType returnValue;
-					if (DataTypeMapper.GetTelveRioDataType((RowValue) result, out returnValue))
+					if (DataTypeMapper.GetTelveRioDataType(result, out returnValue))
 						this.m_DataTypeOUT = returnValue;
 					else
 						this.m_DataTypeOUT = DataType.RAW;

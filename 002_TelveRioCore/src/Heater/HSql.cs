@@ -113,7 +113,7 @@ namespace TelveRio.Core.Heater
 
                     // datatype handling
                     DataType dt = DataTypeOUT;
-                    if (DataTypeMapper.GetTelveRioDataType((RowValue)ret.Value, out dt))
+                    if (DataTypeMapper.GetTelveRioDataType(ret.Value, out dt))
                     {
                         m_DataTypeOUT = dt;
                         ret.DataType = dt;

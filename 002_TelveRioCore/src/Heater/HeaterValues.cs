@@ -67,6 +67,15 @@ namespace TelveRio.Core.Heater
 			}
 		}
 
+		/// <summary>
+		/// Value at the position; while the heater has set none there (e.g. for a null input), an
+		/// empty value that is not part of the list.
+		/// </summary>
+		public new HeaterValue this[int index]
+		{
+			get { return index < Count ? base[index] : CreateDummyHeaterValue(); }
+		}
+
 		public HeaterValue this[Guid pipeID]
 		{
 			get

@@ -45,8 +45,19 @@ namespace TelveRio.Core.Adapter
 			if (detail == null)
 			{
 				FHPropertyGrid grid = new FHPropertyGrid();
-				detail = grid;
-				show = delegate(Field field) { grid.SelectedObject = field; };
+				grid.Dock = DockStyle.Fill;
+				// The default value is chosen below the properties: typed in, or a field of a preceding adapter.
+				FHSelectDefaultValue defaultValue = new FHSelectDefaultValue();
+				defaultValue.Dock = DockStyle.Bottom;
+				detail = new Panel();
+				detail.Controls.Add(grid);
+				detail.Controls.Add(defaultValue);
+				show = delegate(Field field)
+				{
+					grid.SelectedObject = field;
+					defaultValue.Adapter = field == null ? null : field.Adapter;
+					defaultValue.Field = field;
+				};
 			}
 			SplitContainer split = new SplitContainer();
 			ListBox list = new ListBox();
