@@ -44,11 +44,6 @@ namespace TelveRio.Studio
             palette.AddHeater(BaseHeater.CreateHeaterFormName("TelveRio.Core.Heater.HTrimEnd"));
         }
 
-        public Flow Flow
-        {
-            get { return m_Flow; }
-        }
-
         public FHTreeView TreeRead
         {
             get { return treeRead; }
@@ -273,21 +268,6 @@ namespace TelveRio.Studio
             }
         }
 
-        private void menuCopy_Click(object sender, EventArgs e)
-        {
-            designPanel.SelectedObjectsCopy();
-        }
-
-        private void menuPaste_Click(object sender, EventArgs e)
-        {
-            designPanel.SelectedObjectsInsert();
-        }
-
-        private void menuLayerConfig_Click(object sender, EventArgs e)
-        {
-            designPanel.ShowLayerConfig();
-        }
-
         private void menuLayerDescription_Click(object sender, EventArgs e)
         {
             designPanel.ShowLayerDescription();
@@ -322,16 +302,14 @@ namespace TelveRio.Studio
             AddMenu(file, RM.GetString("frmMain_1006"), new EventHandler(this.menuSave_Click), Keys.Control | Keys.S);
             AddMenu(file, RM.GetString("frmMain_1007"), new EventHandler(this.menuSaveAs_Click), Keys.None);
             AddMenu(file, RM.GetString("frmMain_1008"), delegate { this.Close(); }, Keys.Alt | Keys.F4);
-            ToolStripMenuItem edit = new ToolStripMenuItem(RM.GetString("frmMain_1009"));
-            AddMenu(edit, RM.GetString("frmMain_1010"), new EventHandler(this.menuCopy_Click), Keys.Control | Keys.C);
-            AddMenu(edit, RM.GetString("frmMain_1011"), new EventHandler(this.menuPaste_Click), Keys.Control | Keys.V);
-            AddMenu(edit, RM.GetString("frmMain_1012"), new EventHandler(this.menuLayerConfig_Click), Keys.None);
-            AddMenu(edit, RM.GetString("frmMain_1013"), new EventHandler(this.menuLayerDescription_Click), Keys.None);
             ToolStripMenuItem definition = new ToolStripMenuItem(RM.GetString("frmMain_1014"));
             AddMenu(definition, RM.GetString("frmMain_1015"), new EventHandler(this.menuSteps_Click), Keys.None);
             AddMenu(definition, RM.GetString("frmMain_1016"), new EventHandler(this.menuRun_Click), Keys.F5);
             AddMenu(definition, RM.GetString("frmMain_1017"), new EventHandler(this.menuTest_Click), Keys.Shift | Keys.F5);
-            this.menu.Items.AddRange(new ToolStripItem[] { file, edit, definition });
+            // Copy, paste and the layer settings are on the design page's own menus; the layer
+            // description has no other caller.
+            AddMenu(definition, RM.GetString("frmMain_1013"), new EventHandler(this.menuLayerDescription_Click), Keys.None);
+            this.menu.Items.AddRange(new ToolStripItem[] { file, definition });
 
             this.palette.Dock = DockStyle.Top;
             this.palette.Height = 90;

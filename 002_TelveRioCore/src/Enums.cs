@@ -25,9 +25,7 @@ namespace TelveRio.Core
 	public enum DefinitionType
 	{
 		Read = 0,
-		Write = 1,
-		Source = Read,
-		Export = Write
+		Write = 1
 	}
 
 	/// <summary>

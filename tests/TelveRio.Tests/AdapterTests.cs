@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Data.Odbc;
 using System.IO;
 using System.Linq;
 using TelveRio.Core;
@@ -159,30 +158,12 @@ namespace TelveRio.Tests
             Assert.Equal(3, Convert.ToInt32(adapter.Execute("SELECT COUNT(*) FROM " + tableName, true)));
         }
 
-        private static string[] Query(string database, string sql)
-        {
-            using (OdbcConnection connection = new OdbcConnection("Driver=SQLite3;Database=" + database))
-            {
-                connection.Open();
-                OdbcCommand command = connection.CreateCommand();
-                command.CommandText = sql;
-                if (!sql.StartsWith("select"))
-                {
-                    command.ExecuteNonQuery();
-                    return null;
-                }
-                DataTable table = new DataTable();
-                table.Load(command.ExecuteReader());
-                return table.Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)).ToArray();
-            }
-        }
-
         [Fact]
         public void Odbc_inserts_updates_by_key_and_reads_back()
         {
             string dir = TestSupport.NewDir();
             string database = Path.Combine(dir, "data.db");
-            Query(database, "create table person (id integer primary key, name varchar(20))");
+            TestSupport.Query(database, "create table person (id integer primary key, name varchar(20))");
             Flow flow = new Flow();
             TestSupport.TextReader(flow, Path.Combine(dir, "in.csv"), "1;Anna\n2;Bob\n3;O'Neil\n");
             TestSupport.AddField(flow.DefinitionRead.Adapter, "id", DataType.Integer);
@@ -195,14 +176,14 @@ namespace TelveRio.Tests
             TestSupport.PipeFields(flow);
             Flow loaded = TestSupport.SaveAndLoad(flow, dir, "write.fhd");
             TestSupport.Run(loaded);
-            Assert.Equal(new[] { "1|Anna", "2|Bob", "3|O'Neil" }, Query(database, "select id, name from person order by id"));
+            Assert.Equal(new[] { "1|Anna", "2|Bob", "3|O'Neil" }, TestSupport.Query(database, "select id, name from person order by id"));
 
             File.WriteAllText(Path.Combine(dir, "in.csv"), "2;Bobby\n4;Dora\n");
             loaded = new Flow();
             loaded.Load(Path.Combine(dir, "write.fhd"));
             ((DatabaseAdapter)loaded.DefinitionWrite.Adapter).Update = true;
             TestSupport.Run(loaded);
-            Assert.Equal(new[] { "1|Anna", "2|Bobby", "3|O'Neil", "4|Dora" }, Query(database, "select id, name from person order by id"));
+            Assert.Equal(new[] { "1|Anna", "2|Bobby", "3|O'Neil", "4|Dora" }, TestSupport.Query(database, "select id, name from person order by id"));
 
             Flow read = new Flow();
             ODBCAdapter reader = TestSupport.AddAdapter(read.DefinitionRead, new ODBCAdapter());

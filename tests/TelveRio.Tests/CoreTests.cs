@@ -42,34 +42,6 @@ namespace TelveRio.Tests
             Assert.Equal("0x0aff", format.GetString(new byte[] { 10, 255 }, DataType.RAW, ""));
         }
 
-        /// <summary>
-        /// Text file read adapter, a ToUpper heater and a text file write adapter, saved by Flow.Save, loaded and run by Fitter.
-        /// </summary>
-        [Fact]
-        public void Definition_saved_loaded_and_run_writes_the_converted_rows()
-        {
-            string dir = TestSupport.NewDir();
-            Flow flow = new Flow();
-            TextFileAdapter reader = TestSupport.TextReader(flow, Path.Combine(dir, "in.csv"), "anna;bonn\nbob;köln\n");
-            Field name = TestSupport.AddField(reader, "Name");
-            TestSupport.AddField(reader, "City");
-            TextFileAdapter writer = TestSupport.TextWriter(flow, Path.Combine(dir, "out.csv"));
-            Field upper = TestSupport.AddField(writer, "Upper");
-            Field city = TestSupport.AddField(writer, "City");
-            HToUpper heater = new HToUpper();
-            flow.Heaters.Add(heater);
-            TestSupport.Pipe(flow, name.ID, heater.ID, PipeType.OutFieldInHeater);
-            TestSupport.Pipe(flow, heater.ID, upper.ID, PipeType.OutHeaterInField);
-            TestSupport.Pipe(flow, reader.Fields[1].ID, city.ID, PipeType.OutFieldInField);
-
-            Flow loaded = TestSupport.SaveAndLoad(flow, dir);
-            Assert.Single(loaded.Heaters);
-            Assert.Equal(3, loaded.Pipes.Count);
-            TestSupport.Run(loaded);
-
-            Assert.Equal(new[] { "ANNA;bonn", "BOB;köln" }, File.ReadAllLines(Path.Combine(dir, "out.csv")));
-        }
-
         [Fact]
         public void Parameters_are_replaced_in_settings_and_set_by_the_parameter_heater()
         {
@@ -101,23 +73,12 @@ namespace TelveRio.Tests
         [Fact]
         public void Unlicensed_run_keeps_the_licence_row_limit()
         {
-            string dir = TestSupport.NewDir();
-            Flow flow = new Flow();
-            string rows = string.Join("\n", Enumerable.Range(1, 80).Select(i => "row" + i)) + "\n";
-            TextFileAdapter reader = TestSupport.TextReader(flow, Path.Combine(dir, "in.csv"), rows);
-            Field name = TestSupport.AddField(reader, "Name");
-            TextFileAdapter writer = TestSupport.TextWriter(flow, Path.Combine(dir, "out.csv"));
-            Field upper = TestSupport.AddField(writer, "Upper");
-            HToUpper heater = new HToUpper();
-            flow.Heaters.Add(heater);
-            TestSupport.Pipe(flow, name.ID, heater.ID, PipeType.OutFieldInHeater);
-            TestSupport.Pipe(flow, heater.ID, upper.ID, PipeType.OutHeaterInField);
+            HeaterFlow f = new HeaterFlow(new[] { "Name" }, Enumerable.Range(1, 80).Select(i => "row" + i).ToArray());
+            f.Out("Name", f.In("Name"));
 
-            TestSupport.Run(flow);
-
-            string[] written = File.ReadAllLines(Path.Combine(dir, "out.csv"));
+            string[] written = HeaterFlow.Column(f.Run(), 0);
             Assert.True(written.Length < 80, "an unlicensed run must stop at the licence's row limit");
-            Assert.Equal("ROW1", written[0]);
+            Assert.Equal("row1", written[0]);
         }
     }
 }

@@ -88,18 +88,10 @@ namespace TelveRio.Tests
         [Fact]
         public void Main_window_shows_the_fields_and_heaters_of_the_definition()
         {
-            string dir = TestSupport.NewDir();
-            Flow flow = new Flow();
-            TextFileAdapter reader = TestSupport.TextReader(flow, Path.Combine(dir, "in.csv"), "a;b\n");
-            Field name = TestSupport.AddField(reader, "CustomerName");
-            TextFileAdapter writer = TestSupport.TextWriter(flow, Path.Combine(dir, "out.csv"));
-            Field upper = TestSupport.AddField(writer, "UpperName");
-            HToUpper heater = new HToUpper();
-            flow.Heaters.Add(heater);
-            TestSupport.Pipe(flow, name.ID, heater.ID, PipeType.OutFieldInHeater);
-            TestSupport.Pipe(flow, heater.ID, upper.ID, PipeType.OutHeaterInField);
-            string file = Path.Combine(dir, "main.fhd");
-            Assert.True(flow.Save(file));
+            HeaterFlow f = new HeaterFlow(new[] { "CustomerName" }, "a;b");
+            f.Out("UpperName", f.Heater(new HToUpper(), f.In("CustomerName")).ID);
+            string file = Path.ChangeExtension(f.Writer.Filename, ".fhd");
+            Assert.True(f.Flow.Save(file));
 
             using (frmMain main = new frmMain())
             {
@@ -113,7 +105,7 @@ namespace TelveRio.Tests
                 Assert.True(FindControls<FHTabControl>(main).Single().TabPages.Count >= 5);
 
                 main.Run(false);
-                Assert.Equal(new[] { "A" }, File.ReadAllLines(Path.Combine(dir, "out.csv")));
+                Assert.Equal(new[] { "A" }, File.ReadAllLines(f.Writer.Filename));
                 main.Close();
             }
         }

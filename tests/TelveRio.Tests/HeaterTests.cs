@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.Odbc;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -402,30 +401,6 @@ namespace TelveRio.Tests
             Assert.Equal("halted", error.Message);
         }
 
-        private static string[] Query(string database, string sql)
-        {
-            using (OdbcConnection connection = new OdbcConnection("Driver=SQLite3;Database=" + database))
-            {
-                connection.Open();
-                OdbcCommand command = connection.CreateCommand();
-                command.CommandText = sql;
-                if (!sql.StartsWith("select"))
-                {
-                    command.ExecuteNonQuery();
-                    return null;
-                }
-                List<string> rows = new List<string>();
-                using (OdbcDataReader reader = command.ExecuteReader())
-                {
-                    while (reader.Read())
-                    {
-                        rows.Add(Convert.ToString(reader[0]));
-                    }
-                }
-                return rows.ToArray();
-            }
-        }
-
         /// <summary>
         /// An ODBC read adapter on an SQLite file: Lookup finds a value for each row in another table, Sql runs a
         /// statement at the start and one with a return value for each row.
@@ -435,11 +410,11 @@ namespace TelveRio.Tests
         {
             string dir = TestSupport.NewDir();
             string database = Path.Combine(dir, "data.db");
-            Query(database, "create table country (code varchar(2), name varchar(20))");
-            Query(database, "insert into country values ('DE', 'Germany'), ('FR', 'France')");
-            Query(database, "create table orders (id integer, code varchar(2))");
-            Query(database, "insert into orders values (1, 'DE'), (2, 'XX'), (3, 'FR')");
-            Query(database, "create table log (msg varchar(20))");
+            TestSupport.Query(database, "create table country (code varchar(2), name varchar(20))");
+            TestSupport.Query(database, "insert into country values ('DE', 'Germany'), ('FR', 'France')");
+            TestSupport.Query(database, "create table orders (id integer, code varchar(2))");
+            TestSupport.Query(database, "insert into orders values (1, 'DE'), (2, 'XX'), (3, 'FR')");
+            TestSupport.Query(database, "create table log (msg varchar(20))");
             Flow flow = new Flow();
             ODBCAdapter reader = TestSupport.AddAdapter(flow.DefinitionRead, new ODBCAdapter());
             reader.Database = "Driver=SQLite3;Database=" + database;
@@ -475,7 +450,7 @@ namespace TelveRio.Tests
             TestSupport.Run(TestSupport.SaveAndLoad(flow, dir));
 
             Assert.Equal(new[] { "Germany;2", "unknown;2", "France;2" }, File.ReadAllLines(Path.Combine(dir, "out.csv")));
-            Assert.Equal(new[] { "started" }, Query(database, "select msg from log"));
+            Assert.Equal(new[] { "started" }, TestSupport.Query(database, "select msg from log"));
         }
     }
 }

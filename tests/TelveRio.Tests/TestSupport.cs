@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.Odbc;
 using System.IO;
+using System.Linq;
 using TelveRio.Core;
 using TelveRio.Core.Adapter;
 using Xunit;
@@ -100,6 +103,25 @@ namespace TelveRio.Tests
             fitter.InitDefinition();
             fitter.DoWork(-1);
             return messages;
+        }
+
+        /// <summary>Runs a statement on an SQLite file through ODBC; for a select, the rows with their columns joined by '|'.</summary>
+        public static string[] Query(string database, string sql)
+        {
+            using (OdbcConnection connection = new OdbcConnection("Driver=SQLite3;Database=" + database))
+            {
+                connection.Open();
+                OdbcCommand command = connection.CreateCommand();
+                command.CommandText = sql;
+                if (!sql.StartsWith("select"))
+                {
+                    command.ExecuteNonQuery();
+                    return null;
+                }
+                DataTable table = new DataTable();
+                table.Load(command.ExecuteReader());
+                return table.Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)).ToArray();
+            }
         }
     }
 }

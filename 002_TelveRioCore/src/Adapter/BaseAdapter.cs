@@ -659,10 +659,10 @@ namespace TelveRio.Core.Adapter
                 m_Fields.Adapter = this;
                 m_Fields.XML = this.XML;
 
-                foreach (Field fld in m_Fields)
+                foreach (Field field in m_Fields)
                 {
-                    fld.Adapter = this;
-                    fld.XML = this.XML;
+                    field.Adapter = this;
+                    field.XML = this.XML;
                 }                
             }
         }

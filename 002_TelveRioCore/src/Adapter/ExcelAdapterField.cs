@@ -46,7 +46,7 @@ namespace TelveRio.Core.Adapter
 					base.CurrentNode.AppendChild(xmlNode);
 				}
 				// Text import is saved only for String fields of export definitions.
-				if (base.DataType == TelveRio.Core.DataType.String && base.Adapter.Definition.DefinitionType == DefinitionType.Export)
+				if (base.DataType == TelveRio.Core.DataType.String && base.Adapter.Definition.DefinitionType == DefinitionType.Write)
 				{
 					xmlNode = CreateNode("ImportAsText", (object)ImportAsText);
 					base.CurrentNode.AppendChild(xmlNode);

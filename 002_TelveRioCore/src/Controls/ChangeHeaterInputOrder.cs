@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using TelveRio.Core.Adapter;
 using TelveRio.Core.Heater;
 
 namespace TelveRio.Core.Controls
@@ -22,14 +23,8 @@ namespace TelveRio.Core.Controls
 			m_List.Height = 150;
 			FlowLayoutPanel buttons = new FlowLayoutPanel();
 			buttons.AutoSize = true;
-			Button up = new Button();
-			up.Text = RM.GetString("ChangeHeaterInputOrder_1002");
-			up.Click += delegate { this.MoveSelected(-1); };
-			Button down = new Button();
-			down.Text = RM.GetString("ChangeHeaterInputOrder_1003");
-			down.Click += delegate { this.MoveSelected(1); };
-			buttons.Controls.Add(up);
-			buttons.Controls.Add(down);
+			buttons.Controls.Add(ConfigPages.Button(RM.GetString("ChangeHeaterInputOrder_1002"), delegate { this.MoveSelected(-1); }));
+			buttons.Controls.Add(ConfigPages.Button(RM.GetString("ChangeHeaterInputOrder_1003"), delegate { this.MoveSelected(1); }));
 			panel.Add(string.Empty, buttons);
 		}
 

@@ -66,7 +66,6 @@ namespace TelveRio.Core.Controls
 			// Erforderlich für die Windows Form-Designerunterstützung
 			//
 			InitializeComponent();
-			// Set once here: assigned in Paint, each new Font repaints the panel again under Mono.
 			PanelDisplay.Font = GetFont();
 			TextDisplay.Font = GetFont();
 		}

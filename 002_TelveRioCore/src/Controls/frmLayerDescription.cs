@@ -25,11 +25,7 @@ namespace TelveRio.Core.Controls
 			{
 				this.Layer.Description = m_Description.Text;
 			});
-			m_Description = panel.AddText(RM.GetString("frmLayerDescription_1001"));
-			m_Description.Multiline = true;
-			m_Description.AcceptsReturn = true;
-			m_Description.ScrollBars = ScrollBars.Vertical;
-			m_Description.Height = 180;
+			m_Description = panel.AddTextBlock(RM.GetString("frmLayerDescription_1001"));
 		}
 
 		private Layer Layer

@@ -28,11 +28,16 @@ namespace TelveRio.Core.Heater
         }
 
         /// <summary>
-        /// The input at the index as DateTime. Null when it is empty; a value that is no date also
-        /// raises a warning.
+        /// The input at the index as DateTime. Null when it is empty; a value that is no date, or no
+        /// input at all, also raises a warning.
         /// </summary>
         protected object GetInDateTime(int index)
         {
+            if (InValues.Count == 0)
+            {
+                RaiseFHMessageWarningNoInputParameter();
+                return null;
+            }
             HeaterValue hv = InValues[index];
             object value = hv.GetValue();
             if (value == null || value.ToString().Length == 0)
@@ -48,16 +53,9 @@ namespace TelveRio.Core.Heater
         /// </summary>
         protected void DoWorkDatePart(Pipe pipe, Func<DateTime, int> part)
         {
-            if (InValues.Count == 0)
-            {
-                RaiseFHMessageWarningNoInputParameter();
-            }
-            else
-            {
-                object dt = GetInDateTime(0);
-                if (dt != null)
-                    OutValues[pipe].Value = part((DateTime)dt);
-            }
+            object dt = GetInDateTime(0);
+            if (dt != null)
+                OutValues[pipe].Value = part((DateTime)dt);
             base.DoWork(pipe);
         }
     }

@@ -965,16 +965,6 @@ namespace TelveRio.Core.Heater
             }
         }
 
-        protected HeaterValues m_InValues
-        {
-            get { return InValues; }
-        }
-
-        protected HeaterValues m_OutValues
-        {
-            get { return OutValues; }
-        }
-
         public int ConnectorsIN
         {
             get

@@ -38,20 +38,6 @@ namespace TelveRio.Core.Heater
 			get { return IgnoreCase ? StringComparison.CurrentCultureIgnoreCase : StringComparison.CurrentCulture; }
 		}
 
-		/// <summary>
-		/// The input as text; null, with a warning when no input is connected.
-		/// </summary>
-		protected string GetInText()
-		{
-			if (InValues.Count == 0)
-			{
-				RaiseFHMessageWarningNoInputParameter();
-				return null;
-			}
-			object value = InValues[0].GetTypedValue();
-			return value == null ? null : value.ToString();
-		}
-
 		public override void LoadXML(XmlNode node)
 		{
 			base.LoadXML(node);

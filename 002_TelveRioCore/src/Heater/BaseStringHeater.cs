@@ -16,6 +16,20 @@ namespace TelveRio.Core.Heater
 		}
 
 		/// <summary>
+		/// The input as text; null, with a warning when no input is connected.
+		/// </summary>
+		protected string GetInText()
+		{
+			if (InValues.Count == 0)
+			{
+				RaiseFHMessageWarningNoInputParameter();
+				return null;
+			}
+			object value = InValues[0].GetTypedValue();
+			return value == null ? null : value.ToString();
+		}
+
+		/// <summary>
 		/// Reverses the order of characters in the current System.String instance.
 		/// </summary>
 		/// <returns></returns>

@@ -41,13 +41,6 @@ namespace TelveRio.Core.Heater
 
         public override void DoWork(Pipe pipe)
         {
-            if (InValues.Count == 0)
-            {
-                RaiseFHMessageWarningNoInputParameter();
-                base.DoWork(pipe);
-                return;
-            }
-
             object dt = GetInDateTime(0);
             if (dt != null)
             {

@@ -65,7 +65,7 @@ namespace TelveRio.Core.Heater
 		/// </summary>
 		public override void DoWork(Pipe pipe)
 		{
-			if (uint.Equals(m_InValues.Count, 0))
+			if (uint.Equals(InValues.Count, 0))
 			{
 				RaiseFHMessageWarningNoInputParameter();
 				base.DoWork(pipe);
@@ -182,7 +182,7 @@ namespace TelveRio.Core.Heater
 					m_HashTable[key] = m_CurrentMaxValue;
 			}
 
-			m_OutValues[pipe].Value = m_CurrentMaxValue;
+			OutValues[pipe].Value = m_CurrentMaxValue;
 			base.DoWork(pipe);
 		}
 

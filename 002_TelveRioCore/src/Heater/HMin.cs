@@ -65,7 +65,7 @@ namespace TelveRio.Core.Heater
 		/// </summary>
 		public override void DoWork(Pipe pipe)
 		{
-			if (uint.Equals(m_InValues.Count, 0))
+			if (uint.Equals(InValues.Count, 0))
 			{
 				RaiseFHMessageWarningNoInputParameter();
 				base.DoWork(pipe);
@@ -186,7 +186,7 @@ namespace TelveRio.Core.Heater
 					m_HashTable.Add(key, m_CurrentMinValue);
 			}
 
-			m_OutValues[pipe].Value = m_CurrentMinValue;
+			OutValues[pipe].Value = m_CurrentMinValue;
 			base.DoWork(pipe);
 		}
 

@@ -73,19 +73,19 @@ namespace TelveRio.Core.Heater
 		/// </summary>
 		public override void DoWork(Pipe pipe)
 		{
-			if (uint.Equals(this.m_InValues.Count, 0))
+			if (uint.Equals(this.InValues.Count, 0))
 			{
 				base.RaiseFHMessageWarningNoInputParameter();
 				base.DoWork(pipe);
 				return;
 			}
 			
-			HeaterValue hv_Out = m_OutValues[pipe];
+			HeaterValue hv_Out = OutValues[pipe];
 
-			object v_In = m_InValues[0].GetDecimal();
+			object v_In = InValues[0].GetDecimal();
 			if (v_In == null)
 			{
-				RaiseWarning_NoValidNumber(m_InValues[0].GetValue());
+				RaiseWarning_NoValidNumber(InValues[0].GetValue());
 			}
 			else
 			{
@@ -105,7 +105,7 @@ namespace TelveRio.Core.Heater
 		{
 			decimal m = 0M;
 			// A temporary value reuses the input's decimal parsing for the divisor text.
-			HeaterValue hv_Temp = m_InValues.CreateDummyHeaterValue();
+			HeaterValue hv_Temp = InValues.CreateDummyHeaterValue();
 
 			hv_Temp.Value = Parameter;
 			object v_Temp = hv_Temp.GetDecimal();

@@ -43,21 +43,14 @@ namespace TelveRio.Core.Heater
 
 		public override void DoWork(Pipe pipe)
 		{
-			if (InValues.Count == 0)
-			{
-				RaiseFHMessageWarningNoInputParameter();
-				base.DoWork(pipe);
-				return;
-			}
-
-			object inValue = InValues[0].GetTypedValue();
-			if (inValue != null)
+			string text = GetInText();
+			if (text != null)
 			{
 				string pattern = ReplaceParameter(Pattern);
 				Match match;
 				try
 				{
-					match = Regex.Match(inValue.ToString(), pattern, IgnoreCase ? RegexOptions.IgnoreCase : RegexOptions.None);
+					match = Regex.Match(text, pattern, IgnoreCase ? RegexOptions.IgnoreCase : RegexOptions.None);
 				}
 				catch (ArgumentException ex)
 				{

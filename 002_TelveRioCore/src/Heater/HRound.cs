@@ -94,14 +94,14 @@ namespace TelveRio.Core.Heater
 		{
 			// With no input connected, a warning is raised and the base step still runs, so the
 			// output keeps whatever value it already had.
-			if (uint.Equals(this.m_InValues.Count, 0))
+			if (uint.Equals(this.InValues.Count, 0))
 			{
 				RaiseFHMessageWarningNoInputParameter();
 				base.DoWork(pipe);
 				return;
 			}
 
-			HeaterValue hv_In = this.m_InValues[0];
+			HeaterValue hv_In = this.InValues[0];
 			object v_Value = hv_In.GetTypedValue();
 			if (v_Value == null)
 			{
@@ -113,7 +113,7 @@ namespace TelveRio.Core.Heater
 			// The cast assumes GetTypedValue returns a boxed decimal for this step's input type;
 			// any other boxed type would throw here.
 			decimal currentValue = (decimal)v_Value;
-			HeaterValue hv_Out = this.m_OutValues[pipe];
+			HeaterValue hv_Out = this.OutValues[pipe];
 
 			switch (RoundBy)
 			{

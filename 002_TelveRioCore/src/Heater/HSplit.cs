@@ -44,17 +44,10 @@ namespace TelveRio.Core.Heater
 
 		public override void DoWork(Pipe pipe)
 		{
-			if (InValues.Count == 0)
+			string text = GetInText();
+			if (text != null)
 			{
-				RaiseFHMessageWarningNoInputParameter();
-				base.DoWork(pipe);
-				return;
-			}
-
-			object inValue = InValues[0].GetTypedValue();
-			if (inValue != null)
-			{
-				string[] parts = inValue.ToString().Split(new string[] { ReplaceParameter(Delimiter) }, StringSplitOptions.None);
+				string[] parts = text.Split(new string[] { ReplaceParameter(Delimiter) }, StringSplitOptions.None);
 				if (Index > 0 && Index <= parts.Length)
 				{
 					OutValues[pipe].Value = parts[Index - 1];

@@ -30,14 +30,14 @@ namespace TelveRio.Core.Heater
 		/// </summary>
 		public override void DoWork(Pipe pipe)
 		{
-			if (uint.Equals(this.m_InValues.Count, 0))
+			if (uint.Equals(this.InValues.Count, 0))
 			{
 				RaiseFHMessageWarningNoInputParameter();
 				base.DoWork(pipe);
 				return;
 			}
 
-			HeaterValue hv_In = m_InValues[0];
+			HeaterValue hv_In = InValues[0];
 			// Empty or null inputs leave the output unchanged.
 			if ((!hv_In.IsEmpty) && (hv_In.Value != null))
 			{
@@ -47,7 +47,7 @@ namespace TelveRio.Core.Heater
 					string valueToLower = valIn.ToString();
 					// ToLower uses the current culture, so results can differ between machines;
 					// for example, the Turkish culture maps "I" to "ı".
-					m_OutValues[pipe].Value = valueToLower.ToLower();
+					OutValues[pipe].Value = valueToLower.ToLower();
 					base.DoWork(pipe);
 				}
 				else

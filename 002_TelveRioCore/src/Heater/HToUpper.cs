@@ -29,14 +29,14 @@ namespace TelveRio.Core.Heater
 		/// </summary>
 		public override void DoWork(Pipe pipe)
 		{
-			if (uint.Equals(this.m_InValues.Count, 0))
+			if (uint.Equals(this.InValues.Count, 0))
 			{
 				RaiseFHMessageWarningNoInputParameter();
 				base.DoWork(pipe);
 				return;
 			}
 
-			HeaterValue hv_In = m_InValues[0];
+			HeaterValue hv_In = InValues[0];
 			// Empty or null inputs leave the output unchanged.
 			if ((!hv_In.IsEmpty) && (hv_In.Value != null))
 			{
@@ -46,7 +46,7 @@ namespace TelveRio.Core.Heater
 					string valueToUpper = valIn.ToString();
 					// ToUpper uses the current culture, so results can differ between machines;
 					// for example, the Turkish culture maps "i" to "İ".
-					base.m_OutValues[pipe].Value = valueToUpper.ToUpper();
+					base.OutValues[pipe].Value = valueToUpper.ToUpper();
 					base.DoWork(pipe);
 				}
 				else

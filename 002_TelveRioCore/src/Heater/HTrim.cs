@@ -83,14 +83,14 @@ namespace TelveRio.Core.Heater
 		/// </summary>
 		public override void DoWork(Pipe pipe)
 		{
-			if (uint.Equals(this.m_InValues.Count, 0))
+			if (uint.Equals(this.InValues.Count, 0))
 			{
 				RaiseFHMessageWarningNoInputParameter();
 				base.DoWork(pipe);
 				return;
 			}
 
-			HeaterValue hv_In = m_InValues[0];
+			HeaterValue hv_In = InValues[0];
 			// Empty or null inputs skip the trim, and the output keeps its previous value.
 			if ((!hv_In.IsEmpty) && (hv_In.Value != null))
 			{
@@ -98,7 +98,7 @@ namespace TelveRio.Core.Heater
 				if (valIn != null)
 				{
 					string valueToTrim = valIn.ToString();
-					HeaterValue hv_Out = m_OutValues[pipe];
+					HeaterValue hv_Out = OutValues[pipe];
 
 					// The parameterless Trim methods remove all Unicode white space, not only
 					// spaces.

@@ -122,6 +122,7 @@ namespace TelveRio.Core.Adapter
 		{
 			TextBox text = panel.AddText(label);
 			text.Multiline = true;
+			text.AcceptsReturn = true;
 			text.ScrollBars = ScrollBars.Vertical;
 			text.Height = 60;
 			return text;

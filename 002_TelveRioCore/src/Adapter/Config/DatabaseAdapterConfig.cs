@@ -35,6 +35,8 @@ namespace TelveRio.Core.Adapter
 		private CheckBox m_IgnoreAvailable;
 		private NumericUpDown m_AutoCommitAfter;
 		private CheckBox m_ResumeOnError;
+		private CheckBox m_RaiseUpdateWarning;
+		private CheckBox m_RaiseDeleteWarning;
 		private CheckBox m_OnlyWriteSqlScript;
 		private TextBox m_SaveSqlScriptToFile;
 
@@ -68,6 +70,8 @@ namespace TelveRio.Core.Adapter
 			m_IgnoreAvailable = m_Panel.AddCheck(RM.GetString("DatabaseAdapterConfig_1014"));
 			m_AutoCommitAfter = m_Panel.AddNumber(RM.GetString("DatabaseAdapterConfig_1015"), -1, int.MaxValue);
 			m_ResumeOnError = m_Panel.AddCheck(RM.GetString("DatabaseAdapterConfig_1016"));
+			m_RaiseUpdateWarning = m_Panel.AddCheck(RM.GetString("DatabaseAdapterConfig_1022"));
+			m_RaiseDeleteWarning = m_Panel.AddCheck(RM.GetString("DatabaseAdapterConfig_1023"));
 			m_OnlyWriteSqlScript = m_Panel.AddCheck(RM.GetString("DatabaseAdapterConfig_1017"));
 			m_SaveSqlScriptToFile = ConfigPages.AddFile(m_Panel, RM.GetString("DatabaseAdapterConfig_1018"), true);
 			FlowLayoutPanel buttons = new FlowLayoutPanel();
@@ -110,10 +114,12 @@ namespace TelveRio.Core.Adapter
 			m_IgnoreAvailable.Checked = a.IgnoreAvailable;
 			m_AutoCommitAfter.Value = a.AutoCommitAfter;
 			m_ResumeOnError.Checked = a.ResumeOnError;
+			m_RaiseUpdateWarning.Checked = a.RaiseUpdateWarning;
+			m_RaiseDeleteWarning.Checked = a.RaiseDeleteWarning;
 			m_OnlyWriteSqlScript.Checked = a.OnlyWriteSqlScript;
 			m_SaveSqlScriptToFile.Text = a.SaveSqlScriptToFile;
 			// What happens to the rows matters only when writing.
-			foreach (Control row in new Control[] { m_Insert, m_Update, m_Delete, m_EmptyTable, m_UseTruncate, m_IgnoreAvailable, m_AutoCommitAfter, m_ResumeOnError, m_OnlyWriteSqlScript, m_SaveSqlScriptToFile })
+			foreach (Control row in new Control[] { m_Insert, m_Update, m_Delete, m_EmptyTable, m_UseTruncate, m_IgnoreAvailable, m_AutoCommitAfter, m_ResumeOnError, m_RaiseUpdateWarning, m_RaiseDeleteWarning, m_OnlyWriteSqlScript, m_SaveSqlScriptToFile })
 			{
 				ConfigPages.ShowRow(m_Panel, row, this.WriteMode);
 			}
@@ -142,6 +148,8 @@ namespace TelveRio.Core.Adapter
 			a.IgnoreAvailable = m_IgnoreAvailable.Checked;
 			a.AutoCommitAfter = (int)m_AutoCommitAfter.Value;
 			a.ResumeOnError = m_ResumeOnError.Checked;
+			a.RaiseUpdateWarning = m_RaiseUpdateWarning.Checked;
+			a.RaiseDeleteWarning = m_RaiseDeleteWarning.Checked;
 			a.OnlyWriteSqlScript = m_OnlyWriteSqlScript.Checked;
 			a.SaveSqlScriptToFile = m_SaveSqlScriptToFile.Text;
 		}

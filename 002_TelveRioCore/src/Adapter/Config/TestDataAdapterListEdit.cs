@@ -16,9 +16,7 @@ namespace TelveRio.Core.Adapter
 		{
 			this.Text = RM.GetString("TestDataAdapterListEdit_1000");
 			FHSettingsPanel panel = FHSettingsPanel.Attach(this, delegate { }, delegate { });
-			m_List = ConfigPages.AddLines(panel, RM.GetString("TestDataAdapterListEdit_1001"));
-			m_List.Height = 200;
-			m_List.AcceptsReturn = true;
+			m_List = panel.AddTextBlock(RM.GetString("TestDataAdapterListEdit_1001"));
 		}
 
 		public string List

@@ -42,6 +42,7 @@ namespace TelveRio.Core.Adapter
 		private TextBox m_FooterLines;
 		private FHTextFileAdapterCutter m_Cutter;
 		private FHFormatControl m_Format;
+		private FHPropertyGrid m_Properties;
 		private Button m_ReadFields;
 		private ListBox m_Fields;
 		private int m_SelectedTab;
@@ -87,6 +88,9 @@ namespace TelveRio.Core.Adapter
 			m_Fields = ConfigPages.AddFields(m_Tabs, null, null, m_ReadFields);
 			m_Format = new FHFormatControl();
 			ConfigPages.AddPage(m_Tabs, RM.GetString("TextFileAdapterConfig_1026"), m_Format);
+			// Every setting of the adapter, also those without a row on the settings page.
+			m_Properties = new FHPropertyGrid();
+			ConfigPages.AddPage(m_Tabs, RM.GetString("TextFileAdapterConfig_1028"), m_Properties);
 			m_Tabs.SelectedIndexChanged += new EventHandler(this.Tabs_SelectedIndexChanged);
 		}
 
@@ -107,6 +111,7 @@ namespace TelveRio.Core.Adapter
 			FillRows();
 			m_Cutter.Adapter = this.TextAdapter;
 			m_Format.DataTypeFormat = this.TextAdapter.DataTypeFormat;
+			m_Properties.SelectedObject = this.Adapter;
 			ConfigPages.FillFields(m_Fields, this.Adapter);
 		}
 
@@ -215,6 +220,10 @@ namespace TelveRio.Core.Adapter
 			else if (m_Tabs.SelectedTab.Contains(m_Cutter))
 			{
 				m_Cutter.UpdateFromAdapter();
+			}
+			else if (m_Tabs.SelectedTab.Contains(m_Properties))
+			{
+				m_Properties.Refresh();
 			}
 		}
 

@@ -13,7 +13,6 @@ namespace TelveRio.Core.Heater
 
 		public frmNumberInput()
 		{
-			this.Text = RM.GetString("frmNumberInput_1000");
 			FHSettingsPanel panel = FHSettingsPanel.Attach(this, FillValues, ApplyValues);
 			m_Operand = panel.AddText(RM.GetString("frmNumberInput_1001"));
 			this.ClientSize = new System.Drawing.Size(360, 100);
