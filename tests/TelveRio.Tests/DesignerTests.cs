@@ -70,6 +70,81 @@ namespace TelveRio.Tests
             }
         }
 
+        /// <summary>Runs the action on the first open form that fits, once it shows, inside its modal loop.</summary>
+        private static void WhenShown(Func<Form, bool> which, Action<Form> action)
+        {
+            Timer timer = new Timer();
+            timer.Interval = 50;
+            timer.Tick += delegate
+            {
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => which(f) && f.Visible);
+                if (form != null)
+                {
+                    timer.Stop();
+                    action(form);
+                }
+            };
+            timer.Start();
+        }
+
+        [Fact]
+        public void Steps_dialog_adds_a_step_to_the_definition()
+        {
+            Config.BatchCall = false;
+            try
+            {
+                Flow flow = new Flow();
+                TestSupport.AddAdapter(flow.DefinitionRead, new TextFileAdapter());
+                TestSupport.AddAdapter(flow.DefinitionWrite, new TextFileAdapter());
+                frmModifySteps dialog = new frmModifySteps();
+                dialog.Flow = flow;
+                WhenShown(f => f is frmModifySteps, delegate (Form form)
+                {
+                    FindControls<Button>(form).Single(b => b.Name == "btnNew").PerformClick();
+                    // Closing a changed dialog asks whether to keep the changes: yes.
+                    WhenShown(f => f.GetType().Name == "MessageBoxForm", box => FindControls<Button>(box).Single(b => b.Text == "Yes").PerformClick());
+                    FindControls<Button>(form).Single(b => b.Name == "btnOK").PerformClick();
+                });
+                Assert.Equal(DialogResult.OK, dialog.ShowDialog());
+                Assert.Equal(2, flow.Steps.Count);
+            }
+            finally
+            {
+                Config.BatchCall = true;
+            }
+        }
+
+        [Fact]
+        public void Adapter_dialog_changes_the_adapter_on_OK_and_keeps_it_on_Cancel()
+        {
+            Config.BatchCall = false;
+            try
+            {
+                Flow flow = new Flow();
+                TextFileAdapter adapter = TestSupport.AddAdapter(flow.DefinitionRead, new TextFileAdapter());
+                adapter.Delimiter = ";";
+                WhenShown(f => f is TextFileAdapterConfig, delegate (Form form)
+                {
+                    FindControls<ComboBox>(form).First(c => c.Items.Contains("|")).Text = "|";
+                    ((Button)form.AcceptButton).PerformClick();
+                });
+                Assert.True(adapter.ShowConfigurator());
+                Assert.Equal("|", ((TextFileAdapter)flow.DefinitionRead.Adapter).Delimiter);
+
+                WhenShown(f => f is TextFileAdapterConfig, delegate (Form form)
+                {
+                    FindControls<ComboBox>(form).First(c => c.Items.Contains("|")).Text = ",";
+                    ((Button)form.CancelButton).PerformClick();
+                });
+                Assert.False(flow.DefinitionRead.Adapter.ShowConfigurator());
+                Assert.Equal("|", ((TextFileAdapter)flow.DefinitionRead.Adapter).Delimiter);
+            }
+            finally
+            {
+                Config.BatchCall = true;
+            }
+        }
+
         private static IEnumerable<T> FindControls<T>(Control parent) where T : Control
         {
             foreach (Control control in parent.Controls)
