@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Windows.Forms;
 using TelveRio.Core;
 
@@ -18,17 +19,31 @@ namespace TelveRio.Studio
 
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+            Application.ThreadException += delegate (object sender, ThreadExceptionEventArgs e) { ShowError(e.Exception); };
 
             frmMain main = new frmMain();
             if (args.Length > 0)
             {
-                main.OpenDefinition(args[0]);
+                try
+                {
+                    main.OpenDefinition(args[0]);
+                }
+                catch (Exception ex)
+                {
+                    ShowError(ex);
+                    main.NewDefinition();
+                }
             }
             else
             {
                 main.NewDefinition();
             }
             Application.Run(main);
+        }
+
+        private static void ShowError(Exception ex)
+        {
+            MessageBox.Show(ex.Message, Config.AppName, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
     }
 }

@@ -59,15 +59,23 @@ namespace TelveRio.Studio
             get { return designPanel; }
         }
 
+        /// <summary>
+        /// A new definition: one step with a text file read and write adapter, as the steps dialog gives a new step.
+        /// </summary>
         public void NewDefinition()
         {
-            SetFlow(new Flow());
+            Flow flow = new Flow();
+            flow.DefinitionRead.Adapter = new TextFileAdapter();
+            flow.DefinitionWrite.Adapter = new TextFileAdapter();
+            Config.LoadedDefinition = false;
+            SetFlow(flow);
         }
 
         public void OpenDefinition(string fileName)
         {
             Flow flow = new Flow();
             flow.Load(fileName);
+            Config.LoadedDefinition = true;
             SetFlow(flow);
         }
 

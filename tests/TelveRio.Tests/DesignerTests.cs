@@ -185,6 +185,95 @@ namespace TelveRio.Tests
             }
         }
 
+        [Fact]
+        public void Main_window_rebuilds_its_layer_pages_while_the_focus_is_in_one()
+        {
+            Config.BatchCall = false;
+            try
+            {
+                using (frmMain main = new frmMain())
+                {
+                    main.NewDefinition();
+                    main.Show();
+                    main.DesignPanel.SelectedTab.Select();
+                    Application.DoEvents();
+                    Assert.True(main.DesignPanel.ContainsFocus);
+
+                    main.NewDefinition();
+                    Assert.Equal(0, main.DesignPanel.SelectedLayerIndex);
+                    main.DesignPanel.SelectedTab.Select();
+                    WhenShown(f => f is frmLayerConfig, delegate (Form form)
+                    {
+                        FindControls<Button>(form).Single(b => b.Text == RM.GetString("frmLayerConfig_1003")).PerformClick();
+                        ((Button)form.AcceptButton).PerformClick();
+                    });
+                    main.DesignPanel.ShowLayerConfig();
+                    Assert.Equal(2, FindControls<FHDesignPage>(main.DesignPanel).Count());
+                    Assert.Equal(0, main.DesignPanel.SelectedLayerIndex);
+                    Assert.True(main.Visible);
+                }
+            }
+            finally
+            {
+                Config.BatchCall = true;
+            }
+        }
+
+        [Fact]
+        public void Opened_definitions_keep_the_freeware_limit_and_a_new_one_runs_text_files_without_it()
+        {
+            string dir = TestSupport.NewDir();
+            string input = Path.Combine(dir, "in.csv");
+            string output = Path.Combine(dir, "out.csv");
+            Flow flow = new Flow();
+            TestSupport.TextReader(flow, input, string.Join("\n", Enumerable.Range(1, 60)) + "\n");
+            TestSupport.AddField(TestSupport.TextWriter(flow, output), "Number");
+            TestSupport.AddField(flow.DefinitionRead.Adapter, "Number");
+            TestSupport.PipeFields(flow);
+            string file = Path.Combine(dir, "numbers.fhd");
+            Assert.True(flow.Save(file));
+
+            Config.BatchCall = false;
+            Timer closer = new Timer();
+            closer.Interval = 50;
+            try
+            {
+                using (frmMain main = new frmMain())
+                {
+                    main.OpenDefinition(file);
+                    main.Show();
+                    // Closes the licence's messages (its limit, then the test version) where they are shown.
+                    closer.Tick += delegate
+                    {
+                        foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
+                        {
+                            if (form.GetType().Name == "MessageBoxForm") FindControls<Button>(form).Single().PerformClick();
+                            if (form is frmActivateTestVersion) ((Button)form.CancelButton).PerformClick();
+                        }
+                    };
+                    closer.Start();
+                    main.Run(false);
+                    Assert.Equal(50, File.ReadAllLines(output).Length);
+
+                    main.NewDefinition();
+                    TextFileAdapter reader = Assert.IsType<TextFileAdapter>(Config.Flow.DefinitionRead.Adapter);
+                    TextFileAdapter writer = Assert.IsType<TextFileAdapter>(Config.Flow.DefinitionWrite.Adapter);
+                    reader.Filename = input;
+                    writer.Filename = output;
+                    TestSupport.AddField(reader, "Number");
+                    TestSupport.AddField(writer, "Number");
+                    TestSupport.PipeFields(Config.Flow);
+                    main.Run(false);
+                    Assert.Equal(Enumerable.Range(1, 60).Select(i => i.ToString()), File.ReadAllLines(output));
+                }
+            }
+            finally
+            {
+                closer.Dispose();
+                Config.BatchCall = true;
+            }
+        }
+
         private static IEnumerable<TreeNode> AllNodes(TreeNodeCollection nodes)
         {
             foreach (TreeNode node in nodes)

@@ -800,6 +800,8 @@ private void BaseHeaterControl_MouseDown(object sender, MouseEventArgs e)
 		{
 			contextMenu.MenuItems.Add(RM.GetString("BaseHeaterControl_1005"), tsmiContextHelp_Click);
 		}
+		// The menu takes the button release, so the capture of the press is released here.
+		Capture = false;
 		contextMenu.Show(this, PointToClient(Control.MousePosition));
 		return;
 	}

@@ -40,6 +40,7 @@ namespace TelveRio.Core.Controls
 		{
 	
 
+			tabControl1.SelectedIndex = -1;
 			tabControl1.TabPages.Clear();
 
 			FHDesignPage dp = new FHDesignPage();
@@ -77,6 +78,7 @@ namespace TelveRio.Core.Controls
 				}
 	
 
+				tabControl1.SelectedIndex = -1;
 				tabControl1.TabPages.Clear();
 	
 				AddLayerPages();
@@ -317,6 +319,7 @@ namespace TelveRio.Core.Controls
 			{
 				// Unlike in the Flow setter, bAutoChange stays false here, so selection changes
 				// during this rebuild reach tabControl1_SelectedIndexChanged.
+				tabControl1.SelectedIndex = -1;
 				tabControl1.TabPages.Clear();
 
 				AddLayerPages();
