@@ -216,7 +216,7 @@ namespace TelveRio.Studio
 
         /// <summary>
         /// Runs the definition on a worker thread, so that debug stops can show their dialog; a test run
-        /// writes to the adapters' test output and stops at breakpoints. Then the adapters show their results.
+        /// writes to the adapters' test output and stops at breakpoints. Then the write adapters show their results.
         /// </summary>
         public void Run(bool test)
         {
@@ -265,10 +265,6 @@ namespace TelveRio.Studio
                 args.Message = error.Message;
                 OnMessage(this, args);
                 return;
-            }
-            foreach (BaseAdapter adapter in m_Flow.DefinitionRead.Adapters)
-            {
-                adapter.ShowResults(false);
             }
             foreach (BaseAdapter adapter in m_Flow.DefinitionWrite.Adapters)
             {

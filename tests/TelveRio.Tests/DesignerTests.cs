@@ -115,6 +115,63 @@ namespace TelveRio.Tests
         }
 
         [Fact]
+        public void Steps_dialog_changes_a_text_file_write_adapter_into_an_Excel_adapter()
+        {
+            Config.BatchCall = false;
+            try
+            {
+                Flow flow = new Flow();
+                TestSupport.AddAdapter(flow.DefinitionRead, new TextFileAdapter());
+                TestSupport.AddAdapter(flow.DefinitionWrite, new TextFileAdapter());
+                frmModifySteps dialog = new frmModifySteps();
+                dialog.Flow = flow;
+                WhenShown(f => f is frmModifySteps, delegate (Form form)
+                {
+                    FindControls<ListBox>(form).Single(l => l.Name == "lboAdaptersWrite").SelectedIndex = 0;
+                    // Asked whether to change the adapter, then whether to keep the changes: yes to both.
+                    WhenShown(f => f.GetType().Name == "MessageBoxForm", box => FindControls<Button>(box).Single(b => b.Text == "Yes").PerformClick());
+                    FindControls<ComboBox>(form).Single(c => c.Name == "cboAdaptersWrite").SelectedItem = "ExcelAdapter";
+                    WhenShown(f => f.GetType().Name == "MessageBoxForm", box => FindControls<Button>(box).Single(b => b.Text == "Yes").PerformClick());
+                    FindControls<Button>(form).Single(b => b.Name == "btnOK").PerformClick();
+                });
+                Assert.Equal(DialogResult.OK, dialog.ShowDialog());
+                ExcelAdapter excel = Assert.IsType<ExcelAdapter>(flow.DefinitionWrite.Adapter);
+                Assert.Equal(string.Empty, excel.Workbook);
+            }
+            finally
+            {
+                Config.BatchCall = true;
+            }
+        }
+
+        [Fact]
+        public void A_field_renamed_in_the_tree_keeps_its_name_through_save_and_load()
+        {
+            string dir = TestSupport.NewDir();
+            Flow flow = new Flow();
+            TextFileAdapter reader = TestSupport.AddAdapter(flow.DefinitionRead, new TextFileAdapter());
+            TestSupport.AddField(reader, "Old");
+            using (Form form = new Form())
+            {
+                FHTreeView tree = new FHTreeView();
+                form.Controls.Add(tree);
+                tree.Definition = flow.DefinitionRead;
+                bool changed = false;
+                tree.DefinitionChanged += delegate { changed = true; };
+                form.Show();
+                TreeNode node = AllNodes(tree.Nodes).Single(n => n.Text == "Old");
+                tree.SelectedNode = node;
+                node.BeginEdit();
+                Application.DoEvents();
+                FindControls<TextBox>(tree).Single().Text = "New";
+                node.EndEdit(false);
+                Application.DoEvents();
+                Assert.True(changed);
+            }
+            Assert.Equal("New", TestSupport.SaveAndLoad(flow, dir).DefinitionRead.Adapter.Fields[0].Name);
+        }
+
+        [Fact]
         public void Adapter_dialog_changes_the_adapter_on_OK_and_keeps_it_on_Cancel()
         {
             Config.BatchCall = false;

@@ -87,11 +87,12 @@ namespace TelveRio.Tests
             HIndexOf index = f.Heater(new HIndexOf(), word);
             index.SearchText = "sip";
             f.Out("IndexOf", index.ID);
+            f.Out("IndexOfEmpty", f.Heater(new HIndexOf(), word).ID);
 
             string[][] rows = f.Run();
 
             Assert.Equal(new[] { "Anna Smith", "ANNA SMITH", "mississippi", "<Mississippi-red,green,blue>", "issi", "green",
-                "MiSiSippi", "rot,grün,blue", "13", "***1234.50", "ippississiM", "green", "Smith", "2", "7" }, rows.Single());
+                "MiSiSippi", "rot,grün,blue", "13", "***1234.50", "ippississiM", "green", "Smith", "2", "7", "0" }, rows.Single());
         }
 
         /// <summary>

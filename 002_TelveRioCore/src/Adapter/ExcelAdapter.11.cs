@@ -163,13 +163,13 @@ namespace TelveRio.Core.Adapter
             // Workbook = Database
             XmlNode subnode = null;
             subnode = CurrentNode.SelectSingleNode("Workbook");
-            Workbook = GetNodeValue(subnode);
+            Workbook = GetNodeValue(subnode, "");
             // Files that stored the workbook under "Database" are still read when "Workbook" is
             // empty or missing.
             if (Workbook.Length == 0) // compatibility
             {
                 subnode = CurrentNode.SelectSingleNode("Database");
-                Workbook = GetNodeValue(subnode);
+                Workbook = GetNodeValue(subnode, "");
             }
 
             // Sheet = Table

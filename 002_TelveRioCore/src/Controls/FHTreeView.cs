@@ -47,6 +47,7 @@ namespace TelveRio.Core.Controls
             MouseDown += new System.Windows.Forms.MouseEventHandler(this.FHTreeView_MouseDown);
             AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this.FHTreeView_AfterSelect);
             BeforeLabelEdit += new System.Windows.Forms.NodeLabelEditEventHandler(this.FHTreeView_BeforeLabelEdit);
+            AfterLabelEdit += new System.Windows.Forms.NodeLabelEditEventHandler(this.FHTreeView_AfterLabelEdit);
             AfterCollapse += new System.Windows.Forms.TreeViewEventHandler(this.FHTreeView_AfterCollapse);
             AfterExpand += new System.Windows.Forms.TreeViewEventHandler(this.FHTreeView_AfterExpand);
         }
@@ -565,6 +566,30 @@ namespace TelveRio.Core.Controls
             {
                 e.CancelEdit = true;
             }
+        }
+
+        /// <summary>
+        /// The edited label becomes the field's name, or the adapter's displayed name; an empty or cancelled label
+        /// keeps the old name.
+        /// </summary>
+        private void FHTreeView_AfterLabelEdit(object sender, System.Windows.Forms.NodeLabelEditEventArgs e)
+        {
+            FHTreeNode fhTreeNode = (FHTreeNode) e.Node;
+            if (e.Label == null || e.Label.Trim().Length == 0)
+            {
+                e.CancelEdit = true;
+                return;
+            }
+            if (fhTreeNode.Field != null)
+            {
+                fhTreeNode.Field.Name = e.Label;
+            }
+            else
+            {
+                fhTreeNode.Adapter.DisplayName = e.Label;
+            }
+            fhTreeNode.Name = e.Label;
+            InvokeDefChanged();
         }
 
         private void FHTreeView_AfterSelect(object sender, System.Windows.Forms.TreeViewEventArgs e)

@@ -24,9 +24,10 @@ namespace TelveRio.Core.Heater
 		{
 			int position = 0;
 			string text = GetInText();
-			if (text != null)
+			string search = ReplaceParameter(SearchText);
+			if (text != null && search.Length != 0)
 			{
-				position = text.IndexOf(ReplaceParameter(SearchText), Comparison) + 1;
+				position = text.IndexOf(search, Comparison) + 1;
 			}
 			OutValues[pipe].Value = position;
 			base.DoWork(pipe);
