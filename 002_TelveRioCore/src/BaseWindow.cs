@@ -18,16 +18,4 @@ namespace TelveRio.Core
 			this.ShowInTaskbar = false;
 		}
 	}
-
-	/// <summary>
-	/// Base of the program's modal dialogs.
-	/// </summary>
-	public class BaseDialog : BaseWindow
-	{
-		public BaseDialog()
-		{
-			this.MaximizeBox = false;
-			this.MinimizeBox = false;
-		}
-	}
 }

@@ -194,19 +194,4 @@ namespace TelveRio.Core.Controls
 	public delegate void ColumnChanged(object sender, SelectedColumnChangedEventArgs e);
 	public delegate void SizeOfColumnChanged(object sender, SizeOfColumnChangedEventArgs e);
 	public delegate void TestDataTypeChangedEventHandler(object sender, TestDataTypeChangedEventArgs e);
-
-	public class TestDataTypeChangedEventArgs : EventArgs
-	{
-		private DataType dataType;
-
-		public TestDataTypeChangedEventArgs(DataType dataType)
-		{
-			this.dataType = dataType;
-		}
-
-		public DataType DataType
-		{
-			get { return this.dataType; }
-		}
-	}
 }
