@@ -78,6 +78,8 @@ namespace TelveRio.Core.Controls
 				}
 	
 
+				// No page stays selected while the pages go: under Mono, a focus leaving a removed page
+				// makes the tab control read the selected page, which is gone.
 				tabControl1.SelectedIndex = -1;
 				tabControl1.TabPages.Clear();
 	
