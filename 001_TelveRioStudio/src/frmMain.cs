@@ -223,10 +223,12 @@ namespace TelveRio.Studio
             lvMessages.Items.Clear();
             BaseAdapter.OnlyTest = test;
             Fitter fitter = new Fitter(m_Flow);
-            // Several steps, or an adapter that only works with mass data, run in mass data mode.
+            BaseAdapter.ShowResult = m_Flow.RunProperties.ShowResult;
+            // Several steps, a step with several read or write adapters, or an adapter that only works with mass data, run in mass data mode.
             fitter.AdapterWork = AdapterWork.Memory;
             foreach (Step step in m_Flow.Steps)
             {
+                if (step.DefinitionRead.Adapters.Count > 1 || step.DefinitionWrite.Adapters.Count > 1) fitter.AdapterWork = AdapterWork.Massdata;
                 foreach (BaseAdapter adapter in step.DefinitionRead.Adapters)
                 {
                     if (m_Flow.Steps.Count > 1 || adapter.HandleWork == AdapterWork.Massdata) fitter.AdapterWork = AdapterWork.Massdata;
@@ -266,6 +268,7 @@ namespace TelveRio.Studio
                 OnMessage(this, args);
                 return;
             }
+            if (!BaseAdapter.ShowResult) return;
             foreach (BaseAdapter adapter in m_Flow.DefinitionWrite.Adapters)
             {
                 adapter.ShowResults(false);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -328,6 +329,75 @@ namespace TelveRio.Tests
             {
                 closer.Dispose();
                 Config.BatchCall = true;
+            }
+        }
+
+        [Fact]
+        public void A_run_writes_every_write_adapter_of_the_step()
+        {
+            string dir = TestSupport.NewDir();
+            using (frmMain main = new frmMain())
+            {
+                main.NewDefinition();
+                Flow flow = Config.Flow;
+                TextFileAdapter reader = TestSupport.TextReader(new Flow(), Path.Combine(dir, "in.csv"), "1\n2\n3\n");
+                ((TextFileAdapter)flow.DefinitionRead.Adapter).Filename = reader.Filename;
+                TestSupport.AddField(flow.DefinitionRead.Adapter, "Number");
+                ((TextFileAdapter)flow.DefinitionWrite.Adapter).Filename = Path.Combine(dir, "first.csv");
+                TestSupport.TextWriter(flow, Path.Combine(dir, "second.csv"));
+                foreach (BaseAdapter writer in flow.DefinitionWrite.Adapters)
+                {
+                    Field field = TestSupport.AddField(writer, "Number");
+                    TestSupport.Pipe(flow, flow.DefinitionRead.Adapter.Fields[0].ID, field.ID, PipeType.OutFieldInField);
+                }
+                main.Show();
+                main.Run(false);
+                Assert.Equal(new[] { "1", "2", "3" }, File.ReadAllLines(Path.Combine(dir, "first.csv")));
+                Assert.Equal(new[] { "1", "2", "3" }, File.ReadAllLines(Path.Combine(dir, "second.csv")));
+            }
+        }
+
+        [Fact]
+        public void A_run_into_an_Odbc_table_keeps_the_written_rows_for_its_result_window()
+        {
+            string dir = TestSupport.NewDir();
+            string database = Path.Combine(dir, "data.db");
+            TestSupport.Query(database, "create table person (id integer, name varchar(20))");
+            Flow flow = new Flow();
+            TestSupport.TextReader(flow, Path.Combine(dir, "in.csv"), "1;Anna\n2;Bob\n3;Carl\n");
+            TestSupport.AddField(flow.DefinitionRead.Adapter, "id", DataType.Integer);
+            TestSupport.AddField(flow.DefinitionRead.Adapter, "name");
+            ODBCAdapter writer = TestSupport.AddAdapter(flow.DefinitionWrite, new ODBCAdapter());
+            writer.Database = "Driver=SQLite3;Database=" + database;
+            writer.SQL = "person";
+            TestSupport.AddField(writer, "id", DataType.Integer);
+            TestSupport.AddField(writer, "name");
+            TestSupport.PipeFields(flow);
+            string file = Path.Combine(dir, "odbc.fhd");
+            Assert.True(flow.Save(file));
+
+            using (frmMain main = new frmMain())
+            {
+                main.OpenDefinition(file);
+                main.Show();
+                using (Timer closer = new Timer())
+                {
+                    // A message box in place of the result window is closed, so that the test fails instead of waiting.
+                    closer.Interval = 50;
+                    closer.Tick += delegate
+                    {
+                        foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.GetType().Name == "MessageBoxForm").ToList())
+                        {
+                            FindControls<Button>(form).Single().PerformClick();
+                        }
+                    };
+                    closer.Start();
+                    main.Run(false);
+                }
+                Assert.Equal(new[] { "1|Anna", "2|Bob", "3|Carl" }, TestSupport.Query(database, "select id, name from person order by id"));
+                DataTable shown = ((DatabaseAdapter)Config.Flow.DefinitionWrite.Adapter).DataTable;
+                Assert.Equal(new[] { "Anna", "Bob", "Carl" }, shown.Rows.Cast<DataRow>().Select(r => r["name"].ToString()));
+                Assert.Contains(Config.ResultWindows, w => w is ShowDataTableResults && w.Visible);
             }
         }
 
