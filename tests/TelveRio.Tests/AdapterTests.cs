@@ -163,17 +163,8 @@ namespace TelveRio.Tests
         {
             string dir = TestSupport.NewDir();
             string database = Path.Combine(dir, "data.db");
-            TestSupport.Query(database, "create table person (id integer primary key, name varchar(20))");
-            Flow flow = new Flow();
-            TestSupport.TextReader(flow, Path.Combine(dir, "in.csv"), "1;Anna\n2;Bob\n3;O'Neil\n");
-            TestSupport.AddField(flow.DefinitionRead.Adapter, "id", DataType.Integer);
-            TestSupport.AddField(flow.DefinitionRead.Adapter, "name");
-            ODBCAdapter writer = TestSupport.AddAdapter(flow.DefinitionWrite, new ODBCAdapter());
-            writer.Database = "Driver=SQLite3;Database=" + database;
-            writer.SQL = "person";
-            ((DatabaseAdapterField)TestSupport.AddField(writer, "id", DataType.Integer)).PrimaryKey = true;
-            TestSupport.AddField(writer, "name");
-            TestSupport.PipeFields(flow);
+            Flow flow = TestSupport.TextIntoPersonTable(dir, database, "1;Anna\n2;Bob\n3;O'Neil\n");
+            ((DatabaseAdapterField)flow.DefinitionWrite.Adapter.Fields["id"]).PrimaryKey = true;
             Flow loaded = TestSupport.SaveAndLoad(flow, dir, "write.fhd");
             TestSupport.Run(loaded);
             Assert.Equal(new[] { "1|Anna", "2|Bob", "3|O'Neil" }, TestSupport.Query(database, "select id, name from person order by id"));

@@ -88,6 +88,23 @@ namespace TelveRio.Tests
             timer.Start();
         }
 
+        /// <summary>Closes the message boxes, and the test version's dialog, shown while the returned timer runs.</summary>
+        private static Timer CloseMessageBoxes()
+        {
+            Timer closer = new Timer();
+            closer.Interval = 50;
+            closer.Tick += delegate
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
+                {
+                    if (form.GetType().Name == "MessageBoxForm") FindControls<Button>(form).Single().PerformClick();
+                    if (form is frmActivateTestVersion) ((Button)form.CancelButton).PerformClick();
+                }
+            };
+            closer.Start();
+            return closer;
+        }
+
         [Fact]
         public void Steps_dialog_adds_a_step_to_the_definition()
         {
@@ -292,8 +309,7 @@ namespace TelveRio.Tests
             Assert.True(flow.Save(file));
 
             Config.BatchCall = false;
-            Timer closer = new Timer();
-            closer.Interval = 50;
+            Timer closer = null;
             try
             {
                 using (frmMain main = new frmMain())
@@ -301,15 +317,7 @@ namespace TelveRio.Tests
                     main.OpenDefinition(file);
                     main.Show();
                     // Closes the licence's messages (its limit, then the test version) where they are shown.
-                    closer.Tick += delegate
-                    {
-                        foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
-                        {
-                            if (form.GetType().Name == "MessageBoxForm") FindControls<Button>(form).Single().PerformClick();
-                            if (form is frmActivateTestVersion) ((Button)form.CancelButton).PerformClick();
-                        }
-                    };
-                    closer.Start();
+                    closer = CloseMessageBoxes();
                     main.Run(false);
                     Assert.Equal(50, File.ReadAllLines(output).Length);
 
@@ -327,7 +335,7 @@ namespace TelveRio.Tests
             }
             finally
             {
-                closer.Dispose();
+                if (closer != null) closer.Dispose();
                 Config.BatchCall = true;
             }
         }
@@ -362,17 +370,7 @@ namespace TelveRio.Tests
         {
             string dir = TestSupport.NewDir();
             string database = Path.Combine(dir, "data.db");
-            TestSupport.Query(database, "create table person (id integer, name varchar(20))");
-            Flow flow = new Flow();
-            TestSupport.TextReader(flow, Path.Combine(dir, "in.csv"), "1;Anna\n2;Bob\n3;Carl\n");
-            TestSupport.AddField(flow.DefinitionRead.Adapter, "id", DataType.Integer);
-            TestSupport.AddField(flow.DefinitionRead.Adapter, "name");
-            ODBCAdapter writer = TestSupport.AddAdapter(flow.DefinitionWrite, new ODBCAdapter());
-            writer.Database = "Driver=SQLite3;Database=" + database;
-            writer.SQL = "person";
-            TestSupport.AddField(writer, "id", DataType.Integer);
-            TestSupport.AddField(writer, "name");
-            TestSupport.PipeFields(flow);
+            Flow flow = TestSupport.TextIntoPersonTable(dir, database, "1;Anna\n2;Bob\n3;Carl\n");
             string file = Path.Combine(dir, "odbc.fhd");
             Assert.True(flow.Save(file));
 
@@ -380,18 +378,9 @@ namespace TelveRio.Tests
             {
                 main.OpenDefinition(file);
                 main.Show();
-                using (Timer closer = new Timer())
+                // A message box in place of the result window is closed, so that the test fails instead of waiting.
+                using (CloseMessageBoxes())
                 {
-                    // A message box in place of the result window is closed, so that the test fails instead of waiting.
-                    closer.Interval = 50;
-                    closer.Tick += delegate
-                    {
-                        foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.GetType().Name == "MessageBoxForm").ToList())
-                        {
-                            FindControls<Button>(form).Single().PerformClick();
-                        }
-                    };
-                    closer.Start();
                     main.Run(false);
                 }
                 Assert.Equal(new[] { "1|Anna", "2|Bob", "3|Carl" }, TestSupport.Query(database, "select id, name from person order by id"));

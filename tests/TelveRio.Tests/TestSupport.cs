@@ -105,6 +105,23 @@ namespace TelveRio.Tests
             return messages;
         }
 
+        /// <summary>A definition that writes the rows "id;name" of a text file into the table person of a new SQLite file through ODBC.</summary>
+        public static Flow TextIntoPersonTable(string dir, string database, string rows)
+        {
+            Query(database, "create table person (id integer primary key, name varchar(20))");
+            Flow flow = new Flow();
+            TextReader(flow, Path.Combine(dir, "in.csv"), rows);
+            AddField(flow.DefinitionRead.Adapter, "id", DataType.Integer);
+            AddField(flow.DefinitionRead.Adapter, "name");
+            ODBCAdapter writer = AddAdapter(flow.DefinitionWrite, new ODBCAdapter());
+            writer.Database = "Driver=SQLite3;Database=" + database;
+            writer.SQL = "person";
+            AddField(writer, "id", DataType.Integer);
+            AddField(writer, "name");
+            PipeFields(flow);
+            return flow;
+        }
+
         /// <summary>Runs a statement on an SQLite file through ODBC; for a select, the rows with their columns joined by '|'.</summary>
         public static string[] Query(string database, string sql)
         {
