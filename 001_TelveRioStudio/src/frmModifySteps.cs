@@ -235,8 +235,7 @@ namespace TelveRio.Studio
             for (int i = 0; i < lboSteps.Items.Count; i++)
             {
                 string stepName = lboSteps.Items[i].ToString();
-                // Uses the first "-" found, so an item added as a bare name that itself contains
-                // "-" loses the part before that dash and the character after it.
+                // Items are added as "n - name", so the first "-" is the one after the number.
                 int positionSeparator = stepName.IndexOf("-");
 
                 if (positionSeparator > 0)
@@ -309,9 +308,9 @@ namespace TelveRio.Studio
 
             Flow.Steps.Insert(iSel, s);
             // Flow.Steps and lboSteps are kept in the same order, since every handler uses the
-            // list index to find the step. The bare name inserted here is given its "n - " prefix
-            // by StepOrderDescription.
-            lboSteps.Items.Insert(iSel, s.Name);
+            // list index to find the step. The item inserted here already has its "n - " prefix
+            // and StepOrderDescription renumbers the list.
+            lboSteps.Items.Insert(iSel, string.Format("{0} - {1}", iSel + 1, s.Name));
             // Insert adds the item unchecked, so the step's Active flag has to be set again.
             lboSteps.SetItemChecked(iSel, s.Active);
             lboSteps.SelectedIndex = iSel;
@@ -340,7 +339,7 @@ namespace TelveRio.Studio
             iSel++;
 
             Flow.Steps.Insert(iSel, s);
-            lboSteps.Items.Insert(iSel, s.Name);
+            lboSteps.Items.Insert(iSel, string.Format("{0} - {1}", iSel + 1, s.Name));
             lboSteps.SetItemChecked(iSel, s.Active);
             lboSteps.SelectedIndex = iSel;
 
@@ -748,9 +747,7 @@ namespace TelveRio.Studio
 
             m_bInit = true;
             Flow.Steps.Add(s);
-            // This adds the Step object, not a "n - name" string. StepOrderDescription, called by
-            // btnPaste_Click, turns it into the numbered text.
-            lboSteps.Items.Add(s, s.Active);
+            lboSteps.Items.Add(string.Format("{0} - {1}", lboSteps.Items.Count + 1, s.Name), s.Active);
             m_bInit = false;
             lboSteps.SelectedIndex = lboSteps.Items.Count - 1;
             IsDirty = true;
