@@ -60,6 +60,8 @@ namespace TelveRio.Core.Adapter
         {
             foreach (BaseAdapter a in this)
             {
+                if (a == null)
+                    continue;
                 int index = 0;
                 bool ok = false;
                 // The field position doubles as the index into LastRowValues, so both lists must
@@ -96,6 +98,8 @@ namespace TelveRio.Core.Adapter
         {
             foreach (BaseAdapter a in this)
             {
+                if (a == null)
+                    continue;
                 foreach (Field f in a.Fields)
                 {
                     if (f.ID == fieldID)
@@ -165,7 +169,7 @@ namespace TelveRio.Core.Adapter
             {
                 foreach (BaseAdapter a in this)
                 {
-                    if (a.ID == id)
+                    if (a != null && a.ID == id)
                         return a;
                 }
                 return null;
