@@ -1214,12 +1214,12 @@ namespace TelveRio.Core.Adapter
             int index = fileName.IndexOf("TelveRio.Adapter.", StringComparison.CurrentCultureIgnoreCase);
             if (index >= 0)
             {                
-                int p = fileName.IndexOf('.', index + 19);
+                int p = fileName.IndexOf('.', index + 17);
                 if (p < 0)
                 {
                     return null;
                 }
-                string adap = fileName.Substring(index + 19, p - index - 19);
+                string adap = fileName.Substring(index + 17, p - index - 17);
                 return GetDLLAdapter("TelveRio.Adapter." + adap + "." + adap + "Adapter", fileName);
             }
             return null;
