@@ -298,6 +298,7 @@ namespace TelveRio.Core.Adapter
                         }
                         string saveSqlScriptToFile = this.SaveSqlScriptToFile;
                         this.SaveSqlScriptToFile = "";
+                        bool onlyTest = BaseAdapter.OnlyTest;
                         BaseAdapter.OnlyTest = true;
                         try
                         {
@@ -313,6 +314,7 @@ namespace TelveRio.Core.Adapter
                         finally
                         {
                             this.SaveSqlScriptToFile = saveSqlScriptToFile;
+                            BaseAdapter.OnlyTest = onlyTest;
                         }
                     }
                     else if ((this.m_dt != null) && (this.m_dt.Rows.Count != 0))
@@ -552,9 +554,9 @@ namespace TelveRio.Core.Adapter
         {
             if (this.UseTruncate)
             {
-                return ("truncate table " + this.SQL);
+                return ("truncate table " + base.ReplaceParameter(this.SQL));
             }
-            return ("delete from " + this.SQL);
+            return ("delete from " + base.ReplaceParameter(this.SQL));
         }
 
         private bool HasNoRawData(int row)
@@ -1322,7 +1324,7 @@ namespace TelveRio.Core.Adapter
                     }
                     else
                     {
-                        str6 = "delete from " + this.SQL;
+                        str6 = "delete from " + base.ReplaceParameter(this.SQL);
                         whereStmt = this.CreateWhere(i);
                         builder.Append(str6);
                         builder.Append(whereStmt);
@@ -2348,7 +2350,7 @@ namespace TelveRio.Core.Adapter
                 }
             }
             builder.Append(" from ");
-            builder.Append(this.SQL);
+            builder.Append(base.ReplaceParameter(this.SQL));
             return builder.ToString();
         }
 

@@ -884,8 +884,7 @@ namespace TelveRio.Core.Adapter
                 {
                     if (MessageBox.Show(RM.GetString("InMemoryAdapter_1010"), Config.AppName, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
                     {
-                        // OnlyTest is static, so it stays set for all adapters after this test
-                        // run.
+                        bool onlyTest = BaseAdapter.OnlyTest;
                         BaseAdapter.OnlyTest = true;
                         try
                         {
@@ -898,6 +897,10 @@ namespace TelveRio.Core.Adapter
                         {
                             FHTrace.Write(ex);
                             throw (ex);
+                        }
+                        finally
+                        {
+                            BaseAdapter.OnlyTest = onlyTest;
                         }
                     }
                     else
