@@ -67,7 +67,7 @@ namespace TelveRio.Core.Adapter
 					dataRow[excelAdapterField.Name] = obj;
 					if (excelAdapterField.ImportPicture)
 					{
-						string fullPath = Path.GetFullPath(obj.ToString());
+						string fullPath = Convert.ToString(obj).Trim().Length == 0 ? string.Empty : Path.GetFullPath(obj.ToString());
 						if (File.Exists(fullPath))
 						{
 							dynamic Cell = ActiveSheet.Cells(excelRow, m_FirstColumnIndex + i);
