@@ -290,25 +290,30 @@ namespace TelveRio.Core.Adapter
             else
                 cn = con;
 
-            if (schema != null)
+            try
             {
-                if (cn is OleDbConnection)
-                    dt = ((OleDbConnection)cn).GetSchema(schema);
+                if (schema != null)
+                {
+                    if (cn is OleDbConnection)
+                        dt = ((OleDbConnection)cn).GetSchema(schema);
+                    else
+                        dt = ((OdbcConnection)cn).GetSchema(schema);
+                }
                 else
-                    dt = ((OdbcConnection)cn).GetSchema(schema);
+                {
+                    if (cn is OleDbConnection)
+                        dt = ((OleDbConnection)cn).GetSchema();
+                    else
+                        dt = ((OdbcConnection)cn).GetSchema();
+                }
             }
-            else
+            finally
             {
-                if (cn is OleDbConnection)
-                    dt = ((OleDbConnection)cn).GetSchema();
-                else
-                    dt = ((OdbcConnection)cn).GetSchema();
-            }
-
-            if (closeCON)
-            {
-                cn.Close();
-                cn.Dispose();
+                if (closeCON)
+                {
+                    cn.Close();
+                    cn.Dispose();
+                }
             }
             return dt;
         }

@@ -117,21 +117,26 @@ namespace TelveRio.Core.Adapter
                 myCon = (OdbcConnection)con;
             }
 
-            if (schema == null)
+            try
             {
-                // Without a collection name, the provider returns the list of available schema
-                // collections.
-                tbl = myCon.GetSchema();
+                if (schema == null)
+                {
+                    // Without a collection name, the provider returns the list of available schema
+                    // collections.
+                    tbl = myCon.GetSchema();
+                }
+                else
+                {
+                    tbl = myCon.GetSchema(schema);
+                }
             }
-            else
+            finally
             {
-                tbl = myCon.GetSchema(schema);
-            }
-
-            if (closeConnection)
-            {
-                myCon.Close();
-                myCon.Dispose();
+                if (closeConnection)
+                {
+                    myCon.Close();
+                    myCon.Dispose();
+                }
             }
             return tbl;
         }

@@ -731,26 +731,30 @@ namespace TelveRio.Core.Adapter
             else
             {
                 // A connection opened here is closed and disposed again below. A connection passed
-                // in by the caller is left open. If GetSchema throws, the new connection is not
-                // closed.
+                // in by the caller is left open.
                 newcon = true;
                 conn = (SqlConnection)GetConnection(false);
                 conn.Open();
             }
-            if (schema == null)
+            try
             {
-                // default if schema is null
-                dt = conn.GetSchema();
+                if (schema == null)
+                {
+                    // default if schema is null
+                    dt = conn.GetSchema();
+                }
+                else
+                {
+                    dt = conn.GetSchema(schema);
+                }
             }
-            else
+            finally
             {
-                dt = conn.GetSchema(schema);
-            }
-
-            if (newcon == true)
-            {
-                conn.Close();
-                conn.Dispose();
+                if (newcon == true)
+                {
+                    conn.Close();
+                    conn.Dispose();
+                }
             }
             return dt;
         }
