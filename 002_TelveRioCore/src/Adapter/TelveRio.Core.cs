@@ -631,6 +631,12 @@ namespace TelveRio.Core.Adapter
             if (pos >= 0 && pos < 10)
             {
                 pos = pos + 6;
+                string rest = sql.Substring(pos).TrimStart();
+                if (rest.StartsWith("DISTINCT", System.StringComparison.OrdinalIgnoreCase)
+                    && (rest.Length == 8 || (!char.IsLetterOrDigit(rest[8]) && rest[8] != '_')))
+                {
+                    pos = sql.Length - rest.Length + 8;
+                }
                 sql = sql.Substring(0, pos) + " TOP 1 " + sql.Substring(pos);
             }
 
