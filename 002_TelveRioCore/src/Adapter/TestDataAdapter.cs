@@ -74,7 +74,7 @@ namespace TelveRio.Core.Adapter
 				}
 			}
 			else
-				rowCount = nRows;
+				rowCount = Math.Min(nRows, Cycles - m_AggregateRows);
 
 			// In mass data mode m_AggregateRows counts rows across calls, so once it reaches
 			// Cycles every further call returns 0 to end the read.
