@@ -150,13 +150,13 @@ namespace TelveRio.Core.Adapter
                     localNode = CurrentNode.SelectSingleNode("NumberFrom");
                     if (localNode != null)
                     {
-                        this.NumberFrom = GetNodeValueInteger(localNode, 0);
+                        this.NumberFrom = GetNodeValueDouble(localNode, 0);
                     }
 
                     localNode = CurrentNode.SelectSingleNode("NumberTo");
                     if (localNode != null)
                     {
-                        this.NumberTo = GetNodeValueInteger(localNode, 1000);
+                        this.NumberTo = GetNodeValueDouble(localNode, 1000);
                     }
                     break;
                 case RandomValueType.String:
@@ -653,19 +653,20 @@ namespace TelveRio.Core.Adapter
                         do
 						{
 							// Equal bounds return that value directly. Otherwise the redraw loop
-							// could never produce a fractional value that equals the bound.
-							if (ll_Min == ll_Max)
+							// could never produce a fractional value that equals the bound. The
+							// same holds for whole-number types when no whole number lies in range.
+							if (ll_Min == ll_Max || (!(DataType == DataType.Decimal || DataType == DataType.Currency || DataType == DataType.Double) && Math.Ceiling(ll_Min) > ll_Max))
 							{
 								ll_Random = ll_Min;
 							}
 							else
 							{
 								// Random.Next takes only whole numbers and its upper bound is
-								// exclusive, so both bounds are truncated and 1 is added to the
+								// exclusive, so both bounds are rounded down and 1 is added to the
 								// top. For example, From 1.5 and To 3.2 draw 1..3, and for
 								// fractional data types a fraction in [0,1) is added. Results
 								// outside [1.5, 3.2] are thrown away by the loop condition.
-								ll_Random = Random.Next(Convert.ToInt32(Math.Truncate(ll_Min)), Convert.ToInt32(Math.Truncate(ll_Max)) + 1);
+								ll_Random = Random.Next(Convert.ToInt32(Math.Floor(ll_Min)), Convert.ToInt32(Math.Floor(ll_Max)) + 1);
 
 								if (DataType == DataType.Decimal || DataType == DataType.Currency || DataType == DataType.Double)
 									ll_Random += Random.NextDouble();
@@ -699,6 +700,13 @@ namespace TelveRio.Core.Adapter
 							{
 								dateTimePart = new DateTime(1970,1,1, dateTimePart.Hour,dateTimePart.Minute, dateTimePart.Second);
 								dateTimeLimit = new DateTime(1970,1,1, dateTimeLimit.Hour,dateTimeLimit.Minute, dateTimeLimit.Second);
+								// The times of day are ordered again after moving them onto the same day.
+								if (dateTimePart > dateTimeLimit)
+								{
+									DateTime dateTimeSwap = dateTimePart;
+									dateTimePart = dateTimeLimit;
+									dateTimeLimit = dateTimeSwap;
+								}
 							}
 							else if (!UseTime)
 							{
