@@ -550,7 +550,7 @@ namespace TelveRio.Core.Adapter
                         bool matches = true;
                         bool firstTime = true;
                         int searchingFrom = 0;
-                        foreach (String part in str.ToUpper().Split(new char[] { '*' }))
+                        foreach (String part in s.ToUpper().Split(new char[] { '*' }))
                         {
                             if (part.Length == 0)
                             {
@@ -1928,6 +1928,11 @@ namespace TelveRio.Core.Adapter
                 }
                 // Footer values are read from the end of the file before any data. A file of one
                 // byte or less has no footers to read.
+                if (m_FooterLines != null && m_StreamReader == null)
+                {
+                    m_CustomLineBreakBuffer = null;
+                    m_StreamReader = GetStreamReader(ReplaceParameter(Filename));
+                }
                 if (m_FooterLines != null && m_StreamReader != null && m_StreamReader.BaseStream.Length > 1)
                 {
                     ReadFooterLines();
@@ -2433,6 +2438,7 @@ namespace TelveRio.Core.Adapter
                 foreach (DictionaryEntry writeFile in m_WriteFiles)
                 {
                     m_StreamWriter = (StreamWriter)writeFile.Value;
+                    string writeFilename = ((FileStream)m_StreamWriter.BaseStream).Name;
                     //Weitere Aktionen
                     if (m_FooterLines != null && m_FooterLines.Count > 0)
                     {
@@ -2462,10 +2468,10 @@ namespace TelveRio.Core.Adapter
                     if (m_HeaderLines != null && WriteHeaderAtEndOfProcessing == true && m_HeaderLines.Count > 0)
                     {
                         string tmpFilename = Path.GetRandomFileName();
-                        tmpFilename = Path.Combine(Path.GetDirectoryName(_XXX_PreviousCurrentFileNameWriting), tmpFilename);
-                        File.Move(_XXX_PreviousCurrentFileNameWriting, tmpFilename);
+                        tmpFilename = Path.Combine(Path.GetDirectoryName(writeFilename), tmpFilename);
+                        File.Move(writeFilename, tmpFilename);
 
-                        m_StreamWriter = GetStreamWriter(_XXX_PreviousCurrentFileNameWriting, false, false);
+                        m_StreamWriter = GetStreamWriter(writeFilename, false, false);
 
                         WriteHeaderLines();
                         // The moved file begins with the byte order mark that the new file got
@@ -2480,7 +2486,7 @@ namespace TelveRio.Core.Adapter
                         FileStream fsSource = File.Open(tmpFilename, FileMode.Open);
                         byte[] bStart = new byte[bPreamble.Length];
                         if (fsSource.Read(bStart, 0, bStart.Length) != bStart.Length || !bStart.SequenceEqual(bPreamble)) fsSource.Position = 0;
-                        FileStream fsDest = File.Open(_XXX_PreviousCurrentFileNameWriting, FileMode.Append);
+                        FileStream fsDest = File.Open(writeFilename, FileMode.Append);
 
                         int BytesRead;
                         int buffersize = 1024 * 1024;
