@@ -190,7 +190,10 @@ namespace TelveRio.Core.Adapter
 
 		private void copyStrgCToolStripMenuItem_Click(object sender, EventArgs e)
 		{
-			Clipboard.SetText(this.textBox1.SelectedText);
+			if (!string.IsNullOrEmpty(this.textBox1.SelectedText))
+			{
+				Clipboard.SetText(this.textBox1.SelectedText);
+			}
 		}
 
 		protected override void Dispose(bool disposing)
