@@ -835,7 +835,7 @@ namespace TelveRio.Core.Controls
 
 		private void InsertClone_Click(object sender, EventArgs e)
 		{
-			this.CreateHeaterInPipe(typeof(HClone), this.hoverPipe, null);
+			this.CreateHeaterInPipe(typeof(HClone), this.contextMenuPipe, null);
 			this.Invalidate(false);
 		}
 
@@ -1460,7 +1460,7 @@ namespace TelveRio.Core.Controls
 			List<Point> list = new List<Point>();
 			if ((pipe.Point1.Y >= pipe.Point2.Y && pipe.Point1.X <= pipe.Point2.X) || (pipe.Point1.Y <= pipe.Point2.Y && pipe.Point1.X >= pipe.Point2.X))
 			{
-				double num2 = (double)rectangle.Height / (double)rectangle.Width;
+				double num2 = rectangle.Width == 0 ? 0.0 : (double)rectangle.Height / (double)rectangle.Width;
 				double num3 = 0.0;
 				while (num3 <= (double)rectangle.Width)
 				{
@@ -1472,7 +1472,7 @@ namespace TelveRio.Core.Controls
 			}
 			else
 			{
-				double num4 = (double)rectangle.Height / (double)rectangle.Width;
+				double num4 = rectangle.Width == 0 ? 0.0 : (double)rectangle.Height / (double)rectangle.Width;
 				double num5 = 0.0;
 				while (num5 <= (double)rectangle.Width)
 				{
