@@ -212,9 +212,9 @@ namespace TelveRio.Core.Controls
             int index = nfi.CurrencyNegativePattern;
             decimal a1 = -123456 / (decimal)(100.0);
             cmbCurrencyNegativ.Items.Clear();
-            // Patterns 0 through 15 are the valid CurrencyNegativePattern values. The combo index
-            // therefore equals the pattern number, and RefreshClassValues relies on that.
-            for (int i = 0; i <= 15; i++)
+            // Patterns 0 through 15 are always listed, plus any higher pattern the culture uses.
+            // The combo index therefore equals the pattern number, and RefreshClassValues relies on that.
+            for (int i = 0; i <= Math.Max(15, index); i++)
             {
                 nfi.CurrencyNegativePattern = i;
                 string a2 = a1.ToString("C", nfi);
@@ -339,6 +339,8 @@ namespace TelveRio.Core.Controls
                 }
                 else
                     this._DataTypeFormat = null;
+                if (this.Created)
+                    InitCtrlValues();
             }
         }
 
