@@ -116,7 +116,9 @@ namespace TelveRio.Core.Controls
             }
 			else
 			{
-				this.Text = string.Empty;
+				updateEvents = true;
+				cmbDefaultValue.Text = string.Empty;
+				updateEvents = false;
 			}
 
 		}
@@ -197,7 +199,7 @@ namespace TelveRio.Core.Controls
 		{
 			if(	updateEvents == false )
 			{
-				if(this.Field != null)
+				if(this.Field != null && cmbDefaultValue.SelectedIndex <= 0)
 				{
 					this.Field.DefaultValue = this.Text;
 				}
