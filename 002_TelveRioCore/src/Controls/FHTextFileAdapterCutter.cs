@@ -808,7 +808,7 @@ namespace TelveRio.Core.Controls
                         num4 += partDefinition.charcount * this.CharWidth;
                         partDefinition.xEnd = num4;
                     }
-                    int num3 = ((int)num4) + 1;
+                    int num3 = ((int)(num4 / this.CharWidth)) + 1;
                     if (num3 > this.xMax)
                     {
                         this.xMax = num3;
