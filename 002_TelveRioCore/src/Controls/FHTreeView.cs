@@ -649,13 +649,14 @@ namespace TelveRio.Core.Controls
                     if (SelectedNode == null) return;
                     e.Handled = true;
                     FHTreeNode selectedNode = (FHTreeNode) SelectedNode;
-                    // Insert adds to Definition.Adapter and shows the new field under the first
-                    // top-level node, whichever field is selected.
+                    // Insert adds to the selected field's adapter and shows the new field under
+                    // that adapter's node.
                     if ((selectedNode.Field != null) && (selectedNode.Field.Adapter.AllowNewFields))
                     {
-                        Field newField = this.Definition.Adapter.CreateDefaultField();
-                        this.Definition.Adapter.Fields.Add(newField);
-                        AddField(((FHTreeNode)Nodes[0]), newField);
+                        BaseAdapter insertAdapter = selectedNode.Field.Adapter;
+                        Field newField = insertAdapter.CreateDefaultField();
+                        insertAdapter.Fields.Add(newField);
+                        AddField((FHTreeNode)insertAdapter.TreeNode, newField);
                     }
                     break;
 
@@ -1073,15 +1074,14 @@ namespace TelveRio.Core.Controls
 
         /// <summary>
         /// BeginUpdate and disableUpdate wrap the rebuild so that node adds and collapses neither
-        /// repaint nor raise DefinitionChanged. When Definition is null the method returns before
-        /// EndUpdate and disableUpdate stay unmatched.
+        /// repaint nor raise DefinitionChanged. When Definition is null the tree is left empty.
         /// </summary>
         void UpdateNodes()
         {
             BeginUpdate();
 
             disableUpdate = true;
-            Nodes.Clear(); if (this.Definition == null) return;
+            Nodes.Clear(); if (this.Definition == null) { disableUpdate = false; EndUpdate(); return; }
 
             // An adapter after the first gets an empty separator node above it, so top-level nodes
             // alternate adapter, separator, adapter; code that walks Nodes or maps a node to an
