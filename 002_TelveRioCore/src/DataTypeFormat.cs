@@ -631,7 +631,7 @@ namespace TelveRio.Core
 					datatype == DataType.DateTime)
 				{
 					DateTime dt = DateTime.FromOADate(Convert.ToDouble(value));
-					return dt.ToString(format);
+					return dt.ToString(format, CultureInfo.DateTimeFormat);
 				}
 				double dbl = Convert.ToDouble(value);
 				return dbl.ToString(format, GetNumberFormatInfo(datatype));
