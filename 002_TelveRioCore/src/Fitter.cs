@@ -1123,7 +1123,8 @@ namespace TelveRio.Core
                             }
                             if (bWriteFailed) break;
 
-                            this.AdapterWriteCurrentStep.Fields.ResetRowValues();
+                            foreach (BaseAdapter baseAdapter in Flow.DefinitionWrite.Adapters)
+                                baseAdapter.Fields.ResetRowValues();
                             bFirstWrite = false;
                             this._iWrite++;
                         }
@@ -1341,7 +1342,7 @@ namespace TelveRio.Core
                     // Sub fields get the same insertions, which keeps their row indexes aligned
                     // with the parent field.
                     if (f.Fields.Count != 0)
-                        this.InsertOutRows(iCount, iRow, f.Fields);
+                        this.InsertOutRows(1, iRow, f.Fields);
                 }
             }
         }
