@@ -455,6 +455,7 @@ namespace TelveRio.Core.Heater
 
 				this.groupValue = null;
 				this.isFirstTime = true;
+				this.isEqualInputValue_Next = false;
 
 				// An empty ResetIfGreater disables wrap-around.
 				if (this.ResetIfGreater.Length == 0)
