@@ -4,6 +4,7 @@ using System.Xml;
 using System.Windows.Forms;
 using System.IO;
 using System.Diagnostics;
+using System.Threading;
 using System.Resources;
 
 namespace TelveRio.Core.Heater
@@ -100,13 +101,26 @@ namespace TelveRio.Core.Heater
                     startinfo.RedirectStandardError = true;
             }
             Process myProcess = Process.Start(startinfo);
-            if (!WaitForExit)
+            if (!WaitForExit || myProcess == null)
             {
                 // no waiting for cmd/bat execution
                 ret.Value = 0;
             }
             else
             {
+                // read redirected output while the process runs
+                string sStdOutput = null;
+                string sErrOutput = null;
+                Thread errReader = null;
+                if (startinfo.RedirectStandardError)
+                {
+                    errReader = new Thread(delegate() { sErrOutput = myProcess.StandardError.ReadToEnd(); });
+                    errReader.Start();
+                }
+                if (startinfo.RedirectStandardOutput)
+                    sStdOutput = myProcess.StandardOutput.ReadToEnd();
+                if (errReader != null)
+                    errReader.Join();
                 myProcess.WaitForExit();
                 // redirect standard or error output
                 if (!UseShellExecute)
@@ -116,13 +130,11 @@ namespace TelveRio.Core.Heater
                     // get standard output
                     if (ParaStandardOutput.Length > 0)
                     {
-                        string sStdOutput = myProcess.StandardOutput.ReadToEnd();
                         Config.Parameters[ParaStandardOutput].Value = sStdOutput;
                     }
                     // get error output
                     if (ParaErrorOutput.Length > 0)
                     {
-                        string sErrOutput = myProcess.StandardError.ReadToEnd();
                         Config.Parameters[ParaErrorOutput].Value = sErrOutput;
                     }
                 }
