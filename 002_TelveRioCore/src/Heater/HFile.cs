@@ -213,7 +213,7 @@ namespace TelveRio.Core.Heater
             }
             if (InValues.Count >= 2)
             {
-                object value = InValues[0].GetValue();
+                object value = InValues[0].GetString();
                 object value2 = InValues[1].GetValue();
                 string path = string.Empty;
                 if (value != null && value is string)
@@ -268,9 +268,9 @@ namespace TelveRio.Core.Heater
                 {
                     if (!FlowObject.RunProperties.TestMode)
                     {
-                        // FileMode.Create always replaces the whole file, so Append has no effect
-                        // in binary mode.
-                        var fileStream = new FileStream(path, FileMode.Create);
+                        // With Append set the bytes go to the end of the file. Otherwise
+                        // FileMode.Create replaces the whole file.
+                        var fileStream = new FileStream(path, Append ? FileMode.Append : FileMode.Create);
                         var binaryWriter = new BinaryWriter(fileStream);
                         binaryWriter.Write((byte[])value2);
                         binaryWriter.Close();
