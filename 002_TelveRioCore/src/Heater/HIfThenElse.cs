@@ -82,11 +82,12 @@ namespace TelveRio.Core.Heater
 
 			TempField.DataType = inValue.DataType;
 			bool blnResult = false;
-			// Conditions are evaluated in list order and blnResult carries over between them; with
+			// Conditions are evaluated in list order and blnResult is reset for each of them; with
 			// AND the loop stops at the first false, with OR at the first true. If the list is
 			// empty the result stays false (before negation).
 			foreach (string strCond in Conditions)
 			{
+				blnResult = false;
 				// Each entry is stored as "operator;compare". Only the first ';' splits, so the
 				// compare text may itself contain semicolons, e.g. "=;a;b" gives operator "=" and
 				// compare "a;b". An entry without ';' gives -1 here and Substring throws.
@@ -125,7 +126,7 @@ namespace TelveRio.Core.Heater
 			    var typedValueIn = inValue.GetTypedValue();
 
 				// A compare value that does not parse for the current data type gives a warning,
-				// and the comparison branch below then leaves blnResult unchanged.
+				// and the comparison branch below then leaves blnResult false.
 				if (blnNull == false && blnEmpty == false && typedValueCompare == null)
 				{
 					string strWarn = string.Format(RM.GetString("HIfThenElse_1000"), strCompare, TempField.DataType.ToString());
@@ -275,7 +276,7 @@ namespace TelveRio.Core.Heater
 							break;
 					}
 				}
-				// blnResult is not reset per condition. Stopping on the first false (AND) or first
+				// blnResult holds only this condition's result. Stopping on the first false (AND) or first
 				// true (OR) is what makes the final value the AND or OR of the chain.
 				if (Chaining == "AND" && blnResult == false)
 				{
