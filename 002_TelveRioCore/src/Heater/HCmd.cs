@@ -52,8 +52,8 @@ namespace TelveRio.Core.Heater
                 return;
             }
             string param = ReplaceParameter(Parameter);
-            // replace template values: $1, $2
-            for (int i = 1; i <= InValues.Count; i++)
+            // replace template values from the highest number down, so $10 goes before $1
+            for (int i = InValues.Count; i >= 1; i--)
             {
                 string search = "$" + i.ToString("0");
                 param = param.Replace(search, InValues[i - 1].GetString().ToString());

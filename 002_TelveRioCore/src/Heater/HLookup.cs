@@ -71,10 +71,9 @@ namespace TelveRio.Core.Heater
                     baseAdapter = this.inMemoryAdapter;
                 }
 
-                // Placeholders are replaced from 1 upwards, so "$1" also matches the start of
-                // "$10". Once there are ten or more inputs, "$10" receives the first value
-                // followed by a literal "0".
-                for (i = 1; i <= InValues.Count; i++)
+                // Placeholders are replaced from the highest number downwards, so "$10" is
+                // replaced before "$1" could match its start.
+                for (i = InValues.Count; i >= 1; i--)
                 {
                     HeaterValue heaterValue = InValues[i - 1];
                     // The data type is resolved before formatting, so the adapter quotes and
