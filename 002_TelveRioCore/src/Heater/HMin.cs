@@ -92,6 +92,7 @@ namespace TelveRio.Core.Heater
 				if (EqualIncommingValues && key == null)
 				{
 					key = hv_In.GetValue().ToString();
+					m_CurrentMinValue = m_HashTable[key];
 					continue;
 				}
 
@@ -176,9 +177,8 @@ namespace TelveRio.Core.Heater
 				}
 			}
 
-			// If every input of the row is empty, key stays null and the hashtable throws on a
-			// null key.
-			if (EqualIncommingValues)
+			// If every input of the row is empty, key stays null and nothing is stored.
+			if (EqualIncommingValues && key != null)
 			{
 				if (m_HashTable.ContainsKey(key))
 					m_HashTable[key] = m_CurrentMinValue;
