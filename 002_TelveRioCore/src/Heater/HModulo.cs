@@ -90,12 +90,13 @@ namespace TelveRio.Core.Heater
 			else
 			{
 				decimal currentValue = Convert.ToDecimal(v_In);
-				// An unparsable divisor becomes 0 after a warning, and decimal % 0 throws
-				// DivideByZeroException.
+				// An unparsable divisor becomes 0 after a warning, and a divisor of 0 gives no
+				// output value.
 				decimal mod = (decimal)GetModuloValue(ReplaceParameter(m_Modulo));
 				// The decimal remainder has the sign of the dividend: -7 % 3 gives -1, and 7.5 % 2
 				// gives 1.5.
-				hv_Out.Value = (currentValue % mod);
+				if (mod != 0M)
+					hv_Out.Value = (currentValue % mod);
 			}
 
 			base.DoWork(pipe);
