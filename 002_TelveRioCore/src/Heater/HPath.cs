@@ -85,7 +85,7 @@ namespace TelveRio.Core.Heater
             switch (Retrieve)
             {
                 case PathType.FullPath:
-                    ret = System.IO.Path.GetFullPath(path);
+                    ret = path.Length > 0 ? System.IO.Path.GetFullPath(path) : string.Empty;
                     break;
                 case PathType.FileName:
                     ret = System.IO.Path.GetFileName(path);
