@@ -439,13 +439,14 @@ namespace TelveRio.Core.Heater
 					}
 					else
 					{
+						bool ReplaceDone = false;
 						bool Repeat = true;
 
 						while(Repeat)
 						{
-							// The single pair uses defaultReplace true, so DefaultIfNoMatch is
-							// applied inside ReplaceText when CompleteReplace is set.
-							Repeat = this.ReplaceText(ref inString, this._FindValue, this._ReplaceValue, true);
+							// The single pair applies DefaultIfNoMatch after the loop when
+							// CompleteReplace is set and no pass matched.
+							Repeat = this.ReplaceText(ref inString, this._FindValue, this._ReplaceValue, false);
 							// For the newline marker, "\r\n" is tried first; only when no pair
 							// remains are lone "\n" and "\r" replaced, so a Windows line break
 							// becomes one replacement and not two.
@@ -460,11 +461,19 @@ namespace TelveRio.Core.Heater
 									Repeat = true;
 								}
 							}
+							if (Repeat)
+							{
+								ReplaceDone = true;
+							}
 
 							if (!this.RepeatReplace)
 							{
 								break;
 							}
+						}
+						if (!ReplaceDone && this.CompleteReplace && this.DefaultIfNoMatch.CompareTo(" -<INPUT VALUE>- ") != 0)
+						{
+							inString = this.ReplaceParameter(this.DefaultIfNoMatch);
 						}
 					}
 					#endregion
@@ -694,7 +703,7 @@ namespace TelveRio.Core.Heater
 				}
 				else if (defaultReplace)
 				{
-					// Only the single Find/Replace pair passes defaultReplace true; list and table
+					// No caller in this class passes defaultReplace true; list, table and single-pair
 					// callers apply DefaultIfNoMatch themselves after all entries.
 					if (this.DefaultIfNoMatch.CompareTo(" -<INPUT VALUE>- ") != 0)
 					{
