@@ -263,7 +263,8 @@ namespace TelveRio.Core.Heater
 				// over between runs.
 				if (this.ScriptType == null)
 					this.CompileScripts();
-				this.ScriptObject = this.ScriptType.InvokeMember("DynScriptHeater", this.BF | BindingFlags.CreateInstance, null, null, null);
+				if (this.ScriptType != null)
+					this.ScriptObject = this.ScriptType.InvokeMember("DynScriptHeater", this.BF | BindingFlags.CreateInstance, null, null, null);
 			}
 		}
 
