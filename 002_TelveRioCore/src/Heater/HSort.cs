@@ -322,9 +322,12 @@ namespace TelveRio.Core.Heater
                 object myObject = null;
                 object targetObject = null;
 
-                // A null key on this side matches none of the type tests, so the method returns 0
-                // even when the target holds a value; nulls sort before values only when this side
-                // is non-null and the target is null.
+                // A null key on this side matches none of the type tests, so it is handled here:
+                // nulls sort before values whichever side holds the null.
+                if (this.Sorting[i] == null)
+                {
+                    return (targetSort.Sorting[i] == null) ? 0 : -1;
+                }
                 if (this.Sorting[i] is string)
                 {
                     myObject = this.Sorting[i];
