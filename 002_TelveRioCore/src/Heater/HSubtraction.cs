@@ -81,7 +81,13 @@ namespace TelveRio.Core.Heater
 									// through the numeric path below.
 									if (hasDateTime)
 										{
-										DateTime ddt = (DateTime)rowValue.GetTypedValue(rowValue.DataType);
+										object odt = rowValue.GetTypedValue(rowValue.DataType);
+										if (odt == null)
+											{
+											this.RaiseWarning_NoValidDateTime(rowValue.GetValue());
+											continue;
+											}
+										DateTime ddt = (DateTime)odt;
 										TimeSpan ts = (ddateTime - ddt);
 
 										if (rowValue.DataType == DataType.Time && this.m_DataTypeOUT == DataType.Time)
@@ -121,9 +127,18 @@ namespace TelveRio.Core.Heater
 							}
 						else
 							{
-							ddateTime = (DateTime)date; ;
-							hasDateTime = true;
-							this.m_DataTypeOUT = DataType.DateTime;
+							if (hasDateTime)
+								{
+								val1 = (ddateTime - (DateTime)date).TotalDays;
+								this.m_DataTypeOUT = DataType.Decimal;
+								hasDateTime = false;
+								}
+							else
+								{
+								ddateTime = (DateTime)date; ;
+								hasDateTime = true;
+								this.m_DataTypeOUT = DataType.DateTime;
+								}
 							}
 						}
 					else
