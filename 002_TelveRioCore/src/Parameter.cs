@@ -280,7 +280,7 @@ namespace TelveRio.Core
                
            DataType datatype;
           
-            if(!DataTypeMapper.GetTelveRioDataType((RowValue)value, out datatype)) 
+            if(!DataTypeMapper.GetTelveRioDataType(value, out datatype)) 
                 datatype = DataType; 
 
             this.SetValue(value,datatype);
