@@ -82,6 +82,8 @@ namespace TelveRio.Core
 				RowValue rv = (RowValue)value;
 				return this.GetDotNetDataTypeFC(rv.Value);
 			}
+			if (value == null)
+				return null;
 			return value.GetType();
 		}
 		
