@@ -40,6 +40,37 @@ namespace TelveRio.Tests
             Assert.Equal("3,\"Carl\",\"\"", lines[3]);
         }
 
+        /// <summary>The last line of the file is a footer line (set in the adapter dialog): it fills its parameter and is no row.</summary>
+        [Fact]
+        public void TextFile_footer_line_fills_its_parameter_and_is_not_read_as_a_row()
+        {
+            string dir = TestSupport.NewDir();
+            Flow flow = new Flow();
+            TestSupport.AddField(TestSupport.TextReader(flow, Path.Combine(dir, "in.csv"), "1;Anna\n2;Bob\nTotal 2\n"), "Id");
+            TestSupport.AddField(TestSupport.TextWriter(flow, Path.Combine(dir, "out.csv")), "Id");
+            TestSupport.PipeFields(flow);
+            string file = Path.Combine(dir, "definition.fhd");
+            Config.StoreDefinitionUnencrypted = true;
+            try
+            {
+                Assert.True(flow.Save(file));
+            }
+            finally
+            {
+                Config.StoreDefinitionUnencrypted = false;
+            }
+            string xml = File.ReadAllText(file);
+            int read = xml.IndexOf("<SuppressEmptyHeadersFooters>");
+            File.WriteAllText(file, xml.Insert(read, "<Footers><Line>Total</Line></Footers>"));
+            Flow loaded = new Flow();
+            loaded.Load(file);
+
+            TestSupport.Run(loaded);
+
+            Assert.Equal(new[] { "1", "2" }, File.ReadAllLines(Path.Combine(dir, "out.csv")));
+            Assert.Equal("Total 2", loaded.Parameters["Total"].GetString());
+        }
+
         [Fact]
         public void TextFile_fixed_length_reads_cut_columns_and_writes_aligned_columns()
         {
@@ -104,10 +135,15 @@ namespace TelveRio.Tests
             list.RandomValueType = RandomValueType.List;
             list.ListValues.Add("red");
             list.ListValues.Add("green");
+            TestDataAdapterField amount = (TestDataAdapterField)TestSupport.AddField(reader, "Amount", DataType.Decimal);
+            amount.RandomValueType = RandomValueType.Number;
+            amount.NumberFrom = 0.5;
+            amount.NumberTo = 1.5;
             TextFileAdapter writer = TestSupport.TextWriter(flow, Path.Combine(dir, "out.csv"));
             TestSupport.AddField(writer, "Num", DataType.Integer);
             TestSupport.AddField(writer, "Text");
             TestSupport.AddField(writer, "Colour");
+            TestSupport.AddField(writer, "Amount", DataType.Decimal);
             TestSupport.PipeFields(flow);
 
             TestSupport.Run(TestSupport.SaveAndLoad(flow, dir));
@@ -118,6 +154,7 @@ namespace TelveRio.Tests
             Assert.All(rows, r => Assert.InRange(int.Parse(r[0]), 1, 100));
             Assert.All(rows, r => Assert.Matches("^[xyz]{5}$", r[1]));
             Assert.All(rows, r => Assert.Contains(r[2], new[] { "red", "green" }));
+            Assert.All(rows, r => Assert.InRange(double.Parse(r[3], System.Globalization.CultureInfo.InvariantCulture), 0.5, 1.5));
         }
 
         /// <summary>

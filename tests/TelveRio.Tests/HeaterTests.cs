@@ -59,6 +59,13 @@ namespace TelveRio.Tests
             replace.Find = "ss";
             replace.Replace = "S";
             f.Out("Replace", replace.ID);
+            HReplace complete = f.Heater(new HReplace(), word);
+            complete.Find = "ss";
+            complete.Replace = "S";
+            complete.CompleteReplace = true;
+            complete.RepeatReplace = true;
+            complete.DefaultIfNoMatch = "none";
+            f.Out("Complete", complete.ID);
             HReplace list = f.Heater(new HReplace(), csv);
             list.ReplaceList = "red=rot\ngreen=grün";
             list.Delimiter = "=";
@@ -92,7 +99,7 @@ namespace TelveRio.Tests
             string[][] rows = f.Run();
 
             Assert.Equal(new[] { "Anna Smith", "ANNA SMITH", "mississippi", "<Mississippi-red,green,blue>", "issi", "green",
-                "MiSiSippi", "rot,grün,blue", "13", "***1234.50", "ippississiM", "green", "Smith", "2", "7", "0" }, rows.Single());
+                "MiSiSippi", "S", "rot,grün,blue", "13", "***1234.50", "ippississiM", "green", "Smith", "2", "7", "0" }, rows.Single());
         }
 
         /// <summary>
@@ -154,13 +161,15 @@ namespace TelveRio.Tests
             modulo.Modulo = "4";
             modulo.WithDecimals = true;
             f.Out("Mod", modulo.ID, DataType.Decimal);
+            // Without a modulo text the divisor is 0: a warning and no value, the run goes on.
+            f.Out("ModNone", f.Heater(new HModulo(), b).ID, DataType.Decimal);
 
             string[][] rows = f.Run();
 
             // 100 + 6.5 + 2 - 2; running total of B; 6.5 - 2; 6.5 * 2 * 2; 2 / -2; 6.5 rounded away from zero; 6.5 mod 4.
-            Assert.Equal(new[] { "106.5", "2", "4.5", "26", "-1", "10", "7", "-2", "6.5", "2.5" }, rows[0]);
+            Assert.Equal(new[] { "106.5", "2", "4.5", "26", "-1", "10", "7", "-2", "6.5", "2.5", "" }, rows[0]);
             // An empty A is left out (B alone is the first value to subtract from), 5 / 0 gives #DIV/0!, Round and Modulo give nothing.
-            Assert.Equal(new[] { "105", "7", "5", "10", "#DIV/0!", "15", "", "0", "5", "" }, rows[1]);
+            Assert.Equal(new[] { "105", "7", "5", "10", "#DIV/0!", "15", "", "0", "5", "", "" }, rows[1]);
         }
 
         [Fact]
@@ -200,8 +209,9 @@ namespace TelveRio.Tests
         public void Common_heaters_produce_values_files_hashes_and_commands()
         {
             string dir = TestSupport.NewDir();
-            string source = Path.Combine(dir, "source.txt"), target = Path.Combine(dir, "target.txt");
+            string source = Path.Combine(dir, "source.txt"), target = Path.Combine(dir, "target.txt"), copy = Path.Combine(dir, "copy.bin");
             File.WriteAllText(source, "hello file");
+            File.WriteAllText(copy, "old ");
             HeaterFlow f = new HeaterFlow(new[] { "Text", "File", "Target", "Dir", "Name", "Code", "Last", "HashA", "HashB", "B64" },
                 "abc;" + source + ";" + target + ";base;/sub/file.tar.gz;3;first;a;bc;aGVsbG8=",
                 "de;;" + target + ";base;x.txt;0;;abc;;");
@@ -240,6 +250,15 @@ namespace TelveRio.Tests
             write.CodePage = 65001;
             write.Append = true;
             write.AddNewline = true;
+            HFile readBytes = f.Heater(new HFile(), f.In("File"));
+            readBytes.Direction = "Read";
+            readBytes.Binary = true;
+            HXValue copyPath = f.Heater(new HXValue());
+            copyPath.XValue = copy;
+            HFile appendBytes = f.Heater(new HFile(), copyPath.ID, readBytes.ID);
+            appendBytes.Direction = "Write";
+            appendBytes.Binary = true;
+            appendBytes.Append = true;
             HPath path = f.Heater(new HPath(), f.In("Dir"), f.In("Name"));
             path.Retrieve = HPath.PathType.DirectoryName;
             f.Out("Path", path.ID);
@@ -273,6 +292,7 @@ namespace TelveRio.Tests
             Assert.All(Column(rows, 5), v => Assert.Contains(v, new[] { "red", "green" }));
             Assert.Equal(new[] { "hello file", "" }, Column(rows, 6));
             Assert.Equal("abc\nde", File.ReadAllText(target));
+            Assert.Equal("old hello file", File.ReadAllText(copy));
             Assert.Equal(new[] { Path.Combine("base", "sub"), "base" }, Column(rows, 7));
             string sha1 = BitConverter.ToString(SHA1.Create().ComputeHash(Encoding.UTF8.GetBytes("abc"))).Replace("-", "");
             Assert.Equal(new[] { sha1, sha1 }, Column(rows, 8));
@@ -309,6 +329,12 @@ namespace TelveRio.Tests
             HSystem field = f.Heater(new HSystem(), num);
             field.RetrieveType = HSystem.RetrieveTypes.Fieldname;
             f.Out("Fieldname", field.ID);
+            // AND: "Anna" starts with "an", but is not empty.
+            HIfThenElse both = f.Heater(new HIfThenElse(), name, then, otherwise);
+            both.Conditions.Add("=*;an");
+            both.Conditions.Add("=;[-EMPTY-]");
+            both.IgnoreCase = true;
+            f.Out("Both", both.ID);
             HIfThenElse big = f.Heater(new HIfThenElse(), num);
             big.Conditions.Add(">;10");
             big.ChangeDataType = true;
@@ -320,8 +346,8 @@ namespace TelveRio.Tests
             string[][] rows;
             List<FHMessageEventArgs> messages = RunLogged(f, out rows);
 
-            Assert.Equal(new[] { "yes", "no", "no", "from environment", "Num" }, rows[0]);
-            Assert.Equal(new[] { "no", "yes", "yes", "from environment", "Num" }, rows[1]);
+            Assert.Equal(new[] { "yes", "no", "no", "from environment", "Num", "no" }, rows[0]);
+            Assert.Equal(new[] { "no", "yes", "yes", "from environment", "Num", "no" }, rows[1]);
             Assert.Single(messages, m => m.MessageType == FHMessageType.Warning && m.Message == "big number");
         }
 
