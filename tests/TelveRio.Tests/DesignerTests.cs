@@ -32,7 +32,7 @@ namespace TelveRio.Tests
             Config.BatchCall = true;
             string root = SourceRoot();
             HashSet<string> keys = new HashSet<string>();
-            foreach (string project in new[] { "001_TelveRioStudio", "002_TelveRioCore" })
+            foreach (string project in new[] { "TelveRio.Studio", "TelveRio.Core" })
             {
                 foreach (string file in Directory.GetFiles(Path.Combine(root, project), "*.cs", SearchOption.AllDirectories))
                 {
