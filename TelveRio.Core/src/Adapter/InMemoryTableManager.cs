@@ -12,9 +12,9 @@ namespace TelveRio.Core.Adapter
     internal class InMemoryTable : IDisposable
     {
         #region class attributes
-        private System.Data.DataTable dataTable_0;
-        private Guid guid_0 = Guid.NewGuid();
-        private string string_0 = string.Empty;
+        private System.Data.DataTable m_Table;
+        private Guid m_ID = Guid.NewGuid();
+        private string m_Name = string.Empty;
         #endregion
 
         #region constructors
@@ -44,30 +44,30 @@ namespace TelveRio.Core.Adapter
         {
             get
             {
-                if (dataTable_0 == null)
+                if (m_Table == null)
                 {
                     // The DataTable is created lazily with case-insensitive compares, so Select
                     // filters on strings ignore case.
-                    dataTable_0 = new System.Data.DataTable(Name);
-                    dataTable_0.CaseSensitive = false;
+                    m_Table = new System.Data.DataTable(Name);
+                    m_Table.CaseSensitive = false;
                 }
-                return dataTable_0;
+                return m_Table;
             }
-            set { dataTable_0 = value; }
+            set { m_Table = value; }
         }
 
         public Guid ID
         {
-            get { return guid_0; }
-            set { guid_0 = value; }
+            get { return m_ID; }
+            set { m_ID = value; }
         }
         #endregion
 
         #region internal get/setter
         internal string Name
         {
-            get { return string_0; }
-            set { string_0 = value; }
+            get { return m_Name; }
+            set { m_Name = value; }
         }
 
         #endregion

@@ -55,7 +55,7 @@ namespace TelveRio.Core.Adapter
         private string m_DownloadedFilename = string.Empty;
         private long m_FooterStartPosition = -1;
         private string m_TestingFilename = string.Empty;
-        private string _XXX_PreviousCurrentFileNameWriting = string.Empty;
+        private string m_CurrentFileNameWriting = string.Empty;
         private string m_Filename = string.Empty;
         private bool m_bFirstWriteLine;
         private bool m_bDoGetFirstLines;
@@ -2302,7 +2302,7 @@ namespace TelveRio.Core.Adapter
                         File.Delete(m_TestingFilename);
                     }
                     m_StreamWriter = GetStreamWriter(m_TestingFilename, AppendToFile);
-                    this._XXX_PreviousCurrentFileNameWriting = m_TestingFilename;
+                    this.m_CurrentFileNameWriting = m_TestingFilename;
                     if (FileExists)
                     {
                         WriteNewLine();
@@ -2325,7 +2325,7 @@ namespace TelveRio.Core.Adapter
                     if (m_bFilenameByParameter == false)
                         m_TestingFilename = ReplaceParameter(Filename);
 
-                    if (_XXX_PreviousCurrentFileNameWriting != m_TestingFilename)
+                    if (m_CurrentFileNameWriting != m_TestingFilename)
                     {
                         Boolean FileExists = File.Exists(m_TestingFilename);
 
@@ -2338,7 +2338,7 @@ namespace TelveRio.Core.Adapter
                         if (existingStreamWriter == null)
                             m_bFirstWriteLine = true;
                         m_StreamWriter = GetStreamWriter(m_TestingFilename, AppendToFile);
-                        this._XXX_PreviousCurrentFileNameWriting = m_TestingFilename;
+                        this.m_CurrentFileNameWriting = m_TestingFilename;
                         if (FileExists && existingStreamWriter == null)
                         {
                             WriteNewLine();

@@ -21,7 +21,7 @@ namespace TelveRio.Core.Heater
         /// These are the format specifiers accepted by Guid.ToString, and OutputFormat is expected
         /// to be one of them.
         /// </summary>
-        internal string[] string_2 = new string[]
+        internal string[] outputFormats = new string[]
         {
             "N",
             "D",
@@ -63,7 +63,7 @@ namespace TelveRio.Core.Heater
         }
         internal string[] OutputFormats
         {
-            get { return this.string_2; }
+            get { return this.outputFormats; }
         }
         public string OutputFormat
         {
