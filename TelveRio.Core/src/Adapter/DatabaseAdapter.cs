@@ -304,7 +304,7 @@ namespace TelveRio.Core.Adapter
                         {
                             Fitter fitter = new Fitter(this.Definition.Flow);
                             fitter.InitDefinition();
-                            fitter.DoWork(0x3e8);
+                            fitter.DoWork(1000);
                         }
                         catch (System.Exception exception2)
                         {
@@ -335,7 +335,7 @@ namespace TelveRio.Core.Adapter
                 {
                     BaseAdapter.ShowResult = true;
                     this.CleanUp(true);
-                    this.DoWork(0x186a0);
+                    this.DoWork(100000);
                     this.CleanUp(false);
                     message = RM.GetString("DatabaseAdapter_1005");
                 }
@@ -936,7 +936,7 @@ namespace TelveRio.Core.Adapter
                     break;
                 }
                 DataRow row = null;
-                if (this.CollectResults && (base.AggregateRows < 0x186a0))
+                if (this.CollectResults && (base.AggregateRows < 100000))
                 {
                     row = this.m_dt.NewRow();
                 }
@@ -976,7 +976,7 @@ namespace TelveRio.Core.Adapter
                         {
                             newRowValue.Value = text.ToString().Trim();
                         }
-                        if (this.CollectResults && (base.AggregateRows < 0x186a0))
+                        if (this.CollectResults && (base.AggregateRows < 100000))
                         {
                             object obj4 = newRowValue.GetValue();
                             if ((((this.CurrentField.IsByteArray && (this.CurrentField.DataType == DataType.RAW)) && ((obj4 != null) && (obj4 != DBNull.Value))) && (obj4.GetType() == typeof(byte[]))))
@@ -1015,7 +1015,7 @@ namespace TelveRio.Core.Adapter
                         index++;
                     }
                 }
-                if (this.CollectResults && (base.AggregateRows < 0x186a0))
+                if (this.CollectResults && (base.AggregateRows < 100000))
                 {
                     this.m_dt.Rows.Add(row);
                 }
@@ -1476,7 +1476,7 @@ namespace TelveRio.Core.Adapter
                         this.m_File.WriteLine();
                     }
                     DataRow row = null;
-                    if (this.CollectResults && (this.m_Rows < 0x186a0))
+                    if (this.CollectResults && (this.m_Rows < 100000))
                     {
                         row = this.m_dt.NewRow();
                         foreach (Field field7 in this.Fields)
@@ -1521,7 +1521,7 @@ namespace TelveRio.Core.Adapter
                         }
                         this.m_dt.Rows.Add(row);
                     }
-                    if ((this.CollectResults && (this.m_Rows < 0x186a0)) && (updateCommand == "insert"))
+                    if ((this.CollectResults && (this.m_Rows < 100000)) && (updateCommand == "insert"))
                     {
                         foreach (Field field8 in this.Fields)
                         {
@@ -1548,7 +1548,7 @@ namespace TelveRio.Core.Adapter
                     this.WriteToLogfile(this.m_CurrentRow, updateCommand.ToUpper());
                     this.m_Rows++;
                     this.m_CurrentRow++;
-                    if (this.CollectResults && (this.m_Rows <= 0x186a0))
+                    if (this.CollectResults && (this.m_Rows <= 100000))
                     {
                         row[" FH Row "] = this.m_Rows;
                         row[" FH Action "] = updateCommand;
@@ -1628,8 +1628,8 @@ namespace TelveRio.Core.Adapter
             int num = 0;
             if ((o != null) && (o is decimal))
             {
-                info.NumberDecimalDigits = 0x13;
-                info.CurrencyDecimalDigits = 0x13;
+                info.NumberDecimalDigits = 19;
+                info.CurrencyDecimalDigits = 19;
                 decimal d = (decimal) o;
                 if (d != decimal.Zero)
                 {
@@ -1652,8 +1652,8 @@ namespace TelveRio.Core.Adapter
             }
             else if ((o != null) && (o is double))
             {
-                info.NumberDecimalDigits = 0x13;
-                info.CurrencyDecimalDigits = 0x13;
+                info.NumberDecimalDigits = 19;
+                info.CurrencyDecimalDigits = 19;
                 double num3 = (double) o;
                 if (num3 != 0.0)
                 {
@@ -1858,7 +1858,7 @@ namespace TelveRio.Core.Adapter
             set
             {
                 this.m_CommandTimeout = value;
-                if ((this.m_CommandTimeout < 0) || (this.m_CommandTimeout > 0x4e20))
+                if ((this.m_CommandTimeout < 0) || (this.m_CommandTimeout > 20000))
                 {
                     this.m_CommandTimeout = 180;
                 }

@@ -100,7 +100,7 @@ namespace TelveRio.Core.Adapter
                     // the explicit legacy format code; older versions write .xls by default.
                     if ((!this.m_IsOpenXmlFormat && (excelVersion.CompareTo("12.0") >= 0)))
                     {
-                        fileFormat = 0x38;
+                        fileFormat = 56;
                     }
                     ExcelApplication.Workbooks.Add();
                     int sheetCount = Convert.ToInt32(ExcelApplication.ActiveWorkbook.Sheets.Count);

@@ -113,7 +113,7 @@ namespace TelveRio.Core.Adapter
                     RaiseFHMessageWarning( String.Format(errorTemplate,avalidPath));
                 }
 
-                avalidPath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.SystemX86), @"config\systemprofile\Desktop"); ;
+                avalidPath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.SystemX86), @"config\systemprofile\Desktop");
                 if (!System.IO.Directory.Exists(avalidPath))
                 {
                     RaiseFHMessageWarning(String.Format(errorTemplate, avalidPath));

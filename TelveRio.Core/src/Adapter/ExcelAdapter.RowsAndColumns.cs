@@ -29,7 +29,7 @@ namespace TelveRio.Core.Adapter
                 // row if nothing is below.
                 dynamic lastCell = ActiveSheet.Cells(sheet_row, column).End(xlDown);
                 int lastRow = lastCell.Row;
-                // Reaching the sheet limit (0x100000 or 0x10000 rows) means no data below; a null
+                // Reaching the sheet limit (1048576 or 65536 rows) means no data below; a null
                 // start cell then returns firstRow, or the row where scanning stopped.
                 if (lastRow >= GetMaxRowCount())
                 {
@@ -77,9 +77,9 @@ namespace TelveRio.Core.Adapter
         {
             if (m_IsOpenXmlFormat)
             {
-                return 0x100000;
+                return 1048576;
             }
-            return 0x10000;
+            return 65536;
         }
 
         private int FindRow()
@@ -104,22 +104,22 @@ namespace TelveRio.Core.Adapter
             int firstLetter = Convert.ToInt32('A');
             int code;
             char textvalue;
-            if (columnNumber <= 0x1a)
+            if (columnNumber <= 26)
             {
                 result = ((char)(firstLetter + (columnNumber - 1))).ToString();
                 return result;
             }
             // Columns above 26 take two letters: 28 gives (27/26)=1 -> 'A', 28%26=2 -> 'B', so
             // "AB". Only two letters are produced.
-            code = Convert.ToInt32(Math.Truncate((double)((columnNumber - 1) / 0x1a)));
+            code = Convert.ToInt32(Math.Truncate((double)((columnNumber - 1) / 26)));
             code += firstLetter - 1;
             textvalue = (char)code;
             result = textvalue.ToString();
-            code = Convert.ToInt32(columnNumber % 0x1a);
+            code = Convert.ToInt32(columnNumber % 26);
             // A remainder of 0 means the last letter 'Z', e.g. 52 -> "AZ".
             if (code == 0)
             {
-                code = 0x1a;
+                code = 26;
             }
             code += firstLetter - 1;
             textvalue = (char)code;
@@ -148,7 +148,7 @@ namespace TelveRio.Core.Adapter
                 {
                     secondValue = secondLetter[0] - Convert.ToInt32('A');
                     secondValue++;
-                    result = (result * 0x1a) + secondValue;
+                    result = (result * 26) + secondValue;
                 }
                 return result;
             }

@@ -212,7 +212,7 @@ namespace TelveRio.Core.Adapter
                 // second sheet.
                 try
                 {
-                    ActiveSheet = ((dynamic)ActiveWorkbook).Worksheets[text];
+                    ActiveSheet = ActiveWorkbook.Worksheets[text];
                     found = true;
                 }
                 catch (Exception ex)
@@ -223,7 +223,7 @@ namespace TelveRio.Core.Adapter
                         try
                         {
                             int index = Convert.ToInt32(text);
-                            ActiveSheet = ((dynamic)ActiveWorkbook).Worksheets[index];
+                            ActiveSheet = ActiveWorkbook.Worksheets[index];
                             found = true;
                         }
                         catch (Exception ex2)
@@ -250,7 +250,7 @@ namespace TelveRio.Core.Adapter
                 while (true)
                 {
                     bool cellIsEmpty = true;
-                    dynamic cell = ((dynamic)ActiveSheet).Cells(m_CurrentRowIndex, m_CurrentColumnIndex);
+                    dynamic cell = ActiveSheet.Cells(m_CurrentRowIndex, m_CurrentColumnIndex);
                     object value = cell.Value2;
                     if (value != null)
                     {

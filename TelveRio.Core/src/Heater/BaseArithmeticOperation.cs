@@ -76,7 +76,7 @@ namespace TelveRio.Core.Heater
 		public override DialogResult ShowProperties()
 			{
 			// create a dialog object.
-			frmNumberInput dialog = new frmNumberInput();;
+			frmNumberInput dialog = new frmNumberInput();
 			// set the heater to the dialog object
 			dialog.Heater = this;
 			// "move" the dialog to the mouse position

@@ -135,7 +135,7 @@ namespace TelveRio.Core.Heater
 								}
 							else
 								{
-								ddateTime = (DateTime)date; ;
+								ddateTime = (DateTime)date;
 								hasDateTime = true;
 								this.m_DataTypeOUT = DataType.DateTime;
 								}
