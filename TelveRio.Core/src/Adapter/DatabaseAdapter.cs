@@ -102,16 +102,16 @@ namespace TelveRio.Core.Adapter
             this.m_RowsUpdated = 0;
             if ((this.SQL.Length == 0) && (this.Fields.Count > 0))
             {
-                string str = string.Empty;
+                string definitionTypeName = string.Empty;
                 if (this.Definition.DefinitionType == DefinitionType.Read)
                 {
-                    str = "READ";
+                    definitionTypeName = "READ";
                 }
                 else
                 {
-                    str = "WRITE";
+                    definitionTypeName = "WRITE";
                 }
-                throw new Exception(string.Format(RM.GetString("DatabaseAdapter_1012"), str));
+                throw new Exception(string.Format(RM.GetString("DatabaseAdapter_1012"), definitionTypeName));
             }
             base.InitWork();
         }
@@ -205,27 +205,27 @@ namespace TelveRio.Core.Adapter
             base.LoadXML(node);
             if (base.CurrentNode != null)
             {
-                XmlNode node2 = null;
-                node2 = base.CurrentNode.SelectSingleNode("Server");
-                this.Server = base.GetNodeValue(node2, "");
-                node2 = base.CurrentNode.SelectSingleNode("User");
-                this.User = base.GetNodeValue(node2, "");
-                node2 = base.CurrentNode.SelectSingleNode("Database");
-                this.Database = base.GetNodeValue(node2, "");
-                node2 = base.CurrentNode.SelectSingleNode("SavePassword");
-                this.SavePassword = base.GetNodeValueBoolean(node2, false);
+                XmlNode settingNode = null;
+                settingNode = base.CurrentNode.SelectSingleNode("Server");
+                this.Server = base.GetNodeValue(settingNode, "");
+                settingNode = base.CurrentNode.SelectSingleNode("User");
+                this.User = base.GetNodeValue(settingNode, "");
+                settingNode = base.CurrentNode.SelectSingleNode("Database");
+                this.Database = base.GetNodeValue(settingNode, "");
+                settingNode = base.CurrentNode.SelectSingleNode("SavePassword");
+                this.SavePassword = base.GetNodeValueBoolean(settingNode, false);
                 if (this.SavePassword)
                 {
-                    node2 = base.CurrentNode.SelectSingleNode("Password");
-                    if (node2 != null)
+                    settingNode = base.CurrentNode.SelectSingleNode("Password");
+                    if (settingNode != null)
                     {
-                        string text = base.GetNodeValue(node2, "");
-                        if (text.Length != 0)
+                        string encryptedPassword = base.GetNodeValue(settingNode, "");
+                        if (encryptedPassword.Length != 0)
                         {
                             try
                             {
                                 Crypt crypt = new Crypt(this.Definition.Flow.Version);
-                                this.Password = crypt.Decrypt(text, true);
+                                this.Password = crypt.Decrypt(encryptedPassword, true);
                             }
                             catch (System.Exception exception)
                             {
@@ -234,51 +234,51 @@ namespace TelveRio.Core.Adapter
                         }
                     }
                 }
-                node2 = base.CurrentNode.SelectSingleNode("ConnectionTimeout");
-                this.ConnectionTimeout = base.GetNodeValueInteger(node2, this.ConnectionTimeout);
-                node2 = base.CurrentNode.SelectSingleNode("CommandTimeout");
-                this.CommandTimeout = base.GetNodeValueInteger(node2, this.CommandTimeout);
-                node2 = base.CurrentNode.SelectSingleNode("AutoCommitAfter");
-                this.AutoCommitAfter = base.GetNodeValueInteger(node2, this.AutoCommitAfter);
-                node2 = base.CurrentNode.SelectSingleNode("SQL");
-                this.SQL = base.GetNodeValue(node2, string.Empty);
-                node2 = base.CurrentNode.SelectSingleNode("Insert");
-                this.Insert = base.GetNodeValueBoolean(node2, Insert);
-                node2 = base.CurrentNode.SelectSingleNode("Update");
-                this.Update = base.GetNodeValueBoolean(node2, Update);
-                node2 = base.CurrentNode.SelectSingleNode("Delete");
-                this.Delete = base.GetNodeValueBoolean(node2, Delete);
-                node2 = base.CurrentNode.SelectSingleNode("Truncate");
-                this.EmptyTable = base.GetNodeValueBoolean(node2, EmptyTable);
-                node2 = base.CurrentNode.SelectSingleNode("EmptyTable");
-                this.EmptyTable = base.GetNodeValueBoolean(node2, EmptyTable);
-                this.UseTruncate = base.GetNodeAttributeBoolean(node2, "UseTruncate", UseTruncate);
-                node2 = base.CurrentNode.SelectSingleNode("IgnoreAvailable");
-                this.IgnoreAvailable = base.GetNodeValueBoolean(node2, false);
-                node2 = base.CurrentNode.SelectSingleNode("SaveSqlScriptToFile");
-                this.SaveSqlScriptToFile = base.GetNodeValue(node2, string.Empty);
-                node2 = base.CurrentNode.SelectSingleNode("OnlyWriteSqlScript");
-                this.OnlyWriteSqlScript = base.GetNodeValueBoolean(node2, false);
-                node2 = base.CurrentNode.SelectSingleNode("Encryption");
-                this.Encryption = base.GetNodeValueBoolean(node2, false);
-                node2 = base.CurrentNode.SelectSingleNode("UseUnicodeStrings");
-                this.UseUnicodeStrings = base.GetNodeValueBoolean(node2, UseUnicodeStrings);
-                node2 = base.CurrentNode.SelectSingleNode("FieldSeparators");
-                this.FieldSeparators = base.GetNodeValue(node2, FieldSeparators);
-                node2 = base.CurrentNode.SelectSingleNode("SqlCommandEnding");
-                this.SqlCommandEnding = base.GetNodeValue(node2, this.SqlCommandEnding);
-                node2 = base.CurrentNode.SelectSingleNode("SqlCommandScriptEnding");
-                this.SqlCommandScriptEnding = base.GetNodeValue(node2, this.SqlCommandScriptEnding);
-                node2 = base.CurrentNode.SelectSingleNode("ResumeOnError");
-                this.ResumeOnError = base.GetNodeValueBoolean(node2, this.ResumeOnError);
-                node2 = base.CurrentNode.SelectSingleNode("UseColumnOrdinals");
-                this.UseColumnOrdinals = base.GetNodeValueBoolean(node2, this.UseColumnOrdinals);
-                node2 = base.CurrentNode.SelectSingleNode("PrepareConnectionSQL");
-                this.PrepareConnectionSQL = base.GetNodeValueString(node2, PrepareConnectionSQL);
-                node2 = base.CurrentNode.SelectSingleNode("RaiseUpdateWarning");
-                this.RaiseUpdateWarning = base.GetNodeValueBoolean(node2, this.RaiseUpdateWarning);
-                node2 = base.CurrentNode.SelectSingleNode("RaiseDeleteWarning");
-                this.RaiseDeleteWarning = base.GetNodeValueBoolean(node2, this.RaiseDeleteWarning);
+                settingNode = base.CurrentNode.SelectSingleNode("ConnectionTimeout");
+                this.ConnectionTimeout = base.GetNodeValueInteger(settingNode, this.ConnectionTimeout);
+                settingNode = base.CurrentNode.SelectSingleNode("CommandTimeout");
+                this.CommandTimeout = base.GetNodeValueInteger(settingNode, this.CommandTimeout);
+                settingNode = base.CurrentNode.SelectSingleNode("AutoCommitAfter");
+                this.AutoCommitAfter = base.GetNodeValueInteger(settingNode, this.AutoCommitAfter);
+                settingNode = base.CurrentNode.SelectSingleNode("SQL");
+                this.SQL = base.GetNodeValue(settingNode, string.Empty);
+                settingNode = base.CurrentNode.SelectSingleNode("Insert");
+                this.Insert = base.GetNodeValueBoolean(settingNode, Insert);
+                settingNode = base.CurrentNode.SelectSingleNode("Update");
+                this.Update = base.GetNodeValueBoolean(settingNode, Update);
+                settingNode = base.CurrentNode.SelectSingleNode("Delete");
+                this.Delete = base.GetNodeValueBoolean(settingNode, Delete);
+                settingNode = base.CurrentNode.SelectSingleNode("Truncate");
+                this.EmptyTable = base.GetNodeValueBoolean(settingNode, EmptyTable);
+                settingNode = base.CurrentNode.SelectSingleNode("EmptyTable");
+                this.EmptyTable = base.GetNodeValueBoolean(settingNode, EmptyTable);
+                this.UseTruncate = base.GetNodeAttributeBoolean(settingNode, "UseTruncate", UseTruncate);
+                settingNode = base.CurrentNode.SelectSingleNode("IgnoreAvailable");
+                this.IgnoreAvailable = base.GetNodeValueBoolean(settingNode, false);
+                settingNode = base.CurrentNode.SelectSingleNode("SaveSqlScriptToFile");
+                this.SaveSqlScriptToFile = base.GetNodeValue(settingNode, string.Empty);
+                settingNode = base.CurrentNode.SelectSingleNode("OnlyWriteSqlScript");
+                this.OnlyWriteSqlScript = base.GetNodeValueBoolean(settingNode, false);
+                settingNode = base.CurrentNode.SelectSingleNode("Encryption");
+                this.Encryption = base.GetNodeValueBoolean(settingNode, false);
+                settingNode = base.CurrentNode.SelectSingleNode("UseUnicodeStrings");
+                this.UseUnicodeStrings = base.GetNodeValueBoolean(settingNode, UseUnicodeStrings);
+                settingNode = base.CurrentNode.SelectSingleNode("FieldSeparators");
+                this.FieldSeparators = base.GetNodeValue(settingNode, FieldSeparators);
+                settingNode = base.CurrentNode.SelectSingleNode("SqlCommandEnding");
+                this.SqlCommandEnding = base.GetNodeValue(settingNode, this.SqlCommandEnding);
+                settingNode = base.CurrentNode.SelectSingleNode("SqlCommandScriptEnding");
+                this.SqlCommandScriptEnding = base.GetNodeValue(settingNode, this.SqlCommandScriptEnding);
+                settingNode = base.CurrentNode.SelectSingleNode("ResumeOnError");
+                this.ResumeOnError = base.GetNodeValueBoolean(settingNode, this.ResumeOnError);
+                settingNode = base.CurrentNode.SelectSingleNode("UseColumnOrdinals");
+                this.UseColumnOrdinals = base.GetNodeValueBoolean(settingNode, this.UseColumnOrdinals);
+                settingNode = base.CurrentNode.SelectSingleNode("PrepareConnectionSQL");
+                this.PrepareConnectionSQL = base.GetNodeValueString(settingNode, PrepareConnectionSQL);
+                settingNode = base.CurrentNode.SelectSingleNode("RaiseUpdateWarning");
+                this.RaiseUpdateWarning = base.GetNodeValueBoolean(settingNode, this.RaiseUpdateWarning);
+                settingNode = base.CurrentNode.SelectSingleNode("RaiseDeleteWarning");
+                this.RaiseDeleteWarning = base.GetNodeValueBoolean(settingNode, this.RaiseDeleteWarning);
             }
         }
 
@@ -326,8 +326,8 @@ namespace TelveRio.Core.Adapter
                     }
                     else
                     {
-                        string text = RM.GetString("DatabaseAdapter_1016");
-                        MessageBox.Show(text, Config.AppName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                        string noDataMessage = RM.GetString("DatabaseAdapter_1016");
+                        MessageBox.Show(noDataMessage, Config.AppName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                         return;
                     }
                 }
@@ -377,10 +377,10 @@ namespace TelveRio.Core.Adapter
             {
                 if (this.Definition.Adapters.Count > 1)
                 {
-                    int num = 0;
-                    while (num < this.Definition.Adapters.Count)
+                    int adapterIndex = 0;
+                    while (adapterIndex < this.Definition.Adapters.Count)
                     {
-                        DatabaseAdapter adapter = this.Definition.Adapters[num] as DatabaseAdapter;
+                        DatabaseAdapter adapter = this.Definition.Adapters[adapterIndex] as DatabaseAdapter;
                         if (adapter != null)
                         {
                             if (adapter.ID == base.ID)
@@ -393,7 +393,7 @@ namespace TelveRio.Core.Adapter
                                 return adapter.m_CN;
                             }
                         }
-                        num++;
+                        adapterIndex++;
                     }
                     return this.m_CN;
                 }
@@ -414,10 +414,10 @@ namespace TelveRio.Core.Adapter
 
         protected virtual IDbCommand CreateCommand(string sql, IDbConnection connection)
         {
-            IDbConnection connection2 = this.m_CN;
+            IDbConnection previousConnection = this.m_CN;
             this.m_CN = connection;
             IDbCommand command = this.CreateCommand(sql);
-            this.m_CN = connection2;
+            this.m_CN = previousConnection;
             return command;
         }
 
@@ -428,7 +428,7 @@ namespace TelveRio.Core.Adapter
 
         public override object Lookup(string table, string fieldname, string where, string orderby)
         {
-            object obj2;
+            object lookupValue;
             StringBuilder builder = new StringBuilder();
             builder.Append("select ");
             builder.Append(this.FieldPrefix);
@@ -446,17 +446,17 @@ namespace TelveRio.Core.Adapter
                 builder.Append(orderby);
             }
             builder.Append(this.SqlCommandEnding);
-            obj2 = null;
+            lookupValue = null;
             try
             {
-                obj2 = this.Execute(builder.ToString(), true);
+                lookupValue = this.Execute(builder.ToString(), true);
             }
             catch (System.Exception exception)
             {
                 FHTrace.Write(exception);
                 throw new Exception("Lookup Error!\n\n" + builder.ToString(), exception);
             }
-            return obj2;
+            return lookupValue;
         }
 
         public override object Execute(string sql, bool withreturn)
@@ -561,16 +561,16 @@ namespace TelveRio.Core.Adapter
 
         private bool HasNoRawData(int row)
         {
-            bool flag = true;
-            foreach (Field current in this.Fields)
+            bool noRawData = true;
+            foreach (Field field in this.Fields)
             {
-                if (current.Visible && ((current.DataType == DataType.RAW) && !current.RowValues[row].IsEmpty))
+                if (field.Visible && ((field.DataType == DataType.RAW) && !field.RowValues[row].IsEmpty))
                 {
-                    flag = false;
+                    noRawData = false;
                     break;
                 }
             }
-            return flag;
+            return noRawData;
         }
 
         protected virtual int DoRawFields(int row)
@@ -586,8 +586,8 @@ namespace TelveRio.Core.Adapter
             string whereStmt = this.CreateWhere(row);
             IDbDataAdapter selectCommand = this.CreateDataAdapter(this.GetSqlAndReplaceParameter() + " " + whereStmt, this.m_CN);
             DataSet dataSet = new DataSet();
-            int num = selectCommand.Fill(dataSet);
-            if (num == 1)
+            int affectedRows = selectCommand.Fill(dataSet);
+            if (affectedRows == 1)
             {
                 foreach (Field field in this.Fields)
                 {
@@ -597,17 +597,17 @@ namespace TelveRio.Core.Adapter
                         dataSet.Tables[0].Rows[0][field.Name] = field.RowValues[row].GetValue();
                     }
                 }
-                num = selectCommand.Update(dataSet);
+                affectedRows = selectCommand.Update(dataSet);
             }
             else
             {
-                num = 0;
+                affectedRows = 0;
             }
-            if (num == 0)
+            if (affectedRows == 0)
             {
                 base.RaiseFHMessageWarning("Es wurden keine RAW Daten aktuallisiert! [" + whereStmt + "]");
             }
-            return num;
+            return affectedRows;
         }
 
         public virtual DataTable GetSchema()
@@ -662,12 +662,12 @@ namespace TelveRio.Core.Adapter
 
         public DataTable GetFields(bool bShowWarnings = true, IDbConnection cn = null)
         {
-            bool flag = false;
+            bool closeConnection = false;
             string sqlAndReplaceParameter = this.GetSqlAndReplaceParameter();
             string limitedSQLAndReplaceParameter = this.GetLimitedSQLAndReplaceParameter();
             if (cn == null)
             {
-                flag = true;
+                closeConnection = true;
                 cn = this.GetConnection(true);
             }
             IDbCommand command = this.CreateCommand(limitedSQLAndReplaceParameter, cn);
@@ -689,32 +689,32 @@ namespace TelveRio.Core.Adapter
             reader.Close();
             reader.Dispose();
             reader = null;
-            DataTable table2 = new DataTable("Columns");
-            List<string> list = new List<string>();
+            DataTable columnsTable = new DataTable("Columns");
+            List<string> columnNames = new List<string>();
             this.UseColumnOrdinals = false;
             foreach (DataRow row in schemaTable.Rows)
             {
-                string item = row["ColumnName"].ToString();
-                if (!list.Contains(item.ToUpper()))
+                string columnName = row["ColumnName"].ToString();
+                if (!columnNames.Contains(columnName.ToUpper()))
                 {
-                    list.Add(item.ToUpper());
+                    columnNames.Add(columnName.ToUpper());
                 }
                 else
                 {
                     this.UseColumnOrdinals = true;
                 }
-                int num = Convert.ToInt32(row["ColumnOrdinal"]);
+                int columnOrdinal = Convert.ToInt32(row["ColumnOrdinal"]);
                 FHDataColumn column = new FHDataColumn {
-                    ColumnName = item + " (" + num.ToString("0") + ")",
+                    ColumnName = columnName + " (" + columnOrdinal.ToString("0") + ")",
                     DataType = (Type) row["DataType"],
-                    FHOrdinal = num,
-                    FHColumnName = item,
+                    FHOrdinal = columnOrdinal,
+                    FHColumnName = columnName,
                     PrimaryKey = Convert.ToBoolean(row["IsKey"]),
                     AutoIncrement = Convert.ToBoolean(row["IsAutoincrement"])
                 };
                 if (!column.AutoIncrement)
                 {
-                    column.AutoIncrement = this.IsAutoIncrement(item, column.AutoIncrement, cn);
+                    column.AutoIncrement = this.IsAutoIncrement(columnName, column.AutoIncrement, cn);
                 }
                 column.AllowDBNull = Convert.ToBoolean(row["AllowDBNull"]);
                 if (column.DataType == typeof(string))
@@ -739,55 +739,55 @@ namespace TelveRio.Core.Adapter
                 {
                     column.NumericScale = Convert.ToInt32(row["NumericPrecision"]);
                 }
-                table2.Columns.Add(column);
+                columnsTable.Columns.Add(column);
             }
             command.Dispose();
-            if (flag)
+            if (closeConnection)
             {
                 cn.Close();
                 cn.Dispose();
             }
-            if (bShowWarnings && (table2 != null))
+            if (bShowWarnings && (columnsTable != null))
             {
-                bool flag2 = false;
+                bool keyMismatch = false;
                 try
                 {
-                    List<string> list2 = new List<string>();
+                    List<string> fieldKeyNames = new List<string>();
                     foreach (DatabaseAdapterField field in this.Fields)
                     {
                         if (field.PrimaryKey)
                         {
-                            list2.Add(field.Name.ToLower());
+                            fieldKeyNames.Add(field.Name.ToLower());
                         }
                         if (field.AutoIncrement)
                         {
-                            list2.Add(field.Name.ToLower());
+                            fieldKeyNames.Add(field.Name.ToLower());
                         }
                     }
-                    List<string> list3 = new List<string>();
-                    foreach (DataColumn column2 in table2.Columns)
+                    List<string> columnKeyNames = new List<string>();
+                    foreach (DataColumn dataColumn in columnsTable.Columns)
                     {
-                        FHDataColumn column3 = (FHDataColumn) column2;
-                        if (column3.PrimaryKey)
+                        FHDataColumn fhColumn = (FHDataColumn) dataColumn;
+                        if (fhColumn.PrimaryKey)
                         {
-                            list3.Add(column3.FHColumnName.ToLower());
+                            columnKeyNames.Add(fhColumn.FHColumnName.ToLower());
                         }
-                        if (column3.AutoIncrement)
+                        if (fhColumn.AutoIncrement)
                         {
-                            list3.Add(column3.FHColumnName.ToLower());
+                            columnKeyNames.Add(fhColumn.FHColumnName.ToLower());
                         }
                     }
-                    if ((list2.Count != 0) && (list2.Count != list3.Count))
+                    if ((fieldKeyNames.Count != 0) && (fieldKeyNames.Count != columnKeyNames.Count))
                     {
-                        flag2 = true;
+                        keyMismatch = true;
                     }
                     else
                     {
-                        for (int i = 0; i < list2.Count; i++)
+                        for (int i = 0; i < fieldKeyNames.Count; i++)
                         {
-                            if (list2[i] != list3[i])
+                            if (fieldKeyNames[i] != columnKeyNames[i])
                             {
-                                flag2 = true;
+                                keyMismatch = true;
                                 break;
                             }
                         }
@@ -797,12 +797,12 @@ namespace TelveRio.Core.Adapter
                 {
                     FHTrace.Write(exception2);
                 }
-                if (flag2)
+                if (keyMismatch)
                 {
                     MessageBox.Show(RM.GetString("DatabaseAdapter_1017"), Config.AppName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 }
             }
-            return table2;
+            return columnsTable;
         }
 
         protected virtual object GetLastInsertID()
@@ -919,8 +919,8 @@ namespace TelveRio.Core.Adapter
                         string columnName = field.Name;
                         if (this.UseColumnOrdinals)
                         {
-                            DatabaseAdapterField field2 = (DatabaseAdapterField) field;
-                            columnName = columnName + " (" + field2.ColumnOrdinal.ToString("0") + ")";
+                            DatabaseAdapterField dbField = (DatabaseAdapterField) field;
+                            columnName = columnName + " (" + dbField.ColumnOrdinal.ToString("0") + ")";
                         }
                         this.m_dt.Columns.Add(columnName);
                     }
@@ -941,17 +941,17 @@ namespace TelveRio.Core.Adapter
                     row = this.m_dt.NewRow();
                 }
                 int index = 0;
-                foreach (Field field4 in this.Fields)
+                foreach (Field field in this.Fields)
                 {
-                    if (field4.Visible)
+                    if (field.Visible)
                     {
-                        string str2;
-                        object text;
-                        int num3;
+                        string warningMessage;
+                        object typedValue;
+                        int byteCount;
                         byte[] buffer;
-                        string str3;
+                        string hexByte;
                         RowValue newRowValue = null;
-                        this.CurrentField = (DatabaseAdapterField) field4;
+                        this.CurrentField = (DatabaseAdapterField) field;
                         if (this.UseColumnOrdinals)
                         {
                             if ((this.CurrentField.ColumnOrdinal >= 0) && (this.CurrentField.ColumnOrdinal < this.m_DR.FieldCount))
@@ -963,8 +963,8 @@ namespace TelveRio.Core.Adapter
                                 newRowValue = new RowValue(DBNull.Value, this.CurrentField);
                                 if (base.AggregateRows == 0)
                                 {
-                                    str2 = string.Format(RM.GetString("DatabaseAdapter_1020"), this.CurrentField.Name);
-                                    base.RaiseFHMessageWarning(str2, this.CurrentField);
+                                    warningMessage = string.Format(RM.GetString("DatabaseAdapter_1020"), this.CurrentField.Name);
+                                    base.RaiseFHMessageWarning(warningMessage, this.CurrentField);
                                 }
                             }
                         }
@@ -972,46 +972,46 @@ namespace TelveRio.Core.Adapter
                         {
                             newRowValue = new RowValue(this.GetValueFromDataReaderField(this.m_DR[this.CurrentField.Name], this.CurrentField), this.CurrentField);
                         }
-                        if ((this.AutoTrimFields && (newRowValue.DataType == DataType.String)) && ((text = newRowValue.GetTypedValue()) != null))
+                        if ((this.AutoTrimFields && (newRowValue.DataType == DataType.String)) && ((typedValue = newRowValue.GetTypedValue()) != null))
                         {
-                            newRowValue.Value = text.ToString().Trim();
+                            newRowValue.Value = typedValue.ToString().Trim();
                         }
                         if (this.CollectResults && (base.AggregateRows < 100000))
                         {
-                            object obj4 = newRowValue.GetValue();
-                            if ((((this.CurrentField.IsByteArray && (this.CurrentField.DataType == DataType.RAW)) && ((obj4 != null) && (obj4 != DBNull.Value))) && (obj4.GetType() == typeof(byte[]))))
+                            object fieldValue = newRowValue.GetValue();
+                            if ((((this.CurrentField.IsByteArray && (this.CurrentField.DataType == DataType.RAW)) && ((fieldValue != null) && (fieldValue != DBNull.Value))) && (fieldValue.GetType() == typeof(byte[]))))
                             {
                                 StringBuilder builder = new StringBuilder();
                                 builder.Append("0x");
                                 buffer = (byte[]) newRowValue.GetValue();
-                                num3 = 0;
-                                foreach (byte num5 in buffer)
+                                byteCount = 0;
+                                foreach (byte currentByte in buffer)
                                 {
-                                    if (num3 > 50)
+                                    if (byteCount > 50)
                                     {
                                         builder.Append("...");
                                         break;
                                     }
-                                    str3 = num5.ToString("x");
-                                    if (str3.Length == 1)
+                                    hexByte = currentByte.ToString("x");
+                                    if (hexByte.Length == 1)
                                     {
                                         builder.Append("0");
                                     }
-                                    builder.Append(str3);
-                                    num3++;
+                                    builder.Append(hexByte);
+                                    byteCount++;
                                 }
                                 row[index] = builder.ToString();
                             }
-                            else if ((this.CurrentField.IsByteArray && (this.CurrentField.DataType == DataType.RAW)) && ((newRowValue.GetValue() != null) && (obj4.GetType() == typeof(string))))
+                            else if ((this.CurrentField.IsByteArray && (this.CurrentField.DataType == DataType.RAW)) && ((newRowValue.GetValue() != null) && (fieldValue.GetType() == typeof(string))))
                             {
                                 row[index] = newRowValue.GetString();
                             }
                             else
                             {
-                                row[index] = this.GetResultText(obj4, newRowValue, false);
+                                row[index] = this.GetResultText(fieldValue, newRowValue, false);
                             }
                         }
-                        field4.RowValues.Add(newRowValue);
+                        field.RowValues.Add(newRowValue);
                         index++;
                     }
                 }
@@ -1099,7 +1099,7 @@ namespace TelveRio.Core.Adapter
                     DataSet dataSet = new DataSet();
                     this.m_DA.FillSchema(dataSet, SchemaType.Mapped);
                     DataTable table = dataSet.Tables[0];
-                    int num2 = 0;
+                    int primaryKeyCount = 0;
                     foreach (DataColumn column in table.Columns)
                     {
                         this.CurrentField = (DatabaseAdapterField) this.Fields[column.ColumnName];
@@ -1107,7 +1107,7 @@ namespace TelveRio.Core.Adapter
                         {
                             if (this.CurrentField.PrimaryKey)
                             {
-                                num2++;
+                                primaryKeyCount++;
                             }
                             if (this.CurrentField.Visible)
                             {
@@ -1130,17 +1130,17 @@ namespace TelveRio.Core.Adapter
                     this.m_dt = new DataTable(table.TableName);
                     this.m_dt.Columns.Add(" FH Row ", typeof(long));
                     this.m_dt.Columns.Add(" FH Action ");
-                    foreach (Field field3 in this.Fields)
+                    foreach (Field resultColumnField in this.Fields)
                     {
-                        if (field3.Visible)
+                        if (resultColumnField.Visible)
                         {
-                            DataColumn column2 = new DataColumn(field3.Name);
-                            this.m_dt.Columns.Add(column2);
+                            DataColumn resultColumn = new DataColumn(resultColumnField.Name);
+                            this.m_dt.Columns.Add(resultColumn);
                         }
                     }
                     if ((this.Update || this.Delete) || this.IgnoreAvailable)
                     {
-                        if (num2 == 0)
+                        if (primaryKeyCount == 0)
                         {
                             this.m_CN.Close();
                             this.m_DA = null;
@@ -1162,7 +1162,7 @@ namespace TelveRio.Core.Adapter
                 this.m_CurrentRow = 0;
                 for (int i = 0; i < base.AggregateRows; i++)
                 {
-                    int num5 = 0;
+                    int matchedRows = 0;
                     IDataReader reader;
                     string updateCommand = "";
                     if (this.m_Rows == 0)
@@ -1184,38 +1184,38 @@ namespace TelveRio.Core.Adapter
                     }
                     if (this.UseValueFromOtherAdapter)
                     {
-                        foreach (Field field2 in this.Fields)
+                        foreach (Field linkedField in this.Fields)
                         {
-                            if (field2.TakeValueFromField != Guid.Empty)
+                            if (linkedField.TakeValueFromField != Guid.Empty)
                             {
-                                field2.RowValues[i].Value = this.Definition.Adapters.GetLastFieldValue(field2.TakeValueFromField);
+                                linkedField.RowValues[i].Value = this.Definition.Adapters.GetLastFieldValue(linkedField.TakeValueFromField);
                             }
                         }
                     }
                     StringBuilder builder = new StringBuilder();
-                    string str2 = string.Empty;
+                    string selectStmt = string.Empty;
                     string whereStmt = string.Empty;
-                    string str4 = string.Empty;
+                    string hexByte = string.Empty;
                     string updateStmt = string.Empty;
                     string stmt = string.Empty;
-                    string str6 = string.Empty;
+                    string deleteStmt = string.Empty;
                     if (!this.Delete)
                     {
                         if (!this.Update)
                         {
                             if (this.IgnoreAvailable)
                             {
-                                num5 = 0;
-                                str2 = this.CreateSelect(i);
+                                matchedRows = 0;
+                                selectStmt = this.CreateSelect(i);
                                 whereStmt = this.CreateWhere(i);
-                                this.m_CMD.CommandText = (str2 + whereStmt) + this.SqlCommandEnding;
+                                this.m_CMD.CommandText = (selectStmt + whereStmt) + this.SqlCommandEnding;
                                 reader = this.m_CMD.ExecuteReader();
                                 try
                                 {
                                     if (reader.Read())
                                     {
                                         updateCommand = "ignored";
-                                        num5 = 1;
+                                        matchedRows = 1;
                                     }
                                     reader.Close();
                                     reader.Dispose();
@@ -1227,14 +1227,14 @@ namespace TelveRio.Core.Adapter
                                         reader.Dispose();
                                     }
                                 }
-                                if (((num5 == 0) && (this.Definition.Adapters.Count > 1)))
+                                if (((matchedRows == 0) && (this.Definition.Adapters.Count > 1)))
                                 {
                                     if (this.AutoIDIsPrimaryKey)
                                     {
                                         if (string.Compare(this.m_LastInsertStatement, this.CreateInsert(i, false), true) == 0)
                                         {
                                             updateCommand = "ignored";
-                                            num5 = 1;
+                                            matchedRows = 1;
                                         }
                                     }
                                     else
@@ -1242,7 +1242,7 @@ namespace TelveRio.Core.Adapter
                                         if (string.Compare(this.m_LastWhereStatement, whereStmt, true) == 0)
                                         {
                                             updateCommand = "ignored";
-                                            num5 = 1;
+                                            matchedRows = 1;
                                         }
                                         this.m_LastWhereStatement = whereStmt;
                                     }
@@ -1259,8 +1259,8 @@ namespace TelveRio.Core.Adapter
                             }
                             builder.Append(updateStmt);
                             builder.Append(whereStmt);
-                            str2 = this.CreateSelect(i);
-                            this.m_CMD.CommandText = (str2 + whereStmt) + this.SqlCommandEnding;
+                            selectStmt = this.CreateSelect(i);
+                            this.m_CMD.CommandText = (selectStmt + whereStmt) + this.SqlCommandEnding;
                             reader = this.m_CMD.ExecuteReader();
                             try
                             {
@@ -1277,11 +1277,11 @@ namespace TelveRio.Core.Adapter
                                             this.RaiseWarningMoreThanOneRecordTest(false);
                                         }
                                     }
-                                    num5 = 1;
+                                    matchedRows = 1;
                                 }
                                 else
                                 {
-                                    num5 = 0;
+                                    matchedRows = 0;
                                 }
                                 reader.Close();
                                 reader.Dispose();
@@ -1293,7 +1293,7 @@ namespace TelveRio.Core.Adapter
                                     reader.Dispose();
                                 }
                             }
-                            if (!base.Test && (num5 > 0))
+                            if (!base.Test && (matchedRows > 0))
                             {
                                 if (this.m_FieldCountInSqlStatement != 0)
                                 {
@@ -1313,10 +1313,10 @@ namespace TelveRio.Core.Adapter
                                         base.RaiseFHMessageError(exception.Message, null, false);
                                     }
                                 }
-                                int num6 = this.DoRawFields(i);
+                                int rawRowsUpdated = this.DoRawFields(i);
                                 if (this.m_FieldCountInSqlStatement == 0)
                                 {
-                                    num5 = num6;
+                                    matchedRows = rawRowsUpdated;
                                 }
                             }
                             builder.Append(this.SqlCommandScriptEnding);
@@ -1324,12 +1324,12 @@ namespace TelveRio.Core.Adapter
                     }
                     else
                     {
-                        str6 = "delete from " + base.ReplaceParameter(this.SQL);
+                        deleteStmt = "delete from " + base.ReplaceParameter(this.SQL);
                         whereStmt = this.CreateWhere(i);
-                        builder.Append(str6);
+                        builder.Append(deleteStmt);
                         builder.Append(whereStmt);
-                        str2 = this.CreateSelect(i);
-                        this.m_CMD.CommandText = (str2 + whereStmt) + this.SqlCommandEnding;
+                        selectStmt = this.CreateSelect(i);
+                        this.m_CMD.CommandText = (selectStmt + whereStmt) + this.SqlCommandEnding;
                         reader = this.m_CMD.ExecuteReader();
                         try
                         {
@@ -1346,12 +1346,12 @@ namespace TelveRio.Core.Adapter
                                         this.RaiseWarningMoreThanOneRecordTest(true);
                                     }
                                 }
-                                num5 = 1;
+                                matchedRows = 1;
                                 this.m_RowsDeleted++;
                             }
                             else
                             {
-                                num5 = 0;
+                                matchedRows = 0;
                             }
                             reader.Close();
                             reader.Dispose();
@@ -1363,7 +1363,7 @@ namespace TelveRio.Core.Adapter
                                 reader.Dispose();
                             }
                         }
-                        if (num5 <= 0)
+                        if (matchedRows <= 0)
                         {
                             updateCommand = "not found";
                         }
@@ -1371,9 +1371,9 @@ namespace TelveRio.Core.Adapter
                         {
                             updateCommand = "deleted";
                         }
-                        if (!base.Test && (num5 > 0))
+                        if (!base.Test && (matchedRows > 0))
                         {
-                            this.m_CMD.CommandText = str6 + whereStmt;
+                            this.m_CMD.CommandText = deleteStmt + whereStmt;
                             try
                             {
                                 this.m_CMD.ExecuteNonQuery();
@@ -1390,7 +1390,7 @@ namespace TelveRio.Core.Adapter
                             }
                         }
                     }
-                    if (this.Insert && (num5 <= 0))
+                    if (this.Insert && (matchedRows <= 0))
                     {
                         builder = new StringBuilder();
                         stmt = this.CreateInsert(i);
@@ -1421,9 +1421,9 @@ namespace TelveRio.Core.Adapter
                                 if (this.AutoIDFields)
                                 {
                                     this.LastInsertID = this.GetLastInsertID();
-                                    foreach (Field field5 in this.Fields)
+                                    foreach (Field candidateField in this.Fields)
                                     {
-                                        DatabaseAdapterField autoIdField = (DatabaseAdapterField) field5;
+                                        DatabaseAdapterField autoIdField = (DatabaseAdapterField) candidateField;
                                         if (autoIdField.PrimaryKey && autoIdField.AutoIncrement)
                                         {
                                             autoIdField.RowValues[i].Value = this.LastInsertID;
@@ -1437,7 +1437,7 @@ namespace TelveRio.Core.Adapter
                     }
                     if (updateCommand.Length == 0)
                     {
-                        if ((this.Update && (num5 > 0)))
+                        if ((this.Update && (matchedRows > 0)))
                         {
                             updateCommand = "update";
                             this.m_RowsUpdated++;
@@ -1465,9 +1465,9 @@ namespace TelveRio.Core.Adapter
                         {
                             this.LastRowValues.Clear();
                         }
-                        foreach (Field field6 in this.Fields)
+                        foreach (Field lastRowField in this.Fields)
                         {
-                            this.LastRowValues.Add(field6.RowValues[i].GetValue());
+                            this.LastRowValues.Add(lastRowField.RowValues[i].GetValue());
                         }
                     }
                     if ((this.m_File != null) && (builder.Length != 0))
@@ -1479,43 +1479,43 @@ namespace TelveRio.Core.Adapter
                     if (this.CollectResults && (this.m_Rows < 100000))
                     {
                         row = this.m_dt.NewRow();
-                        foreach (Field field7 in this.Fields)
+                        foreach (Field resultField in this.Fields)
                         {
-                            if (field7.Visible)
+                            if (resultField.Visible)
                             {
-                                this.CurrentField = (DatabaseAdapterField) field7;
-                                RowValue rv = field7.RowValues[i];
+                                this.CurrentField = (DatabaseAdapterField) resultField;
+                                RowValue rv = resultField.RowValues[i];
                                 object typedValue = rv.GetTypedValue();
                                 if ((this.CurrentField.IsByteArray && (this.CurrentField.DataType == DataType.RAW)) && ((rv.GetValue() != null) && (rv.GetValue().GetType() == typeof(byte[]))))
                                 {
                                     byte[] buffer = (byte[]) rv.GetValue();
                                     builder = new StringBuilder();
                                     builder.Append("0x");
-                                    int num8 = 0;
-                                    foreach (byte num9 in buffer)
+                                    int byteCount = 0;
+                                    foreach (byte currentByte in buffer)
                                     {
-                                        if (num8 > 50)
+                                        if (byteCount > 50)
                                         {
                                             builder.Append("...");
                                             break;
                                         }
-                                        str4 = num9.ToString("x");
-                                        if (str4.Length == 1)
+                                        hexByte = currentByte.ToString("x");
+                                        if (hexByte.Length == 1)
                                         {
                                             builder.Append("0");
                                         }
-                                        builder.Append(str4);
-                                        num8++;
+                                        builder.Append(hexByte);
+                                        byteCount++;
                                     }
-                                    row[field7.Name] = builder.ToString();
+                                    row[resultField.Name] = builder.ToString();
                                 }
                                 else if ((this.CurrentField.IsByteArray && (this.CurrentField.DataType == DataType.RAW)) && ((rv.GetValue() != null) && (rv.GetValue().GetType() == typeof(string))))
                                 {
-                                    row[field7.Name] = rv.GetString();
+                                    row[resultField.Name] = rv.GetString();
                                 }
                                 else
                                 {
-                                    row[field7.Name] = this.GetResultText(typedValue, rv, true);
+                                    row[resultField.Name] = this.GetResultText(typedValue, rv, true);
                                 }
                             }
                         }
@@ -1523,23 +1523,23 @@ namespace TelveRio.Core.Adapter
                     }
                     if ((this.CollectResults && (this.m_Rows < 100000)) && (updateCommand == "insert"))
                     {
-                        foreach (Field field8 in this.Fields)
+                        foreach (Field candidateField in this.Fields)
                         {
-                            DatabaseAdapterField field9 = (DatabaseAdapterField) field8;
-                            if (field9.AutoIncrement)
+                            DatabaseAdapterField autoIdField = (DatabaseAdapterField) candidateField;
+                            if (autoIdField.AutoIncrement)
                             {
                                 object lastInsertID = null;
-                                if (!base.Test && this.IsAutoIncrement(field9.Name, field9.DataColumn.AutoIncrement, this.m_CN))
+                                if (!base.Test && this.IsAutoIncrement(autoIdField.Name, autoIdField.DataColumn.AutoIncrement, this.m_CN))
                                 {
                                     lastInsertID = this.LastInsertID;
                                 }
                                 if (!base.Test && ((lastInsertID != DBNull.Value) && (lastInsertID != null)))
                                 {
-                                    row[field9.Name] = Convert.ToInt64(lastInsertID);
+                                    row[autoIdField.Name] = Convert.ToInt64(lastInsertID);
                                 }
                                 else
                                 {
-                                    row[field9.Name] = "? DB AutoID";
+                                    row[autoIdField.Name] = "? DB AutoID";
                                 }
                                 break;
                             }
@@ -1625,28 +1625,28 @@ namespace TelveRio.Core.Adapter
             info.CurrencyNegativePattern = 1;
             info.CurrencyPositivePattern = 0;
             info.CurrencySymbol = "";
-            int num = 0;
+            int decimalDigits = 0;
             if ((o != null) && (o is decimal))
             {
                 info.NumberDecimalDigits = 19;
                 info.CurrencyDecimalDigits = 19;
-                decimal d = (decimal) o;
-                if (d != decimal.Zero)
+                decimal decimalValue = (decimal) o;
+                if (decimalValue != decimal.Zero)
                 {
-                    string str = d.ToString("N", info);
-                    bool flag = true;
-                    for (int i = str.Length - 1; i >= 0; i--)
+                    string formattedDecimal = decimalValue.ToString("N", info);
+                    bool skippingTrailingZeros = true;
+                    for (int i = formattedDecimal.Length - 1; i >= 0; i--)
                     {
-                        if (flag && (str[i] == '0'))
+                        if (skippingTrailingZeros && (formattedDecimal[i] == '0'))
                         {
                             continue;
                         }
-                        flag = false;
-                        if ((str[i] < '0') || (str[i] > '9'))
+                        skippingTrailingZeros = false;
+                        if ((formattedDecimal[i] < '0') || (formattedDecimal[i] > '9'))
                         {
                             break;
                         }
-                        num++;
+                        decimalDigits++;
                     }
                 }
             }
@@ -1654,28 +1654,28 @@ namespace TelveRio.Core.Adapter
             {
                 info.NumberDecimalDigits = 19;
                 info.CurrencyDecimalDigits = 19;
-                double num3 = (double) o;
-                if (num3 != 0.0)
+                double doubleValue = (double) o;
+                if (doubleValue != 0.0)
                 {
-                    string str2 = num3.ToString("N", info);
-                    bool flag2 = true;
-                    for (int j = str2.Length - 1; j >= 0; j--)
+                    string formattedDouble = doubleValue.ToString("N", info);
+                    bool skippingTrailingZeros = true;
+                    for (int j = formattedDouble.Length - 1; j >= 0; j--)
                     {
-                        if (flag2 && (str2[j] == '0'))
+                        if (skippingTrailingZeros && (formattedDouble[j] == '0'))
                         {
                             continue;
                         }
-                        flag2 = false;
-                        if ((str2[j] < '0') || (str2[j] > '9'))
+                        skippingTrailingZeros = false;
+                        if ((formattedDouble[j] < '0') || (formattedDouble[j] > '9'))
                         {
                             break;
                         }
-                        num++;
+                        decimalDigits++;
                     }
                 }
             }
-            info.NumberDecimalDigits = num;
-            info.CurrencyDecimalDigits = num;
+            info.NumberDecimalDigits = decimalDigits;
+            info.CurrencyDecimalDigits = decimalDigits;
             return info;
         }
 
@@ -2153,22 +2153,22 @@ namespace TelveRio.Core.Adapter
         public override string FormatField(RowValue rv, bool bRaiseNullWarnings)
         {
             string messages = string.Empty;
-            string str2 = string.Empty;
-            object obj2 = rv.GetTypedValue();
-            if ((obj2 == null) && (rv.GetValue() != null))
+            string sqlValue = string.Empty;
+            object typedValue = rv.GetTypedValue();
+            if ((typedValue == null) && (rv.GetValue() != null))
             {
                 this.CurrentField = (DatabaseAdapterField) rv.Field;
-                string str3 = RM.GetString("DatabaseAdapter_1008");
-                string arg = rv.GetValue().ToString();
+                string warningFormat = RM.GetString("DatabaseAdapter_1008");
+                string valueText = rv.GetValue().ToString();
                 DataType dataType = rv.DataType;
-                messages = string.Format(str3, arg, dataType.ToString());
+                messages = string.Format(warningFormat, valueText, dataType.ToString());
                 base.RaiseFHMessageWarning(messages, this.CurrentField);
                 if (((rv.Field != null) && (rv.Field.DefaultValue != null)) && (rv.Field.DefaultValue.Length > 0))
                 {
-                    obj2 = rv.GetTypedValue(rv.DataType, rv.Field.DefaultValue);
-                    if (obj2 != null)
+                    typedValue = rv.GetTypedValue(rv.DataType, rv.Field.DefaultValue);
+                    if (typedValue != null)
                     {
-                        rv.Value = obj2;
+                        rv.Value = typedValue;
                     }
                     else
                     {
@@ -2180,136 +2180,136 @@ namespace TelveRio.Core.Adapter
                     }
                 }
             }
-            if (obj2 != null)
+            if (typedValue != null)
             {
-                if (obj2 is string)
+                if (typedValue is string)
                 {
-                    string str4 = obj2.ToString();
+                    string stringValue = typedValue.ToString();
                     if (rv.DataType != DataType.RAW)
                     {
-                        if (this.AutoTrimFields && (str4 != null))
+                        if (this.AutoTrimFields && (stringValue != null))
                         {
-                            str4 = str4.Trim();
+                            stringValue = stringValue.Trim();
                         }
                         DatabaseAdapterField field = (DatabaseAdapterField) rv.Field;
-                        if (((field != null) && (str4.Length > field.Length)) && (field.Length > 0))
+                        if (((field != null) && (stringValue.Length > field.Length)) && (field.Length > 0))
                         {
                             FHMessageEventArgs args = new FHMessageEventArgs();
-                            messages = string.Format(RM.GetString("DatabaseAdapter_1009"), field.Length, str4.Length);
+                            messages = string.Format(RM.GetString("DatabaseAdapter_1009"), field.Length, stringValue.Length);
                             args.Message = messages;
-                            args.Value = obj2;
+                            args.Value = typedValue;
                             args.Field = field;
                             base.RaiseFHMessageWarning(args);
                             if (this.UseUnicodeStrings)
                             {
-                                str2 = this.m_UnicodeStringPrefix + "'" + str4.Substring(0, field.Length).Replace("'", "''") + "'";
+                                sqlValue = this.m_UnicodeStringPrefix + "'" + stringValue.Substring(0, field.Length).Replace("'", "''") + "'";
                             }
                             else
                             {
-                                str2 = "'" + str4.Substring(0, field.Length).Replace("'", "''") + "'";
+                                sqlValue = "'" + stringValue.Substring(0, field.Length).Replace("'", "''") + "'";
                             }
                         }
                         else if (this.UseUnicodeStrings)
                         {
-                            str2 = this.m_UnicodeStringPrefix + "'" + str4.Replace("'", "''") + "'";
+                            sqlValue = this.m_UnicodeStringPrefix + "'" + stringValue.Replace("'", "''") + "'";
                         }
                         else
                         {
-                            str2 = "'" + str4.Replace("'", "''") + "'";
+                            sqlValue = "'" + stringValue.Replace("'", "''") + "'";
                         }
                     }
                     else
                     {
-                        str2 = rv.GetString().ToString();
+                        sqlValue = rv.GetString().ToString();
                     }
                 }
-                else if (obj2 is DateTime)
+                else if (typedValue is DateTime)
                 {
-                    str2 = "'";
-                    DateTime time = (DateTime) obj2;
-                    DataType type2 = rv.DataType;
+                    sqlValue = "'";
+                    DateTime time = (DateTime) typedValue;
+                    DataType dateDataType = rv.DataType;
                     if (this.CurrentField != null)
                     {
-                        type2 = rv.DataType;
+                        dateDataType = rv.DataType;
                     }
-                    switch (type2)
+                    switch (dateDataType)
                     {
                         case DataType.Time:
                             if ((time.Millisecond != 0) && (this.CurrentField.NumericScale > 0))
                             {
-                                string str5 = string.Empty;
-                                str2 = str2 + time.ToString("HH:mm:ss." + str5.PadLeft(this.CurrentField.NumericScale, 'f'));
+                                string timeFractionPattern = string.Empty;
+                                sqlValue = sqlValue + time.ToString("HH:mm:ss." + timeFractionPattern.PadLeft(this.CurrentField.NumericScale, 'f'));
                             }
                             else
                             {
-                                str2 = str2 + time.ToString("HH:mm:ss");
+                                sqlValue = sqlValue + time.ToString("HH:mm:ss");
                             }
                             break;
 
                         case DataType.Date:
-                            str2 = str2 + time.ToString("yyyy-MM-dd");
+                            sqlValue = sqlValue + time.ToString("yyyy-MM-dd");
                             break;
 
                         case DataType.DateTime:
                             if ((time.Millisecond != 0) && (this.CurrentField.NumericScale > 0))
                             {
-                                string str6 = string.Empty;
-                                str2 = str2 + time.ToString("yyyy-MM-dd HH:mm:ss." + str6.PadLeft(this.CurrentField.NumericScale, 'f'));
+                                string dateTimeFractionPattern = string.Empty;
+                                sqlValue = sqlValue + time.ToString("yyyy-MM-dd HH:mm:ss." + dateTimeFractionPattern.PadLeft(this.CurrentField.NumericScale, 'f'));
                             }
                             else
                             {
-                                str2 = str2 + time.ToString("yyyy-MM-dd HH:mm:ss");
+                                sqlValue = sqlValue + time.ToString("yyyy-MM-dd HH:mm:ss");
                             }
                             break;
                     }
-                    str2 = str2 + "'";
+                    sqlValue = sqlValue + "'";
                 }
-                else if (obj2 is decimal)
+                else if (typedValue is decimal)
                 {
-                    decimal num = (decimal) obj2;
-                    str2 = num.ToString("N", this.GetNumberFormatInfo(num));
+                    decimal decimalValue = (decimal) typedValue;
+                    sqlValue = decimalValue.ToString("N", this.GetNumberFormatInfo(decimalValue));
                 }
-                else if (obj2 is double)
+                else if (typedValue is double)
                 {
-                    double num2 = (double) obj2;
-                    str2 = num2.ToString("N", this.GetNumberFormatInfo(num2));
+                    double doubleValue = (double) typedValue;
+                    sqlValue = doubleValue.ToString("N", this.GetNumberFormatInfo(doubleValue));
                 }
-                else if (obj2 is long)
+                else if (typedValue is long)
                 {
-                    long num3 = (long) obj2;
-                    str2 = num3.ToString("0", this.GetNumberFormatInfo(num3));
+                    long longValue = (long) typedValue;
+                    sqlValue = longValue.ToString("0", this.GetNumberFormatInfo(longValue));
                 }
-                else if (obj2 is bool)
+                else if (typedValue is bool)
                 {
-                    if ((bool) obj2)
+                    if ((bool) typedValue)
                     {
-                        str2 = "1";
+                        sqlValue = "1";
                     }
                     else
                     {
-                        str2 = "0";
+                        sqlValue = "0";
                     }
                 }
-                else if (obj2 is byte[])
+                else if (typedValue is byte[])
                 {
-                    byte[] buffer = (byte[]) obj2;
+                    byte[] buffer = (byte[]) typedValue;
                     StringBuilder builder = new StringBuilder();
                     for (int i = 0; i < buffer.Length; i++)
                     {
-                        string str7 = buffer[i].ToString("x");
-                        if (str7.Length == 1)
+                        string hexByte = buffer[i].ToString("x");
+                        if (hexByte.Length == 1)
                         {
                             builder.Append("0");
                         }
-                        builder.Append(str7);
+                        builder.Append(hexByte);
                     }
                     if (builder.Length == 0)
                     {
-                        str2 = "null";
+                        sqlValue = "null";
                     }
                     else
                     {
-                        str2 = "0x" + builder.ToString();
+                        sqlValue = "0x" + builder.ToString();
                     }
                 }
             }
@@ -2321,24 +2321,24 @@ namespace TelveRio.Core.Adapter
                     messages = string.Format(RM.GetString("DatabaseAdapter_1014"), this.CurrentField.Name);
                     base.RaiseFHMessageError(messages, this.CurrentField, false);
                 }
-                str2 = "null";
+                sqlValue = "null";
             }
-            return str2;
+            return sqlValue;
         }
 
         protected virtual string CreateSelect(int row)
         {
             StringBuilder builder = new StringBuilder();
             builder.Append("select ");
-            bool flag = true;
+            bool isFirst = true;
             foreach (Field field in this.Fields)
             {
                 this.CurrentField = (DatabaseAdapterField) field;
                 if (this.CurrentField.PrimaryKey)
                 {
-                    if (flag)
+                    if (isFirst)
                     {
-                        flag = false;
+                        isFirst = false;
                     }
                     else
                     {
@@ -2358,15 +2358,15 @@ namespace TelveRio.Core.Adapter
         {
             StringBuilder builder = new StringBuilder();
             builder.Append(" where ");
-            bool flag = true;
+            bool isFirst = true;
             foreach (Field field in this.Fields)
             {
                 this.CurrentField = (DatabaseAdapterField) field;
                 if (this.CurrentField.PrimaryKey)
                 {
-                    if (flag)
+                    if (isFirst)
                     {
-                        flag = false;
+                        isFirst = false;
                     }
                     else
                     {
@@ -2390,7 +2390,7 @@ namespace TelveRio.Core.Adapter
             builder.Append(base.ReplaceParameter(this.SQL));
             builder.Append(" ");
             this.m_FieldCountInSqlStatement = 0;
-            bool flag = true;
+            bool isFirst = true;
             foreach (Field field in this.Fields)
             {
                 this.CurrentField = (DatabaseAdapterField) field;
@@ -2399,10 +2399,10 @@ namespace TelveRio.Core.Adapter
                     RowValue rv = this.CurrentField.RowValues[row];
                     if (!this.IsEmpty(rv))
                     {
-                        if (flag)
+                        if (isFirst)
                         {
                             builder.Append("set ");
-                            flag = false;
+                            isFirst = false;
                         }
                         else
                         {
@@ -2444,7 +2444,7 @@ namespace TelveRio.Core.Adapter
             builder.Append(base.ReplaceParameter(this.SQL));
             builder.Append(" (");
             this.m_FieldCountInSqlStatement = 0;
-            bool flag = true;
+            bool isFirst = true;
             foreach (Field field in this.Fields)
             {
                 this.CurrentField = (DatabaseAdapterField) field;
@@ -2460,13 +2460,13 @@ namespace TelveRio.Core.Adapter
                     }
                     else
                     {
-                        if (!flag)
+                        if (!isFirst)
                         {
                             builder.Append(", ");
                         }
                         else
                         {
-                            flag = false;
+                            isFirst = false;
                         }
                         builder.Append(this.FieldPrefix);
                         builder.Append(this.GetQuotedFieldName(field.Name));
@@ -2476,22 +2476,22 @@ namespace TelveRio.Core.Adapter
                 }
             }
             builder.Append(") Values(");
-            flag = true;
-            foreach (Field field2 in this.Fields)
+            isFirst = true;
+            foreach (Field valueField in this.Fields)
             {
-                this.CurrentField = (DatabaseAdapterField) field2;
-                if ((field2.Visible && ((field2.DataType != DataType.RAW) || this.CurrentField.IsByteArray)) && !this.CurrentField.AutoIncrement)
+                this.CurrentField = (DatabaseAdapterField) valueField;
+                if ((valueField.Visible && ((valueField.DataType != DataType.RAW) || this.CurrentField.IsByteArray)) && !this.CurrentField.AutoIncrement)
                 {
                     RowValue rv = this.CurrentField.RowValues[row];
                     if (!this.IsEmpty(rv))
                     {
-                        if (!flag)
+                        if (!isFirst)
                         {
                             builder.Append(", ");
                         }
                         else
                         {
-                            flag = false;
+                            isFirst = false;
                         }
                         builder.Append(this.FormatField(rv, true));
                     }
@@ -2523,8 +2523,8 @@ namespace TelveRio.Core.Adapter
             if (rv.DataType != DataType.RAW)
             {
                 object valueToUse = rv.GetValue();
-                object obj3 = rv.GetTypedValue();
-                if (((valueToUse != null) && (obj3 == null)) && (valueToUse.ToString().Trim().Length == 0))
+                object typedValue = rv.GetTypedValue();
+                if (((valueToUse != null) && (typedValue == null)) && (valueToUse.ToString().Trim().Length == 0))
                 {
                     return true;
                 }
