@@ -182,14 +182,14 @@ namespace TelveRio.Core.Controls
 		/// </summary>
 		private void ApplyScrollOffset(bool snapToGrid)
 		{
-			int num = this.scrollX - this.lastScrollX;
-			int num2 = this.scrollY - this.lastScrollY;
-			bool flag = false;
+			int deltaX = this.scrollX - this.lastScrollX;
+			int deltaY = this.scrollY - this.lastScrollY;
+			bool anyMarked = false;
 			foreach (BaseHeater current in this.Flow.Heaters)
 			{
 				if (current.HeaterControl != null && current.HeaterControl.Marked)
 				{
-					flag = true;
+					anyMarked = true;
 					break;
 				}
 			}
@@ -198,18 +198,18 @@ namespace TelveRio.Core.Controls
 				if (control is BaseHeaterControl)
 				{
 					BaseHeaterControl baseHeaterControl = (BaseHeaterControl)control;
-					if (!flag || baseHeaterControl.Marked)
+					if (!anyMarked || baseHeaterControl.Marked)
 					{
 						if (baseHeaterControl.Heater.Layer == this.LayerID)
 						{
 							Point location = control.Location;
 							if (!snapToGrid)
 							{
-								control.Location = new Point(location.X - num, location.Y - num2);
+								control.Location = new Point(location.X - deltaX, location.Y - deltaY);
 							}
 							else
 							{
-								control.Location = this.SnapHeaterToGrid(new Point(location.X - num, location.Y - num2));
+								control.Location = this.SnapHeaterToGrid(new Point(location.X - deltaX, location.Y - deltaY));
 							}
 						}
 					}
@@ -428,19 +428,19 @@ namespace TelveRio.Core.Controls
 			{
 				return;
 			}
-			int num = this.verticalScrollBar.Value - e.Delta;
-			if (num < this.verticalScrollBar.Minimum)
+			int newScrollY = this.verticalScrollBar.Value - e.Delta;
+			if (newScrollY < this.verticalScrollBar.Minimum)
 			{
-				this.verticalScrollBar.Minimum = num;
-				this.contentMinY = num;
+				this.verticalScrollBar.Minimum = newScrollY;
+				this.contentMinY = newScrollY;
 			}
-			if (num > this.verticalScrollBar.Maximum)
+			if (newScrollY > this.verticalScrollBar.Maximum)
 			{
-				this.verticalScrollBar.Maximum = num;
-				this.contentMaxY = num;
+				this.verticalScrollBar.Maximum = newScrollY;
+				this.contentMaxY = newScrollY;
 			}
-			this.verticalScrollBar.Value = num;
-			this.scrollY = num;
+			this.verticalScrollBar.Value = newScrollY;
+			this.scrollY = newScrollY;
 			this.ApplyScrollOffset();
 			this.CalcScrollBars(false);
 			this.Invalidate(false);
@@ -546,15 +546,15 @@ namespace TelveRio.Core.Controls
 		{
 			get
 			{
-				int num = 0;
+				int pipeCount = 0;
 				foreach (Pipe current in this.Flow.Pipes)
 				{
 					if (current.Bold)
 					{
-						num++;
+						pipeCount++;
 					}
 				}
-				return num;
+				return pipeCount;
 			}
 		}
 
@@ -562,15 +562,15 @@ namespace TelveRio.Core.Controls
 		{
 			get
 			{
-				int num = 0;
+				int heaterCount = 0;
 				foreach (BaseHeater current in this.Flow.Heaters)
 				{
 					if (current.HeaterControl != null && current.HeaterControl.Marked)
 					{
-						num++;
+						heaterCount++;
 					}
 				}
-				return num;
+				return heaterCount;
 			}
 		}
 
@@ -606,47 +606,47 @@ namespace TelveRio.Core.Controls
 						{
 							FHTrace.Write(ex);
 						}
-						XmlNode xmlNode2 = xmlNode.SelectSingleNode("CopyHeaters");
-						if (xmlNode2 != null)
+						XmlNode sectionNode = xmlNode.SelectSingleNode("CopyHeaters");
+						if (sectionNode != null)
 						{
-							XmlNodeList xmlNodeList = xmlNode2.SelectNodes("heater");
-							if (xmlNodeList != null && xmlNodeList.Count > 0)
+							XmlNodeList heaterNodes = sectionNode.SelectNodes("heater");
+							if (heaterNodes != null && heaterNodes.Count > 0)
 							{
-								List<BaseHeater> list = new List<BaseHeater>();
-								foreach (XmlNode xmlNode3 in xmlNodeList)
+								List<BaseHeater> loadedHeaters = new List<BaseHeater>();
+								foreach (XmlNode heaterNode in heaterNodes)
 								{
 									// Each load builds new heater objects and attaches the
 									// DefinitionChanged handler, so the arrays always hold
 									// instances that have not been placed yet.
-									BaseHeater baseHeater = BaseHeater.CreateHeaterFromXmlNode(xmlNode3, this.Flow, this.Flow.XML);
+									BaseHeater baseHeater = BaseHeater.CreateHeaterFromXmlNode(heaterNode, this.Flow, this.Flow.XML);
 									if (baseHeater != null)
 									{
 										baseHeater.HeaterControl.SetSizeforDesignPanel();
 										baseHeater.HeaterControl.DefinitionChanged += new DefinitionChangedEvent(this.HeaterControl_DefinitionChanged);
-										list.Add(baseHeater);
+										loadedHeaters.Add(baseHeater);
 									}
 								}
-								if (list.Count != 0)
+								if (loadedHeaters.Count != 0)
 								{
-									this.clipboardHeaters = list.ToArray();
+									this.clipboardHeaters = loadedHeaters.ToArray();
 								}
 							}
 						}
-						xmlNode2 = xmlNode.SelectSingleNode("CopyPipes");
-						if (xmlNode2 != null)
+						sectionNode = xmlNode.SelectSingleNode("CopyPipes");
+						if (sectionNode != null)
 						{
-							XmlNodeList xmlNodeList2 = xmlNode2.SelectNodes("pipe");
-							if (xmlNodeList2 != null && xmlNodeList2.Count > 0)
+							XmlNodeList pipeNodes = sectionNode.SelectNodes("pipe");
+							if (pipeNodes != null && pipeNodes.Count > 0)
 							{
-								List<Pipe> list2 = new List<Pipe>();
-								foreach (XmlNode xmlNode4 in xmlNodeList2)
+								List<Pipe> loadedPipes = new List<Pipe>();
+								foreach (XmlNode pipeNode in pipeNodes)
 								{
 									Pipe pipe = new Pipe();
 									pipe.XML = xmlDocument;
-									pipe.LoadXML(xmlNode4);
-									list2.Add(pipe);
+									pipe.LoadXML(pipeNode);
+									loadedPipes.Add(pipe);
 								}
-								this.clipboardPipes = list2.ToArray();
+								this.clipboardPipes = loadedPipes.ToArray();
 							}
 						}
 					}
@@ -662,8 +662,8 @@ namespace TelveRio.Core.Controls
 		/// </summary>
 		private void ShowContextMenu(MouseEventArgs mouseEventArgs)
 		{
-			int num = 0;
-			int num2 = 0;
+			int markedHeaterCount = 0;
+			int boldPipeCount = 0;
 			if (!this.Focused)
 			{
 				this.Focus();
@@ -676,35 +676,35 @@ namespace TelveRio.Core.Controls
 			int width = Math.Max(this.selectionStart.X, this.selectionEnd.X) - x;
 			int height = Math.Max(this.selectionStart.Y, this.selectionEnd.Y) - y;
 			Rectangle rectangle = new Rectangle(x, y, width, height);
-			bool flag = false;
+			bool isInSelection = false;
 			if (rectangle.Contains(new Point(mouseEventArgs.X, mouseEventArgs.Y)))
 			{
 				foreach (BaseHeater current in this.Flow.Heaters)
 				{
 					if (current.Layer == this.layerId && current.HeaterControl != null && current.HeaterControl.Marked)
 					{
-						num++;
+						markedHeaterCount++;
 					}
 				}
-				foreach (Pipe current2 in this.Flow.Pipes)
+				foreach (Pipe pipe in this.Flow.Pipes)
 				{
-					if (current2.Layer == this.layerId && current2.Bold)
+					if (pipe.Layer == this.layerId && pipe.Bold)
 					{
-						num2++;
+						boldPipeCount++;
 					}
 				}
-				if (num != 0)
+				if (markedHeaterCount != 0)
 				{
 					contextMenu.MenuItems.Add(RM.GetString("FHDesignPage_1008"), new EventHandler(this.Copy_Click));
 				}
-				if (num != 0 || num2 != 0)
+				if (markedHeaterCount != 0 || boldPipeCount != 0)
 				{
-					flag = true;
+					isInSelection = true;
 				}
 				// With heaters selected, or more than one pipe selected, the hover pipe is
 				// dropped. Pipe-only items such as inserting a clone or deleting a pipe then act
 				// only on a single hovered line.
-				if (num != 0 || num2 > 1)
+				if (markedHeaterCount != 0 || boldPipeCount > 1)
 				{
 					this.hoverPipe = null;
 				}
@@ -720,7 +720,7 @@ namespace TelveRio.Core.Controls
 
 			// Paste is offered only on empty space, meaning no pipe under the pointer and no
 			// selection under the click.
-			if (this.clipboardHeaters != null && this.hoverPipe == null && !flag)
+			if (this.clipboardHeaters != null && this.hoverPipe == null && !isInSelection)
 			{
 				contextMenu.MenuItems.Add(RM.GetString("FHDesignPage_1007"), new EventHandler(this.Paste_Click));
 				if (this.clipboardHeaters != null && this.clipboardPipes != null)
@@ -728,15 +728,15 @@ namespace TelveRio.Core.Controls
 					contextMenu.MenuItems.Add(RM.GetString("FHDesignPage_1011"), new EventHandler(this.PasteWithoutPipes_Click));
 				}
 			}
-			if (num != 0 || num2 != 0)
+			if (markedHeaterCount != 0 || boldPipeCount != 0)
 			{
-				if (num != 0)
+				if (markedHeaterCount != 0)
 				{
 					contextMenu.MenuItems.Add(RM.GetString("FHDesignPage_1010"), new EventHandler(this.Cut_Click));
 				}
 				contextMenu.MenuItems.Add(RM.GetString("FHDesignPage_1009"), new EventHandler(this.Delete_Click));
 			}
-			if (this.hoverPipe != null || flag)
+			if (this.hoverPipe != null || isInSelection)
 			{
 				if (this.hoverPipe != null)
 				{
@@ -749,13 +749,13 @@ namespace TelveRio.Core.Controls
 				if (this.Flow.Layers.Count > 1)
 				{
 					MenuItem menuItem = new MenuItem(RM.GetString("FHDesignPage_1004"));
-					foreach (Layer current3 in this.Flow.Layers)
+					foreach (Layer layer in this.Flow.Layers)
 					{
-						if (current3.ID != this.layerId)
+						if (layer.ID != this.layerId)
 						{
-							MenuItem menuItem2 = new MenuItem(current3.Name, new EventHandler(this.MoveToLayer_Click));
-							menuItem2.Tag = current3.ID;
-							menuItem.MenuItems.Add(menuItem2);
+							MenuItem layerMenuItem = new MenuItem(layer.Name, new EventHandler(this.MoveToLayer_Click));
+							layerMenuItem.Tag = layer.ID;
+							menuItem.MenuItems.Add(layerMenuItem);
 						}
 					}
 					contextMenu.MenuItems.Add(menuItem);
@@ -814,13 +814,13 @@ namespace TelveRio.Core.Controls
 					current.Bold = true;
 				}
 			}
-			foreach (BaseHeater current2 in this.Flow.Heaters)
+			foreach (BaseHeater heater in this.Flow.Heaters)
 			{
-				if (current2.Layer == this.LayerID)
+				if (heater.Layer == this.LayerID)
 				{
-					if (current2.HeaterControl != null)
+					if (heater.HeaterControl != null)
 					{
-						current2.HeaterControl.Marked = true;
+						heater.HeaterControl.Marked = true;
 					}
 				}
 			}
@@ -854,10 +854,10 @@ namespace TelveRio.Core.Controls
 		{
 			if (lID == Guid.Empty)
 			{
-				int num = this.Flow.Layers.Count + 1;
+				int layerNumber = this.Flow.Layers.Count + 1;
 				Layer layer = new Layer();
 				layer.ID = Guid.NewGuid();
-				layer.Name = "New Layer " + num.ToString();
+				layer.Name = "New Layer " + layerNumber.ToString();
 				this.Flow.Layers.Add(layer);
 				((FHDesignPanel)base.Parent.Parent).AddLayerPages();
 				lID = layer.ID;
@@ -869,16 +869,16 @@ namespace TelveRio.Core.Controls
 					this.MoveToLayer(current, lID);
 				}
 			}
-			bool flag = false;
-			foreach (Pipe current2 in this.Flow.Pipes)
+			bool anyPipeBold = false;
+			foreach (Pipe pipe in this.Flow.Pipes)
 			{
-				if (current2.Bold)
+				if (pipe.Bold)
 				{
-					flag = true;
-					this.MoveToLayer(current2, lID);
+					anyPipeBold = true;
+					this.MoveToLayer(pipe, lID);
 				}
 			}
-			if (!flag && this.hoverPipe != null)
+			if (!anyPipeBold && this.hoverPipe != null)
 			{
 				this.MoveToLayer(this.hoverPipe, lID);
 			}
@@ -912,39 +912,39 @@ namespace TelveRio.Core.Controls
 			Dictionary<Guid, Guid> dictionary = new Dictionary<Guid, Guid>();
 			if (clipboardHeaters != null)
 			{
-				int num = int.MinValue;
-				int num2 = int.MinValue;
-				BaseHeater[] array = clipboardHeaters;
-				for (int i = 0; i < array.Length; i++)
+				int maxX = int.MinValue;
+				int maxY = int.MinValue;
+				BaseHeater[] heatersForBounds = clipboardHeaters;
+				for (int i = 0; i < heatersForBounds.Length; i++)
 				{
-					BaseHeater baseHeater = array[i];
-					num = Math.Max(num, baseHeater.HeaterControl.Location.X);
-					num2 = Math.Max(num2, baseHeater.HeaterControl.Location.Y);
+					BaseHeater baseHeater = heatersForBounds[i];
+					maxX = Math.Max(maxX, baseHeater.HeaterControl.Location.X);
+					maxY = Math.Max(maxY, baseHeater.HeaterControl.Location.Y);
 				}
-				BaseHeater[] array2 = clipboardHeaters;
-				for (int j = 0; j < array2.Length; j++)
+				BaseHeater[] heatersToPaste = clipboardHeaters;
+				for (int j = 0; j < heatersToPaste.Length; j++)
 				{
-					BaseHeater baseHeater2 = array2[j];
+					BaseHeater pastedHeater = heatersToPaste[j];
 					// Each pasted heater gets a new ID. The map from old to new ID lets pipes be
 					// rewired to the copies without touching the originals.
-					Guid id = baseHeater2.ID;
-					baseHeater2.ID = Guid.NewGuid();
-					dictionary.Add(id, baseHeater2.ID);
-					int x = baseHeater2.HeaterControl.Location.X + position.X - num;
-					int y = baseHeater2.HeaterControl.Location.Y + position.Y - num2;
-					baseHeater2.HeaterControl.Location = new Point(x, y);
-					baseHeater2.Layer = this.LayerID;
-					this.Controls.Add(baseHeater2.HeaterControl);
-					this.Flow.Heaters.Add(baseHeater2);
-					baseHeater2.HeaterControl.Marked = true;
+					Guid oldId = pastedHeater.ID;
+					pastedHeater.ID = Guid.NewGuid();
+					dictionary.Add(oldId, pastedHeater.ID);
+					int x = pastedHeater.HeaterControl.Location.X + position.X - maxX;
+					int y = pastedHeater.HeaterControl.Location.Y + position.Y - maxY;
+					pastedHeater.HeaterControl.Location = new Point(x, y);
+					pastedHeater.Layer = this.LayerID;
+					this.Controls.Add(pastedHeater.HeaterControl);
+					this.Flow.Heaters.Add(pastedHeater);
+					pastedHeater.HeaterControl.Marked = true;
 				}
 			}
 			if (this.clipboardPipes != null)
 			{
-				Pipe[] array3 = this.clipboardPipes;
-				for (int k = 0; k < array3.Length; k++)
+				Pipe[] pipesToPaste = this.clipboardPipes;
+				for (int k = 0; k < pipesToPaste.Length; k++)
 				{
-					Pipe pipe = array3[k];
+					Pipe pipe = pipesToPaste[k];
 					// A pipe's GuidIn is its target end and its GuidOut is its source end. A pipe
 					// into a write field is recreated only when that field exists and has no input
 					// yet (InValuesCount 0), so a field never gets a second feed. Heater ends must
@@ -959,10 +959,10 @@ namespace TelveRio.Core.Controls
 								{
 									continue;
 								}
-								Pipe pipe2 = new Pipe(pipe.GuidIn, pipe.GuidOut, PipeType.OutFieldInField);
-								pipe2.Bold = true;
-								pipe2.Layer = this.LayerID;
-								this.Flow.Pipes.Add(pipe2);
+								Pipe fieldToFieldPipe = new Pipe(pipe.GuidIn, pipe.GuidOut, PipeType.OutFieldInField);
+								fieldToFieldPipe.Bold = true;
+								fieldToFieldPipe.Layer = this.LayerID;
+								this.Flow.Pipes.Add(fieldToFieldPipe);
 								continue;
 							}
 						case PipeType.OutFieldInHeater:
@@ -971,23 +971,23 @@ namespace TelveRio.Core.Controls
 								continue;
 							}
 							{
-								Pipe pipe3 = new Pipe(dictionary[pipe.GuidIn], pipe.GuidOut, PipeType.OutFieldInHeater);
-								pipe3.Bold = true;
-								pipe3.Layer = this.LayerID;
-								this.Flow.Pipes.Add(pipe3);
+								Pipe fieldToHeaterPipe = new Pipe(dictionary[pipe.GuidIn], pipe.GuidOut, PipeType.OutFieldInHeater);
+								fieldToHeaterPipe.Bold = true;
+								fieldToHeaterPipe.Layer = this.LayerID;
+								this.Flow.Pipes.Add(fieldToHeaterPipe);
 								continue;
 							}
 						case PipeType.OutHeaterInField:
 							{
-								Field field2 = this.Flow.DefinitionWrite.Adapters.GetField(pipe.GuidIn);
-								if (field2 == null || field2.InValuesCount != 0 || !dictionary.ContainsKey(pipe.GuidOut))
+								Field targetField = this.Flow.DefinitionWrite.Adapters.GetField(pipe.GuidIn);
+								if (targetField == null || targetField.InValuesCount != 0 || !dictionary.ContainsKey(pipe.GuidOut))
 								{
 									continue;
 								}
-								Pipe pipe4 = new Pipe(pipe.GuidIn, dictionary[pipe.GuidOut], PipeType.OutHeaterInField);
-								pipe4.Bold = true;
-								pipe4.Layer = this.LayerID;
-								this.Flow.Pipes.Add(pipe4);
+								Pipe heaterToFieldPipe = new Pipe(pipe.GuidIn, dictionary[pipe.GuidOut], PipeType.OutHeaterInField);
+								heaterToFieldPipe.Bold = true;
+								heaterToFieldPipe.Layer = this.LayerID;
+								this.Flow.Pipes.Add(heaterToFieldPipe);
 								continue;
 							}
 						case PipeType.OutHeaterInHeater:
@@ -998,12 +998,12 @@ namespace TelveRio.Core.Controls
 					// Heater-to-heater pipes are kept only when both ends were pasted.
 					if (dictionary.ContainsKey(pipe.GuidIn) && dictionary.ContainsKey(pipe.GuidOut))
 					{
-						Guid guid = dictionary[pipe.GuidIn];
-						Guid guid2 = dictionary[pipe.GuidOut];
-						Pipe pipe5 = new Pipe(guid, guid2, PipeType.OutHeaterInHeater);
-						pipe5.Bold = true;
-						pipe5.Layer = this.LayerID;
-						this.Flow.Pipes.Add(pipe5);
+						Guid newGuidIn = dictionary[pipe.GuidIn];
+						Guid newGuidOut = dictionary[pipe.GuidOut];
+						Pipe heaterToHeaterPipe = new Pipe(newGuidIn, newGuidOut, PipeType.OutHeaterInHeater);
+						heaterToHeaterPipe.Bold = true;
+						heaterToHeaterPipe.Layer = this.LayerID;
+						this.Flow.Pipes.Add(heaterToHeaterPipe);
 					}
 				}
 			}
@@ -1019,27 +1019,27 @@ namespace TelveRio.Core.Controls
 		/// </summary>
 		public void SelectedObjectsCopy()
 		{
-			string str = string.Empty;
+			string copyText = string.Empty;
 			foreach (BaseHeater current in this.Flow.Heaters)
 			{
 				if (current.HeaterControl != null && current.HeaterControl.Marked)
 				{
-					str = current.CopyAsXml(true, "CopyHeaters");
+					copyText = current.CopyAsXml(true, "CopyHeaters");
 					break;
 				}
 			}
-			string text = this.Flow.Pipes.XMLString();
-			if (text != null && text.Length != 0)
+			string pipesXml = this.Flow.Pipes.XMLString();
+			if (pipesXml != null && pipesXml.Length != 0)
 			{
-				if (str.Length != 0)
+				if (copyText.Length != 0)
 				{
-					str += Environment.NewLine;
+					copyText += Environment.NewLine;
 				}
-				str += text;
+				copyText += pipesXml;
 			}
-			if (str.Length != 0)
+			if (copyText.Length != 0)
 			{
-				Clipboard.SetText(str, TextDataFormat.UnicodeText);
+				Clipboard.SetText(copyText, TextDataFormat.UnicodeText);
 			}
 			this.LoadClipboardData();
 		}
@@ -1051,16 +1051,16 @@ namespace TelveRio.Core.Controls
 		/// </summary>
 		public void SelectedObjectsDelete()
 		{
-			bool flag = true;
-			while (flag)
+			bool foundSelected = true;
+			while (foundSelected)
 			{
-				flag = false;
+				foundSelected = false;
 				BaseHeater baseHeater = null;
 				foreach (BaseHeater current in this.Flow.Heaters)
 				{
 					if (current.HeaterControl != null && current.HeaterControl.Marked)
 					{
-						flag = true;
+						foundSelected = true;
 						baseHeater = current;
 						break;
 					}
@@ -1074,12 +1074,12 @@ namespace TelveRio.Core.Controls
 					this.Flow.Heaters.Remove(baseHeater);
 				}
 				Pipe pipe = null;
-				foreach (Pipe current2 in this.Flow.Pipes)
+				foreach (Pipe boldPipe in this.Flow.Pipes)
 				{
-					if (current2.Bold)
+					if (boldPipe.Bold)
 					{
-						flag = true;
-						pipe = current2;
+						foundSelected = true;
+						pipe = boldPipe;
 						break;
 					}
 				}
@@ -1167,25 +1167,25 @@ namespace TelveRio.Core.Controls
 				this.Flow.Heaters.Add(heater);
 			}
 			Pipe pipe = new Pipe(heater.ID, targetPipe.GuidOut, t1);
-			Pipe pipe2 = new Pipe(targetPipe.GuidIn, heater.ID, t2);
-			int num;
-			for (num = 0; num < this.Flow.Pipes.Count; num++)
+			Pipe pipeFromHeater = new Pipe(targetPipe.GuidIn, heater.ID, t2);
+			int pipeIndex;
+			for (pipeIndex = 0; pipeIndex < this.Flow.Pipes.Count; pipeIndex++)
 			{
-				Guid iD = this.Flow.Pipes[num].ID;
-				if (iD.CompareTo(targetPipe.ID) == 0)
+				Guid pipeId = this.Flow.Pipes[pipeIndex].ID;
+				if (pipeId.CompareTo(targetPipe.ID) == 0)
 				{
 					break;
 				}
 			}
 			// Both new pipes go in at the original pipe's index, so list order, and with it
-			// drawing and input numbering, stays where the old pipe was. pipe2 is inserted second,
+			// drawing and input numbering, stays where the old pipe was. pipeFromHeater is inserted second,
 			// so it ends up in front of pipe.
-			if (num < this.Flow.Pipes.Count)
+			if (pipeIndex < this.Flow.Pipes.Count)
 			{
 				pipe.Layer = this.LayerID;
-				pipe2.Layer = this.LayerID;
-				this.Flow.Pipes.Insert(num, pipe);
-				this.Flow.Pipes.Insert(num, pipe2);
+				pipeFromHeater.Layer = this.LayerID;
+				this.Flow.Pipes.Insert(pipeIndex, pipe);
+				this.Flow.Pipes.Insert(pipeIndex, pipeFromHeater);
 			}
 			this.Flow.Pipes.Remove(targetPipe);
 			heater.HeaterControl.Location = this.SnapHeaterToGrid(this.PointToClient(new Point(Control.MousePosition.X - heater.HeaterControl.Width / 2, Control.MousePosition.Y - heater.HeaterControl.Height / 2)));
@@ -1260,27 +1260,27 @@ namespace TelveRio.Core.Controls
 		/// </summary>
 		private Pipe GetPipeAtMousePosition()
 		{
-			List<Pipe> list = new List<Pipe>();
+			List<Pipe> candidatePipes = new List<Pipe>();
 			Point point = this.PointToClient(Control.MousePosition);
 			foreach (Pipe current in this.Flow.Pipes)
 			{
 				Rectangle rectangle = current.Rectangle;
 				if (current.Layer == this.LayerID && point.X >= rectangle.X && point.X <= rectangle.Right && point.Y >= rectangle.Top && point.Y <= rectangle.Bottom)
 				{
-					list.Add(current);
+					candidatePipes.Add(current);
 				}
 			}
-			if (list.Count > 0)
+			if (candidatePipes.Count > 0)
 			{
-				foreach (Pipe current2 in list)
+				foreach (Pipe candidatePipe in candidatePipes)
 				{
-					foreach (Point current3 in this.GetPipePoints(current2))
+					foreach (Point pipePoint in this.GetPipePoints(candidatePipe))
 					{
 						int x = point.X;
 						int y = point.Y;
-						if (current3.X - 5 <= x && current3.X + 5 >= x && current3.Y - 5 <= y && current3.Y + 5 >= y)
+						if (pipePoint.X - 5 <= x && pipePoint.X + 5 >= x && pipePoint.Y - 5 <= y && pipePoint.Y + 5 >= y)
 						{
-							return current2;
+							return candidatePipe;
 						}
 					}
 				}
@@ -1323,9 +1323,9 @@ namespace TelveRio.Core.Controls
 				{
 					if (!this.isDragging)
 					{
-						foreach (object obj in ((TabControl)base.Parent).TabPages)
+						foreach (object tabPage in ((TabControl)base.Parent).TabPages)
 						{
-							FHDesignPage fhdesignPage = (FHDesignPage)(TabPage)obj;
+							FHDesignPage fhdesignPage = (FHDesignPage)(TabPage)tabPage;
 							if (fhdesignPage.LayerID != this.LayerID)
 							{
 								fhdesignPage.ResetSelection();
@@ -1344,28 +1344,28 @@ namespace TelveRio.Core.Controls
 						// The pan step is the pointer movement since the last event. The anchor is
 						// moved every time, so the steps add up instead of compounding. The bar
 						// range is widened before Value is set so the assignment stays in range.
-						int num = this.panStartX - e.X;
-						int num2 = this.panStartY - e.Y;
-						int num3 = this.scrollX + num;
-						int num4 = this.scrollY + num2;
-						if (num3 < this.horizontalScrollBar.Minimum)
+						int stepX = this.panStartX - e.X;
+						int stepY = this.panStartY - e.Y;
+						int newScrollX = this.scrollX + stepX;
+						int newScrollY = this.scrollY + stepY;
+						if (newScrollX < this.horizontalScrollBar.Minimum)
 						{
-							this.horizontalScrollBar.Minimum = num3;
+							this.horizontalScrollBar.Minimum = newScrollX;
 						}
-						else if (num3 > this.horizontalScrollBar.Maximum)
+						else if (newScrollX > this.horizontalScrollBar.Maximum)
 						{
-							this.horizontalScrollBar.Maximum = num3;
+							this.horizontalScrollBar.Maximum = newScrollX;
 						}
-						this.scrollX = (this.horizontalScrollBar.Value = num3);
-						if (num4 < this.verticalScrollBar.Minimum)
+						this.scrollX = (this.horizontalScrollBar.Value = newScrollX);
+						if (newScrollY < this.verticalScrollBar.Minimum)
 						{
-							this.verticalScrollBar.Minimum = num4;
+							this.verticalScrollBar.Minimum = newScrollY;
 						}
-						else if (num4 > this.verticalScrollBar.Maximum)
+						else if (newScrollY > this.verticalScrollBar.Maximum)
 						{
-							this.verticalScrollBar.Maximum = num4;
+							this.verticalScrollBar.Maximum = newScrollY;
 						}
-						this.scrollY = (this.verticalScrollBar.Value = num4);
+						this.scrollY = (this.verticalScrollBar.Value = newScrollY);
 						this.panStartX = e.X;
 						this.panStartY = e.Y;
 						this.ApplyScrollOffset();
@@ -1377,17 +1377,17 @@ namespace TelveRio.Core.Controls
 						// are marked when their bounds intersect it. A pipe turns bold when any
 						// sampled point lies inside it.
 						this.selectionEnd = new Point(e.X, e.Y);
-						int num5 = Math.Min(this.selectionStart.X, this.selectionEnd.X);
-						int num6 = Math.Min(this.selectionStart.Y, this.selectionEnd.Y);
-						int width = Math.Max(this.selectionStart.X, this.selectionEnd.X) - num5;
-						int height = Math.Max(this.selectionStart.Y, this.selectionEnd.Y) - num6;
-						Rectangle rectangle = new Rectangle(num5, num6, width, height);
+						int x = Math.Min(this.selectionStart.X, this.selectionEnd.X);
+						int y = Math.Min(this.selectionStart.Y, this.selectionEnd.Y);
+						int width = Math.Max(this.selectionStart.X, this.selectionEnd.X) - x;
+						int height = Math.Max(this.selectionStart.Y, this.selectionEnd.Y) - y;
+						Rectangle rectangle = new Rectangle(x, y, width, height);
 						foreach (BaseHeater current in this.Flow.Heaters)
 						{
 							if (current.HeaterControl != null && current.Layer == this.layerId)
 							{
-								Rectangle rectangle2 = new Rectangle(current.HeaterControl.Location.X, current.HeaterControl.Location.Y, current.HeaterControl.Width, current.HeaterControl.Height);
-								if (rectangle.IntersectsWith(rectangle2))
+								Rectangle heaterBounds = new Rectangle(current.HeaterControl.Location.X, current.HeaterControl.Location.Y, current.HeaterControl.Width, current.HeaterControl.Height);
+								if (rectangle.IntersectsWith(heaterBounds))
 								{
 									current.HeaterControl.Marked = true;
 								}
@@ -1397,20 +1397,20 @@ namespace TelveRio.Core.Controls
 								}
 							}
 						}
-						foreach (Pipe current2 in this.Flow.Pipes)
+						foreach (Pipe pipe in this.Flow.Pipes)
 						{
-							if (current2.Layer == this.layerId)
+							if (pipe.Layer == this.layerId)
 							{
 								bool bold = false;
-								foreach (Point current3 in this.GetPipePoints(current2))
+								foreach (Point pipePoint in this.GetPipePoints(pipe))
 								{
-									if (rectangle.Contains(current3))
+									if (rectangle.Contains(pipePoint))
 									{
 										bold = true;
 										break;
 									}
 								}
-								current2.Bold = bold;
+								pipe.Bold = bold;
 								this.Invalidate();
 							}
 						}
@@ -1455,31 +1455,31 @@ namespace TelveRio.Core.Controls
 		/// </summary>
 		private List<Point> GetPipePoints(Pipe pipe)
 		{
-			double num = 3.3;
+			double step = 3.3;
 			Rectangle rectangle = pipe.Rectangle;
 			List<Point> list = new List<Point>();
 			if ((pipe.Point1.Y >= pipe.Point2.Y && pipe.Point1.X <= pipe.Point2.X) || (pipe.Point1.Y <= pipe.Point2.Y && pipe.Point1.X >= pipe.Point2.X))
 			{
-				double num2 = rectangle.Width == 0 ? 0.0 : (double)rectangle.Height / (double)rectangle.Width;
-				double num3 = 0.0;
-				while (num3 <= (double)rectangle.Width)
+				double slope = rectangle.Width == 0 ? 0.0 : (double)rectangle.Height / (double)rectangle.Width;
+				double dx = 0.0;
+				while (dx <= (double)rectangle.Width)
 				{
-					double x = num3 + (double)rectangle.X;
-					double y = (double)rectangle.Bottom - num3 * num2;
+					double x = dx + (double)rectangle.X;
+					double y = (double)rectangle.Bottom - dx * slope;
 					list.Add(new Point(Convert.ToInt32(x), Convert.ToInt32(y)));
-					num3 += num;
+					dx += step;
 				}
 			}
 			else
 			{
-				double num4 = rectangle.Width == 0 ? 0.0 : (double)rectangle.Height / (double)rectangle.Width;
-				double num5 = 0.0;
-				while (num5 <= (double)rectangle.Width)
+				double slope = rectangle.Width == 0 ? 0.0 : (double)rectangle.Height / (double)rectangle.Width;
+				double dx = 0.0;
+				while (dx <= (double)rectangle.Width)
 				{
-					double x2 = num5 + (double)rectangle.X;
-					double y2 = rectangle.Top + num5 * num4;
-					list.Add(new Point(Convert.ToInt32(x2), Convert.ToInt32(y2)));
-					num5 += num;
+					double x = dx + (double)rectangle.X;
+					double y = rectangle.Top + dx * slope;
+					list.Add(new Point(Convert.ToInt32(x), Convert.ToInt32(y)));
+					dx += step;
 				}
 			}
 			return list;
@@ -1498,29 +1498,29 @@ namespace TelveRio.Core.Controls
 			Pen pen = new Pen(Color.Gray, 50f);
 			pen.StartCap = LineCap.Square;
 			pen.EndCap = LineCap.ArrowAnchor;
-			float num = (float)(this.Width / 4);
-			float num2 = (float)(this.Width / 2) - num;
-			float num3 = (float)(this.Width / 2) + num;
+			float quarterWidth = (float)(this.Width / 4);
+			float arrowStartX = (float)(this.Width / 2) - quarterWidth;
+			float arrowEndX = (float)(this.Width / 2) + quarterWidth;
 			Graphics graphics = e.Graphics;
 			graphics.SmoothingMode = SmoothingMode.HighSpeed;
 			if (!Config.BinsIchImDebugMode && !Config.HideDirectionArrows)
 			{
-				float num4;
-				float num5;
+				float arrowStartY;
+				float arrowEndY;
 				if (this.Height > 400)
 				{
-					num4 = 80f;
-					num5 = 80f;
-					graphics.DrawLine(pen, num2, num4, num3, num5);
+					arrowStartY = 80f;
+					arrowEndY = 80f;
+					graphics.DrawLine(pen, arrowStartX, arrowStartY, arrowEndX, arrowEndY);
 				}
 				// Each pipe recomputes its Point1 and Point2 while it is drawn. Hit testing and
 				// selection then use the positions from the last paint.
-				num5 = num4 = (float)(this.Height / 2);
-				graphics.DrawLine(pen, num2, num4, num3, num5);
+				arrowEndY = arrowStartY = (float)(this.Height / 2);
+				graphics.DrawLine(pen, arrowStartX, arrowStartY, arrowEndX, arrowEndY);
 				if (this.Height > 400)
 				{
-					num5 = num4 = (float)(this.Height - 80);
-					graphics.DrawLine(pen, num2, num4, num3, num5);
+					arrowEndY = arrowStartY = (float)(this.Height - 80);
+					graphics.DrawLine(pen, arrowStartX, arrowStartY, arrowEndX, arrowEndY);
 				}
 			}
 			if (this.Flow == null)
@@ -1530,11 +1530,11 @@ namespace TelveRio.Core.Controls
 			this.CalibrateTreeNodeOffset();
 			if (!this.selectionEnd.IsEmpty)
 			{
-				int x = Math.Max(this.selectionStart.X, this.selectionEnd.X);
-				int x2 = Math.Min(this.selectionStart.X, this.selectionEnd.X);
-				int y = Math.Max(this.selectionStart.Y, this.selectionEnd.Y);
-				int y2 = Math.Min(this.selectionStart.Y, this.selectionEnd.Y);
-				graphics.FillRectangle(Brushes.LightGray, x2, y2, x - x2, y - y2);
+				int maxX = Math.Max(this.selectionStart.X, this.selectionEnd.X);
+				int minX = Math.Min(this.selectionStart.X, this.selectionEnd.X);
+				int maxY = Math.Max(this.selectionStart.Y, this.selectionEnd.Y);
+				int minY = Math.Min(this.selectionStart.Y, this.selectionEnd.Y);
+				graphics.FillRectangle(Brushes.LightGray, minX, minY, maxX - minX, maxY - minY);
 			}
 			foreach (Pipe current in this.Flow.Pipes)
 			{
@@ -1601,13 +1601,13 @@ namespace TelveRio.Core.Controls
 						}
 						if (point.X != 0 || point.Y != 0)
 						{
-							int num8 = i + 1;
+							int inputNumber = i + 1;
 							Font font = new Font("Arial", 7f, FontStyle.Bold);
-							string s = num8.ToString();
-							int width2 = s.Length * 5 + 5;
-							Rectangle rect = new Rectangle(point.X + 2, point.Y - 12, width2, 10);
+							string numberText = inputNumber.ToString();
+							int badgeWidth = numberText.Length * 5 + 5;
+							Rectangle rect = new Rectangle(point.X + 2, point.Y - 12, badgeWidth, 10);
 							graphics.FillRectangle(Brushes.Yellow, rect);
-							graphics.DrawString(s, font, Brushes.Black, rect);
+							graphics.DrawString(numberText, font, Brushes.Black, rect);
 							font.Dispose();
 						}
 					}
@@ -1617,8 +1617,8 @@ namespace TelveRio.Core.Controls
 			// gap.
 			if (this.HorizontalScrollBarVisible && this.VerticalScrollBarVisible)
 			{
-				int num9 = this.horizontalScrollBar.Height;
-				graphics.FillRectangle(Brushes.LightGray, this.Width - num9, this.Height - num9, num9, num9);
+				int cornerSize = this.horizontalScrollBar.Height;
+				graphics.FillRectangle(Brushes.LightGray, this.Width - cornerSize, this.Height - cornerSize, cornerSize, cornerSize);
 			}
 			pen.Dispose();
 		}
@@ -1635,10 +1635,10 @@ namespace TelveRio.Core.Controls
 				FHTreeNode fHTreeNode = (FHTreeNode)this.Flow.DefinitionRead.Adapter.TreeNode;
 				if (fHTreeNode != null)
 				{
-					Point point = new Point(0, FHDesignPage.treeNodeOffsetY + fHTreeNode.Bounds.Height / 2);
-					Point point2 = this.PointToScreen(point);
-					Point point3 = new Point(0, fHTreeNode.ScreenY);
-					FHDesignPage.treeNodeOffsetY = FHDesignPage.treeNodeOffsetY + point3.Y - point2.Y + fHTreeNode.Bounds.Height;
+					Point pagePoint = new Point(0, FHDesignPage.treeNodeOffsetY + fHTreeNode.Bounds.Height / 2);
+					Point pageScreenPoint = this.PointToScreen(pagePoint);
+					Point nodeScreenPoint = new Point(0, fHTreeNode.ScreenY);
+					FHDesignPage.treeNodeOffsetY = FHDesignPage.treeNodeOffsetY + nodeScreenPoint.Y - pageScreenPoint.Y + fHTreeNode.Bounds.Height;
 					FHDesignPage.treeNodeOffsetCalibrated = true;
 				}
 			}
@@ -1647,40 +1647,40 @@ namespace TelveRio.Core.Controls
 		private void DrawFieldToFieldPipe(Graphics graphics, Pipe pipe)
 		{
 			Field field = this.Flow.DefinitionWrite.GetField(pipe.GuidIn);
-			Field field2 = this.Flow.DefinitionRead.GetField(pipe.GuidOut);
-			if (field != null && field2 != null)
+			Field readField = this.Flow.DefinitionRead.GetField(pipe.GuidOut);
+			if (field != null && readField != null)
 			{
 				FHTreeNode treeNode = field.TreeNode;
-				FHTreeNode treeNode2 = field2.TreeNode;
-				if (treeNode != null && treeNode2 != null)
+				FHTreeNode readTreeNode = readField.TreeNode;
+				if (treeNode != null && readTreeNode != null)
 				{
 					this.CalibrateTreeNodeOffset();
-					int num = 0;
+					int scrollBarWidth = 0;
 					if (this.VerticalScrollBarVisible)
 					{
-						num = this.verticalScrollBar.Width;
+						scrollBarWidth = this.verticalScrollBar.Width;
 					}
-					int num2 = treeNode.Bounds.Top;
-					int num3 = treeNode.Bounds.Height;
-					int num4 = treeNode2.Bounds.Top;
-					int num5 = treeNode2.Bounds.Height;
+					int writeNodeTop = treeNode.Bounds.Top;
+					int writeNodeHeight = treeNode.Bounds.Height;
+					int readNodeTop = readTreeNode.Bounds.Top;
+					int readNodeHeight = readTreeNode.Bounds.Height;
 					// Under a collapsed parent, the line ends at the parent's row, since the
 					// field's own row is not shown.
 					if (!treeNode.Parent.IsExpanded)
 					{
-						num2 = treeNode.Parent.Bounds.Top;
-						num3 = treeNode.Parent.Bounds.Height;
+						writeNodeTop = treeNode.Parent.Bounds.Top;
+						writeNodeHeight = treeNode.Parent.Bounds.Height;
 					}
-					if (!treeNode2.Parent.IsExpanded)
+					if (!readTreeNode.Parent.IsExpanded)
 					{
-						num4 = treeNode2.Parent.Bounds.Top;
-						num5 = treeNode2.Parent.Bounds.Height;
+						readNodeTop = readTreeNode.Parent.Bounds.Top;
+						readNodeHeight = readTreeNode.Parent.Bounds.Height;
 					}
 					// Write fields attach at the right edge, left of the vertical bar when it is
 					// visible. Read fields attach at the left edge. Y is the offset plus the node
 					// top, minus half the node height.
-					pipe.Point1 = new Point(this.Width - num, FHDesignPage.treeNodeOffsetY + num2 - num3 / 2);
-					pipe.Point2 = new Point(0, FHDesignPage.treeNodeOffsetY + num4 - num5 / 2);
+					pipe.Point1 = new Point(this.Width - scrollBarWidth, FHDesignPage.treeNodeOffsetY + writeNodeTop - writeNodeHeight / 2);
+					pipe.Point2 = new Point(0, FHDesignPage.treeNodeOffsetY + readNodeTop - readNodeHeight / 2);
 					Pen p = this.CreatePipePen(pipe);
 					graphics.DrawLine(p, pipe.Point1, pipe.Point2);
 					p.Dispose();
@@ -1703,19 +1703,19 @@ namespace TelveRio.Core.Controls
 					{
 						return;
 					}
-					int num = 0;
+					int scrollBarWidth = 0;
 					if (this.VerticalScrollBarVisible)
 					{
-						num = this.verticalScrollBar.Width;
+						scrollBarWidth = this.verticalScrollBar.Width;
 					}
-					int num2 = treeNode.Bounds.Top;
-					int num3 = treeNode.Bounds.Height;
+					int nodeTop = treeNode.Bounds.Top;
+					int nodeHeight = treeNode.Bounds.Height;
 					if (!treeNode.Parent.IsExpanded)
 					{
-						num2 = treeNode.Parent.Bounds.Top;
-						num3 = treeNode.Parent.Bounds.Height;
+						nodeTop = treeNode.Parent.Bounds.Top;
+						nodeHeight = treeNode.Parent.Bounds.Height;
 					}
-					pipe.Point1 = new Point(this.Width - num, FHDesignPage.treeNodeOffsetY + num2 - num3 / 2);
+					pipe.Point1 = new Point(this.Width - scrollBarWidth, FHDesignPage.treeNodeOffsetY + nodeTop - nodeHeight / 2);
 					pipe.Point2 = heaterControl.GetPipePointOut(pipe.GuidOut);
 					Pen p = this.CreatePipePen(pipe);
 					graphics.DrawLine(p, pipe.Point1, pipe.Point2);
@@ -1727,17 +1727,17 @@ namespace TelveRio.Core.Controls
 		private void DrawHeaterToHeaterPipe(Graphics graphics, Pipe pipe)
 		{
 			BaseHeater baseHeater = this.Flow.Heaters[pipe.GuidIn];
-			BaseHeater baseHeater2 = this.Flow.Heaters[pipe.GuidOut];
-			if (baseHeater != null && baseHeater2 != null)
+			BaseHeater sourceHeater = this.Flow.Heaters[pipe.GuidOut];
+			if (baseHeater != null && sourceHeater != null)
 			{
 				BaseHeaterControl heaterControl = baseHeater.HeaterControl;
 				if (heaterControl != null)
 				{
-					BaseHeaterControl heaterControl2 = baseHeater2.HeaterControl;
-					if (heaterControl2 != null)
+					BaseHeaterControl sourceHeaterControl = sourceHeater.HeaterControl;
+					if (sourceHeaterControl != null)
 					{
 						pipe.Point1 = heaterControl.GetPipePointIn(pipe.GuidOut);
-						pipe.Point2 = heaterControl2.GetPipePointOut(pipe.GuidIn);
+						pipe.Point2 = sourceHeaterControl.GetPipePointOut(pipe.GuidIn);
 						Pen p = this.CreatePipePen(pipe);
 						graphics.DrawLine(p, pipe.Point1, pipe.Point2);
 						p.Dispose();
@@ -1762,14 +1762,14 @@ namespace TelveRio.Core.Controls
 				{
 					this.CalibrateTreeNodeOffset();
 					int y = treeNode.Bounds.Top;
-					int num = treeNode.Bounds.Height;
+					int nodeHeight = treeNode.Bounds.Height;
 					if (!treeNode.Parent.IsExpanded)
 					{
 						y = treeNode.Parent.Bounds.Top;
-						num = treeNode.Parent.Bounds.Height;
+						nodeHeight = treeNode.Parent.Bounds.Height;
 					}
 					pipe.Point1 = heaterControl.GetPipePointIn(pipe.GuidOut);
-					pipe.Point2 = new Point(0, FHDesignPage.treeNodeOffsetY + y - num / 2);
+					pipe.Point2 = new Point(0, FHDesignPage.treeNodeOffsetY + y - nodeHeight / 2);
 					Pen p = this.CreatePipePen(pipe);
 					graphics.DrawLine(p, pipe.Point1, pipe.Point2);
 					p.Dispose();
@@ -1820,27 +1820,27 @@ namespace TelveRio.Core.Controls
 				{
 					return;
 				}
-				BaseHeater baseHeater2 = null;
+				BaseHeater newHeater = null;
 				Type type = data.Data.GetType();
 				if (type == typeof(HCustomScript))
 				{
 					HCustomScript hCustomScript = (HCustomScript)data.Data;
 					hCustomScript.FlowObject = this.Flow;
 					hCustomScript.XML = this.Flow.XML;
-					baseHeater2 = hCustomScript.Copy();
-					baseHeater2.ID = Guid.NewGuid();
+					newHeater = hCustomScript.Copy();
+					newHeater.ID = Guid.NewGuid();
 				}
 				else
 				{
-					baseHeater2 = BaseHeater.CreateHeaterFormType(type);
+					newHeater = BaseHeater.CreateHeaterFormType(type);
 				}
-				baseHeater2.Layer = this.LayerID;
-				baseHeater2.HeaterControl.SetSizeforDesignPanel();
-				baseHeater2.HeaterControl.Location = this.SnapHeaterToGrid(this.PointToClient(new Point(e.X - baseHeater2.HeaterControl.Width / 2, e.Y - baseHeater2.HeaterControl.Height / 2)));
-				baseHeater2.HeaterControl.DefinitionChanged += new DefinitionChangedEvent(this.HeaterControl_DefinitionChanged);
-				this.Controls.Add(baseHeater2.HeaterControl);
-				this.Flow.Heaters.Add(baseHeater2);
-				BaseHeaterControl.ActiveHeaterControl = baseHeater2.HeaterControl;
+				newHeater.Layer = this.LayerID;
+				newHeater.HeaterControl.SetSizeforDesignPanel();
+				newHeater.HeaterControl.Location = this.SnapHeaterToGrid(this.PointToClient(new Point(e.X - newHeater.HeaterControl.Width / 2, e.Y - newHeater.HeaterControl.Height / 2)));
+				newHeater.HeaterControl.DefinitionChanged += new DefinitionChangedEvent(this.HeaterControl_DefinitionChanged);
+				this.Controls.Add(newHeater.HeaterControl);
+				this.Flow.Heaters.Add(newHeater);
+				BaseHeaterControl.ActiveHeaterControl = newHeater.HeaterControl;
 			}
 			this.OnDefinitionChanged(null);
 			this.Invalidate(false);
@@ -1945,21 +1945,21 @@ namespace TelveRio.Core.Controls
 			{
 				this.horizontalScrollVisible = value;
 				this.horizontalScrollBar.Visible = value;
-				int num = 0;
+				int cornerGap = 0;
 				if (this.verticalScrollVisible && this.horizontalScrollVisible)
 				{
-					num = 18;
+					cornerGap = 18;
 				}
-				if (this.horizontalScrollBar.Size.Width != this.Width - num || this.horizontalScrollBar.Location.Y != this.Height - 18)
+				if (this.horizontalScrollBar.Size.Width != this.Width - cornerGap || this.horizontalScrollBar.Location.Y != this.Height - 18)
 				{
-					HScrollBar hscrollBar = this.horizontalScrollBar;
+					HScrollBar oldScrollBar = this.horizontalScrollBar;
 					this.Controls.Remove(this.horizontalScrollBar);
 					this.horizontalScrollBar = new HScrollBar();
 					this.horizontalScrollBar.SmallChange = 10;
 					this.horizontalScrollBar.LargeChange = 150;
 					this.horizontalScrollBar.Location = new Point(0, this.Height - 18);
-					this.horizontalScrollBar.Size = new Size(this.Width - num, 18);
-					SetScrollRange(this.horizontalScrollBar, hscrollBar.Minimum, hscrollBar.Maximum, hscrollBar.Value);
+					this.horizontalScrollBar.Size = new Size(this.Width - cornerGap, 18);
+					SetScrollRange(this.horizontalScrollBar, oldScrollBar.Minimum, oldScrollBar.Maximum, oldScrollBar.Value);
 					this.horizontalScrollBar.Scroll += new ScrollEventHandler(horizontalScrollBar_Scroll);
 					this.horizontalScrollBar.MouseLeave += new EventHandler(horizontalScrollBar_MouseLeave);
 					this.Controls.Add(this.horizontalScrollBar);
@@ -1992,21 +1992,21 @@ namespace TelveRio.Core.Controls
 			{
 				this.verticalScrollVisible = value;
 				this.verticalScrollBar.Visible = value;
-				int num = 0;
+				int cornerGap = 0;
 				if (this.verticalScrollVisible && this.horizontalScrollVisible)
 				{
-					num = 18;
+					cornerGap = 18;
 				}
-				if (this.verticalScrollBar.Size.Height != this.Height - num || this.verticalScrollBar.Location.X != this.Width - 18)
+				if (this.verticalScrollBar.Size.Height != this.Height - cornerGap || this.verticalScrollBar.Location.X != this.Width - 18)
 				{
-					VScrollBar vscrollBar = this.verticalScrollBar;
+					VScrollBar oldScrollBar = this.verticalScrollBar;
 					this.Controls.Remove(this.verticalScrollBar);
 					this.verticalScrollBar = new VScrollBar();
 					this.verticalScrollBar.SmallChange = 10;
 					this.verticalScrollBar.LargeChange = 150;
 					this.verticalScrollBar.Location = new Point(this.Width - 18, 0);
-					this.verticalScrollBar.Size = new Size(18, this.Height - num);
-					SetScrollRange(this.verticalScrollBar, vscrollBar.Minimum, vscrollBar.Maximum, vscrollBar.Value);
+					this.verticalScrollBar.Size = new Size(18, this.Height - cornerGap);
+					SetScrollRange(this.verticalScrollBar, oldScrollBar.Minimum, oldScrollBar.Maximum, oldScrollBar.Value);
 					this.verticalScrollBar.Scroll += new ScrollEventHandler(verticalScrollBar_Scroll);
 					this.verticalScrollBar.MouseLeave += new EventHandler(verticalScrollBar_MouseLeave);
 					this.Controls.Add(this.verticalScrollBar);
@@ -2063,21 +2063,21 @@ namespace TelveRio.Core.Controls
 			Pipe[] nearINPipes = this.Flow.Pipes.GetNearINPipes(heater.ID);
 			if (nearINPipes != null)
 			{
-				Pipe[] array = nearINPipes;
-				for (int i = 0; i < array.Length; i++)
+				Pipe[] inPipes = nearINPipes;
+				for (int i = 0; i < inPipes.Length; i++)
 				{
-					Pipe rectangle = array[i];
-					this.Invalidate(rectangle.Rectangle);
+					Pipe inPipe = inPipes[i];
+					this.Invalidate(inPipe.Rectangle);
 				}
 			}
 			nearINPipes = this.Flow.Pipes.GetNearOUTPipes(heater.ID);
 			if (nearINPipes != null)
 			{
-				Pipe[] array2 = nearINPipes;
-				for (int j = 0; j < array2.Length; j++)
+				Pipe[] outPipes = nearINPipes;
+				for (int j = 0; j < outPipes.Length; j++)
 				{
-					Pipe rectangle2 = array2[j];
-					this.Invalidate(rectangle2.Rectangle);
+					Pipe outPipe = outPipes[j];
+					this.Invalidate(outPipe.Rectangle);
 				}
 			}
 			this.Flow.Heaters.Remove(heater);
@@ -2100,25 +2100,25 @@ namespace TelveRio.Core.Controls
 		{
 			if (Config.SnapHeaterToGrid > 0)
 			{
-				int num = Config.SnapHeaterToGrid * 3;
-				int num2 = p.X % num;
-				if (num2 >= num)
+				int gridSize = Config.SnapHeaterToGrid * 3;
+				int remainder = p.X % gridSize;
+				if (remainder >= gridSize)
 				{
-					p.X += num - num2;
+					p.X += gridSize - remainder;
 				}
 				else
 				{
-					p.X -= num2;
+					p.X -= remainder;
 				}
-				num = Config.SnapHeaterToGrid;
-				num2 = p.Y % num;
-				if (num2 < num)
+				gridSize = Config.SnapHeaterToGrid;
+				remainder = p.Y % gridSize;
+				if (remainder < gridSize)
 				{
-					p.Y -= (num2 - 5);
+					p.Y -= (remainder - 5);
 				}
 				else
 				{
-					p.Y += (num - num2 - 5);
+					p.Y += (gridSize - remainder - 5);
 				}
 			}
 			return p;
@@ -2130,15 +2130,15 @@ namespace TelveRio.Core.Controls
 		/// </summary>
 		private bool CanAddHeater(BaseHeater heater)
 		{
-			int num = 0;
+			int sortCount = 0;
 			foreach (BaseHeater current in this.Flow.Heaters)
 			{
 				if (current is HSort)
 				{
-					num++;
+					sortCount++;
 				}
 			}
-			if (heater is HSort && num != 0)
+			if (heater is HSort && sortCount != 0)
 			{
 				MessageBox.Show(RM.GetString("FHDesignPage_1002"), Config.AppName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				return false;
@@ -2195,10 +2195,10 @@ namespace TelveRio.Core.Controls
 				Pipe[] nearINPipes = this.Flow.Pipes.GetNearINPipes(heater.ID);
 				if (nearINPipes != null)
 				{
-					Pipe[] array = nearINPipes;
-					for (int i = 0; i < array.Length; i++)
+					Pipe[] inPipes = nearINPipes;
+					for (int i = 0; i < inPipes.Length; i++)
 					{
-						Pipe pipe = array[i];
+						Pipe pipe = inPipes[i];
 						if (pipe.Layer != layer)
 						{
 							pipe.Layer = layer;
@@ -2209,14 +2209,14 @@ namespace TelveRio.Core.Controls
 				nearINPipes = this.Flow.Pipes.GetNearOUTPipes(heater.ID);
 				if (nearINPipes != null)
 				{
-					Pipe[] array2 = nearINPipes;
-					for (int j = 0; j < array2.Length; j++)
+					Pipe[] outPipes = nearINPipes;
+					for (int j = 0; j < outPipes.Length; j++)
 					{
-						Pipe pipe2 = array2[j];
-						if (pipe2.Layer != layer)
+						Pipe outPipe = outPipes[j];
+						if (outPipe.Layer != layer)
 						{
-							pipe2.Layer = layer;
-							this.MoveHeaterToLayer(this.Flow.Heaters[pipe2.GuidIn], layer);
+							outPipe.Layer = layer;
+							this.MoveHeaterToLayer(this.Flow.Heaters[outPipe.GuidIn], layer);
 						}
 					}
 				}
