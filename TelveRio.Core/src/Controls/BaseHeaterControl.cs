@@ -180,15 +180,15 @@ private void tsmiContextToLayer_Selected(object sender, EventArgs e)
 		return;
 	}
 	Heater.HeaterControl.Marked = true;
-	Guid empty;
+	Guid targetLayer;
 	var menuItem = (MenuItem)sender;
-	empty = Guid.Empty;
+	targetLayer = Guid.Empty;
 	if (menuItem.Tag is Guid)
 	{
-		empty = (Guid)menuItem.Tag;
+		targetLayer = (Guid)menuItem.Tag;
 	}
 	var fHDesignPage = (FHDesignPage)Parent;
-	fHDesignPage.SelectedObjectsSwitchToLayer(empty);
+	fHDesignPage.SelectedObjectsSwitchToLayer(targetLayer);
 }
 
 private void tsmiContextToLayerNew_Click(object sender, EventArgs e)
@@ -372,12 +372,12 @@ private void BaseHeaterControl_DragOver(object sender, DragEventArgs e)
 				baseHeater = (BaseHeater)dragDropData.Data;
 			}
 			var clientPoint = PointToClient(new Point(e.X, e.Y));
-			bool flag = IsDragDropIn(clientPoint.X);
+			bool isDropOnInput = IsDragDropIn(clientPoint.X);
 			Field field;
-			bool flag2 = IsDragDropOut(clientPoint.X);
+			bool isDropOnOutput = IsDragDropOut(clientPoint.X);
 			// A single-input heater accepts a link on its input end only if it has input values
 			// and no pipe already feeds it.
-			if (flag && !Heater.MultiIN)
+			if (isDropOnInput && !Heater.MultiIN)
 			{
 				if (Heater.InValuesCount != 0)
 				{
@@ -395,11 +395,11 @@ private void BaseHeaterControl_DragOver(object sender, DragEventArgs e)
 			{
 				// For a heater being dragged, it cannot feed this input unless it produces output,
 				// and it cannot receive from this output unless it has input values.
-				if (flag && !baseHeater.Output)
+				if (isDropOnInput && !baseHeater.Output)
 				{
 					return;
 				}
-				if (flag2 && baseHeater.InValuesCount == 0)
+				if (isDropOnOutput && baseHeater.InValuesCount == 0)
 				{
 					return;
 				}
@@ -411,7 +411,7 @@ private void BaseHeaterControl_DragOver(object sender, DragEventArgs e)
 					// A field output links to this heater's input end, and a field input links to
 					// its output end. A field that already has an incoming pipe is refused. Field
 					// links are allowed only for heaters that run at 0 or per row.
-					if ((dragDropData.Type == DragDropType.FieldOut & flag) || (dragDropData.Type == DragDropType.FieldIn & flag2))
+					if ((dragDropData.Type == DragDropType.FieldOut & isDropOnInput) || (dragDropData.Type == DragDropType.FieldIn & isDropOnOutput))
 					{
 						if (dragDropData.Data != null && dragDropData.Data is Field)
 						{
@@ -432,7 +432,7 @@ private void BaseHeaterControl_DragOver(object sender, DragEventArgs e)
 			}
 			// Heater-to-heater links need opposite ends: a dragged input dropped on this output,
 			// or a dragged output dropped on this input. Both heaters must be on a design page.
-			if ((dragDropData.Type == DragDropType.HeaterIn && flag2) || (dragDropData.Type == DragDropType.HeaterOut && flag))
+			if ((dragDropData.Type == DragDropType.HeaterIn && isDropOnOutput) || (dragDropData.Type == DragDropType.HeaterOut && isDropOnInput))
 			{
 				if (baseHeater.HeaterControl != this && baseHeater.HeaterControl.Parent.GetType() == typeof(FHDesignPage))
 				{
@@ -538,14 +538,14 @@ private void HighlightNearPipes()
 		if (Parent.GetType() == typeof(FHDesignPage))
 		{
 			var fHDesignPage = (FHDesignPage)Parent;
-			int num = 0;
+			int selfMarkedCount = 0;
 			if (Marked)
 			{
-				num++;
+				selfMarkedCount++;
 			}
 			// Neighbouring pipes are highlighted only when this heater is the only selection. With
 			// several heaters selected, the existing highlighting is left as it is.
-			if (fHDesignPage.SelectedHeaterCount > num)
+			if (fHDesignPage.SelectedHeaterCount > selfMarkedCount)
 			{
 				return;
 			}
@@ -564,9 +564,9 @@ private void HighlightNearPipes()
 		if (nearINPipes != null)
 		{
 			var array = nearINPipes;
-			foreach (var pipe2 in array)
+			foreach (var outPipe in array)
 			{
-				pipe2.Bold = true;
+				outPipe.Bold = true;
 			}
 		}
 		Config.InvalidateDesignPanel();
@@ -649,7 +649,7 @@ private void BaseHeaterControl_MouseUp(object sender, MouseEventArgs e)
 
 private void BaseHeaterControl_MouseDown(object sender, MouseEventArgs e)
 {
-	int num = 0;
+	int markedCount = 0;
 	ActiveHeaterControl = this;
 	// A plain left click, without Ctrl, clears the marks on every heater of the flow before this
 	// click's own handling runs.
@@ -687,10 +687,10 @@ private void BaseHeaterControl_MouseDown(object sender, MouseEventArgs e)
 	}
 	if (e.Button == MouseButtons.Right)
 	{
-		bool flag = false;
+		bool onDesignPage = false;
 		if (Parent.GetType() == typeof(FHDesignPage))
 		{
-			flag = true;
+			onDesignPage = true;
 		}
 		Focus();
 		var contextMenu = new ContextMenu();
@@ -707,31 +707,31 @@ private void BaseHeaterControl_MouseDown(object sender, MouseEventArgs e)
 			{
 				if (item.HeaterControl != null && item.HeaterControl.Marked)
 				{
-					num++;
+					markedCount++;
 				}
 			}
 		}
-		if (flag)
+		if (onDesignPage)
 		{
 			contextMenu.MenuItems.Add(RM.GetString("BaseHeaterControl_1011"), tsmiContextCopyHeater_Click);
 			if (Heater != null)
 			{
 				var nearINPipes = Heater.FlowObject.Pipes.GetNearINPipes(Heater.ID);
 				var nearOUTPipes = Heater.FlowObject.Pipes.GetNearOUTPipes(Heater.ID);
-				bool flag2 = false;
+				bool canReconnect = false;
 				// The cut-and-reconnect entries appear only for a heater with exactly one pipe in
 				// and one pipe out, which is what RemoveHeater can bridge.
-				if (num <= 1 && nearINPipes != null && nearOUTPipes != null && nearINPipes.Length == 1 && nearOUTPipes.Length == 1)
+				if (markedCount <= 1 && nearINPipes != null && nearOUTPipes != null && nearINPipes.Length == 1 && nearOUTPipes.Length == 1)
 				{
-					flag2 = true;
+					canReconnect = true;
 					contextMenu.MenuItems.Add(RM.GetString("BaseHeaterControl_1012"), tsmiContextCutHeaterAndPipes_Click);
 				}
 				contextMenu.MenuItems.Add(RM.GetString("BaseHeaterControl_1000"), tsmiContextDeleteHeaterPipes_Click);
-				if (flag2)
+				if (canReconnect)
 				{
 					contextMenu.MenuItems.Add(RM.GetString("BaseHeaterControl_1009"), tsmiContextCutHeater_Click);
 				}
-				if (num <= 1)
+				if (markedCount <= 1)
 				{
 					contextMenu.MenuItems.Add("-");
 					if (nearINPipes != null && nearINPipes.Length > 1)
@@ -740,28 +740,28 @@ private void BaseHeaterControl_MouseDown(object sender, MouseEventArgs e)
 						contextMenu.MenuItems.Add("-");
 					}
 					MenuItem menuItem = null;
-					bool flag3 = false;
-					bool flag4 = false;
+					bool flowHasGroupBy = false;
+					bool flowHasGroupOut = false;
 					// Group-by and group-out options appear only if the flow contains such a
 					// grouping heater and this heater supports the role.
-					foreach (var item2 in Heater.FlowObject.Heaters)
+					foreach (var flowHeater in Heater.FlowObject.Heaters)
 					{
-						if (item2 is HGroupBy)
+						if (flowHeater is HGroupBy)
 						{
-							flag3 = true;
+							flowHasGroupBy = true;
 						}
-						else if (item2 is HGroupOut)
+						else if (flowHeater is HGroupOut)
 						{
-							flag4 = true;
+							flowHasGroupOut = true;
 						}
 					}
-					if (flag3 && Heater.SupportGroupBy)
+					if (flowHasGroupBy && Heater.SupportGroupBy)
 					{
 						menuItem = new MenuItem(RM.GetString("BaseHeaterControl_1002"), tsmiContextGroupBy_Click);
 						menuItem.Checked = Heater.ActAsGroupBy;
 						contextMenu.MenuItems.Add(menuItem);
 					}
-					if (flag4 && Heater.SupportGroupOut)
+					if (flowHasGroupOut && Heater.SupportGroupOut)
 					{
 						menuItem = new MenuItem(RM.GetString("BaseHeaterControl_1003"), tsmiContextGroupOut_Click);
 						menuItem.Checked = Heater.ActAsGroupOut;
@@ -773,30 +773,30 @@ private void BaseHeaterControl_MouseDown(object sender, MouseEventArgs e)
 			// layer except the heater's own, with the layer ID in Tag.
 			if (Heater.FlowObject.Layers.Count > 1)
 			{
-				var menuItem2 = new MenuItem(RM.GetString("BaseHeaterControl_1007"));
+				var layerMenu = new MenuItem(RM.GetString("BaseHeaterControl_1007"));
 				foreach (var layer in Heater.FlowObject.Layers)
 				{
 					if (!(layer.ID == Heater.Layer))
 					{
-						var menuItem3 = new MenuItem(layer.Name, tsmiContextToLayer_Selected);
-						menuItem3.Tag = layer.ID;
-						menuItem2.MenuItems.Add(menuItem3);
+						var layerItem = new MenuItem(layer.Name, tsmiContextToLayer_Selected);
+						layerItem.Tag = layer.ID;
+						layerMenu.MenuItems.Add(layerItem);
 					}
 				}
-				contextMenu.MenuItems.Add(menuItem2);
+				contextMenu.MenuItems.Add(layerMenu);
 			}
 			contextMenu.MenuItems.Add(RM.GetString("BaseHeaterControl_1006"), tsmiContextToLayerNew_Click);
 			contextMenu.MenuItems.Add("-");
-			if (num <= 1)
+			if (markedCount <= 1)
 			{
 				contextMenu.MenuItems.Add(RM.GetString("BaseHeaterControl_1004"), tsmiContextHeaterProps_Click);
 				contextMenu.MenuItems.Add(RM.GetString("BaseHeaterControl_1013"), tsmiContextNotes_Click);
-				var menuItem4 = new MenuItem(RM.GetString("BaseHeaterControl_1014"), tsmiContextBreakpoint_Click);
-				menuItem4.Checked = Heater.Breakpoint;
-				contextMenu.MenuItems.Add(menuItem4);
+				var breakpointItem = new MenuItem(RM.GetString("BaseHeaterControl_1014"), tsmiContextBreakpoint_Click);
+				breakpointItem.Checked = Heater.Breakpoint;
+				contextMenu.MenuItems.Add(breakpointItem);
 			}
 		}
-		if (num <= 1)
+		if (markedCount <= 1)
 		{
 			contextMenu.MenuItems.Add(RM.GetString("BaseHeaterControl_1005"), tsmiContextHelp_Click);
 		}
@@ -878,32 +878,32 @@ public void PaintOnDesignPanel(Graphics g = null)
 		{
 			color = Color.Red;
 		}
-		var pen2 = new Pen(color, 4f);
+		var statusPen = new Pen(color, 4f);
 		if (ActiveHeaterControl == this)
 		{
-			g.DrawLine(pen2, 14, Height - 4, 36, Height - 4);
+			g.DrawLine(statusPen, 14, Height - 4, 36, Height - 4);
 		}
 		if (Heater.IsError || Heater.IsWarning)
 		{
-			g.DrawRectangle(pen2, Width - 4, 0, 4, 4);
+			g.DrawRectangle(statusPen, Width - 4, 0, 4, 4);
 		}
 	}
 	// Heaters that run at the start or end get bar markers on the left or right instead of input
 	// and output stubs.
 	if (Heater.RunAt != 0 && Heater.RunAt != HeaterRunAt.EachRow)
 	{
-		var pen3 = new Pen(Color.Black, 5f);
+		var runAtPen = new Pen(Color.Black, 5f);
 		if (Heater.RunAt == HeaterRunAt.Start)
 		{
-			g.DrawLine(pen3, 5, 25, 14, 25);
-			g.DrawLine(pen3, 3, 18, 3, 32);
+			g.DrawLine(runAtPen, 5, 25, 14, 25);
+			g.DrawLine(runAtPen, 3, 18, 3, 32);
 		}
 		else if (Heater.RunAt == HeaterRunAt.End)
 		{
-			g.DrawLine(pen3, 45, 25, 36, 25);
-			g.DrawLine(pen3, 47, 18, 47, 32);
+			g.DrawLine(runAtPen, 45, 25, 36, 25);
+			g.DrawLine(runAtPen, 47, 18, 47, 32);
 		}
-		pen3.Dispose();
+		runAtPen.Dispose();
 	}
 	else
 	{
@@ -913,19 +913,19 @@ public void PaintOnDesignPanel(Graphics g = null)
 		{
 			if (!Heater.MultiIN)
 			{
-				var pen4 = new Pen(Color.Black, 5f);
-				pen4.StartCap = LineCap.ArrowAnchor;
-				pen4.EndCap = LineCap.Square;
-				g.DrawLine(pen4, 0, 25, 12, 25);
-				pen4.Dispose();
+				var arrowPen = new Pen(Color.Black, 5f);
+				arrowPen.StartCap = LineCap.ArrowAnchor;
+				arrowPen.EndCap = LineCap.Square;
+				g.DrawLine(arrowPen, 0, 25, 12, 25);
+				arrowPen.Dispose();
 			}
 			else if (Heater.RunAt == HeaterRunAt.EachRow)
 			{
-				var pen5 = new Pen(Color.Black, 5f);
-				pen5.StartCap = LineCap.DiamondAnchor;
-				pen5.EndCap = LineCap.Square;
-				g.DrawLine(pen5, 5, 25, 12, 25);
-				pen5.Dispose();
+				var inDiamondPen = new Pen(Color.Black, 5f);
+				inDiamondPen.StartCap = LineCap.DiamondAnchor;
+				inDiamondPen.EndCap = LineCap.Square;
+				g.DrawLine(inDiamondPen, 5, 25, 12, 25);
+				inDiamondPen.Dispose();
 			}
 			else
 			{
@@ -938,11 +938,11 @@ public void PaintOnDesignPanel(Graphics g = null)
 			{
 				if (Heater.RunAt == HeaterRunAt.EachRow)
 				{
-					var pen6 = new Pen(Color.Black, 5f);
-					pen6.StartCap = LineCap.DiamondAnchor;
-					pen6.EndCap = LineCap.Square;
-					g.DrawLine(pen6, 45, 25, 38, 25);
-					pen6.Dispose();
+					var outDiamondPen = new Pen(Color.Black, 5f);
+					outDiamondPen.StartCap = LineCap.DiamondAnchor;
+					outDiamondPen.EndCap = LineCap.Square;
+					g.DrawLine(outDiamondPen, 45, 25, 38, 25);
+					outDiamondPen.Dispose();
 				}
 				else
 				{
@@ -966,12 +966,12 @@ public void PaintOnDesignPanel(Graphics g = null)
 		// A heater with neither inputs nor output gets bars on both sides.
 		if (Heater.InValuesCount == 0 && !Heater.Output)
 		{
-			var pen7 = new Pen(Color.Black, 5f);
-			g.DrawLine(pen7, 5, 25, 14, 25);
-			g.DrawLine(pen7, 3, 18, 3, 32);
-			g.DrawLine(pen7, 45, 25, 36, 25);
-			g.DrawLine(pen7, 47, 18, 47, 32);
-			pen7.Dispose();
+			var barsPen = new Pen(Color.Black, 5f);
+			g.DrawLine(barsPen, 5, 25, 14, 25);
+			g.DrawLine(barsPen, 3, 18, 3, 32);
+			g.DrawLine(barsPen, 45, 25, 36, 25);
+			g.DrawLine(barsPen, 47, 18, 47, 32);
+			barsPen.Dispose();
 		}
 	}
 	if (Heater.Image != null)
@@ -986,10 +986,10 @@ public void PaintOnDesignPanel(Graphics g = null)
 	}
 	if (Marked)
 	{
-		var pen8 = new Pen(Color.Black, 1f);
+		var markPen = new Pen(Color.Black, 1f);
 		var dashPattern = new float[] { 2f, 2f };
-		pen8.DashPattern = dashPattern;
-		g.DrawRectangle(pen8, 1, 1, Width - 2, Height - 2);
+		markPen.DashPattern = dashPattern;
+		g.DrawRectangle(markPen, 1, 1, Width - 2, Height - 2);
 	}
 	// An armed breakpoint is a thin dashed red ellipse. An active one is a solid ellipse 4 pixels
 	// wide.
@@ -1000,19 +1000,19 @@ public void PaintOnDesignPanel(Graphics g = null)
 		{
 			width = 4;
 		}
-		var pen9 = new Pen(Color.Red, width);
+		var breakpointPen = new Pen(Color.Red, width);
 		if (!Heater.BreakpointActive)
 		{
-			var dashPattern2 = new float[] { 2f, 2f };
-			pen9.DashPattern = dashPattern2;
+			var breakpointDashPattern = new float[] { 2f, 2f };
+			breakpointPen.DashPattern = breakpointDashPattern;
 		}
 		if (Heater.BreakpointActive)
 		{
-			g.DrawEllipse(pen9, 2, 2, Width - 4, Height - 4);
+			g.DrawEllipse(breakpointPen, 2, 2, Width - 4, Height - 4);
 		}
 		else
 		{
-			g.DrawEllipse(pen9, 1, 1, Width - 2, Height - 2);
+			g.DrawEllipse(breakpointPen, 1, 1, Width - 2, Height - 2);
 		}
 	}
 	pen.Dispose();
@@ -1036,8 +1036,8 @@ protected void PaintOnSelectControl(PaintEventArgs pe)
 		if (Heater.GetType() == typeof(HCustomScript))
 		{
 			var hCustomScript = (HCustomScript)Heater;
-			var font2 = new Font(FontFamily.GenericSansSerif, 9f, FontStyle.Bold);
-			graphics.DrawString(hCustomScript.ShortName, font2, Brushes.Black, 1f, 3f);
+			var shortNameFont = new Font(FontFamily.GenericSansSerif, 9f, FontStyle.Bold);
+			graphics.DrawString(hCustomScript.ShortName, shortNameFont, Brushes.Black, 1f, 3f);
 		}
 	}
 	else
@@ -1179,25 +1179,25 @@ private Point SnapHeaterToGrid(Point p)
 		// The horizontal step is three times the setting and the vertical step is the setting
 		// itself. For example, with a setting of 10, X = 47 gives 47 % 30 = 17 and snaps to 30,
 		// and Y = 47 gives 47 % 10 = 7 and becomes 47 - (7 - 5) = 45.
-		int num = Config.SnapHeaterToGrid * 3;
-		int num2 = p.X % num;
-		if (num2 < num)
+		int gridStep = Config.SnapHeaterToGrid * 3;
+		int gridOffset = p.X % gridStep;
+		if (gridOffset < gridStep)
 		{
-			p.X -= num2;
+			p.X -= gridOffset;
 		}
 		else
 		{
-			p.X += num - num2;
+			p.X += gridStep - gridOffset;
 		}
-		num = Config.SnapHeaterToGrid;
-		num2 = p.Y % num;
-		if (num2 >= num)
+		gridStep = Config.SnapHeaterToGrid;
+		gridOffset = p.Y % gridStep;
+		if (gridOffset >= gridStep)
 		{
-			p.Y += num - num2 - 5;
+			p.Y += gridStep - gridOffset - 5;
 		}
 		else
 		{
-			p.Y -= num2 - 5;
+			p.Y -= gridOffset - 5;
 		}
 	}
 	return p;
@@ -1255,25 +1255,25 @@ private void RemoveHeater(bool reconnectPipes)
 				// connected without this heater.
 				var pipe = new Pipe(nearOUTPipes[0].GuidIn, nearINPipes[0].GuidOut, pipeType);
 				pipe.Layer = Config.ActiveLayer;
-				bool flag;
+				bool outPipeFound;
 				Guid iD;
-				int num = 0;
+				int outPipeIndex = 0;
 				// Find where the outgoing pipe sits in the pipe list, so the bridging pipe can be
 				// inserted at that same index and the order of the other pipes stays the same.
-				for (flag = false, num = 0; num < Heater.FlowObject.Pipes.Count; num++)
+				for (outPipeFound = false, outPipeIndex = 0; outPipeIndex < Heater.FlowObject.Pipes.Count; outPipeIndex++)
 				{
-					iD = Heater.FlowObject.Pipes[num].ID;
+					iD = Heater.FlowObject.Pipes[outPipeIndex].ID;
 					if (iD.CompareTo(nearOUTPipes[0].ID) == 0)
 					{
-						flag = true;
+						outPipeFound = true;
 						break;
 					}
 				}
 				Heater.FlowObject.Pipes.Remove(nearINPipes[0]);
 				Heater.FlowObject.Pipes.Remove(nearOUTPipes[0]);
-				if (flag)
+				if (outPipeFound)
 				{
-					Heater.FlowObject.Pipes.Insert(num, pipe);
+					Heater.FlowObject.Pipes.Insert(outPipeIndex, pipe);
 				}
 			}
 			// Remove returns true while the heater is still in the list, so this loop takes out

@@ -76,14 +76,14 @@ namespace TelveRio.Core.Controls
 			Graphics graphics = e.Graphics;
 			if (this.TextLines != null)
 			{
-				int num = 0;
-				bool flag4 = true;
+				int lineY = 0;
+				bool noLineDrawn = true;
 				if ((!OriginalView && (SelectedColumn >= 0)) && (Parts.Count >= SelectedColumn))
 				{
 					PartDefinition definition = Parts[SelectedColumn];
-					float num2 = (this.firstChar - 1) * this.CharWidth;
+					float scrollOffsetX = (this.firstChar - 1) * this.CharWidth;
 					RectangleF rect = new RectangleF(((float)definition.xStart) - (this.CharWidth / 2f) - 2.5f, 0f, ((float)definition.xEnd) - definition.xStart, this.PanelDisplay.Height);
-					if ((num2 <= rect.Left) || (num2 <= rect.Right))
+					if ((scrollOffsetX <= rect.Left) || (scrollOffsetX <= rect.Right))
 					{
 						rect.X -= (this.firstChar - 1) * this.CharWidth;
 						graphics.FillRectangle(System.Drawing.Brushes.LightSkyBlue, rect);
@@ -95,27 +95,27 @@ namespace TelveRio.Core.Controls
 					{
 						if (this.TextLines[i] != null)
 						{
-							bool flag = false;
+							bool hasFieldNameRow = false;
 							if (!OriginalView)
 							{
 								// This is the same field-name test UpdateFromAdapter uses. A name
 								// row is drawn as line 0.
 								if (((this.Adapter.Delimitation != Core.Adapter.Delimitation.LineBased) && this.Adapter.FirstLineFieldNames) || ((this.Adapter.Delimitation == Core.Adapter.Delimitation.LineBased) && this.Adapter.LineBasedEachRowContainsFieldNames))
 								{
-									flag = true;
+									hasFieldNameRow = true;
 								}
 							}
 							// The grey band goes behind the top row only until the first line has
 							// been drawn.
-							if ((!OriginalView & flag) && flag4)
+							if ((!OriginalView & hasFieldNameRow) && noLineDrawn)
 							{
 								graphics.FillRectangle(System.Drawing.Brushes.DarkGray, 0, 0, this.PanelDisplay.Width, font.Height);
 							}
 							// Line 0 is always drawn when it holds field names, so the name row
 							// stays on top while the data scrolls beneath it.
-							if ((i >= this.firstLine) || (flag && (i == 0)))
+							if ((i >= this.firstLine) || (hasFieldNameRow && (i == 0)))
 							{
-								flag4 = false;
+								noLineDrawn = false;
 								string text = this.TextLines[i];
 								if (this.firstChar < 1)
 								{
@@ -128,42 +128,42 @@ namespace TelveRio.Core.Controls
 									text = text.Substring(this.firstChar - 1);
 									try
 									{
-										graphics.DrawString(text, font, System.Drawing.Brushes.Black, ((float)0), (float)num);
+										graphics.DrawString(text, font, System.Drawing.Brushes.Black, ((float)0), (float)lineY);
 									}
 									catch (Exception ex)
 									{
 										FHTrace.Write(ex);
 									}
 								}
-								num += font.Height;
+								lineY += font.Height;
 							}
 						}
 					}
 				}
 				if (!OriginalView)
 				{
-					float num5 = 0f;
-					float num6 = 0f;
+					float layoutX = 0f;
+					float partWidth = 0f;
 					for (int k = 0; k < Parts.Count; k++)
 					{
-						PartDefinition definition2 = Parts[k];
+						PartDefinition part = Parts[k];
 						// An xEnd of -1 marks a part whose layout is not computed yet. It is
 						// placed after the previous parts using its charcount.
-						if (definition2.xEnd == -1f)
+						if (part.xEnd == -1f)
 						{
-							if (definition2.xStart == -1f)
+							if (part.xStart == -1f)
 							{
-								definition2.xStart = num5;
+								part.xStart = layoutX;
 							}
-							num6 = definition2.charcount * this.CharWidth;
-							definition2.xEnd = (num5 + num6) + this.CharWidth;
+							partWidth = part.charcount * this.CharWidth;
+							part.xEnd = (layoutX + partWidth) + this.CharWidth;
 						}
-						num5 += num6;
-						float num8 = this.firstChar * this.CharWidth;
-						float num7 = num8 + (this.PanelDisplay.Width / this.CharWidth);
-						if ((definition2.xEnd > num8) || (definition2.xEnd < num7))
+						layoutX += partWidth;
+						float viewStartX = this.firstChar * this.CharWidth;
+						float viewEndX = viewStartX + (this.PanelDisplay.Width / this.CharWidth);
+						if ((part.xEnd > viewStartX) || (part.xEnd < viewEndX))
 						{
-							graphics.DrawLine(System.Drawing.Pens.Black, ((definition2.xEnd - num8) + 1.5f), 0f, ((definition2.xEnd - num8) + 1.5f), (float)this.PanelDisplay.Height);
+							graphics.DrawLine(System.Drawing.Pens.Black, ((part.xEnd - viewStartX) + 1.5f), 0f, ((part.xEnd - viewStartX) + 1.5f), (float)this.PanelDisplay.Height);
 						}
 					}
 				}
@@ -172,7 +172,7 @@ namespace TelveRio.Core.Controls
 
 		private void PanelDisplay_MouseClick(object sender, MouseEventArgs e)
 		{
-			int num = -1;
+			int clickedColumn = -1;
 			// Converts the click into the same absolute coordinates as the parts. The last part
 			// catches every click past its start.
 			float xPos = e.X + (this.firstChar * this.CharWidth);
@@ -183,20 +183,20 @@ namespace TelveRio.Core.Controls
 				{
 					if (xPos >= definition.xStart)
 					{
-						num = i;
+						clickedColumn = i;
 						break;
 					}
 					continue;
 				}
 				if ((xPos >= definition.xStart) && (xPos <= definition.xEnd))
 				{
-					num = i;
+					clickedColumn = i;
 					break;
 				}
 			}
-			if (num >= 0)
+			if (clickedColumn >= 0)
 			{
-				SelectColumn(num);
+				SelectColumn(clickedColumn);
 			}
 		}
 
@@ -210,16 +210,16 @@ namespace TelveRio.Core.Controls
 			graph.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
 			Font font = GetFont();
 			graph.DrawLine(System.Drawing.Pens.Black, 0, 20, this.panelPartDefinition.Width, 20);
-			int num = this.firstChar;
+			int charNumber = this.firstChar;
 			int count = (int)(this.panelPartDefinition.Width / this.CharWidth) + 1;
 			for (int i = 1; i < count; i++)
 			{
-				float num3 = (i * this.CharWidth) + 1;
+				float tickX = (i * this.CharWidth) + 1;
 				// Ruler ticks: tall with a number every 10 characters, medium every 5, short
 				// otherwise.
-				if (((num % 10) == 0) && (num != 0))
+				if (((charNumber % 10) == 0) && (charNumber != 0))
 				{
-					string s = num.ToString();
+					string s = charNumber.ToString();
 					SizeF ef = graph.MeasureString(s, font);
 					RectangleF layoutRectangle = new RectangleF();
 					layoutRectangle.X = (this.CharWidth * i) - (ef.Width / 2f);
@@ -228,17 +228,17 @@ namespace TelveRio.Core.Controls
 					layoutRectangle.Height = ef.Height;
 					graph.DrawString(s, font, System.Drawing.Brushes.Black, layoutRectangle);
 					Pen pen = new Pen(System.Drawing.Brushes.Black, 2f);
-					graph.DrawLine(pen, num3, 13f, num3, 20f);
+					graph.DrawLine(pen, tickX, 13f, tickX, 20f);
 				}
-				else if (((num % 5) == 0) && (num != 0))
+				else if (((charNumber % 5) == 0) && (charNumber != 0))
 				{
-					graph.DrawLine(System.Drawing.Pens.Black, num3, 15f, num3, 20f);
+					graph.DrawLine(System.Drawing.Pens.Black, tickX, 15f, tickX, 20f);
 				}
 				else
 				{
-					graph.DrawLine(System.Drawing.Pens.Black, num3, 17f, num3, 20f);
+					graph.DrawLine(System.Drawing.Pens.Black, tickX, 17f, tickX, 20f);
 				}
-				num++;
+				charNumber++;
 			}
 			for (int j = 0; j < Parts.Count; j++)
 			{
@@ -264,14 +264,14 @@ namespace TelveRio.Core.Controls
 			{
 				return;
 			}
-			float num = this.firstChar * this.CharWidth;
-			float num2 = num + (this.PanelDisplay.Width / this.CharWidth);
-			if ((position > num) || (position < num2))
+			float viewStartX = this.firstChar * this.CharWidth;
+			float viewEndX = viewStartX + (this.PanelDisplay.Width / this.CharWidth);
+			if ((position > viewStartX) || (position < viewEndX))
 			{
 				Pen pen = new Pen(System.Drawing.Color.Black, 5f);
 				pen.StartCap = System.Drawing.Drawing2D.LineCap.Square;
 				pen.EndCap = System.Drawing.Drawing2D.LineCap.ArrowAnchor;
-				float x = (position - num) + 1.5f;
+				float x = (position - viewStartX) + 1.5f;
 				// Shifts the arrow half a cell left and 4 px right, so its tip lines up with the
 				// separator line drawn in PanelDisplay.
 				x -= this.CharWidth / 2;
@@ -313,20 +313,20 @@ namespace TelveRio.Core.Controls
 			// an existing boundary removes it. A click anywhere else inserts a new boundary.
 			// Removal and insertion happen only in Read mode.
 			this.isMouseButtonDown = false;
-			int num = this.GetColumn(e.X);
+			int column = this.GetColumn(e.X);
 			PartDefinition definition = new PartDefinition();
-			definition.xEnd = this.GetPosition(num);
-			PartDefinition definition2 = this.GetPartDefinition(definition.xEnd);
-			if ((this.draggedPart != null) && (this.draggedPart != definition2))
+			definition.xEnd = this.GetPosition(column);
+			PartDefinition partAtPosition = this.GetPartDefinition(definition.xEnd);
+			if ((this.draggedPart != null) && (this.draggedPart != partAtPosition))
 			{
 				this.draggedPart.xEnd = definition.xEnd;
 				for (int i = 0; i < Parts.Count; i++)
 				{
-					PartDefinition definition3 = Parts[i];
+					PartDefinition nextPart = Parts[i];
 					// The first part ending at or after the new position takes it as its start.
-					if (this.draggedPart.xEnd <= definition3.xEnd)
+					if (this.draggedPart.xEnd <= nextPart.xEnd)
 					{
-						definition3.xStart = this.draggedPart.xEnd;
+						nextPart.xStart = this.draggedPart.xEnd;
 						break;
 					}
 				}
@@ -337,22 +337,22 @@ namespace TelveRio.Core.Controls
 			}
 			else
 			{
-				PartDefinition definition4;
-				if ((definition2 != null) && this.Read)
+				PartDefinition nextPart;
+				if ((partAtPosition != null) && this.Read)
 				{
 					this.RecalcParts();
 					for (int j = 0; j < Parts.Count; j++)
 					{
-						definition4 = Parts[j];
+						nextPart = Parts[j];
 						// The part after the removed boundary absorbs its width by inheriting its
 						// start.
-						if (definition2.xEnd < definition4.xEnd)
+						if (partAtPosition.xEnd < nextPart.xEnd)
 						{
-							definition4.xStart = definition2.xStart;
+							nextPart.xStart = partAtPosition.xStart;
 							break;
 						}
 					}
-					Parts.Remove(definition2);
+					Parts.Remove(partAtPosition);
 					this.RecalcParts();
 					this.CalcPartDefinitionsInParameter();
 					this.PanelDisplay.Invalidate();
@@ -363,14 +363,14 @@ namespace TelveRio.Core.Controls
 					if (this.Read)
 					{
 						this.RecalcParts();
-						bool flag = false;
+						bool inserted = false;
 						int index = 0;
 						while (index < Parts.Count)
 						{
-							definition4 = Parts[index];
-							if (definition.xEnd < definition4.xEnd)
+							nextPart = Parts[index];
+							if (definition.xEnd < nextPart.xEnd)
 							{
-								flag = true;
+								inserted = true;
 								Parts.Insert(index, definition);
 								// A part is inserted before the selection, so the selected index
 								// shifts by one to keep pointing at the same part.
@@ -378,15 +378,15 @@ namespace TelveRio.Core.Controls
 								{
 									this.SelectedColumn++;
 								}
-								definition.xStart = definition4.xStart;
-								definition4.xStart = definition.xEnd;
+								definition.xStart = nextPart.xStart;
+								nextPart.xStart = definition.xEnd;
 								this.RecalcParts();
 								break;
 							}
 							index++;
 						}
 						// A position beyond every boundary becomes the new last part.
-						if (!flag)
+						if (!inserted)
 						{
 							Parts.Add(definition);
 							this.RecalcParts();
@@ -407,11 +407,11 @@ namespace TelveRio.Core.Controls
 				// Deselecting first is needed because SetSelectedColumn toggles. Passing the same
 				// index twice in a row would clear the selection instead of raising the event
 				// again for it.
-				int num = SelectedColumn;
-				if (num >= 0)
+				int currentColumn = SelectedColumn;
+				if (currentColumn >= 0)
 				{
 					SelectColumn(-1);
-					SelectColumn(num);
+					SelectColumn(currentColumn);
 				}
 			}
 		}
@@ -501,20 +501,20 @@ namespace TelveRio.Core.Controls
 				this.SetSelectedColumn(value);
 				if (this.selectedColumn >= 0)
 				{
-					int num = 0;
+					int startChar = 0;
 					for (int i = 0; i < this.selectedColumn; i++)
 					{
-						num += Parts[i].charcount;
+						startChar += Parts[i].charcount;
 					}
                     // The scroll bar's Minimum is 1, so a zero offset for the first column is
                     // raised to 1.
-                    if (num == 0)
+                    if (startChar == 0)
                     {
-                        num = 1;
+                        startChar = 1;
                     }
 					// Scrolls so the selected column starts at the sum of the widths before it.
 					// Widths 5 and 7 put column 2 at character 12.
-					this.hScrollBar.Value = this.firstChar = num;
+					this.hScrollBar.Value = this.firstChar = startChar;
 					PanelDisplay.Invalidate();
 				}
 			}
@@ -609,9 +609,9 @@ namespace TelveRio.Core.Controls
 				// A boundary matches when the position lies strictly within one character width on
 				// either side of its truncated xEnd. This gives the mouse a tolerance of about one
 				// cell.
-				float num = (int)definition.xEnd - CharWidth;
-				float num2 = (int)definition.xEnd + CharWidth;
-				if ((num >= position) || (num2 <= position))
+				float lowerBound = (int)definition.xEnd - CharWidth;
+				float upperBound = (int)definition.xEnd + CharWidth;
+				if ((lowerBound >= position) || (upperBound <= position))
 				{
 					continue;
 				}
@@ -626,9 +626,9 @@ namespace TelveRio.Core.Controls
 			{
 				// Both values are truncated to whole pixels before comparing, so fractional xEnd
 				// values still match. Returns -1 when no boundary sits exactly there.
-				int num2 = (int)Parts[i].xEnd;
-				int num3 = (int)position;
-				if (num2 == num3)
+				int partEnd = (int)Parts[i].xEnd;
+				int truncatedPosition = (int)position;
+				if (partEnd == truncatedPosition)
 				{
 					return i;
 				}
@@ -647,8 +647,8 @@ namespace TelveRio.Core.Controls
 				definition.xStart = xStart;
 				// Example with CharWidth 8 and a first part ending at 84: (84 - 0 - 4) / 8 = 10
 				// characters. Every later part gets one extra character.
-				int num = (int)(((definition.xEnd - definition.xStart) - (this.CharWidth / 2)));
-				definition.charcount = (int)(num / this.CharWidth);
+				int partWidth = (int)(((definition.xEnd - definition.xStart) - (this.CharWidth / 2)));
+				definition.charcount = (int)(partWidth / this.CharWidth);
 				if (xStart != 0f)
 				{
 					definition.charcount++;
@@ -677,8 +677,8 @@ namespace TelveRio.Core.Controls
 					{
 						s += "XXXXXXXXXX";
 					}
-					SizeF ef2 = graphics.MeasureString(s, this.GetFont());
-					charWidth = ef2.Width / s.Length;
+					SizeF runSize = graphics.MeasureString(s, this.GetFont());
+					charWidth = runSize.Width / s.Length;
 					graphics.Dispose();
 				}
 				return charWidth;
@@ -716,16 +716,16 @@ namespace TelveRio.Core.Controls
             // A null result, an empty result or an empty first record clears the preview.
             if (stringarray != null && stringarray.Length != 0 && stringarray[0].Length != 0)
             {
-                int num = 0;
-                int[] numArray;
+                int maxFieldCount = 0;
+                int[] columnWidths;
                 for (int i = 0; i < stringarray.Length; i++)
                 {
-                    if (stringarray[i].Length > num)
+                    if (stringarray[i].Length > maxFieldCount)
                     {
-                        num = stringarray[i].Length;
+                        maxFieldCount = stringarray[i].Length;
                     }
                 }
-                numArray = new int[num];                
+                columnWidths = new int[maxFieldCount];                
                 for (int j = 0; j < stringarray.Length; j++)
                 {
                     for (int n = 0; n < stringarray[j].Length; n++)
@@ -736,9 +736,9 @@ namespace TelveRio.Core.Controls
                         stringarray[j][n] = stringarray[j][n].Replace("\r\n", "{CRLF}");
                         stringarray[j][n] = stringarray[j][n].Replace("\r", "{CR}");
                         stringarray[j][n] = stringarray[j][n].Replace("\n", "{LF}");
-                        if (n < numArray.Length && n < stringarray[j].Length && stringarray[j][n].Length > numArray[n])
+                        if (n < columnWidths.Length && n < stringarray[j].Length && stringarray[j][n].Length > columnWidths[n])
                         {
-                            numArray[n] = stringarray[j][n].Length;
+                            columnWidths[n] = stringarray[j][n].Length;
                         }
                     }
                 }
@@ -747,7 +747,7 @@ namespace TelveRio.Core.Controls
                 {
                     for (int n = 0; n < stringarray[k].Length; n++)
                     {
-                        if (n < numArray.Length)
+                        if (n < columnWidths.Length)
                         {
                             if (this.Adapter.Delimitation == Core.Adapter.Delimitation.FixLength)
                             {
@@ -755,26 +755,26 @@ namespace TelveRio.Core.Controls
                                 // non-fixed-length formats add one separating space. With widths 3
                                 // and 5, the field "ab" becomes "ab " in fixed-length mode and "ab
                                 // " otherwise.
-                                this.TextLines[k] = this.TextLines[k] + RightAppend(stringarray[k][n], ' ', numArray[n]);
+                                this.TextLines[k] = this.TextLines[k] + RightAppend(stringarray[k][n], ' ', columnWidths[n]);
                             }
                             else
                             {
-                                this.TextLines[k] = this.TextLines[k] + RightAppend(stringarray[k][n], ' ', numArray[n] + 1);
+                                this.TextLines[k] = this.TextLines[k] + RightAppend(stringarray[k][n], ' ', columnWidths[n] + 1);
                             }
                         }
                     }
                 }
                 yMax = stringarray.Length;
                 xMax = 0;
-                float num4 = 0f;
+                float layoutX = 0f;
                 if (this.Adapter.Delimitation != Core.Adapter.Delimitation.CutChar && this.Adapter.Delimitation != Core.Adapter.Delimitation.LineBased)
                 {
-                    if (numArray.Length != 0)
+                    if (columnWidths.Length != 0)
                     {
                         this.xMax = 0;
-                        for (int m = 0; m < numArray.Length; m++)
+                        for (int m = 0; m < columnWidths.Length; m++)
                         {
-                            this.xMax = this.xMax + numArray[m];
+                            this.xMax = this.xMax + columnWidths[m];
                         }
                     }
                     for (int f = 0; f < this.Adapter.Fields.Count; f++)
@@ -798,47 +798,47 @@ namespace TelveRio.Core.Controls
                     }
                     foreach (PartDefinition partDefinition in this.Parts)
                     {
-                        partDefinition.xStart = num4;
+                        partDefinition.xStart = layoutX;
                         // Every part after the first is shifted by one character width, the same
                         // offset that RecalcParts adds through charcount++.
-                        if (num4 == 0f)
+                        if (layoutX == 0f)
                         {
-                            num4 = this.CharWidth;
+                            layoutX = this.CharWidth;
                         }
-                        num4 += partDefinition.charcount * this.CharWidth;
-                        partDefinition.xEnd = num4;
+                        layoutX += partDefinition.charcount * this.CharWidth;
+                        partDefinition.xEnd = layoutX;
                     }
-                    int num3 = ((int)(num4 / this.CharWidth)) + 1;
-                    if (num3 > this.xMax)
+                    int totalChars = ((int)(layoutX / this.CharWidth)) + 1;
+                    if (totalChars > this.xMax)
                     {
-                        this.xMax = num3;
+                        this.xMax = totalChars;
                     }
                 }
                 else
                 {
-                    for (int num5 = 0; num5 < numArray.Length; num5++)
+                    for (int columnIndex = 0; columnIndex < columnWidths.Length; columnIndex++)
                     {
-                        this.xMax = this.xMax + (numArray[num5] + 1);
-                        PartDefinition definition4 = null;
-                        if (num5 >= this.Parts.Count)
+                        this.xMax = this.xMax + (columnWidths[columnIndex] + 1);
+                        PartDefinition part = null;
+                        if (columnIndex >= this.Parts.Count)
                         {
-                            definition4 = new PartDefinition();
-                            this.Parts.Add(definition4);
+                            part = new PartDefinition();
+                            this.Parts.Add(part);
                         }
                         else
                         {
-                            definition4 = this.Parts[num5];
+                            part = this.Parts[columnIndex];
                         }
-                        definition4.charcount = numArray[num5];
-                        definition4.xStart = num4;
-                        if (num4 != 0f)
+                        part.charcount = columnWidths[columnIndex];
+                        part.xStart = layoutX;
+                        if (layoutX != 0f)
                         {
-                            definition4.xStart += this.CharWidth / 2;
+                            part.xStart += this.CharWidth / 2;
                         }
-                        num4 += (numArray[num5] + 1) * this.CharWidth;
+                        layoutX += (columnWidths[columnIndex] + 1) * this.CharWidth;
                         // The boundary sits half a cell into the separating space, between this
                         // field and the next one.
-                        definition4.xEnd = num4 + (this.CharWidth / 2);
+                        part.xEnd = layoutX + (this.CharWidth / 2);
                     }
                 }
                 // Leaves a few spare lines below the last record.
@@ -870,22 +870,22 @@ namespace TelveRio.Core.Controls
 				this.Adapter.AppendToFile = false;
 				if (this.Adapter.Delimitation == Core.Adapter.Delimitation.FixLength)
 				{
-                    bool flag = true;
+                    bool allLengthsZero = true;
 					foreach (TextFileAdapterField field in this.Adapter.Fields)
 					{
 						if (((this.Adapter.Definition.DefinitionType != Core.DefinitionType.Read) || field.Visible) && (field.Length != 0))
 						{
-							flag = false;
+							allLengthsZero = false;
 							break;
 						}
 					}
 					// When no relevant field has a length yet, each field defaults to 10
 					// characters, so the grid shows usable boundaries.
-					if (flag)
+					if (allLengthsZero)
 					{
-						foreach (TextFileAdapterField field2 in this.Adapter.Fields)
+						foreach (TextFileAdapterField adapterField in this.Adapter.Fields)
 						{
-							field2.Length = 10;
+							adapterField.Length = 10;
 						}
 					}
 					this.CalcPartDefinitions(true);
@@ -895,16 +895,16 @@ namespace TelveRio.Core.Controls
 					this.CalcPartDefinitions(false);
 				}
 				read = this.Adapter.Definition.DefinitionType == Core.DefinitionType.Read;
-				int num = 0;
+				int headerLineCount = 0;
 				if ((this.Adapter.Delimitation != Core.Adapter.Delimitation.LineBased) && this.Adapter.FirstLineFieldNames || ((this.Adapter.Delimitation == Core.Adapter.Delimitation.LineBased) && this.Adapter.LineBasedEachRowContainsFieldNames))
 				{
 					// One extra line is fetched for the field-name row, so ShowLines counts data
 					// rows only.
-					num++;
+					headerLineCount++;
                 }
                 try
                 {
-                    this.SetTextLines(Adapter.GetFirstLines(ShowLines + num, !OriginalView));
+                    this.SetTextLines(Adapter.GetFirstLines(ShowLines + headerLineCount, !OriginalView));
                 }
                 catch (Exception ex)
                 {

@@ -52,25 +52,25 @@ namespace TelveRio.Core.Heater
             base.LoadXML(node);
             if (CurrentNode != null)
             {
-                XmlNode node2 = null;
-                node2 = CurrentNode.SelectSingleNode("Direction");
+                XmlNode childNode = null;
+                childNode = CurrentNode.SelectSingleNode("Direction");
                 // Direction is loaded first, because its setter resets the input count and output
                 // flags that the later settings depend on.
-                Direction = GetNodeValue(node2, Direction);
-                node2 = CurrentNode.SelectSingleNode("ChangePathTo");
-                ChangePathTo = GetNodeValue(node2, ChangePathTo);
-                node2 = CurrentNode.SelectSingleNode("Binary");
-                Binary = GetNodeValueBoolean(node2, Binary);
-                node2 = CurrentNode.SelectSingleNode("CodePage");
-                CodePage = GetNodeValueInteger(node2, CodePage);
-                node2 = CurrentNode.SelectSingleNode("Override");
-                Override = GetNodeValueBoolean(node2, Override);
-                node2 = CurrentNode.SelectSingleNode("Append");
-                Append = GetNodeValueBoolean(node2, Append);
-                node2 = CurrentNode.SelectSingleNode("AddNewline");
-                AddNewline = GetNodeValueBoolean(node2, AddNewline);
-                node2 = CurrentNode.SelectSingleNode("ReturnType");
-                ReturnType = GetNodeValue(node2, ReturnType);
+                Direction = GetNodeValue(childNode, Direction);
+                childNode = CurrentNode.SelectSingleNode("ChangePathTo");
+                ChangePathTo = GetNodeValue(childNode, ChangePathTo);
+                childNode = CurrentNode.SelectSingleNode("Binary");
+                Binary = GetNodeValueBoolean(childNode, Binary);
+                childNode = CurrentNode.SelectSingleNode("CodePage");
+                CodePage = GetNodeValueInteger(childNode, CodePage);
+                childNode = CurrentNode.SelectSingleNode("Override");
+                Override = GetNodeValueBoolean(childNode, Override);
+                childNode = CurrentNode.SelectSingleNode("Append");
+                Append = GetNodeValueBoolean(childNode, Append);
+                childNode = CurrentNode.SelectSingleNode("AddNewline");
+                AddNewline = GetNodeValueBoolean(childNode, AddNewline);
+                childNode = CurrentNode.SelectSingleNode("ReturnType");
+                ReturnType = GetNodeValue(childNode, ReturnType);
             }
         }
         
@@ -81,26 +81,26 @@ namespace TelveRio.Core.Heater
             {
                 return;
             }
-            XmlNode node2 = CreateNode("Direction", Direction);
-            CurrentNode.AppendChild(node2);
-            node2 = CreateNode("ChangePathTo", ChangePathTo);
-            CurrentNode.AppendChild(node2);
-            node2 = CreateNode("Binary", Binary);
-            CurrentNode.AppendChild(node2);
+            XmlNode childNode = CreateNode("Direction", Direction);
+            CurrentNode.AppendChild(childNode);
+            childNode = CreateNode("ChangePathTo", ChangePathTo);
+            CurrentNode.AppendChild(childNode);
+            childNode = CreateNode("Binary", Binary);
+            CurrentNode.AppendChild(childNode);
             // CodePage matters only for text mode, so it is left out when Binary is set.
             if (!Binary)
             {
-                node2 = CreateNode("CodePage", CodePage);
-                CurrentNode.AppendChild(node2);
+                childNode = CreateNode("CodePage", CodePage);
+                CurrentNode.AppendChild(childNode);
             }
-            node2 = CreateNode("Override", Override);
-            CurrentNode.AppendChild(node2);
-            node2 = CreateNode("Append", Append);
-            CurrentNode.AppendChild(node2);
-            node2 = CreateNode("AddNewline", AddNewline);
-            CurrentNode.AppendChild(node2);
-            node2 = CreateNode("ReturnType", ReturnType);
-            CurrentNode.AppendChild(node2);
+            childNode = CreateNode("Override", Override);
+            CurrentNode.AppendChild(childNode);
+            childNode = CreateNode("Append", Append);
+            CurrentNode.AppendChild(childNode);
+            childNode = CreateNode("AddNewline", AddNewline);
+            CurrentNode.AppendChild(childNode);
+            childNode = CreateNode("ReturnType", ReturnType);
+            CurrentNode.AppendChild(childNode);
         }
 
         public override int HelpFile {
@@ -214,7 +214,7 @@ namespace TelveRio.Core.Heater
             if (InValues.Count >= 2)
             {
                 object value = InValues[0].GetString();
-                object value2 = InValues[1].GetValue();
+                object content = InValues[1].GetValue();
                 string path = string.Empty;
                 if (value != null && value is string)
                 {
@@ -236,7 +236,7 @@ namespace TelveRio.Core.Heater
                     RaiseFHMessageWarning(string.Format(RM.GetString("HFile_1000", new object[0]), path));
                     return;
                 }
-                if (value2 == null)
+                if (content == null)
                 {
                     RaiseFHMessageWarning(string.Format(RM.GetString("HFile_1003", new object[0]), path));
                     return;
@@ -256,11 +256,11 @@ namespace TelveRio.Core.Heater
                         {
                             streamWriter.WriteLine();
                         }
-                        streamWriter.Write(value2);
+                        streamWriter.Write(content);
                         streamWriter.Close();
                     }
                 }
-                else if (value2 != null && !(value2 is byte[]))
+                else if (content != null && !(content is byte[]))
                 {
                     RaiseFHMessageWarning(RM.GetString("HFile_1001", new object[0]));
                 }
@@ -272,7 +272,7 @@ namespace TelveRio.Core.Heater
                         // FileMode.Create replaces the whole file.
                         var fileStream = new FileStream(path, Append ? FileMode.Append : FileMode.Create);
                         var binaryWriter = new BinaryWriter(fileStream);
-                        binaryWriter.Write((byte[])value2);
+                        binaryWriter.Write((byte[])content);
                         binaryWriter.Close();
                         fileStream.Close();
                     }

@@ -81,8 +81,8 @@ namespace TelveRio.Core.Heater
                     heaterValue.DataType = heaterValue.GetDataTypeRecursive();
                     text = text.Replace("$" + i.ToString(), baseAdapter.FormatField(heaterValue, false));
                 }
-                HeaterValue heaterValue2 = OutValues[pipe];
-                object obj = null;
+                HeaterValue outValue = OutValues[pipe];
+                object lookupResult = null;
                 string table = ReplaceParameter(this.Table);
                 string field = ReplaceParameter(this.Field);
                 // Parameter replacement runs after the input values are inserted, so text coming
@@ -91,9 +91,9 @@ namespace TelveRio.Core.Heater
                 string orderBy = ReplaceParameter(this.OrderBy);
                 try
                 {
-                    // A failed lookup is logged and reported, and obj stays null, so the default
+                    // A failed lookup is logged and reported, and lookupResult stays null, so the default
                     // value below still applies.
-                    obj = baseAdapter.Lookup(table, field, where, orderBy);
+                    lookupResult = baseAdapter.Lookup(table, field, where, orderBy);
                 }
                 catch (System.Exception ex)
                 {
@@ -104,30 +104,30 @@ namespace TelveRio.Core.Heater
                 // yields an empty text.
                 if (this.DefaultValue != null)
                 {
-                    if (obj == null || obj == System.DBNull.Value)
+                    if (lookupResult == null || lookupResult == System.DBNull.Value)
                     {
                         // This exact marker text, including its spaces, means the result is DBNull
                         // rather than text.
                         if (this.DefaultValue != " -<DBNULL>- ")
                         {
-                            obj = ReplaceParameter(this.DefaultValue);
+                            lookupResult = ReplaceParameter(this.DefaultValue);
                         }
                         else
                         {
-                            obj = System.DBNull.Value;
+                            lookupResult = System.DBNull.Value;
                         }
                     }
                 }
                 // A null result is typed as String. Any other result is typed from its .NET type.
-                if (obj == null)
+                if (lookupResult == null)
                 {
                     this.m_DataTypeOUT = DataType.String;
                 }
                 else
                 {
-                    DataTypeMapper.DotNetToTelveRio(obj.GetType(), out this.m_DataTypeOUT);
+                    DataTypeMapper.DotNetToTelveRio(lookupResult.GetType(), out this.m_DataTypeOUT);
                 }
-                heaterValue2.Value = obj;
+                outValue.Value = lookupResult;
                 base.DoWork(pipe);
             }
             else
@@ -153,33 +153,33 @@ namespace TelveRio.Core.Heater
             {
                 return;
             }
-            System.Xml.XmlNode node2 = null;
+            System.Xml.XmlNode childNode = null;
             // Side and Adapter are saved only when the in-memory option is off, because that mode
             // ignores them.
             if (this.InMemoryTableExecute)
             {
-                node2 = base.CreateNode("InMemoryTableExecute", this.InMemoryTableExecute);
-                this.CurrentNode.AppendChild(node2);
+                childNode = base.CreateNode("InMemoryTableExecute", this.InMemoryTableExecute);
+                this.CurrentNode.AppendChild(childNode);
             }
             else
             {
-                node2 = base.CreateNode("Side", System.Convert.ToInt32(this.Side));
-                this.CurrentNode.AppendChild(node2);
-                node2 = base.CreateNode("Adapter", this.Adapter);
-                this.CurrentNode.AppendChild(node2);
+                childNode = base.CreateNode("Side", System.Convert.ToInt32(this.Side));
+                this.CurrentNode.AppendChild(childNode);
+                childNode = base.CreateNode("Adapter", this.Adapter);
+                this.CurrentNode.AppendChild(childNode);
             }
-            node2 = base.CreateNode("Table", this.Table);
-            this.CurrentNode.AppendChild(node2);
-            node2 = base.CreateNode("Field", this.Field);
-            this.CurrentNode.AppendChild(node2);
-            node2 = base.CreateNode("Where", this.Where);
-            this.CurrentNode.AppendChild(node2);
-            node2 = base.CreateNode("OrderBy", this.OrderBy);
-            this.CurrentNode.AppendChild(node2);
+            childNode = base.CreateNode("Table", this.Table);
+            this.CurrentNode.AppendChild(childNode);
+            childNode = base.CreateNode("Field", this.Field);
+            this.CurrentNode.AppendChild(childNode);
+            childNode = base.CreateNode("Where", this.Where);
+            this.CurrentNode.AppendChild(childNode);
+            childNode = base.CreateNode("OrderBy", this.OrderBy);
+            this.CurrentNode.AppendChild(childNode);
             if (this.DefaultValue != null)
             {
-                node2 = base.CreateNode("DefaultValue", this.DefaultValue);
-                this.CurrentNode.AppendChild(node2);
+                childNode = base.CreateNode("DefaultValue", this.DefaultValue);
+                this.CurrentNode.AppendChild(childNode);
             }
         }
 
@@ -188,22 +188,22 @@ namespace TelveRio.Core.Heater
             base.LoadXML(node);
             if (this.CurrentNode != null)
             {
-                System.Xml.XmlNode node2 = null;
-                node2 = this.CurrentNode.SelectSingleNode("InMemoryTableExecute");
-                this.InMemoryTableExecute = base.GetNodeValueBoolean(node2, this.InMemoryTableExecute);
+                System.Xml.XmlNode childNode = null;
+                childNode = this.CurrentNode.SelectSingleNode("InMemoryTableExecute");
+                this.InMemoryTableExecute = base.GetNodeValueBoolean(childNode, this.InMemoryTableExecute);
                 if (!this.InMemoryTableExecute)
                 {
-                    node2 = this.CurrentNode.SelectSingleNode("Side");
+                    childNode = this.CurrentNode.SelectSingleNode("Side");
                     // Files that use the node name "Site" are read as Side. When both are missing,
                     // the side defaults to Write.
-                    if (node2 == null)
+                    if (childNode == null)
                     {
-                        node2 = this.CurrentNode.SelectSingleNode("Site");
+                        childNode = this.CurrentNode.SelectSingleNode("Site");
                     }
-                    this.Side = (TelveRio.Core.DefinitionType)base.GetNodeValueInteger(node2, System.Convert.ToInt32(TelveRio.Core.DefinitionType.Write));
-                    node2 = this.CurrentNode.SelectSingleNode("Adapter");
+                    this.Side = (TelveRio.Core.DefinitionType)base.GetNodeValueInteger(childNode, System.Convert.ToInt32(TelveRio.Core.DefinitionType.Write));
+                    childNode = this.CurrentNode.SelectSingleNode("Adapter");
                     // A stored Adapter text that is not a valid GUID makes this constructor throw.
-                    this.Adapter = new Guid(base.GetNodeValueString(node2, this.Adapter.ToString()));
+                    this.Adapter = new Guid(base.GetNodeValueString(childNode, this.Adapter.ToString()));
                 }
                 else
                 {
@@ -211,16 +211,16 @@ namespace TelveRio.Core.Heater
                     // not use a stale one.
                     this.Adapter = Guid.Empty;
                 }
-                node2 = this.CurrentNode.SelectSingleNode("Table");
-                this.Table = base.GetNodeValue(node2, this.Table);
-                node2 = this.CurrentNode.SelectSingleNode("Field");
-                this.Field = base.GetNodeValue(node2, this.Field);
-                node2 = this.CurrentNode.SelectSingleNode("Where");
-                this.Where = base.GetNodeValue(node2, this.Where);
-                node2 = this.CurrentNode.SelectSingleNode("OrderBy");
-                this.OrderBy = base.GetNodeValue(node2, this.OrderBy);
-                node2 = this.CurrentNode.SelectSingleNode("DefaultValue");
-                this.DefaultValue = base.GetNodeValue(node2, this.DefaultValue);
+                childNode = this.CurrentNode.SelectSingleNode("Table");
+                this.Table = base.GetNodeValue(childNode, this.Table);
+                childNode = this.CurrentNode.SelectSingleNode("Field");
+                this.Field = base.GetNodeValue(childNode, this.Field);
+                childNode = this.CurrentNode.SelectSingleNode("Where");
+                this.Where = base.GetNodeValue(childNode, this.Where);
+                childNode = this.CurrentNode.SelectSingleNode("OrderBy");
+                this.OrderBy = base.GetNodeValue(childNode, this.OrderBy);
+                childNode = this.CurrentNode.SelectSingleNode("DefaultValue");
+                this.DefaultValue = base.GetNodeValue(childNode, this.DefaultValue);
             }
         }
         public override int HelpFile {
