@@ -130,18 +130,18 @@ namespace TelveRio.Core
                 return;
             }
 
-            XmlNode node2 = null;
-            // Every type other than Read uses the "write" element, matching SaveXML. node2 stays
+            XmlNode definitionNode = null;
+            // Every type other than Read uses the "write" element, matching SaveXML. definitionNode stays
             // null when that element is missing.
             if (this.DefinitionType != DefinitionType.Read)
             {
-                node2 = node.SelectSingleNode("write");
+                definitionNode = node.SelectSingleNode("write");
             }
             else
             {
-                node2 = node.SelectSingleNode("read");
+                definitionNode = node.SelectSingleNode("read");
             }
-            this.Adapters.LoadXML(node2);
+            this.Adapters.LoadXML(definitionNode);
 
         }
 
@@ -152,22 +152,22 @@ namespace TelveRio.Core
                 return;
             }
 
-            XmlNode node2 = null;
+            XmlNode definitionNode = null;
 
             if (this.DefinitionType == DefinitionType.Read)
             {
-                node2 = CreateNode("read");
+                definitionNode = CreateNode("read");
             }
             else
             {
-                node2 = CreateNode("write");
+                definitionNode = CreateNode("write");
 
             }
 
             // The new element is attached to node before the adapters fill it.
-            node.AppendChild(node2);
+            node.AppendChild(definitionNode);
 
-            Adapters.SaveXML(node2);
+            Adapters.SaveXML(definitionNode);
 
 
         }
@@ -212,10 +212,10 @@ namespace TelveRio.Core
                 {
                     return field;
                 }
-                Field field2 = this.FindField(fieldId, field.Fields);
-                if (field2 != null)
+                Field nestedField = this.FindField(fieldId, field.Fields);
+                if (nestedField != null)
                 {
-                    return field2;
+                    return nestedField;
                 }
             }
             return null;

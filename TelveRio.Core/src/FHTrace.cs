@@ -164,9 +164,9 @@ namespace TelveRio.Core
 			else
 			{
 				int index = FHTrace.startTimes.Count - 1;
-				DateTime d = FHTrace.startTimes[index];
+				DateTime startTime = FHTrace.startTimes[index];
 				FHTrace.startTimes.RemoveAt(index);
-				TimeSpan timeSpan = DateTime.Now - d;
+				TimeSpan timeSpan = DateTime.Now - startTime;
 				// For a Start at 10:00:00.0 and an End at 10:00:01.5 the suffix reads " - Runtime
 				// 1.5 seconds".
 				FHTrace.runtimeSuffix = string.Format(" - Runtime {0} seconds", timeSpan.TotalSeconds);
@@ -179,56 +179,56 @@ namespace TelveRio.Core
 			string processId;
 			int currentProcessId = Process.GetCurrentProcess().Id;
 			processId = currentProcessId.ToString("0");
-			string text = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.ffffff");
-			string text2 = string.Empty;
-			string text3 = string.Empty;
+			string timestamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.ffffff");
+			string logLine = string.Empty;
+			string formattedMessage = string.Empty;
 			// Messages without arguments are not formatted, so braces in them print as they are.
 			if (args != null && args.Length != 0)
 			{
 				try
 				{
-					text3 = string.Format(message, args);
+					formattedMessage = string.Format(message, args);
 				}
 				catch (Exception ex)
 				{
 					// A bad format string is logged with the error instead of throwing.
-					text3 = message + " !!!" + ex.ToString() + "!!!";
+					formattedMessage = message + " !!!" + ex.ToString() + "!!!";
 				}
 			}
 			else
 			{
-				text3 = message;
+				formattedMessage = message;
 			}
 			if (FHTrace.writingBanner)
 			{
-				text2 = string.Format("{0} ({1}) {2}{3}", new object[]
+				logLine = string.Format("{0} ({1}) {2}{3}", new object[]
 				{
-					text,
+					timestamp,
 					processId,
 					"#######",
-					text3
+					formattedMessage
 				});
 			}
 			else
 			{
-				text2 = string.Format("{0} ({1}) {2} - {3} : {4}", new object[]
+				logLine = string.Format("{0} ({1}) {2} - {3} : {4}", new object[]
 				{
-					text,
+					timestamp,
 					processId,
 					desc.PadRight(5),
 					FHTrace.GetCallerName(),
-					text3
+					formattedMessage
 				});
 			}
 			// The suffix is appended once and then cleared, so only the End line carries it.
 			if (FHTrace.runtimeSuffix != null)
 			{
-				text2 += FHTrace.runtimeSuffix;
+				logLine += FHTrace.runtimeSuffix;
 				FHTrace.runtimeSuffix = null;
 			}
 			try
 			{
-				File.AppendAllText(FHTrace.LogFile, text2 + Environment.NewLine);
+				File.AppendAllText(FHTrace.LogFile, logLine + Environment.NewLine);
 			}
 			catch (Exception)
 			{
@@ -241,21 +241,21 @@ namespace TelveRio.Core
 			try
 			{
 				StackTrace stackTrace = new StackTrace();
-				Type typeFromHandle = typeof(FHTrace);
+				Type traceType = typeof(FHTrace);
 				MethodBase method = null;
-				int num = 0;
+				int frameIndex = 0;
 				// Skips FHTrace's own frames to reach the first outside caller.
-				while (num < stackTrace.FrameCount && stackTrace.GetFrame(num).GetMethod().DeclaringType == typeFromHandle)
+				while (frameIndex < stackTrace.FrameCount && stackTrace.GetFrame(frameIndex).GetMethod().DeclaringType == traceType)
 				{
-					num++;
+					frameIndex++;
 				}
-				method = stackTrace.GetFrame(num).GetMethod();
-				string text = method.DeclaringType.FullName + "." + method.Name;
+				method = stackTrace.GetFrame(frameIndex).GetMethod();
+				string callerName = method.DeclaringType.FullName + "." + method.Name;
 				if (method.MemberType == MemberTypes.Method)
 				{
-					text += "()";
+					callerName += "()";
 				}
-				result = text;
+				result = callerName;
 			}
 			catch
 			{

@@ -25,13 +25,13 @@ namespace TelveRio.Core {
         /// </summary>
         public void Add(Field field) {
 
-            int num = 1;
-            string str = field.Name;
+            int suffixNumber = 1;
+            string uniqueName = field.Name;
             // Contains ignores case and checks only this level. The suffix always starts from the
             // original name, so "Name" beside "name" and "Name_1" becomes "Name_2", never
             // "Name_1_1".
-            if (this.Adapter != null && !this.Adapter.AllowMultiFieldNames) { while (Contains(str)) { str = field.Name + "_" + num.ToString(); ++num; } }
-            field.Name = str;
+            if (this.Adapter != null && !this.Adapter.AllowMultiFieldNames) { while (Contains(uniqueName)) { uniqueName = field.Name + "_" + suffixNumber.ToString(); ++suffixNumber; } }
+            field.Name = uniqueName;
             field.XML = this.XML;
             field.Adapter = this.Adapter;
             field.ParentField = this.ParentField;
@@ -42,10 +42,10 @@ namespace TelveRio.Core {
             field.XML = this.XML;
             field.Adapter = this.Adapter;
             field.ParentField = this.ParentField;
-            int num = 1;
-            string str = field.Name;
-            if (this.Adapter != null && !this.Adapter.AllowMultiFieldNames) { while (Contains(str)) { str = field.Name + "_" + num.ToString(); ++num; } }
-            field.Name = str;
+            int suffixNumber = 1;
+            string uniqueName = field.Name;
+            if (this.Adapter != null && !this.Adapter.AllowMultiFieldNames) { while (Contains(uniqueName)) { uniqueName = field.Name + "_" + suffixNumber.ToString(); ++suffixNumber; } }
+            field.Name = uniqueName;
             field.ParentField = this.ParentField;
             base.Insert(index, field);
         }
@@ -66,15 +66,15 @@ namespace TelveRio.Core {
 
         private bool Remove(Field field, Fields fields) {
             if (fields != null && fields.Count > 0) {
-                bool flag;
+                bool removed;
                 // This level is searched first, then each child list in depth-first order. Only
                 // the first match is removed.
-                if (!(flag = base.Remove(field))) {
+                if (!(removed = base.Remove(field))) {
                     foreach (Field f in fields) {
-                        if (flag = f.Fields.Remove(field, f.Fields)) { break; }
+                        if (removed = f.Fields.Remove(field, f.Fields)) { break; }
                     }
                 }
-                return flag;
+                return removed;
             }
             return false;
         }
@@ -136,10 +136,10 @@ namespace TelveRio.Core {
         }
 
         public void LoadXML(XmlNode node) {
-            XmlNode node2 = node.SelectSingleNode("fields");
-            if (node2 != null) {
+            XmlNode fieldsNode = node.SelectSingleNode("fields");
+            if (fieldsNode != null) {
 
-                foreach (XmlNode f in node2.SelectNodes("field")) {
+                foreach (XmlNode f in fieldsNode.SelectNodes("field")) {
                     Field field;
                     if (this.Adapter == null) {
                         field = new Field();
@@ -157,10 +157,10 @@ namespace TelveRio.Core {
         public void SaveXML(XmlNode node) {
             // An empty list writes no "fields" element. LoadXML accepts its absence.
             if (node != null && this.Count > 0) {
-                XmlNode node2 = this.XML.CreateElement("fields");
-                node.AppendChild(node2);
+                XmlNode fieldsNode = this.XML.CreateElement("fields");
+                node.AppendChild(fieldsNode);
                 foreach (Field f in this) {
-                    f.SaveXML(node2);
+                    f.SaveXML(fieldsNode);
                 }
             }
         }
@@ -175,11 +175,11 @@ namespace TelveRio.Core {
             // The first field (index 0) and a field that is not found stay where they are. The
             // matching is by ID, but the passed instance is what gets re-inserted.
             if (i > 0) {
-                int idx2 = i - 1;
+                int newIndex = i - 1;
                 this.RemoveAt(i);
                 // Insert applies the renaming and shared settings again. The field's own name has
                 // already been removed, so it clashes only with another entry.
-                this.Insert(idx2, field);
+                this.Insert(newIndex, field);
             }
         }
 
@@ -193,9 +193,9 @@ namespace TelveRio.Core {
             // After RemoveAt, index i + 1 places the field just past its former next neighbour.
             // The last field is left in place.
             if (i >= 0 && i < this.Count - 1) {
-                int idx2 = i + 1;
+                int newIndex = i + 1;
                 this.RemoveAt(i);
-                this.Insert(idx2, field);
+                this.Insert(newIndex, field);
             }
         }
 

@@ -293,16 +293,16 @@ namespace TelveRio.Core
             {
                 // Position is found by reference in Flow.Steps, e.g. the third step gives 2. Flow
                 // must be set. A step not in the list gives -1.
-                int num = 0;
+                int position = 0;
                 using (List<Step>.Enumerator enumerator = this.Flow.Steps.GetEnumerator())
                 {
                     while (enumerator.MoveNext())
                     {
                         if (enumerator.Current == this)
                         {
-                            return num;
+                            return position;
                         }
-                        num++;
+                        position++;
                     }
                 }
                 return -1;
@@ -328,22 +328,22 @@ namespace TelveRio.Core
             // element keeps the constructor default.
             this.Name = this.GetNodeAttribute(node, "name", this.Name);
             this.Active = this.GetNodeAttributeBoolean(node, "active", this.Active);
-            System.Xml.XmlNode node2 = node.SelectSingleNode("Description");
-            this.Description = this.GetNodeValue(node2, this.Description);
-            node2 = node.SelectSingleNode("IgnoreWarnings");
-            this.IgnoreWarnings = this.GetNodeValueBoolean(node2, this.IgnoreWarnings);
-            node2 = node.SelectSingleNode("LogText");
-            this.LogText = this.GetNodeValueString(node2, this.LogText);
-            node2 = node.SelectSingleNode("LogStart");
-            this.LogStart = this.GetNodeValueBoolean(node2, this.LogStart);
-            node2 = node.SelectSingleNode("LogEnd");
-            this.LogEnd = this.GetNodeValueBoolean(node2, this.LogEnd);
-            node2 = node.SelectSingleNode("LogEachRow");
-            this.LogEachRow = this.GetNodeValueBoolean(node2, this.LogEachRow);
-            node2 = node.SelectSingleNode("LogWarnings");
-            this.LogWarnings = this.GetNodeValueBoolean(node2, this.LogWarnings);
-            node2 = node.SelectSingleNode("LogErrors");
-            this.LogErrors = this.GetNodeValueBoolean(node2, this.LogErrors);
+            System.Xml.XmlNode childNode = node.SelectSingleNode("Description");
+            this.Description = this.GetNodeValue(childNode, this.Description);
+            childNode = node.SelectSingleNode("IgnoreWarnings");
+            this.IgnoreWarnings = this.GetNodeValueBoolean(childNode, this.IgnoreWarnings);
+            childNode = node.SelectSingleNode("LogText");
+            this.LogText = this.GetNodeValueString(childNode, this.LogText);
+            childNode = node.SelectSingleNode("LogStart");
+            this.LogStart = this.GetNodeValueBoolean(childNode, this.LogStart);
+            childNode = node.SelectSingleNode("LogEnd");
+            this.LogEnd = this.GetNodeValueBoolean(childNode, this.LogEnd);
+            childNode = node.SelectSingleNode("LogEachRow");
+            this.LogEachRow = this.GetNodeValueBoolean(childNode, this.LogEachRow);
+            childNode = node.SelectSingleNode("LogWarnings");
+            this.LogWarnings = this.GetNodeValueBoolean(childNode, this.LogWarnings);
+            childNode = node.SelectSingleNode("LogErrors");
+            this.LogErrors = this.GetNodeValueBoolean(childNode, this.LogErrors);
             // Each part reads from the step node itself. Each getter creates its part on first use
             // from this step's XML and Flow, so both must be set before loading.
             this.DefinitionWrite.LoadXML(node);
@@ -363,41 +363,41 @@ namespace TelveRio.Core
         {
             // Reading the parts below creates empty ones if they were never used, so every saved
             // step has all sections.
-            System.Xml.XmlNode newChild = this.CreateNode("Step");
-            this.CurrentNode = newChild;
-            this.SetNodeAttribute(newChild, "name", this.Name);
-            this.SetNodeAttribute(newChild, "id", this.ID);
-            this.SetNodeAttribute(newChild, "active", this.Active);
+            System.Xml.XmlNode stepNode = this.CreateNode("Step");
+            this.CurrentNode = stepNode;
+            this.SetNodeAttribute(stepNode, "name", this.Name);
+            this.SetNodeAttribute(stepNode, "id", this.ID);
+            this.SetNodeAttribute(stepNode, "active", this.Active);
             // The step element is attached before its children are added. CurrentNode points at
             // this new element afterwards.
-            node.AppendChild(newChild);
+            node.AppendChild(stepNode);
             System.Xml.XmlNode xmlNode = null;
             xmlNode = this.CreateNode("IgnoreWarnings", this.IgnoreWarnings);
-            newChild.AppendChild(xmlNode);
+            stepNode.AppendChild(xmlNode);
             xmlNode = this.CreateNode("Description", this.Description);
-            newChild.AppendChild(xmlNode);
+            stepNode.AppendChild(xmlNode);
             xmlNode = this.CreateNode("LogText", this.LogText);
-            newChild.AppendChild(xmlNode);
+            stepNode.AppendChild(xmlNode);
             xmlNode = this.CreateNode("LogStart", this.LogStart);
-            newChild.AppendChild(xmlNode);
+            stepNode.AppendChild(xmlNode);
             xmlNode = this.CreateNode("LogEnd", this.LogEnd);
-            newChild.AppendChild(xmlNode);
+            stepNode.AppendChild(xmlNode);
             xmlNode = this.CreateNode("LogEachRow", this.LogEachRow);
-            newChild.AppendChild(xmlNode);
+            stepNode.AppendChild(xmlNode);
             xmlNode = this.CreateNode("LogWarnings", this.LogWarnings);
-            newChild.AppendChild(xmlNode);
+            stepNode.AppendChild(xmlNode);
             xmlNode = this.CreateNode("LogErrors", this.LogErrors);
-            newChild.AppendChild(xmlNode);
+            stepNode.AppendChild(xmlNode);
             // Element order differs from the load order. The step's own values are looked up by
             // name, so their order does not matter there.
-            this.DefinitionRead.SaveXML(newChild);
-            this.DefinitionWrite.SaveXML(newChild);
-            this.Heaters.SaveXML(newChild);
+            this.DefinitionRead.SaveXML(stepNode);
+            this.DefinitionWrite.SaveXML(stepNode);
+            this.Heaters.SaveXML(stepNode);
             // Saving changes the step: unused pipes are removed from the collection before they
             // are written.
             this.Pipes.ClearUnusedPipes();
-            this.Pipes.SaveXML(newChild);
-            this.Layers.SaveXML(newChild);
+            this.Pipes.SaveXML(stepNode);
+            this.Layers.SaveXML(stepNode);
         }
 
         public Flow Flow

@@ -83,18 +83,18 @@ namespace TelveRio.Core
 			this.LicenseKeyHash = base.GetNodeAttribute(xmlNode, "Key", "");
 			this.RuntimeAllowUpdatesTill = base.GetNodeAttribute(xmlNode, "RuntimeAllowUpdatesTill", "");
 			this.m_RuntimeCompany = base.GetNodeAttributeBoolean(xmlNode, "RuntimeCompany", false);
-			XmlNode xmlNode2 = null;
+			XmlNode childNode = null;
 			if (this.m_Version.Length == 0)
 			{
-				xmlNode2 = xmlNode.SelectSingleNode("Version");
-				this.m_Version = base.GetNodeValue(xmlNode2, "0.0.0");
+				childNode = xmlNode.SelectSingleNode("Version");
+				this.m_Version = base.GetNodeValue(childNode, "0.0.0");
 			}
 			if (!this.CheckVersion(this.Version))
 			{
 				return;
 			}
-			xmlNode2 = xmlNode.SelectSingleNode("Description");
-			this.Description = base.GetNodeValue(xmlNode2, this.Description);
+			childNode = xmlNode.SelectSingleNode("Description");
+			this.Description = base.GetNodeValue(childNode, this.Description);
 			this.RunProperties.LoadXML(xmlNode);
 			if (this.m_LoadOnlyProperties)
 			{
@@ -103,19 +103,19 @@ namespace TelveRio.Core
 			if (this.m_BoolInitLicenseCheck)
 			{
 				this.m_BoolInitLicenseCheck = false;
-				string text = (Config.Is32Bit() ? "x86" : "x64");
-				if (Config.RaiseWarningDifferentArchitecture && text != this.RunProperties.Architecture)
+				string currentArchitecture = (Config.Is32Bit() ? "x86" : "x64");
+				if (Config.RaiseWarningDifferentArchitecture && currentArchitecture != this.RunProperties.Architecture)
 				{
-					string text2 = ((this.RunProperties.Architecture == "x86" || this.RunProperties.Architecture == null) ? "32" : "64");
-					string text3 = ((text == "x86") ? "32" : "64");
-					string text4 = string.Format(RM.GetString("Flow_1006"), text2, text3);
+					string definitionBits = ((this.RunProperties.Architecture == "x86" || this.RunProperties.Architecture == null) ? "32" : "64");
+					string runtimeBits = ((currentArchitecture == "x86") ? "32" : "64");
+					string warningMessage = string.Format(RM.GetString("Flow_1006"), definitionBits, runtimeBits);
 					if (Config.DesignerCall)
 					{
-						MessageBox.Show(text4, Config.AppName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+						MessageBox.Show(warningMessage, Config.AppName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 					}
 					else
 					{
-						Console.WriteLine(text4);
+						Console.WriteLine(warningMessage);
 					}
 				}
 			}
@@ -133,52 +133,52 @@ namespace TelveRio.Core
 			{
 				return true;
 			}
-			int num = sDefinitionVersion.IndexOf(".");
-			int value = Convert.ToInt32(sDefinitionVersion.Substring(0, num));
-			num = "4.3.8".IndexOf(".");
-			int value2 = Convert.ToInt32("4.3.8".Substring(0, num));
-			string text = string.Empty;
+			int separatorIndex = sDefinitionVersion.IndexOf(".");
+			int definitionMajorVersion = Convert.ToInt32(sDefinitionVersion.Substring(0, separatorIndex));
+			separatorIndex = "4.3.8".IndexOf(".");
+			int programMajorVersion = Convert.ToInt32("4.3.8".Substring(0, separatorIndex));
+			string programVersion = string.Empty;
 			if ("4.3.8".IndexOf(" ") > 0)
 			{
-				num = "4.3.8".IndexOf(" ");
-				text = "4.3.8".Substring(0, num);
+				separatorIndex = "4.3.8".IndexOf(" ");
+				programVersion = "4.3.8".Substring(0, separatorIndex);
 			}
 			else
 			{
-				text = "4.3.8";
+				programVersion = "4.3.8";
 			}
 			if (sDefinitionVersion.IndexOf(" ") > 0)
 			{
-				num = sDefinitionVersion.IndexOf(" ");
-				sDefinitionVersion = sDefinitionVersion.Substring(0, num);
+				separatorIndex = sDefinitionVersion.IndexOf(" ");
+				sDefinitionVersion = sDefinitionVersion.Substring(0, separatorIndex);
 			}
-			if (sDefinitionVersion.CompareTo(text) > 0)
+			if (sDefinitionVersion.CompareTo(programVersion) > 0)
 			{
-				string text2 = string.Format(RM.GetString("Flow_1001"), sDefinitionVersion, "4.3.8");
+				string errorMessage = string.Format(RM.GetString("Flow_1001"), sDefinitionVersion, "4.3.8");
 				this.m_Valid = false;
-				this.m_Invalid = text2;
+				this.m_Invalid = errorMessage;
 				if (!Config.DesignerCall)
 				{
-					throw new Exception(text2);
+					throw new Exception(errorMessage);
 				}
 				Config.WaitForSplashScreen();
-				MessageBox.Show(text2, Config.AppName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				MessageBox.Show(errorMessage, Config.AppName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				this.m_Valid = false;
 				return false;
 			}
 			else
 			{
-				if (value < value2)
+				if (definitionMajorVersion < programMajorVersion)
 				{
-					string text3 = RM.GetString("Flow_1002");
+					string infoMessage = RM.GetString("Flow_1002");
 					if (Config.BatchCall)
 					{
-						Console.WriteLine(text3);
+						Console.WriteLine(infoMessage);
 					}
 					else
 					{
 						Config.WaitForSplashScreen();
-						MessageBox.Show(text3, Config.AppName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+						MessageBox.Show(infoMessage, Config.AppName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 					}
 				}
 				this.m_BoolInitVersionCheck = false;
@@ -191,16 +191,16 @@ namespace TelveRio.Core
 		{
 			this.Pipes.ClearUnusedPipes();
 			this.XML.RemoveAll();
-			XmlDeclaration newChild = this.XML.CreateXmlDeclaration("1.0", "utf-8", null);
-			this.XML.AppendChild(newChild);
-			XmlComment newChild2 = this.XML.CreateComment("TelveRio (R) Definition File. Visit https://definitions.example/ for more info.");
-			this.XML.AppendChild(newChild2);
+			XmlDeclaration xmlDeclaration = this.XML.CreateXmlDeclaration("1.0", "utf-8", null);
+			this.XML.AppendChild(xmlDeclaration);
+			XmlComment xmlComment = this.XML.CreateComment("TelveRio (R) Definition File. Visit https://definitions.example/ for more info.");
+			this.XML.AppendChild(xmlComment);
 			XmlNode xmlNode = base.CreateNode("root");
 			this.XML.AppendChild(xmlNode);
-			XmlNode newChild3 = null;
-			newChild3 = base.CreateNode("Version", "4.3.8");
+			XmlNode versionNode = null;
+			versionNode = base.CreateNode("Version", "4.3.8");
 			this.m_Version = "4.3.8";
-			xmlNode.AppendChild(newChild3);
+			xmlNode.AppendChild(versionNode);
 			if (this.LicenseKeyHash.Length != 0)
 			{
 				base.SetNodeAttribute(xmlNode, "Key", this.LicenseKeyHash);
@@ -212,8 +212,8 @@ namespace TelveRio.Core
 			}
 			if (this.Description.Length != 0)
 			{
-				XmlNode xmlNode2 = base.CreateNode("Description", this.Description);
-				xmlNode.AppendChild(xmlNode2);
+				XmlNode descriptionNode = base.CreateNode("Description", this.Description);
+				xmlNode.AppendChild(descriptionNode);
 			}
 			this.RunProperties.SaveXML(xmlNode);
 			this.Parameters.SaveXML(xmlNode, bDecisionBlocks);
@@ -676,10 +676,10 @@ namespace TelveRio.Core
 			XmlNode xmlNode = node.SelectSingleNode("layers");
 			if (xmlNode != null)
 			{
-				foreach (XmlNode node2 in xmlNode)
+				foreach (XmlNode layerNode in xmlNode)
 				{
 					Layer layer = new Layer();
-					layer.LoadXML(node2);
+					layer.LoadXML(layerNode);
 					this.Add(layer);
 				}
 			}

@@ -30,30 +30,30 @@ namespace TelveRio.Core.Adapter
 					{
 						rowValue.Value = this.Definition.Adapters.GetLastFieldValue(excelAdapterField.TakeValueFromField);
 					}
-					object obj = rowValue.GetTypedValue();
+					object cellValue = rowValue.GetTypedValue();
 					// A non-empty value that fails conversion becomes an empty string for text,
 					// and is otherwise skipped with a warning, leaving both cells unset.
-					if (obj == null && !rowValue.IsEmpty)
+					if (cellValue == null && !rowValue.IsEmpty)
 					{
 						if (rowValue.DataType == TelveRio.Core.DataType.String)
 						{
-							obj = string.Empty;
+							cellValue = string.Empty;
 						}
 						else
 						{
-							string @string = RM.GetString("ExcelAdapter_1011");
-							string text = string.Format(@string, rowValue.GetValue(), rowValue.DataType.ToString());
-							RaiseFHMessageWarning(this.AggregateRows, text, excelAdapterField);
+							string warningFormat = RM.GetString("ExcelAdapter_1011");
+							string warningText = string.Format(warningFormat, rowValue.GetValue(), rowValue.DataType.ToString());
+							RaiseFHMessageWarning(this.AggregateRows, warningText, excelAdapterField);
 							continue;
 						}
 					}
-					else if (obj == null && rowValue.IsEmpty && markNotSet && this.m_SupportAutoUpdateFields)
+					else if (cellValue == null && rowValue.IsEmpty && markNotSet && this.m_SupportAutoUpdateFields)
 					{
 						// Only the data row gets the marker; the sheet cell is left untouched.
 						dataRow[excelAdapterField.Name] = "FH: [not set]";
 						continue;
 					}
-					obj = GetSearchValue(excelAdapterField, rowValue);
+					cellValue = GetSearchValue(excelAdapterField, rowValue);
 
 					if (excelAdapterField.DataType == TelveRio.Core.DataType.String && excelAdapterField.ImportAsText)
 					{
@@ -64,10 +64,10 @@ namespace TelveRio.Core.Adapter
 						ActiveSheet.Cells(excelRow, m_FirstColumnIndex + i).Style = "Currency";
 					}
 
-					dataRow[excelAdapterField.Name] = obj;
+					dataRow[excelAdapterField.Name] = cellValue;
 					if (excelAdapterField.ImportPicture)
 					{
-						string fullPath = Convert.ToString(obj).Trim().Length == 0 ? string.Empty : Path.GetFullPath(obj.ToString());
+						string fullPath = Convert.ToString(cellValue).Trim().Length == 0 ? string.Empty : Path.GetFullPath(cellValue.ToString());
 						if (File.Exists(fullPath))
 						{
 							dynamic Cell = ActiveSheet.Cells(excelRow, m_FirstColumnIndex + i);
@@ -76,13 +76,13 @@ namespace TelveRio.Core.Adapter
 							// as its value.
 							continue;
 						}
-						string string2 = RM.GetString("ExcelAdapter_1024");
-						string text2 = string.Format(string2, fullPath);
-						RaiseFHMessageWarning(this.AggregateRows, text2, excelAdapterField);
+						string pictureWarningFormat = RM.GetString("ExcelAdapter_1024");
+						string pictureWarningText = string.Format(pictureWarningFormat, fullPath);
+						RaiseFHMessageWarning(this.AggregateRows, pictureWarningText, excelAdapterField);
 					}
 					else
 					{
-						ActiveSheet.Cells(excelRow, m_FirstColumnIndex + i).Value2 = obj;
+						ActiveSheet.Cells(excelRow, m_FirstColumnIndex + i).Value2 = cellValue;
 					}
 				}
 			}

@@ -12,30 +12,30 @@ namespace TelveRio.Core.Adapter
         /// </summary>
         private System.Collections.Generic.List<int> FindMatchingRows(int rowIndex)
         {
-            int num = 0;
+            int keyFieldCount = 0;
             foreach (ExcelAdapterField excelAdapterField in base.Fields)
             {
                 if (excelAdapterField.UpdateKeyField)
-                    ++num;
+                    ++keyFieldCount;
             }
             // At least one key field is required, since the intersection below starts from the
             // first list.
-            if (num == 0)
+            if (keyFieldCount == 0)
                 throw new Exception(RM.GetString("ExcelAdapter_1014"));
-            List<int>[] numArray = new List<int>[num];
-            for (int index = 0; index < numArray.Length; ++index)
-                numArray[index] = new List<int>();
-            int index1 = 0;
-            int num2 = 0;
+            List<int>[] keyRowLists = new List<int>[keyFieldCount];
+            for (int index = 0; index < keyRowLists.Length; ++index)
+                keyRowLists[index] = new List<int>();
+            int keyListIndex = 0;
+            int fieldOffset = 0;
             foreach (ExcelAdapterField excelAdapterField in base.Fields)
             {
                 // Column numbers follow field order from m_FirstColumnIndex whether or not the field is a key,
-                // so num2 advances for every field.
-                int index2 = this.m_FirstColumnIndex + num2;
-                ++num2;
+                // so fieldOffset advances for every field.
+                int columnIndex = this.m_FirstColumnIndex + fieldOffset;
+                ++fieldOffset;
                 if (excelAdapterField.UpdateKeyField)
                 {
-                    dynamic column = this.ActiveSheet.Range(this.ActiveSheet.Cells(this.m_FirstRowIndex, index2), this.ActiveSheet.Cells(this.m_WriteRowIndex + this.m_CurrentRow, index2));
+                    dynamic column = this.ActiveSheet.Range(this.ActiveSheet.Cells(this.m_FirstRowIndex, columnIndex), this.ActiveSheet.Cells(this.m_WriteRowIndex + this.m_CurrentRow, columnIndex));
                     object value = this.GetSearchValue(excelAdapterField, excelAdapterField.RowValues[rowIndex]);
                     // LookIn: xlValues, LookAt: xlWhole, SearchOrder: xlByRows
                     dynamic range = column.Find(value, Type.Missing, -4163, 1, 1);
@@ -47,32 +47,32 @@ namespace TelveRio.Core.Adapter
                         string firstAddress = range.Address;
                         do
                         {
-                            numArray[index1].Add(range.Row);
+                            keyRowLists[keyListIndex].Add(range.Row);
                             range = column.FindNext(range);
                         }
                         while (range != null && firstAddress != range.Address);
                     }
-                    ++index1;
+                    ++keyListIndex;
                 }
             }
-            List<int> intList = new List<int>();
+            List<int> matchingRows = new List<int>();
             // A row matches only if every key column found the value in it, so the lists are
             // intersected starting from the first key column; if it is empty, the result is empty.
-            foreach (int num3 in numArray[0])
+            foreach (int candidateRow in keyRowLists[0])
             {
-                bool flag = true;
-                for (int index2 = 1; index2 < numArray.Length; ++index2)
+                bool foundInAllKeys = true;
+                for (int otherListIndex = 1; otherListIndex < keyRowLists.Length; ++otherListIndex)
                 {
-                    if (!numArray[index2].Contains(num3))
+                    if (!keyRowLists[otherListIndex].Contains(candidateRow))
                     {
-                        flag = false;
+                        foundInAllKeys = false;
                         break;
                     }
                 }
-                if (flag)
-                    intList.Add(num3);
+                if (foundInAllKeys)
+                    matchingRows.Add(candidateRow);
             }
-            return intList;
+            return matchingRows;
         }
 
         /// <summary>
@@ -82,45 +82,45 @@ namespace TelveRio.Core.Adapter
         /// </summary>
         private object GetSearchValue(ExcelAdapterField field, RowValue rowValue)
         {
-            object obj = rowValue.GetTypedValue();
+            object searchValue = rowValue.GetTypedValue();
             switch (field.DataType)
             {
                 case DataType.String:
                     // Other types are returned unchanged, and null is never rounded.
-                    if (obj != null && this.AutoTrimFields && field.DataType == DataType.String)
+                    if (searchValue != null && this.AutoTrimFields && field.DataType == DataType.String)
                     {
-                        obj = obj.ToString().Trim();
+                        searchValue = searchValue.ToString().Trim();
                         break;
                     }
                     break;
                 case DataType.Decimal:
-                    if (obj != null)
+                    if (searchValue != null)
                     {
-                        obj = Math.Round((decimal)obj, field.DataTypeFormat.NumberFormatInfo.NumberDecimalDigits);
+                        searchValue = Math.Round((decimal)searchValue, field.DataTypeFormat.NumberFormatInfo.NumberDecimalDigits);
                         break;
                     }
                     break;
                 case DataType.Currency:
-                    if (obj != null)
+                    if (searchValue != null)
                     {
-                        obj = Math.Round((decimal)obj, field.DataTypeFormat.NumberFormatInfo.CurrencyDecimalDigits);
+                        searchValue = Math.Round((decimal)searchValue, field.DataTypeFormat.NumberFormatInfo.CurrencyDecimalDigits);
                         break;
                     }
                     break;
                 case DataType.Double:
-                    if (obj != null)
+                    if (searchValue != null)
                     {
-                        obj = Math.Round((double)obj, field.DataTypeFormat.NumberFormatInfo.NumberDecimalDigits);
+                        searchValue = Math.Round((double)searchValue, field.DataTypeFormat.NumberFormatInfo.NumberDecimalDigits);
                         break;
                     }
                     break;
                 case DataType.Date:
                 case DataType.Time:
                 case DataType.DateTime:
-                    obj = rowValue.GetTypedValue(DataType.String, this.ExcelDataTypeFormat);
+                    searchValue = rowValue.GetTypedValue(DataType.String, this.ExcelDataTypeFormat);
                     break;
             }
-            return obj;
+            return searchValue;
         }
     }
 }

@@ -97,24 +97,24 @@ namespace TelveRio.Core.Adapter {
 			}
 
 			Int32 rowcount = 0;
-			Int32 MaxCount1 = 0;
+			Int32 recordCount = 0;
 			if (this.Fields.Count > 0) {
-				MaxCount1 = RowValuesCount;
+				recordCount = RowValuesCount;
 			}
 
-			for (int index1 = 0; index1 < MaxCount1; index1++) {
-				// The check is index1 > MaxRows, so up to MaxRows + 1 rows are written; with
+			for (int recordIndex = 0; recordIndex < recordCount; recordIndex++) {
+				// The check is recordIndex > MaxRows, so up to MaxRows + 1 rows are written; with
 				// MaxRows of 10, indexes 0 to 10 are processed.
-				if ((MaxRows > 0) && (index1 > MaxRows))
+				if ((MaxRows > 0) && (recordIndex > MaxRows))
 					break;
 
 				m_AggregateRows++;
 				DataRow dataRow = null;
-				var flag2 = "";
+				var action = "";
 				var isUpdate = false;
 				List<Int32> found = null;
 				if (Update) {
-					found = FindMatchingRows(index1);
+					found = FindMatchingRows(recordIndex);
 					isUpdate = found != null && found.Count > 0;
 				}
 				if (isUpdate) {
@@ -127,42 +127,42 @@ namespace TelveRio.Core.Adapter {
 							RaiseFHMessageWarning(AggregateRows, RM.GetString("ExcelAdapter_1016"));
 						}
 					}
-					flag2 = "update";
+					action = "update";
 					// Every matching sheet row is updated; only the last created row is recorded
 					// in the result table.
 					foreach (Int32 foundrow in found) {
-						dataRow = CreateDataRow(index1, foundrow, true);
+						dataRow = CreateDataRow(recordIndex, foundrow, true);
 					}
 
 				} else if (!Append) {
 					dataRow = m_dt.NewRow();
 					foreach (Field field in Fields) {
 						if (field.Visible) {
-							dataRow[field.Name] = field.RowValues[index1].GetTypedValue();
+							dataRow[field.Name] = field.RowValues[recordIndex].GetTypedValue();
 						}
 					}
-					flag2 = "ignore";
+					action = "ignore";
 				} else {
 					m_RowsInserted++;
-					flag2 = "append";
-					dataRow = this.CreateDataRow(index1, m_WriteRowIndex + m_CurrentRow,false);
+					action = "append";
+					dataRow = this.CreateDataRow(recordIndex, m_WriteRowIndex + m_CurrentRow,false);
 				}
 
 				// Store information about the import in " FH Row " and " FH Action ".
 				dataRow[" FH Row "] = AggregateRows;
-				dataRow[" FH Action "] = flag2;
+				dataRow[" FH Action "] = action;
 				// The result table stops growing at 100000 rows, but counting and logging still
 				// run for every row.
 				if (m_dt.Rows.Count < 100000) {
 					m_dt.Rows.Add(dataRow);
 				}
-				WriteToLogfile(index1, flag2);
+				WriteToLogfile(recordIndex, action);
 
 				rowcount++;
 				m_Rows++;
 				// Only appended rows advance the write position; updated and ignored rows occupy
 				// no new sheet row.
-				if (!isUpdate && flag2 != "ignore") {
+				if (!isUpdate && action != "ignore") {
 					m_CurrentRow++;
 				}
 				RaiseEventAfterRowProcceeded();

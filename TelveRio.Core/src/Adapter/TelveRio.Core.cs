@@ -40,7 +40,7 @@ namespace TelveRio.Core.Adapter
 
         private void ShowDataTableResults_Load(object sender, EventArgs e)
         {
-            bool flag = false;
+            bool showMessageLabel = false;
             if (Adapter != null)
             {
                 dataGridView1.DataSource = dataTable;
@@ -80,7 +80,7 @@ namespace TelveRio.Core.Adapter
                 }
 
                 // For definitions that are not Write, the button is relabelled and loads a preview
-                // instead of opening a script. Only the Write branch sets flag, so lblMessage stays
+                // instead of opening a script. Only the Write branch sets showMessageLabel, so lblMessage stays
                 // hidden for read definitions.
                 if (Adapter.Definition.DefinitionType != DefinitionType.Write)
                 {
@@ -98,7 +98,7 @@ namespace TelveRio.Core.Adapter
                     {
                         btnShowScript.Text = RM.GetString("ShowDataTableResults_1001");
                     }
-                    flag = true;
+                    showMessageLabel = true;
                 }
             }
             else
@@ -116,14 +116,14 @@ namespace TelveRio.Core.Adapter
                 lblMessage.Text = RM.GetString("ShowDataTableResults_1003");
             }
             // A non-empty Message replaces the test or live text chosen just above, but lblMessage
-            // is still only visible when flag is set.
+            // is still only visible when showMessageLabel is set.
             if (Message.Length > 0)
             {
                 lblMessage.Text = Message;
             }
             // lblMessage only becomes visible here, so its text is ignored unless the Write branch
             // ran.
-            lblMessage.Visible = flag;
+            lblMessage.Visible = showMessageLabel;
             if (Step.Length > 0)
             {
                 Text += " - " + Step;

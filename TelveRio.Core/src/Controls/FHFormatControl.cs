@@ -160,17 +160,17 @@ namespace TelveRio.Core.Controls
             // pair on '/' or '\'. For example "Yes\No;J/N" gives True items Yes, J and False items
             // No, N. A pair with no separator gets an empty False entry, so both lists always keep
             // the same length.
-            string[] strs = _DataTypeFormat.FormatStringBool.Split(new char[] { ';', ',' });
-            if (strs != null && strs.Length > 0)
+            string[] pairs = _DataTypeFormat.FormatStringBool.Split(new char[] { ';', ',' });
+            if (pairs != null && pairs.Length > 0)
             {
-                foreach (string str in strs)
+                foreach (string pair in pairs)
                 {
-                    string[] s1 = str.Split(new char[] { '/', '\\' });
-                    if (s1 != null && s1.Length > 0)
+                    string[] pairParts = pair.Split(new char[] { '/', '\\' });
+                    if (pairParts != null && pairParts.Length > 0)
                     {
-                        lboTrue.Items.Add(s1[0]);
-                        if (s1.Length > 1)
-                            lboFlase.Items.Add(s1[1]);
+                        lboTrue.Items.Add(pairParts[0]);
+                        if (pairParts.Length > 1)
+                            lboFlase.Items.Add(pairParts[1]);
                         else
                             lboFlase.Items.Add("");
                     }
@@ -196,9 +196,9 @@ namespace TelveRio.Core.Controls
             NumberFormatInfo nfi = _DataTypeFormat.CultureInfo.NumberFormat;
             // Sample value 123456 / 100 = 1234.56. With "N" and two decimals under a "," group and
             // "." decimal this shows 1,234.56.
-            decimal a1 = 123456 / (decimal)(100.0);
-            string a2 = a1.ToString("N", nfi);
-            this.txtNumberPositiv.Text = a2;
+            decimal sampleValue = 123456 / (decimal)(100.0);
+            string sampleText = sampleValue.ToString("N", nfi);
+            this.txtNumberPositiv.Text = sampleText;
         }
         /// <summary>
         /// 更新货币负数显示
@@ -210,15 +210,15 @@ namespace TelveRio.Core.Controls
             // written back at the end.
             NumberFormatInfo nfi = this._DataTypeFormat.CultureInfo.NumberFormat;
             int index = nfi.CurrencyNegativePattern;
-            decimal a1 = -123456 / (decimal)(100.0);
+            decimal sampleValue = -123456 / (decimal)(100.0);
             cmbCurrencyNegativ.Items.Clear();
             // Patterns 0 through 15 are always listed, plus any higher pattern the culture uses.
             // The combo index therefore equals the pattern number, and RefreshClassValues relies on that.
             for (int i = 0; i <= Math.Max(15, index); i++)
             {
                 nfi.CurrencyNegativePattern = i;
-                string a2 = a1.ToString("C", nfi);
-                cmbCurrencyNegativ.Items.Add(a2);
+                string sampleText = sampleValue.ToString("C", nfi);
+                cmbCurrencyNegativ.Items.Add(sampleText);
             }
             cmbCurrencyNegativ.SelectedIndex = index;
             nfi.CurrencyNegativePattern = index;
@@ -230,15 +230,15 @@ namespace TelveRio.Core.Controls
         {
             NumberFormatInfo nfi = this._DataTypeFormat.CultureInfo.NumberFormat;
             int index = nfi.CurrencyPositivePattern;
-            decimal a1 = 123456 / (decimal)(100.0);
+            decimal sampleValue = 123456 / (decimal)(100.0);
             cmbCurrencyPositiv.Items.Clear();
             // Patterns 0 through 3 are the valid CurrencyPositivePattern values, so the index maps
             // straight to the pattern.
             for (int i = 0; i <= 3; i++)
             {
                 nfi.CurrencyPositivePattern = i;
-                string a2 = a1.ToString("C", nfi);
-                cmbCurrencyPositiv.Items.Add(a2);
+                string sampleText = sampleValue.ToString("C", nfi);
+                cmbCurrencyPositiv.Items.Add(sampleText);
             }
             cmbCurrencyPositiv.SelectedIndex = index;
             nfi.CurrencyPositivePattern = index;
@@ -250,15 +250,15 @@ namespace TelveRio.Core.Controls
         {
             NumberFormatInfo nfi = this._DataTypeFormat.CultureInfo.NumberFormat;
             int index = nfi.NumberNegativePattern;
-            decimal a1 = -123456 / (decimal)(100.0);
+            decimal sampleValue = -123456 / (decimal)(100.0);
             cmbNumberNegativ.Items.Clear();
             // Patterns 0 through 4 are the valid NumberNegativePattern values, so the index maps
             // straight to the pattern.
             for (int i = 0; i <= 4; i++)
             {
                 nfi.NumberNegativePattern = i;
-                string a2 = a1.ToString("N", nfi);
-                cmbNumberNegativ.Items.Add(a2);
+                string sampleText = sampleValue.ToString("N", nfi);
+                cmbNumberNegativ.Items.Add(sampleText);
             }
             cmbNumberNegativ.SelectedIndex = index;
             nfi.NumberNegativePattern = index;
@@ -270,14 +270,14 @@ namespace TelveRio.Core.Controls
         {
             if (_initializing)
                 return;
-            string str2 = string.Empty;
+            string boolFormatString = string.Empty;
             for (int i = 0; i < this.lboFlase.Items.Count; i++)
             {
-                if (str2.Length > 0)
-                    str2 += ";";
+                if (boolFormatString.Length > 0)
+                    boolFormatString += ";";
                 // Pairs are written back as True\False joined by ';'. For example the items Yes/No
                 // and J/N become "Yes\No;J\N", which the parser in InitCtrlValues accepts again.
-                str2 += lboTrue.Items[i].ToString() + "\\" + lboFlase.Items[i].ToString();
+                boolFormatString += lboTrue.Items[i].ToString() + "\\" + lboFlase.Items[i].ToString();
             }
             if (btnDate.Text == RM.GetString("FHFormatControl_1000"))
                 _DataTypeFormat.DateShort = true;
@@ -300,7 +300,7 @@ namespace TelveRio.Core.Controls
             if (this.cmbNumberNegativ.SelectedIndex >= 0)
                 this._DataTypeFormat.CultureInfo.NumberFormat.NumberNegativePattern = this.cmbNumberNegativ.SelectedIndex;
 
-            _DataTypeFormat.FormatStringBool = str2;
+            _DataTypeFormat.FormatStringBool = boolFormatString;
             _DataTypeFormat.FormatStringDate = this.txtDate.Text;
             _DataTypeFormat.FormatStringTime = this.txtTime.Text;
             _DataTypeFormat.FormatStringDateTime = this.txtDateTime.Text;
@@ -352,14 +352,14 @@ namespace TelveRio.Core.Controls
                 return;
 
             // The culture is found again by DisplayName, because the combo only holds names.
-            CultureInfo[] cs = CultureInfo.GetCultures(CultureTypes.AllCultures);
-            string s = string.Empty;
+            CultureInfo[] cultures = CultureInfo.GetCultures(CultureTypes.AllCultures);
+            string selectedCultureName = string.Empty;
             if (cboCultures.SelectedIndex >= 0)
-                s = cboCultures.Items[cboCultures.SelectedIndex].ToString();
+                selectedCultureName = cboCultures.Items[cboCultures.SelectedIndex].ToString();
 
-            foreach (CultureInfo ci in cs)
+            foreach (CultureInfo ci in cultures)
             {
-                if (ci.DisplayName == s)
+                if (ci.DisplayName == selectedCultureName)
                 {
                     DataTypeFormat.CultureInfo = ci;
                     break;
@@ -396,15 +396,15 @@ namespace TelveRio.Core.Controls
         private void btnNew_Click(object sender, System.EventArgs e)
         {
             _initializing = true;
-            // a is the new item count, so with 2 pairs the new ones are NewTrue3 and NewFalse3,
-            // and index a - 1 selects them.
-            int a = lboFlase.Items.Count + 1;
-            lboFlase.Items.Add("NewFalse" + a.ToString());
-            lboTrue.Items.Add("NewTrue" + a.ToString());
+            // newPairNumber is the new item count, so with 2 pairs the new ones are NewTrue3 and NewFalse3,
+            // and index newPairNumber - 1 selects them.
+            int newPairNumber = lboFlase.Items.Count + 1;
+            lboFlase.Items.Add("NewFalse" + newPairNumber.ToString());
+            lboTrue.Items.Add("NewTrue" + newPairNumber.ToString());
             // Cleared before selecting so the selection handler fills txtTrue and txtFalse with
             // the new pair.
             _initializing = false;
-            lboTrue.SelectedIndex = a - 1;
+            lboTrue.SelectedIndex = newPairNumber - 1;
             OnValueChanged();
         }
 
@@ -437,19 +437,19 @@ namespace TelveRio.Core.Controls
             {
                 _initializing = true;
                 // The same index is removed from both lists to keep the pairs aligned.
-                int a = lboTrue.SelectedIndex;
-                lboFlase.Items.RemoveAt(a);
-                lboTrue.Items.RemoveAt(a);
+                int pairIndex = lboTrue.SelectedIndex;
+                lboFlase.Items.RemoveAt(pairIndex);
+                lboTrue.Items.RemoveAt(pairIndex);
                 _initializing = false;
                 // If the last item was removed the selection moves to the previous one. If the
-                // list is now empty, a becomes -1 and nothing is selected.
-                if (lboTrue.Items.Count <= a)
+                // list is now empty, pairIndex becomes -1 and nothing is selected.
+                if (lboTrue.Items.Count <= pairIndex)
                 {
-                    a = a - 1;
+                    pairIndex = pairIndex - 1;
                 }
-                if (a >= 0)
+                if (pairIndex >= 0)
                 {
-                    lboTrue.SelectedIndex = a;
+                    lboTrue.SelectedIndex = pairIndex;
                 }
                 OnValueChanged();
             }
@@ -814,12 +814,12 @@ namespace TelveRio.Core.Controls
                 // The old separator is replaced in every stored pattern. For example "dd.MM.yyyy"
                 // with "/" becomes "dd/MM/yyyy". Any other occurrence of the old character in a
                 // pattern is replaced as well.
-                string StrTag = _DataTypeFormat.CultureInfo.DateTimeFormat.DateSeparator;
+                string oldSeparator = _DataTypeFormat.CultureInfo.DateTimeFormat.DateSeparator;
                 _DataTypeFormat.CultureInfo.DateTimeFormat.DateSeparator = this.txtDateSeparator.Text;
-                _DataTypeFormat.CultureInfo.DateTimeFormat.ShortDatePattern = _DataTypeFormat.CultureInfo.DateTimeFormat.ShortDatePattern.Replace(StrTag, this.txtDateSeparator.Text);
-                _DataTypeFormat.CultureInfo.DateTimeFormat.LongDatePattern = _DataTypeFormat.CultureInfo.DateTimeFormat.LongDatePattern.Replace(StrTag, this.txtDateSeparator.Text);
-                _DataTypeFormat.FormatStringDate = _DataTypeFormat.FormatStringDate.Replace(StrTag, this.txtDateSeparator.Text);
-                _DataTypeFormat.FormatStringDateTime = _DataTypeFormat.FormatStringDateTime.Replace(StrTag, this.txtDateSeparator.Text);
+                _DataTypeFormat.CultureInfo.DateTimeFormat.ShortDatePattern = _DataTypeFormat.CultureInfo.DateTimeFormat.ShortDatePattern.Replace(oldSeparator, this.txtDateSeparator.Text);
+                _DataTypeFormat.CultureInfo.DateTimeFormat.LongDatePattern = _DataTypeFormat.CultureInfo.DateTimeFormat.LongDatePattern.Replace(oldSeparator, this.txtDateSeparator.Text);
+                _DataTypeFormat.FormatStringDate = _DataTypeFormat.FormatStringDate.Replace(oldSeparator, this.txtDateSeparator.Text);
+                _DataTypeFormat.FormatStringDateTime = _DataTypeFormat.FormatStringDateTime.Replace(oldSeparator, this.txtDateSeparator.Text);
                 // Refilling the controls sets the flag back to false when it ends. The date
                 // samples are then refreshed with the flag off.
                 InitCtrlValues();
@@ -839,12 +839,12 @@ namespace TelveRio.Core.Controls
             {
                 // Same replacement as for the date separator. For example "HH:mm" with "." becomes
                 // "HH.mm", in both the time and date-time patterns.
-                string StrTag = _DataTypeFormat.CultureInfo.DateTimeFormat.TimeSeparator;
+                string oldSeparator = _DataTypeFormat.CultureInfo.DateTimeFormat.TimeSeparator;
                 _DataTypeFormat.CultureInfo.DateTimeFormat.TimeSeparator = this.txtTimeSeparator.Text;
-                _DataTypeFormat.CultureInfo.DateTimeFormat.ShortTimePattern = _DataTypeFormat.CultureInfo.DateTimeFormat.ShortTimePattern.Replace(StrTag, this.txtTimeSeparator.Text);
-                _DataTypeFormat.CultureInfo.DateTimeFormat.LongTimePattern = _DataTypeFormat.CultureInfo.DateTimeFormat.LongTimePattern.Replace(StrTag, this.txtTimeSeparator.Text);
-                _DataTypeFormat.FormatStringTime = _DataTypeFormat.FormatStringTime.Replace(StrTag, this.txtTimeSeparator.Text);
-                _DataTypeFormat.FormatStringDateTime = _DataTypeFormat.FormatStringDateTime.Replace(StrTag, this.txtTimeSeparator.Text);
+                _DataTypeFormat.CultureInfo.DateTimeFormat.ShortTimePattern = _DataTypeFormat.CultureInfo.DateTimeFormat.ShortTimePattern.Replace(oldSeparator, this.txtTimeSeparator.Text);
+                _DataTypeFormat.CultureInfo.DateTimeFormat.LongTimePattern = _DataTypeFormat.CultureInfo.DateTimeFormat.LongTimePattern.Replace(oldSeparator, this.txtTimeSeparator.Text);
+                _DataTypeFormat.FormatStringTime = _DataTypeFormat.FormatStringTime.Replace(oldSeparator, this.txtTimeSeparator.Text);
+                _DataTypeFormat.FormatStringDateTime = _DataTypeFormat.FormatStringDateTime.Replace(oldSeparator, this.txtTimeSeparator.Text);
                 InitCtrlValues();
             }
             DateTimeTest(null, true);

@@ -26,15 +26,15 @@ namespace TelveRio.Core.Heater
         {
             if (this.InValues.Count != 0)
             {
-                HeaterValue heaterValue = this.InValues[0];
+                HeaterValue inputValue = this.InValues[0];
                 // A null input value cannot be typed, so the output falls back to RAW.
-                if (heaterValue.Value == null)
+                if (inputValue.Value == null)
                 {
                     this.m_DataTypeOUT = DataType.RAW;
                 }
                 else
                 {
-                    Type type = heaterValue.Value.GetType();
+                    Type type = inputValue.Value.GetType();
                     // Wrapped values are not scalars, so their type is resolved recursively below
                     // instead of from the wrapper's own type.
                     if (type != typeof(RowValue) && type != typeof(HeaterValue))
@@ -72,19 +72,19 @@ namespace TelveRio.Core.Heater
                     {
                         // This cast assumes HeaterValue derives from RowValue, since a HeaterValue
                         // also takes this branch.
-                        RowValue rowValue = (RowValue)heaterValue.Value;
+                        RowValue rowValue = (RowValue)inputValue.Value;
                         this.m_DataTypeOUT = rowValue.GetDataTypeRecursive();
                     }
                 }
-                HeaterValue heaterValue2 = this.OutValues[pipe];
+                HeaterValue outputValue = this.OutValues[pipe];
                 // The output holds the whole input HeaterValue, not its inner value, so downstream
                 // readers unwrap it.
-                heaterValue2.Value = heaterValue;
-                heaterValue2.DataType = this.m_DataTypeOUT;
+                outputValue.Value = inputValue;
+                outputValue.DataType = this.m_DataTypeOUT;
                 // Debug output runs after the type is set, so it shows the resolved type.
                 if (this.debug)
                 {
-                    this.RaiseFHMessageDebug(this.Identifier, heaterValue2.GetTypedValue(), heaterValue2.DataType);
+                    this.RaiseFHMessageDebug(this.Identifier, outputValue.GetTypedValue(), outputValue.DataType);
                 }
                 base.DoWork(pipe);
             }
@@ -137,11 +137,11 @@ namespace TelveRio.Core.Heater
             {
                 return;
             }
-            System.Xml.XmlNode node2 = this.CurrentNode.SelectSingleNode("Debug");
-            this.debug = this.GetNodeValueBoolean(node2, false);
-            node2 = this.CurrentNode.SelectSingleNode("Identifier");
+            System.Xml.XmlNode settingNode = this.CurrentNode.SelectSingleNode("Debug");
+            this.debug = this.GetNodeValueBoolean(settingNode, false);
+            settingNode = this.CurrentNode.SelectSingleNode("Identifier");
             // A missing node yields an empty identifier, not null.
-            this.identifier = this.GetNodeValue(node2, "");
+            this.identifier = this.GetNodeValue(settingNode, "");
         }
         
         public override void SaveXML(System.Xml.XmlNode node)
@@ -149,18 +149,18 @@ namespace TelveRio.Core.Heater
             base.SaveXML(node);
             if (this.CurrentNode != null)
             {
-                System.Xml.XmlNode node2 = null;
+                System.Xml.XmlNode settingNode = null;
                 // Debug and Identifier are written only when they differ from their defaults, so
                 // older files without these nodes load the same.
                 if (this.debug)
                 {
-                    node2 = base.CreateNode("Debug", this.debug);
-                    this.CurrentNode.AppendChild(node2);
+                    settingNode = base.CreateNode("Debug", this.debug);
+                    this.CurrentNode.AppendChild(settingNode);
                 }
                 if (this.identifier.Length != 0)
                 {
-                    node2 = base.CreateNode("Identifier", this.identifier);
-                    this.CurrentNode.AppendChild(node2);
+                    settingNode = base.CreateNode("Identifier", this.identifier);
+                    this.CurrentNode.AppendChild(settingNode);
                 }
             }
         }

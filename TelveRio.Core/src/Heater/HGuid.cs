@@ -114,14 +114,14 @@ namespace TelveRio.Core.Heater
             base.LoadXML(node);
             if (this.CurrentNode != null)
             {
-                System.Xml.XmlNode node2 = null;
-                node2 = this.CurrentNode.SelectSingleNode("NewGuidPerEachRow");
-                this.NewGuidPerEachRow = this.GetNodeValueBoolean(node2, this.NewGuidPerEachRow);
-                node2 = this.CurrentNode.SelectSingleNode("OutputFormat");
-                this.OutputFormat = this.GetNodeValueString(node2, this.OutputFormat);
+                System.Xml.XmlNode settingNode = null;
+                settingNode = this.CurrentNode.SelectSingleNode("NewGuidPerEachRow");
+                this.NewGuidPerEachRow = this.GetNodeValueBoolean(settingNode, this.NewGuidPerEachRow);
+                settingNode = this.CurrentNode.SelectSingleNode("OutputFormat");
+                this.OutputFormat = this.GetNodeValueString(settingNode, this.OutputFormat);
                 // LowerCase is stored as an attribute on the OutputFormat node, not as a node of
                 // its own.
-                this.LowerCase = this.GetNodeAttributeBoolean(node2, "LowerCase", this.LowerCase);
+                this.LowerCase = this.GetNodeAttributeBoolean(settingNode, "LowerCase", this.LowerCase);
             }
         }
 
@@ -130,12 +130,12 @@ namespace TelveRio.Core.Heater
             base.SaveXML(node);
             if (this.CurrentNode != null)
             {
-                System.Xml.XmlNode node2 = null;
-                node2 = base.CreateNode("NewGuidPerEachRow", this.NewGuidPerEachRow);
-                this.CurrentNode.AppendChild(node2);
-                node2 = base.CreateNode("OutputFormat", this.OutputFormat);
-                base.SetNodeAttribute(node2, "LowerCase", this.LowerCase);
-                this.CurrentNode.AppendChild(node2);
+                System.Xml.XmlNode settingNode = null;
+                settingNode = base.CreateNode("NewGuidPerEachRow", this.NewGuidPerEachRow);
+                this.CurrentNode.AppendChild(settingNode);
+                settingNode = base.CreateNode("OutputFormat", this.OutputFormat);
+                base.SetNodeAttribute(settingNode, "LowerCase", this.LowerCase);
+                this.CurrentNode.AppendChild(settingNode);
             }
         }
     }

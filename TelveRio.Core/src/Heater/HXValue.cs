@@ -77,13 +77,13 @@ namespace TelveRio.Core.Heater
             base.LoadXML(node);
             if (CurrentNode != null)
             {
-                System.Xml.XmlNode node2 = null;
-                node2 = CurrentNode.SelectSingleNode("XValue");
+                System.Xml.XmlNode settingNode = null;
+                settingNode = CurrentNode.SelectSingleNode("XValue");
                 // Each setting falls back to its current value when its node is missing, and the
                 // XValue setter turns null into empty.
-                XValue = GetNodeValueString(node2, XValue);
-                node2 = CurrentNode.SelectSingleNode("MultiLine");
-                MultiLine = GetNodeValueBoolean(node2, MultiLine);
+                XValue = GetNodeValueString(settingNode, XValue);
+                settingNode = CurrentNode.SelectSingleNode("MultiLine");
+                MultiLine = GetNodeValueBoolean(settingNode, MultiLine);
             }
         }
 
@@ -96,13 +96,13 @@ namespace TelveRio.Core.Heater
             }
             // XValue is always saved, even when empty, but MultiLine is saved only when it is
             // true.
-            System.Xml.XmlNode node2 = CreateNode("XValue");
-            SetNodeValueString(node2, XValue);
-            CurrentNode.AppendChild(node2);
+            System.Xml.XmlNode settingNode = CreateNode("XValue");
+            SetNodeValueString(settingNode, XValue);
+            CurrentNode.AppendChild(settingNode);
             if (MultiLine)
             {
-                node2 = CreateNode("MultiLine", MultiLine);
-                CurrentNode.AppendChild(node2);
+                settingNode = CreateNode("MultiLine", MultiLine);
+                CurrentNode.AppendChild(settingNode);
             }
         }
 
