@@ -253,7 +253,9 @@ namespace TelveRio.Core
 					parstring = "$" + p.Name + "$";
 					while ((index = value.IndexOf(parstring, index, StringComparison.OrdinalIgnoreCase)) >= 0)
 					{
-						value = value.Substring(0, index) + p.GetString() + value.Substring(index + parstring.Length);
+						string text = Convert.ToString(p.GetString());
+						value = value.Substring(0, index) + text + value.Substring(index + parstring.Length);
+						index += text.Length;
 					}
 				}
 			}
@@ -266,6 +268,7 @@ namespace TelveRio.Core
 					while ((index = value.IndexOf(parstring, index, StringComparison.OrdinalIgnoreCase)) >= 0)
 					{
 						value = value.Substring(0, index) + item.Value + value.Substring(index + parstring.Length);
+						index += item.Value.ToString().Length;
 					}
 				}
 			}

@@ -152,7 +152,7 @@ namespace TelveRio.Core
 				separatorIndex = sDefinitionVersion.IndexOf(" ");
 				sDefinitionVersion = sDefinitionVersion.Substring(0, separatorIndex);
 			}
-			if (sDefinitionVersion.CompareTo(programVersion) > 0)
+			if (new Version(sDefinitionVersion).CompareTo(new Version(programVersion)) > 0)
 			{
 				string errorMessage = string.Format(RM.GetString("Flow_1001"), sDefinitionVersion, "4.3.8");
 				this.m_Valid = false;

@@ -406,13 +406,13 @@ namespace TelveRio.Studio
                                                         MessageBoxIcon.Question,
                                                         MessageBoxDefaultButton.Button3);
 
-                // Cancel keeps the dialog open. No closes it with OK, and Yes leaves DialogResult
+                // Cancel keeps the dialog open. Yes closes it with OK, and No leaves DialogResult
                 // unchanged.
                 if (iResult == DialogResult.Cancel)
                 {
                     e.Cancel = true;
                 }
-                else if (iResult == DialogResult.No)
+                else if (iResult == DialogResult.Yes)
                 {
                     DialogResult = DialogResult.OK;
                 }

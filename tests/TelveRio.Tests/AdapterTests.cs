@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using TelveRio.Core;
 using TelveRio.Core.Adapter;
+using TelveRio.Core.Heater;
 using Xunit;
 
 namespace TelveRio.Tests
@@ -193,6 +194,37 @@ namespace TelveRio.Tests
             InMemoryAdapter adapter = new InMemoryAdapter(true);
             string tableName = ((InMemoryAdapter)loaded.Steps[1].DefinitionRead.Adapter).TableName;
             Assert.Equal(3, Convert.ToInt32(adapter.Execute("SELECT COUNT(*) FROM " + tableName, true)));
+
+            // Decimal keys under a decimal comma, an empty string key (no unique key) and an empty fixed-width field.
+            InMemoryAdapter.ClearTables();
+            Flow prices = new Flow();
+            TestSupport.TextReader(prices, Path.Combine(dir, "prices.csv"), "1.5;a\n2.5;b\n1.5;c\n");
+            TestSupport.AddField(prices.DefinitionRead.Adapter, "Price", DataType.Decimal);
+            TestSupport.AddField(prices.DefinitionRead.Adapter, "Name");
+            InMemoryAdapter priceTable = TestSupport.AddAdapter(prices.DefinitionWrite, new InMemoryAdapter());
+            priceTable.Update = true;
+            priceTable.CreateUniqueKey = false;
+            ((InMemoryAdapterField)TestSupport.AddField(priceTable, "Price", DataType.Decimal)).KeyField = true;
+            TestSupport.AddField(priceTable, "Name");
+            ((InMemoryAdapterField)TestSupport.AddField(priceTable, "Code")).KeyField = true;
+            TestSupport.AddField(priceTable, "Note", DataType.String, 5);
+            TestSupport.PipeFields(prices);
+            HNull none = new HNull();
+            prices.Heaters.Add(none);
+            TestSupport.Pipe(prices, none.ID, priceTable.Fields["Code"].ID, PipeType.OutHeaterInField);
+            Flow loadedPrices = TestSupport.SaveAndLoad(prices, dir, "prices.fhd");
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                TestSupport.Run(loadedPrices, AdapterWork.Massdata);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+            }
+            tableName = ((InMemoryAdapter)loadedPrices.DefinitionWrite.Adapter).TableName;
+            Assert.Equal(2, Convert.ToInt32(adapter.Execute("SELECT COUNT(*) FROM " + tableName, true)));
+            Assert.Equal("c", adapter.Execute("SELECT Name FROM " + tableName + " WHERE Price = 1.5", true));
         }
 
         [Fact]

@@ -26,6 +26,29 @@ namespace TelveRio.Tests
         }
 
         [Fact]
+        public void A_definition_of_a_newer_version_is_refused_on_load()
+        {
+            string file = Path.Combine(TestSupport.NewDir(), "newer.fhd");
+            Config.StoreDefinitionUnencrypted = true;
+            try
+            {
+                Assert.True(new Flow().Save(file));
+            }
+            finally
+            {
+                Config.StoreDefinitionUnencrypted = false;
+            }
+            string xml = File.ReadAllText(file);
+            Assert.Contains("<Version>4.3.8</Version>", xml);
+            File.WriteAllText(file, xml.Replace("<Version>4.3.8</Version>", "<Version>4.3.10</Version>"));
+
+            Exception error = Record.Exception(() => new Flow().Load(file));
+
+            Assert.NotNull(error);
+            Assert.Contains("4.3.10", error.Message);
+        }
+
+        [Fact]
         public void RowValue_converts_through_the_data_type_format()
         {
             DataTypeFormat format = new DataTypeFormat();
@@ -68,6 +91,12 @@ namespace TelveRio.Tests
             TestSupport.Run(TestSupport.SaveAndLoad(flow, dir));
 
             Assert.Equal(new[] { "a", "b" }, File.ReadAllLines(Path.Combine(dir, "out.csv")));
+
+            // A value that holds its own placeholder is put in once.
+            Parameter tag = new Parameter("TAG");
+            tag.DefaultValue = "[$TAG$]";
+            flow.Parameters.Add(tag);
+            Assert.Equal("<[$TAG$]>", flow.Parameters.Replace("<$TAG$>"));
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using TelveRio.Core;
@@ -125,6 +126,18 @@ namespace TelveRio.Tests
                 });
                 Assert.Equal(DialogResult.OK, dialog.ShowDialog());
                 Assert.Equal(2, flow.Steps.Count);
+
+                // Closing a changed dialog asks whether to save the changes: yes reports them to the caller.
+                dialog = new frmModifySteps();
+                dialog.Flow = flow;
+                WhenShown(f => f is frmModifySteps, delegate (Form form)
+                {
+                    FindControls<Button>(form).Single(b => b.Name == "btnNew").PerformClick();
+                    WhenShown(f => f.GetType().Name == "MessageBoxForm", box => FindControls<Button>(box).Single(b => b.Text == "Yes").PerformClick());
+                    form.Close();
+                });
+                Assert.Equal(DialogResult.OK, dialog.ShowDialog());
+                Assert.Equal(3, flow.Steps.Count);
             }
             finally
             {
@@ -238,8 +251,10 @@ namespace TelveRio.Tests
         [Fact]
         public void Main_window_shows_the_fields_and_heaters_of_the_definition()
         {
-            HeaterFlow f = new HeaterFlow(new[] { "CustomerName" }, "a;b");
-            f.Out("UpperName", f.Heater(new HToUpper(), f.In("CustomerName")).ID);
+            HeaterFlow f = new HeaterFlow(new[] { "CustomerName", "City" }, "a;b");
+            HAppend withCity = f.Heater(new HAppend(), f.Heater(new HToUpper(), f.In("CustomerName")).ID, f.In("City"));
+            withCity.Delimiter = "-";
+            f.Out("UpperName", withCity.ID);
             string file = Path.ChangeExtension(f.Writer.Filename, ".fhd");
             Assert.True(f.Flow.Save(file));
 
@@ -250,12 +265,21 @@ namespace TelveRio.Tests
                 Application.DoEvents();
                 Assert.Contains("CustomerName", AllNodes(main.TreeRead.Nodes).Select(n => n.Text));
                 Assert.Contains("UpperName", AllNodes(main.TreeWrite.Nodes).Select(n => n.Text));
-                BaseHeaterControl onPage = FindControls<BaseHeaterControl>(main.DesignPanel).Single();
-                Assert.IsType<HToUpper>(onPage.Heater);
+                BaseHeaterControl onPage = FindControls<BaseHeaterControl>(main.DesignPanel).Single(c => c.Heater is HToUpper);
+                Assert.Equal(2, FindControls<BaseHeaterControl>(main.DesignPanel).Count());
                 Assert.True(FindControls<FHTabControl>(main).Single().TabPages.Count >= 5);
 
                 main.Run(false);
-                Assert.Equal(new[] { "A" }, File.ReadAllLines(f.Writer.Filename));
+                Assert.Equal(new[] { "A-b" }, File.ReadAllLines(f.Writer.Filename));
+
+                // "Delete and bridge its pipes" joins the read field straight to Append, as its first input still.
+                typeof(BaseHeaterControl).GetMethod("tsmiContextCutHeater_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(onPage, new object[] { null, EventArgs.Empty });
+                Assert.IsType<HAppend>(FindControls<BaseHeaterControl>(main.DesignPanel).Single().Heater);
+                Assert.Contains(main.DesignPanel.Flow.Pipes, p => p.GuidOut == f.In("CustomerName") && p.GuidIn == withCity.ID);
+                main.Run(false);
+                Assert.Equal(new[] { "a-b" }, File.ReadAllLines(f.Writer.Filename));
+                // The changed definition asks whether to discard it: yes.
+                WhenShown(form => form.GetType().Name == "MessageBoxForm", box => FindControls<Button>(box).Single(b => b.Text == "Yes").PerformClick());
                 main.Close();
             }
         }

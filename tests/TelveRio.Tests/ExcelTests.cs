@@ -87,6 +87,29 @@ namespace TelveRio.Tests
             string[] names = ReadBack(dir, workbook, "Data").Select(l => l.Split(';')[0]).ToArray();
 
             Assert.Equal(new[] { "first", "after one gap" }, names);
+
+            // With dynamic columns a field finds its column by name or by an alias of its list, a wildcard one too.
+            using (XLWorkbook book = new XLWorkbook(workbook))
+            {
+                IXLWorksheet sheet = book.AddWorksheet("Moved");
+                sheet.Cell(1, 1).Value = "Total amount";
+                sheet.Cell(1, 2).Value = "Name";
+                sheet.Cell(2, 1).Value = 7;
+                sheet.Cell(2, 2).Value = "Anna";
+                book.Save();
+            }
+            Flow flow = new Flow();
+            ExcelAdapter reader = Excel(flow.DefinitionRead, workbook, "Moved");
+            reader.AllowDynamicColumns = true;
+            TestSupport.AddField(reader, "Name");
+            ((ExcelAdapterField)TestSupport.AddField(reader, "Amount", DataType.Integer)).NameAlias = "Sum; total*";
+            TextFileAdapter writer = TestSupport.TextWriter(flow, Path.Combine(dir, "moved.csv"));
+            TestSupport.AddField(writer, "Name");
+            TestSupport.AddField(writer, "Amount", DataType.Integer);
+            TestSupport.PipeFields(flow);
+            TestSupport.Run(TestSupport.SaveAndLoad(flow, dir, "moved.fhd"));
+
+            Assert.Equal(new[] { "Anna;7" }, File.ReadAllLines(Path.Combine(dir, "moved.csv")));
         }
 
         [Fact]

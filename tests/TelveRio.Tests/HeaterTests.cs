@@ -95,11 +95,24 @@ namespace TelveRio.Tests
             index.SearchText = "sip";
             f.Out("IndexOf", index.ID);
             f.Out("IndexOfEmpty", f.Heater(new HIndexOf(), word).ID);
+            // A replacement that holds its find text would match on every pass: repeating stops after one.
+            HReplace growing = f.Heater(new HReplace(), word);
+            growing.Find = "P";
+            growing.Replace = "pp";
+            growing.IgnoreCase = true;
+            growing.RepeatReplace = true;
+            f.Out("Growing", growing.ID);
+            HReplace growingList = f.Heater(new HReplace(), csv);
+            growingList.ReplaceList = "e=ee\nred=rot";
+            growingList.Delimiter = "=";
+            growingList.CancelListProcessingAfterFirstMatch = false;
+            growingList.RepeatReplace = true;
+            f.Out("GrowingList", growingList.ID);
 
             string[][] rows = f.Run();
 
             Assert.Equal(new[] { "Anna Smith", "ANNA SMITH", "mississippi", "<Mississippi-red,green,blue>", "issi", "green",
-                "MiSiSippi", "S", "rot,grün,blue", "13", "***1234.50", "ippississiM", "green", "Smith", "2", "7", "0" }, rows.Single());
+                "MiSiSippi", "S", "rot,grün,blue", "13", "***1234.50", "ippississiM", "green", "Smith", "2", "7", "0", "Mississippppi", "reed,greeeen,bluee" }, rows.Single());
         }
 
         /// <summary>

@@ -36,7 +36,7 @@ namespace TelveRio.Core.Adapter
                             // alias are upper-cased before comparing. Leading and trailing spaces
                             // are not trimmed from the split parts, only from the alias as a
                             // whole.
-                            string[] parts = item.ToUpper().Split('*');
+                            string[] parts = pattern.ToUpper().Split('*');
                             bool allOk = true;
                             bool isFirst = true;
                             int startindex = 0;
@@ -294,12 +294,6 @@ namespace TelveRio.Core.Adapter
                 }
                 // Only the first fetch after a start or a file switch is an initial fetch.
                 bInit = false;
-                // A MaxRows of zero or less means there is no limit. m_CurrentRow restarts at 0 on
-                // every call, so the limit applies per call.
-                if (MaxRows > 0 && MaxRows <= m_CurrentRow)
-                {
-                    break;
-                }
                 if (dr.Table.Columns.Count > this.Fields.Count)
                 {
                     // The warning about extra columns is raised at most once per call.
@@ -364,6 +358,13 @@ namespace TelveRio.Core.Adapter
                 // In mass data mode the loop returns after each row, so the caller reads rows one
                 // at a time.
                 if (this.Cancel == true || BaseAdapter.MassDataMode == true)
+                {
+                    break;
+                }
+                // A MaxRows of zero or less means there is no limit. m_CurrentRow restarts at 0 on
+                // every call, so the limit applies per call. It is checked before the next row is
+                // fetched, so the next call goes on with that row.
+                if (MaxRows > 0 && MaxRows <= m_CurrentRow)
                 {
                     break;
                 }

@@ -1162,10 +1162,9 @@ namespace TelveRio.Core.Adapter
             // Fit Textfield with fix width
             if (CurrentField.DataType == DataType.String)
             {
-                if (CurrentField.Length != 0)
+                // An empty (null) value is not filled to the width; it stays empty.
+                if (CurrentField.Length != 0 && value != null)
                 {
-                    // value.ToString() throws when the typed value is null, so a fixed-width
-                    // string field needs a non-null value.
                     string str_Val = value.ToString();
 
                     if (str_Val.Length > CurrentField.Length)
@@ -1237,9 +1236,10 @@ namespace TelveRio.Core.Adapter
 
         /// <summary>
         /// Builds a DataTable.Select filter that ANDs "Name = value" for every key field of the
-        /// current row, then returns the matching rows. Strings have ' doubled and are quoted.
-        /// Dates use #yyyy-MM-dd HH:mm:ss#. Numbers use the current culture's ToString, so a
-        /// decimal comma would not parse as one number.
+        /// current row, then returns the matching rows. Strings have ' doubled and are quoted;
+        /// an empty one finds the rows stored without a value (IS NULL). Dates use
+        /// #yyyy-MM-dd HH:mm:ss#. Numbers are written with the invariant culture, as the filter
+        /// expects them.
         /// </summary>
         DataRow[] FindKeyRows()
         {
@@ -1279,13 +1279,13 @@ namespace TelveRio.Core.Adapter
                         case DataType.Currency:
                             {
                                 decimal dec_Val = Convert.ToDecimal(objValue);
-                                str_SQL += myobj_CurrentField.Name + " = " + dec_Val.ToString();
+                                str_SQL += myobj_CurrentField.Name + " = " + dec_Val.ToString(System.Globalization.CultureInfo.InvariantCulture);
                                 break;
                             }
                         case DataType.Double:
                             {
                                 double dou_Val = Convert.ToDouble(objValue);
-                                str_SQL += myobj_CurrentField.Name + " = " + dou_Val.ToString();
+                                str_SQL += myobj_CurrentField.Name + " = " + dou_Val.ToString(System.Globalization.CultureInfo.InvariantCulture);
                                 break;
                             }
                         case DataType.Boolean:
@@ -1305,7 +1305,7 @@ namespace TelveRio.Core.Adapter
                             }
                         case DataType.String:
                             {
-                                str_SQL += myobj_CurrentField.Name + " = '" + objValue.ToString().Replace("'", "''") + "'";
+                                str_SQL += myobj_CurrentField.Name + (objValue == null ? " IS NULL" : " = '" + objValue.ToString().Replace("'", "''") + "'");
                                 break;
                             }
                         case DataType.Date:

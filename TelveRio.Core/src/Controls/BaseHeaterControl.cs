@@ -1258,8 +1258,10 @@ private void RemoveHeater(bool reconnectPipes)
 				bool outPipeFound;
 				Guid iD;
 				int outPipeIndex = 0;
-				// Find where the outgoing pipe sits in the pipe list, so the bridging pipe can be
-				// inserted at that same index and the order of the other pipes stays the same.
+				// Find where the outgoing pipe sits in the pipe list once the incoming pipe is
+				// gone, so the bridging pipe can be inserted at that same index and the order of
+				// the other pipes stays the same.
+				Heater.FlowObject.Pipes.Remove(nearINPipes[0]);
 				for (outPipeFound = false, outPipeIndex = 0; outPipeIndex < Heater.FlowObject.Pipes.Count; outPipeIndex++)
 				{
 					iD = Heater.FlowObject.Pipes[outPipeIndex].ID;
@@ -1269,7 +1271,6 @@ private void RemoveHeater(bool reconnectPipes)
 						break;
 					}
 				}
-				Heater.FlowObject.Pipes.Remove(nearINPipes[0]);
 				Heater.FlowObject.Pipes.Remove(nearOUTPipes[0]);
 				if (outPipeFound)
 				{

@@ -173,8 +173,10 @@ namespace TelveRio.Core.Heater
 
 			// The input is first parsed with the write adapter's format and only then rendered
 			// with this heater's format, e.g. a value read as 1234.45 can be written with a
-			// different decimal format.
-			v   = row.GetTypedValue(this.DataType, this.FlowObject.DefinitionWrite.Adapter.DataTypeFormat);
+			// different decimal format. Without a write adapter the helper field's format, this
+			// heater's, parses it.
+			bool hasWriteAdapter = this.FlowObject != null && this.FlowObject.DefinitionWrite != null && this.FlowObject.DefinitionWrite.Adapter != null;
+			v   = row.GetTypedValue(this.DataType, hasWriteAdapter ? this.FlowObject.DefinitionWrite.Adapter.DataTypeFormat : null);
 			row.Value = v;
 			v   = row.GetTypedValue(DataType.String, this.DataTypeFormat);
 

@@ -314,8 +314,8 @@ namespace TelveRio.Core.Heater
 						bool Repeat = true;
 
 						// One pass applies every list entry in order. With RepeatReplace the
-						// passes repeat until a pass changes nothing; without it exactly one pass
-						// runs. With CancelListProcessingAfterFirstMatch a pass stops at the first
+						// passes repeat until a pass changes nothing but entries whose replacement
+						// holds their find text; without it exactly one pass runs. With CancelListProcessingAfterFirstMatch a pass stops at the first
 						// entry that matched.
 						while(Repeat)
 						{
@@ -325,7 +325,7 @@ namespace TelveRio.Core.Heater
 								if (this.ReplaceText(ref inString, this.findlist[i], this.replacelist[i], false))
 								{
 									ReplaceDone = true;
-									Repeat= true;
+									Repeat = Repeat || !this.MatchesItsReplacement(this.findlist[i], this.replacelist[i]);
 									if (this.CancelListProcessingAfterFirstMatch)
 									{
 										break;
@@ -394,7 +394,7 @@ namespace TelveRio.Core.Heater
 										row[this._InMemoryReplaceField].ToString(), false))
 									{
 										ReplaceDone = true;
-										Repeat= true;
+										Repeat = Repeat || !this.MatchesItsReplacement(row[this._InMemorySearchField].ToString(), row[this._InMemoryReplaceField].ToString());
 										if (this.CancelListProcessingAfterFirstMatch)
 										{
 											break;
@@ -466,7 +466,7 @@ namespace TelveRio.Core.Heater
 								ReplaceDone = true;
 							}
 
-							if (!this.RepeatReplace)
+							if (!this.RepeatReplace || this.MatchesItsReplacement(this._FindValue, this._ReplaceValue))
 							{
 								break;
 							}
@@ -626,6 +626,16 @@ namespace TelveRio.Core.Heater
 					this._ReplaceValue = this.Replace;
 				}
 			}
+		}
+
+		/// <summary>
+		/// A pair whose replacement holds its find text matches again on every pass, so it asks
+		/// for no further pass of RepeatReplace.
+		/// </summary>
+		private bool MatchesItsReplacement(string find, string replace)
+		{
+			find = this.ReplaceParameter(find);
+			return find.Length > 0 && this.ReplaceParameter(replace).IndexOf(find, this.IgnoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal) >= 0;
 		}
 
 		/// <summary>
