@@ -315,8 +315,9 @@ namespace TelveRio.Core.Heater
 
 						// One pass applies every list entry in order. With RepeatReplace the
 						// passes repeat until a pass changes nothing but entries whose replacement
-						// holds their find text; without it exactly one pass runs. With CancelListProcessingAfterFirstMatch a pass stops at the first
-						// entry that matched.
+						// holds their find text; without it exactly one pass runs. With
+						// CancelListProcessingAfterFirstMatch a pass stops at the first entry that
+						// matched.
 						while(Repeat)
 						{
 							Repeat = false;
